@@ -1,0 +1,9 @@
+namespace TorsaNor.ScormContentPlayer.DataHelp {
+    public enum Dbms {
+        Unknown,
+        SqlServer,
+        MySql,
+        Oracle,
+        PostgreSql
+    }
+}

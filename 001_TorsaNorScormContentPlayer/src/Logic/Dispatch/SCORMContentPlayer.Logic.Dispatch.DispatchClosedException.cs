@@ -1,0 +1,10 @@
+using System;
+
+namespace TorsaNor.ScormContentPlayer.Logic.Dispatch
+{
+	[Serializable]
+	public class DispatchClosedException : ApplicationException
+	{
+		public DispatchClosedException() { }
+	}
+}

@@ -1,0 +1,10 @@
+namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Documents
+{
+	/// <summary>
+	/// This class represents the original context for a document.
+	/// This class must be extended to provide more details about the specific context.
+	/// </summary>
+	public abstract class DocumentContext
+	{
+	}
+}

@@ -1,0 +1,5 @@
+using TorsaNor.ScormContentPlayer.Logic.Plugins;
+
+namespace TorsaNor.ScormContentPlayer.Logic.TinCan.StatementPipe
+{
+}

@@ -1,0 +1,5 @@
+using TorsaNor.ScormContentPlayer.Util.Encryption;
+
+namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V10
+{
+}

@@ -1,0 +1,17 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using TorsaNor.ScormContentPlayer.Logic.Configuration;
+using TorsaNor.ScormContentPlayer.Logic.Configuration.Types;
+
+namespace TorsaNor.ScormContentPlayer.Util.Encryption
+{
+    /// <summary>
+    /// Signing choices that pair RSA with one SHA-2 size.
+    /// </summary>
+    public enum PKCAlgorithm
+    {
+        RSA_SHA256,
+        RSA_SHA384,
+        RSA_SHA512
+    }
+}

@@ -1,0 +1,15 @@
+using Nancy;
+using TorsaNor.Engine.api.definition;
+using TorsaNor.Engine.apiModel;
+using System.Web;
+
+namespace TorsaNor.Engine.api.module
+{
+    public partial class ConfigurationModule : NancyModule
+    {
+        /// <summary>
+        /// Requests are handed to this configuration implementation for handling.
+        /// </summary>
+        private IConfiguration _implementation;
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using Sharpility.Extensions;
+
+//--------------- This File was Auto Generated do not Edit  ----------------
+namespace TorsaNor.Engine.api.v2.Models {
+	/// <summary>
+	/// A list of destinations
+	/// </summary>
+	public sealed class DestinationListSchema: IEquatable<DestinationListSchema> {		
+		/// <summary>
+		/// Destinations previously defined
+		/// </summary>
+		public List<DestinationIdSchema> Destinations { get; set; }	
+
+		/// <summary>
+		/// URL to the next page of results
+		/// </summary>
+		public string More { get; set; }
+
+		public DestinationListSchema() {
+			SetupDefaults();
+		}
+
+		private void SetupDefaults() {
+		}	
+
+		/// <inheritdoc />
+		public override string ToString() {
+			return this.PropertiesToString();
+		}
+
+		/// <inheritdoc />
+		public override bool Equals(object obj) {
+			return this.EqualsByProperties(obj);
+		}
+
+		/// <inheritdoc />
+		public bool Equals(DestinationListSchema other) {
+			return this.Equals((object)other);
+		}
+
+		/// <inheritdoc />
+		public override int GetHashCode() {
+			return this.PropertiesHash();
+		}
+
+		/// <inheritdoc />
+		public static bool operator ==(DestinationListSchema left, DestinationListSchema right) {
+			return Equals(left, right);
+		}
+
+		/// <inheritdoc />
+		public static bool operator !=(DestinationListSchema left, DestinationListSchema right) {
+			return !Equals(left, right);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace BrasaRa {
+    public partial class AdminDataImportErrorWindow {
+        protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.WebControls.Repeater rptValidationErrors;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrasaRa
+{
+    public partial class DeepLink
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

@@ -1,0 +1,12 @@
+using System.Web.Caching;
+using BrasaRa.Utilities;
+using System.Web;
+using BrasaRa.WebComponents;
+
+namespace BrasaRa.Utilities
+{
+    public partial class ReloadStartPage : SS_BasePage
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrasaRa.Utilities
+{
+    public partial class ReloadStartPage
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

@@ -1,0 +1,17 @@
+namespace BrasaRa.VelnoLia.LearningSite
+{
+    public partial class LearningActivityFeed
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.WebControls.CheckBox chkIncludePictures;
+
+        protected global::System.Web.UI.WebControls.Button btnSubmit;
+
+        protected global::System.Web.UI.WebControls.Literal litTransformedXml;
+
+        protected global::System.Web.UI.WebControls.Button lnkMoreButton;
+
+        protected global::System.Web.UI.WebControls.HiddenField HdnNumItemsDesired;
+    }
+}
