@@ -1,6 +1,6 @@
 using System;
 
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

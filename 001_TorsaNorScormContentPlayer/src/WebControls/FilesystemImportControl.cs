@@ -13,7 +13,7 @@ using System.Drawing.Design;
 using System.Drawing;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 
 namespace TorsaNor.ScormContentPlayer.WebControls

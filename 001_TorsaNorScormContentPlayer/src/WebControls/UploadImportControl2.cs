@@ -13,12 +13,12 @@ using AjaxPro;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using TorsaNor.ScormContentPlayer.Logic.Import;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.FlowVideo;
-using Implementation = TorsaNor.ScormContentPlayer.Logic.Integration.Implementation;
-using ImportImplementation = TorsaNor.ScormContentPlayer.Logic.Import.Implementation;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
+using Import = TorsaNor.ScormContentPlayer.Logic.Import;
 
 namespace TorsaNor.ScormContentPlayer.WebControls
 {
@@ -550,7 +550,7 @@ namespace TorsaNor.ScormContentPlayer.WebControls
                 string webPathToContent = null;
 
                 //look for a manifest in the folder; if there is none here, search nested folders
-                List<ManifestPath> manifestPaths = ImportImplementation.GetAllManifestFilePaths(extractedCourseDir);
+                List<ManifestPath> manifestPaths = Import.Implementation.GetAllManifestFilePaths(extractedCourseDir);
 
                 // Only the first manifest is used, even if a folder holds several. The nested
                 // search runs only when the top folder has none.
@@ -615,7 +615,7 @@ namespace TorsaNor.ScormContentPlayer.WebControls
         {
             foreach (var folder in folders)
             {
-                List<ManifestPath> manifestPaths = ImportImplementation.GetAllManifestFilePaths(folder);
+                List<ManifestPath> manifestPaths = Import.Implementation.GetAllManifestFilePaths(folder);
                 string manifestPath = null;
                 if (manifestPaths.Count > 0) manifestPath = manifestPaths[0].Path;
                 if (manifestPath != null) return manifestPath;
@@ -659,7 +659,7 @@ namespace TorsaNor.ScormContentPlayer.WebControls
         {
             ArrayList extractedFileDirs = new ArrayList();
 
-            if (ImportImplementation.IsZipofZips(zipFilePath))
+            if (Import.Implementation.IsZipofZips(zipFilePath))
             {
                 //ok, then we have a zip of zips. We need to extract to a temporary location, then extract all of 
                 //the children to their individual folders

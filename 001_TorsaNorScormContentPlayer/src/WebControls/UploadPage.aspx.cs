@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using Path=System.IO.Path;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.WebControls
 {

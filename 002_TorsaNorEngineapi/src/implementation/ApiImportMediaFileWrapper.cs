@@ -6,7 +6,7 @@ namespace TorsaNor.Engine.api.implementation
     using TorsaNor.ScormContentPlayer.Logic;
     using TorsaNor.ScormContentPlayer.Logic.DataAccess.FileStorage;
     using TorsaNor.ScormContentPlayer.Logic.Helpers;
-    using TorsaNor.ScormContentPlayer.Logic.Integration;
+    using static TorsaNor.ScormContentPlayer.Logic.Integration;
     using TorsaNor.ScormContentPlayer.Logic.Logging;
     using TorsaNor.ScormContentPlayer.Util.Exceptions;
     using TorsaNor.ScormContentPlayer.Util.Streaming;

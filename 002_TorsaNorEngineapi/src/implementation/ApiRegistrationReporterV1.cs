@@ -6,7 +6,7 @@ using TorsaNor.Engine.api.model;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using com.torsanor.scormengine.dispatch.db;
 using TorsaNor.Engine.api.v2.Models;

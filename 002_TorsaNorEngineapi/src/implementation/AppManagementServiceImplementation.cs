@@ -9,7 +9,7 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy;
 using TorsaNor.ScormContentPlayer.Logic.Encryption;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 using TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
 using TorsaNor.ScormContentPlayer.Util;

@@ -17,7 +17,7 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
 using TorsaNor.ScormContentPlayer.Logic.Streaming;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;
@@ -28,7 +28,7 @@ using TorsaNor.ScormContentPlayer.Util.Streaming;
 using CourseExportTypeGet = TorsaNor.ScormContentPlayer.Logic.CourseExportTypeGet;
 using Scope = TorsaNor.ScormContentPlayer.Logic.Scope;
 using UpdatePolicy = TorsaNor.Engine.api.v2.Models.UpdatePolicy;
-using Implementation = TorsaNor.ScormContentPlayer.Logic.Integration.Implementation;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using ScormEngine = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Implementation;
 
 namespace TorsaNor.Engine.api.implementation

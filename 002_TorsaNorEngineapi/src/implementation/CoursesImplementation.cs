@@ -13,7 +13,7 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Captioning;
 using TorsaNor.ScormContentPlayer.Logic.Captioning.Terms;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
 using TorsaNor.ScormContentPlayer.Logic.Streaming;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;

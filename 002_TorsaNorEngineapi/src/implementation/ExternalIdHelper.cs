@@ -2,7 +2,7 @@ using System;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using EngineManagerImplementation = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Implementation;

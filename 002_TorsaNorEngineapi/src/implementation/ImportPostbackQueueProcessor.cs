@@ -6,7 +6,7 @@ using System.Web;
 using TorsaNor.Engine.api.v2.Models;
 
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 using TorsaNor.ScormContentPlayer.Logic.RecordingMetrics;

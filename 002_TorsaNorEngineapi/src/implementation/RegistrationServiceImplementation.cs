@@ -10,7 +10,7 @@ using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Api;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
 using TorsaNor.ScormContentPlayer.Logic.Retrieve;
 using TorsaNor.ScormContentPlayer.Logic.RuntimeData;

@@ -4,7 +4,7 @@ using System.Text;
 using System.Web;
 
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 using TorsaNor.ScormContentPlayer.Logic.RecordingMetrics;
 using TorsaNor.ScormContentPlayer.Util.Metrics;

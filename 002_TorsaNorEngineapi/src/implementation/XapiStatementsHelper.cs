@@ -6,7 +6,7 @@ using API = TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Interactions.Cmi;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;

@@ -6,9 +6,7 @@ using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
-using TorsaNor.ScormContentPlayer.Logic.DataHelp;
-using TorsaNor.ScormContentPlayer.Logic.DataHelp.Upserts;
-using TorsaNor.ScormContentPlayer.Logic.DataHelp.Upserts.Sequences;
+using TorsaNor.ScormContentPlayer.DataHelp.Upserts.Sequences;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
 

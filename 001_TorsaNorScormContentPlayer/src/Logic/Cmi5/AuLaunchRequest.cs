@@ -9,7 +9,7 @@ using Timer = Metrics.Timer;
 using ParameterHelper = TorsaNor.ScormContentPlayer.Logic.Api.ParameterHelper;
 using HttpParameters = TorsaNor.ScormContentPlayer.Logic.Api.HttpParameters;
 using TorsaNor.ScormContentPlayer.Logic.Api;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
 using HttpUtil = TorsaNor.ScormContentPlayer.Util.HttpUtil;

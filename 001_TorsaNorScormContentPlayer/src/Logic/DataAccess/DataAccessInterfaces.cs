@@ -8,8 +8,7 @@ using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Modification;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy;
-using TorsaNor.ScormContentPlayer.Logic.DataHelp.Upserts;
-using TorsaNor.ScormContentPlayer.Logic.DataHelp.Upserts.Sequences;
+using TorsaNor.ScormContentPlayer.DataHelp.Upserts.Sequences;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
 using TorsaNor.ScormContentPlayer.Logic.Encryption;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade;
@@ -41,7 +40,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
     }
 }
 
-namespace TorsaNor.ScormContentPlayer.Logic.DataHelp.Upserts.Sequences
+namespace TorsaNor.ScormContentPlayer.DataHelp.Upserts.Sequences
 {
     /// <summary>
     /// The two methods are used as a pair on one table: disable before the bulk work and enable

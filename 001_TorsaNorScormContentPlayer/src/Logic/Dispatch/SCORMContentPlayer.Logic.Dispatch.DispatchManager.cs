@@ -11,7 +11,7 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using DbRow = TorsaNor.ScormContentPlayer.DataHelp.DbRow;
 using ScormContentPlayerApplicationException = TorsaNor.ScormContentPlayer.Logic.ScormContentPlayerApplicationException;
 using Configuration = TorsaNor.ScormContentPlayer.Logic.ExternalConfiguration;
-using Implementation = TorsaNor.ScormContentPlayer.Logic.Integration.Implementation;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Dispatch
 {

@@ -1,5 +1,5 @@
 using System;
-using Implementation = TorsaNor.ScormContentPlayer.Logic.Integration.Implementation;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Dispatch
 {

@@ -1,6 +1,6 @@
 using System;
 using log4net;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using log4net.Config;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Logging

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Types
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
 
 using static TorsaNor.Engine.Plugins.ContentConnector.Lti13.Lti13Connector;

@@ -30,7 +30,7 @@ using TorsaNor.Engine.api;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.Plugins.ContentConnector.Lti13.src.Conversion;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 
 namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {

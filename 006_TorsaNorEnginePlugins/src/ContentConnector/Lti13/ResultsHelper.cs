@@ -3,7 +3,7 @@ using System.Collections;
 using System.Web;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.v2.Models;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.DataHelp.Upserts;
-using TorsaNor.ScormContentPlayer.Logic.DataHelp.Upserts.Sequences;
+using TorsaNor.ScormContentPlayer.DataHelp.Upserts.Sequences;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;

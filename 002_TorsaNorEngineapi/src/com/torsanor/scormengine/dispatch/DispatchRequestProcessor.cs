@@ -16,7 +16,7 @@ using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using TorsaNor.Engine.api.implementation.dispatch;
 using LaunchPageImplementation = TorsaNor.Engine.api.implementation.LaunchPageImplementation;
 using LaunchPageResponse = TorsaNor.Engine.api.implementation.LaunchPageResponse;
-using IntegrationImplementation = TorsaNor.ScormContentPlayer.Logic.Integration.Implementation;
+using Integration = TorsaNor.ScormContentPlayer.Logic.Integration;
 using ScormEngineManagerImplementation = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Implementation;
 using dispatchModel = com.torsanor.scormengine.dispatch.model;
 using System.Net;
@@ -135,7 +135,7 @@ namespace com.torsanor.scormengine.dispatch
             string tenantName = isLwsDispatch ? "default" : GetParamValueOrThrow(Request, "tenant");
 
             // validate fields
-            ExternalConfiguration extConf = IntegrationImplementation.GetExternalConfigurationObject();
+            ExternalConfiguration extConf = Integration.Implementation.GetExternalConfigurationObject();
             extConf.EngineTenantName = tenantName;
             IDataHelper dataHelper = extConf.CreateDataHelper();
             dispatchModel.Dispatch dispatch;
@@ -202,7 +202,7 @@ namespace com.torsanor.scormengine.dispatch
             bool isLwsDispatch = IsRequestFromLwsDispatchPackage(Request);
             if (isLwsDispatch)
             {
-                ExternalConfiguration extConf = IntegrationImplementation.GetExternalConfigurationObject();
+                ExternalConfiguration extConf = Integration.Implementation.GetExternalConfigurationObject();
                 extConf.EngineTenantName = "default";
                 IDataHelper dataHelper = extConf.CreateDataHelper();
                 dispatchModel.Dispatch dispatch = DispatchDAO.Instance.LookUpLwsDispatchByApiId(dataHelper, dispatchId);
@@ -274,7 +274,7 @@ namespace com.torsanor.scormengine.dispatch
                 lastUpdateReceived = new NullableDateTime(clientUpdateDate);
             }
 
-            ExternalConfiguration externalConfiguration = IntegrationImplementation.GetExternalConfigurationObject();
+            ExternalConfiguration externalConfiguration = Integration.Implementation.GetExternalConfigurationObject();
             externalConfiguration.EngineTenantName = tenantName;
             IDataHelper dataHelper = externalConfiguration.CreateDataHelper();
 

@@ -10,7 +10,7 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
-using TorsaNor.ScormContentPlayer.Logic.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Integration.LicenseHelpers.Limits;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 

@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using TorsaNor.ScormContentPlayer.Logic;
+
+namespace TorsaNor.ScormContentPlayer.DataHelp {
+
+    /// <summary>
+    /// One row of a query result: the column names (case-insensitive) and their values, plus the SQL that read it.
+    /// Database nulls are held as null. The GetNullable* readers of value types give the NullConstants markers
+    /// for null; the plain readers convert the value as it is.
+    /// </summary>
+    public class DbRow {
+        private readonly List<string> columnNames;
+        private readonly List<object> values;
+        private readonly string sql;
+
+        public DbRow(IList<string> columnNames, IList<object> values, string sql) {
+            this.columnNames = new List<string>(columnNames);
+            this.values = new List<object>(values);
+            this.sql = sql;
+        }
+
+        public DbRow(DbRow original) : this(original.columnNames, original.values, original.sql) { }
+
+        public string Sql {
+            get { return sql; }
+        }
+
+        public int ColumnCount {
+            get { return columnNames.Count; }
+        }
+
+        public IList<string> ColumnNames {
+            get { return columnNames.AsReadOnly(); }
+        }
+
+        private int IndexOf(string columnName) {
+            for (int i = 0; i < columnNames.Count; i++) {
+                if (string.Equals(columnNames[i], columnName, StringComparison.OrdinalIgnoreCase)) {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public bool HasColumn(string columnName) {
+            return IndexOf(columnName) >= 0;
+        }
+
+        public void Remove(string columnName) {
+            int i = IndexOf(columnName);
+            if (i >= 0) {
+                columnNames.RemoveAt(i);
+                values.RemoveAt(i);
+            }
+        }
+
+        public IDictionary<string, object> ToIDictionary() {
+            var result = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < columnNames.Count; i++) {
+                result[columnNames[i]] = values[i];
+            }
+            return result;
+        }
+
+        public object GetObject(string columnName) {
+            int i = IndexOf(columnName);
+            if (i < 0) {
+                throw new DataHelpException("Column '" + columnName + "' is not in the result of: " + sql);
+            }
+            return values[i];
+        }
+
+        public object GetObject(int index) {
+            if (index < 0 || index >= values.Count) {
+                throw new DataHelpException("Column index " + index + " is not in the result of: " + sql);
+            }
+            return values[index];
+        }
+
+        public bool IsNull(string columnName) { return GetObject(columnName) == null; }
+        public bool IsNull(int index) { return GetObject(index) == null; }
+
+        public string GetString(string columnName) { return ToStringValue(GetObject(columnName)) ?? ""; }
+        public string GetString(int index) { return ToStringValue(GetObject(index)) ?? ""; }
+
+        public string GetNullableString(string columnName) { return ToStringValue(GetObject(columnName)); }
+        public string GetNullableString(int index) { return ToStringValue(GetObject(index)); }
+
+        public string GetUuidString(string columnName) { return ToUuidString(GetObject(columnName)); }
+        public string GetUuidString(int index) { return ToUuidString(GetObject(index)); }
+
+        public int GetInt(string columnName) { return Convert.ToInt32(GetObject(columnName), CultureInfo.InvariantCulture); }
+        public int GetInt(int index) { return Convert.ToInt32(GetObject(index), CultureInfo.InvariantCulture); }
+
+        public int GetNullableInt(string columnName) { return ToNullableInt(GetObject(columnName)); }
+        public int GetNullableInt(int index) { return ToNullableInt(GetObject(index)); }
+
+        /// <summary>A null enum column reads as NullConstants.UndefinedEnum.</summary>
+        public int GetNullableEnumInt(string columnName) {
+            object value = GetObject(columnName);
+            return value == null ? NullConstants.UndefinedEnum : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+        }
+
+        public long GetLong(string columnName) { return Convert.ToInt64(GetObject(columnName), CultureInfo.InvariantCulture); }
+        public long GetLong(int index) { return Convert.ToInt64(GetObject(index), CultureInfo.InvariantCulture); }
+
+        public long GetNullableLong(string columnName) { return ToNullableLong(GetObject(columnName)); }
+        public long GetNullableLong(int index) { return ToNullableLong(GetObject(index)); }
+
+        public double GetDouble(string columnName) { return Convert.ToDouble(GetObject(columnName), CultureInfo.InvariantCulture); }
+        public double GetDouble(int index) { return Convert.ToDouble(GetObject(index), CultureInfo.InvariantCulture); }
+
+        public double GetNullableDouble(string columnName) { return ToNullableDouble(GetObject(columnName)); }
+        public double GetNullableDouble(int index) { return ToNullableDouble(GetObject(index)); }
+
+        public bool GetBoolean(string columnName) { return ToBoolean(GetObject(columnName)); }
+        public bool GetBoolean(int index) { return ToBoolean(GetObject(index)); }
+
+        public NullableBoolean GetNullableBoolean(string columnName) { return ToNullableBoolean(GetObject(columnName)); }
+        public NullableBoolean GetNullableBoolean(int index) { return ToNullableBoolean(GetObject(index)); }
+
+        public DateTime GetDateTime(string columnName) { return Convert.ToDateTime(GetObject(columnName), CultureInfo.InvariantCulture); }
+        public DateTime GetDateTime(int index) { return Convert.ToDateTime(GetObject(index), CultureInfo.InvariantCulture); }
+
+        /// <summary>A null date reads as NullConstants.NullDateTime.</summary>
+        public DateTime GetNullableDateTime(string columnName) { return ToNullableDateTime(GetObject(columnName)); }
+        public DateTime GetNullableDateTime(int index) { return ToNullableDateTime(GetObject(index)); }
+
+        /// <summary>A null date reads as null.</summary>
+        public NullableDateTime GetTrueNullableDateTime(string columnName) {
+            object value = GetObject(columnName);
+            return value == null ? null : new NullableDateTime(Convert.ToDateTime(value, CultureInfo.InvariantCulture));
+        }
+
+        public byte[] GetBytes(string columnName) { return ToBytes(GetObject(columnName)); }
+        public byte[] GetBytes(int index) { return ToBytes(GetObject(index)); }
+
+        public byte[] GetNullableBytes(string columnName) { return GetObject(columnName) == null ? null : GetBytes(columnName); }
+        public byte[] GetNullableBytes(int index) { return GetObject(index) == null ? null : GetBytes(index); }
+
+        private static string ToStringValue(object value) {
+            if (value == null) {
+                return null;
+            }
+            if (value is byte[] bytes) {
+                return System.Text.Encoding.UTF8.GetString(bytes);
+            }
+            if (value is DateTime dt) {
+                return dt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        private static string ToUuidString(object value) {
+            if (value == null) {
+                return null;
+            }
+            if (value is Guid guid) {
+                return guid.ToString();
+            }
+            if (value is byte[] bytes && bytes.Length == 16) {
+                return new Guid(bytes).ToString();
+            }
+            return ToStringValue(value).ToLowerInvariant();
+        }
+
+        private static int ToNullableInt(object value) {
+            return value == null ? NullConstants.NullInt : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+        }
+
+        private static long ToNullableLong(object value) {
+            return value == null ? NullConstants.NullLong : Convert.ToInt64(value, CultureInfo.InvariantCulture);
+        }
+
+        private static double ToNullableDouble(object value) {
+            return value == null ? NullConstants.NullDouble : Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        private static DateTime ToNullableDateTime(object value) {
+            return value == null ? NullConstants.NullDateTime : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Booleans come back as bool, as numbers (bit, tinyint, number(1)) or as text, depending on the DBMS.
+        /// </summary>
+        private static bool ToBoolean(object value) {
+            if (value == null) {
+                return false;
+            }
+            if (value is bool b) {
+                return b;
+            }
+            if (value is string s) {
+                s = s.Trim();
+                return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase)
+                       || s.Equals("y", StringComparison.OrdinalIgnoreCase);
+            }
+            if (value is byte[] bytes) {
+                return bytes.Length > 0 && bytes[0] != 0;
+            }
+            return Convert.ToDecimal(value, CultureInfo.InvariantCulture) != 0m;
+        }
+
+        private static NullableBoolean ToNullableBoolean(object value) {
+            return value == null ? null : new NullableBoolean(ToBoolean(value));
+        }
+
+        private static byte[] ToBytes(object value) {
+            if (value == null) {
+                return null;
+            }
+            if (value is byte[] bytes) {
+                return bytes;
+            }
+            if (value is Guid guid) {
+                return guid.ToByteArray();
+            }
+            return System.Text.Encoding.UTF8.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
+        }
+    }
+}

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+
+namespace BrasaRa.DataObjects.Entities
+{
+    /// <summary>A table row whose child rows are read on first use, as long as its data context is open.</summary>
+    public abstract class EntityBase
+    {
+        protected ILazyLoader LazyLoader { get; set; }
+
+        protected ICollection<T> Children<T>(ref ICollection<T> field, [CallerMemberName] string navigationName = null) where T : class
+        {
+            if (LazyLoader != null)
+            {
+                LazyLoader.Load(this, ref field, navigationName);
+            }
+            return field ?? (field = new List<T>());
+        }
+
+        protected T Parent<T>(ref T field, [CallerMemberName] string navigationName = null) where T : class
+        {
+            if (LazyLoader != null)
+            {
+                LazyLoader.Load(this, ref field, navigationName);
+            }
+            return field;
+        }
+    }
+
+    public class SystemConfigurationSetting
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class SystemMigration
+    {
+        public string ID { get; set; }
+        public bool Completed { get; set; }
+        public DateTime Date { get; set; }
+    }
+
+    public class LearningSitePage : EntityBase
+    {
+        public int ID { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public bool Active { get; set; }
+        public DateTime DateModified { get; set; }
+
+        private ICollection<LearningSitePageContent> _contents;
+        public ICollection<LearningSitePageContent> LearningSitePageContents { get { return Children(ref _contents); } set { _contents = value; } }
+
+        private ICollection<LearningSitePageStyle> _styles;
+        public ICollection<LearningSitePageStyle> LearningSitePageStyles { get { return Children(ref _styles); } set { _styles = value; } }
+    }
+
+    public class LearningSitePageContent
+    {
+        public int ID { get; set; }
+        public int PageID { get; set; }
+        public string Title { get; set; }
+        public string Type { get; set; }
+        public int Position { get; set; }
+        public string Content { get; set; }
+        public string DataSource { get; set; }
+        public string Audiences { get; set; }
+        public string Sponsors { get; set; }
+    }
+
+    public class LearningSitePageStyle
+    {
+        public int ID { get; set; }
+        public int PageID { get; set; }
+        public string Property { get; set; }
+        public string Value { get; set; }
+    }
+
+    /// <summary>A person of the LMS (the users table, filled by the HR data import and the admin pages).</summary>
+    public class DataImportUser
+    {
+        public int ID { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string EMail { get; set; }
+        public string NetworkAlias { get; set; }
+        public string ExternalID { get; set; }
+        public Guid? LoginGuid { get; set; }
+        public string PasswordHash { get; set; }
+        public string JobTitle { get; set; }
+        public int LocationID { get; set; }
+        public string Location { get; set; }
+        public bool LocationSetByUser { get; set; }
+        public int? DirectManagerID { get; set; }
+        public DateTime? DateHired { get; set; }
+        public bool Disabled { get; set; }
+        public bool IsEmployee { get; set; }
+        public int TimeZoneID { get; set; }
+        public string PreferredLanguage { get; set; }
+        public int? PreferredOfficeLocationID { get; set; }
+        public string ManagerTrainingCourseApprovalPolicy { get; set; }
+        public int CommentAbility { get; set; }
+        public DateTime? LastLogin { get; set; }
+        public DateTime? LastRequest { get; set; }
+        public string CustomFieldValue1 { get; set; }
+        public string CustomFieldValue2 { get; set; }
+        public string CustomFieldValue3 { get; set; }
+        public string CustomFieldValue4 { get; set; }
+        public string CustomFieldValue5 { get; set; }
+        public string CustomFieldValue6 { get; set; }
+        public string CustomFieldValue7 { get; set; }
+        public string CustomFieldValue8 { get; set; }
+        public string CustomFieldValue9 { get; set; }
+        public string CustomFieldValue10 { get; set; }
+        /// <summary>The user's social and teaching privacy switches and preferences, as JSON (name → value).</summary>
+        public string Settings { get; set; }
+    }
+
+    public class UserRoleMembership
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public string RoleName { get; set; }
+    }
+
+    public class DataImportUserCourseCommentatorComment
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public int TrainingCourseCommentatorCommentID { get; set; }
+        public int? ParentCommentID { get; set; }
+        public string CommentText { get; set; }
+        public string Token { get; set; }
+        public int CommentStatus { get; set; }
+        public DateTime CreateTime { get; set; }
+        public bool Hidden { get; set; }
+    }
+
+    public class DataImportUserAnnouncedUpdate
+    {
+        public int ID { get; set; }
+        public DateTime? CurrentAnnouncedTime { get; set; }
+        public DateTime? LastSeenTime { get; set; }
+    }
+
+    public class EvaluationSubmission
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public int CourseID { get; set; }
+        public int? CalendarEventID { get; set; }
+        public int EvaluationFormID { get; set; }
+        public DateTime Date { get; set; }
+        public bool IsTodo { get; set; }
+        public bool IsDeleted { get; set; }
+        public string Answers { get; set; }
+    }
+
+    public class UserAudience
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public int AudienceID { get; set; }
+    }
+
+    public class Like
+    {
+        public int ID { get; set; }
+        public Guid ParentID { get; set; }
+        public int UserID { get; set; }
+        public DateTime Date { get; set; }
+    }
+
+    public class TrainingCourseCompletionStatus
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class TrainingCourseCompletionNotification
+    {
+        public int ID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public int UserID { get; set; }
+    }
+}

@@ -1,0 +1,161 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace BrasaRa.DataObjects
+{
+    /// <summary>
+    /// Conversions used throughout the site: a value that is null, DBNull or does not parse gives the default.
+    /// </summary>
+    public static class ExtensionMethods
+    {
+        public static int ToInt(this object value)
+        {
+            return ToInt(value, 0);
+        }
+
+        public static int ToInt(this object value, int defaultValue)
+        {
+            if (value == null || value is DBNull)
+            {
+                return defaultValue;
+            }
+            if (value is int i)
+            {
+                return i;
+            }
+            if (value is IConvertible && !(value is string))
+            {
+                try
+                {
+                    return Convert.ToInt32(value, CultureInfo.InvariantCulture);
+                }
+                catch
+                {
+                    return defaultValue;
+                }
+            }
+            int result;
+            return int.TryParse(value.ToString().Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+        }
+
+        public static bool ToBool(this object value)
+        {
+            return ToBool(value, false);
+        }
+
+        /// <summary>
+        /// "true"/"false", and when numbersAreBooleans is set 1/0 (any non-zero number is true).
+        /// </summary>
+        public static bool ToBool(this object value, bool defaultValue, bool numbersAreBooleans = true)
+        {
+            if (value == null || value is DBNull)
+            {
+                return defaultValue;
+            }
+            if (value is bool b)
+            {
+                return b;
+            }
+            string text = value.ToString().Trim();
+            bool result;
+            if (bool.TryParse(text, out result))
+            {
+                return result;
+            }
+            if (numbersAreBooleans)
+            {
+                double number;
+                if (double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out number))
+                {
+                    return number != 0;
+                }
+            }
+            return defaultValue;
+        }
+
+        public static float ToFloat(this object value)
+        {
+            return ToFloat(value, 0f);
+        }
+
+        public static float ToFloat(this object value, float defaultValue)
+        {
+            if (value == null || value is DBNull)
+            {
+                return defaultValue;
+            }
+            float result;
+            return float.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+        }
+
+        public static double ToDouble(this object value, double defaultValue = 0)
+        {
+            if (value == null || value is DBNull)
+            {
+                return defaultValue;
+            }
+            double result;
+            return double.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+        }
+
+        public static string ToStringOrDefault(this object value, string defaultValue = "")
+        {
+            if (value == null || value is DBNull)
+            {
+                return defaultValue;
+            }
+            return value.ToString();
+        }
+
+        public static DateTime ToDateTime(this object value)
+        {
+            return ToDateTime(value, DateTime.MinValue);
+        }
+
+        public static DateTime ToDateTime(this object value, DateTime defaultValue)
+        {
+            DateTime? result = ToNullableDateTime(value);
+            return result ?? defaultValue;
+        }
+
+        public static DateTime? ToNullableDateTime(this object value)
+        {
+            if (value == null || value is DBNull)
+            {
+                return null;
+            }
+            if (value is DateTime d)
+            {
+                return d;
+            }
+            DateTime result;
+            if (DateTime.TryParse(value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out result) ||
+                DateTime.TryParse(value.ToString(), out result))
+            {
+                return result;
+            }
+            return null;
+        }
+
+        public static bool IsNullOrEmpty(this IEnumerable list)
+        {
+            if (list == null)
+            {
+                return true;
+            }
+            foreach (var item in list)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public static DateTime StartOfWeek(this DateTime date, DayOfWeek startOfWeek)
+        {
+            int diff = (7 + (date.DayOfWeek - startOfWeek)) % 7;
+            return date.AddDays(-1 * diff).Date;
+        }
+    }
+}

@@ -1,0 +1,3 @@
+// Stand-in for the package Sharpility: namespaces the program names in using lines only.
+namespace Sharpility.Base { }
+namespace Sharpility.Util { }
