@@ -76,42 +76,42 @@ namespace TorsaNor.Engine.DBPlugin
         {
             switch (paramType)
             {
-                case SPParamType.bigInt:
+                case SPParamType.BIGINT:
                     return MySqlDbType.Int64;
-                case SPParamType.binary:
+                case SPParamType.BINARY:
                     return MySqlDbType.Binary;
-                case SPParamType.bit:
-                    // Both bit and boolean map to a one-byte integer.
+                case SPParamType.BIT:
+                    // Both BIT and BYTE map to a one-byte integer.
                     return MySqlDbType.Byte;
-                case SPParamType.blob:
+                case SPParamType.BLOB:
                     return MySqlDbType.LongBlob;
-                case SPParamType.boolean:
+                case SPParamType.BYTE:
                     return MySqlDbType.Byte;
-                case SPParamType.char_:
+                case SPParamType.CHAR:
                     return MySqlDbType.String;
-                case SPParamType.dateTime:
+                case SPParamType.DATETIME:
                     return MySqlDbType.DateTime;
-                case SPParamType.decimal_:
+                case SPParamType.DECIMAL:
                     return MySqlDbType.Decimal;
-                case SPParamType.int_:
+                case SPParamType.ENUM:
                     return MySqlDbType.Int32;
-                case SPParamType.longVarChar:
+                case SPParamType.GUID:
                     return MySqlDbType.VarChar;
-                case SPParamType.integer:
+                case SPParamType.INT:
                     return MySqlDbType.Int32;
-                case SPParamType.mediumInt:
+                case SPParamType.MEDIUM:
                     return MySqlDbType.Int24;
-                case SPParamType.nText:
+                case SPParamType.NTEXT:
                     return MySqlDbType.VarString;
-                case SPParamType.nVarChar:
+                case SPParamType.NVARCHAR:
                     return MySqlDbType.VarChar;
-                case SPParamType.smallInt:
+                case SPParamType.SHORT:
                     return MySqlDbType.Int16;
-                case SPParamType.text:
+                case SPParamType.TEXT:
                     return MySqlDbType.VarString;
-                case SPParamType.timestamp:
+                case SPParamType.TIMESTAMP:
                     return MySqlDbType.Timestamp;
-                case SPParamType.varChar:
+                case SPParamType.VARCHAR:
                     return MySqlDbType.VarChar;
                 default:
                     // An SPParamType with no case here fails at parameter creation rather than at

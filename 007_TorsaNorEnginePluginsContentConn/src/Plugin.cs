@@ -1,3 +1,4 @@
+using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 using System;
 using System.Collections.Generic;

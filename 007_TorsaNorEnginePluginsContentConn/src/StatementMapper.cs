@@ -338,7 +338,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.OnDemandRegistrationsXapi
 			request.Body = Encoding.UTF8.GetBytes(JsonConverterHelper.DefaultInstance.SerializeToJSON(body));
 			request.Method = "POST";
 
-			ScormContentPlayer.Logic.HttpUtilities.AddWebHookHeaders(context.ExternalConfiguration, request, WebHookType.id);
+			ScormContentPlayer.Logic.HttpUtilities.AddWebHookHeaders(context.ExternalConfiguration, request, WebHookType.OnDemandRegistrationId);
 
 
 			HttpRequestBasicResponse response = ScormContentPlayer.Logic.HttpUtilities.MakeLoggedRequest(request, Logger);

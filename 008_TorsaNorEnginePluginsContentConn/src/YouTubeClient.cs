@@ -22,7 +22,12 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.YouTube
         private static JsonConverter jsonConverter = new JsonConverter();
         private static string apiKey = "";
 
-        private const string apiRoot = "https://www.googleapis.com/youtube/v3/";
+        // The API root comes from the appSetting "YouTubeApiRoot" when it is set (a stand-in on
+        // this machine); otherwise it is Google's YouTube Data API v3.
+        private static string apiRoot
+        {
+            get { return System.Configuration.ConfigurationManager.AppSettings["YouTubeApiRoot"] ?? "https://www.googleapis.com/youtube/v3/"; }
+        }
         #endregion Static Fields
 
         public YouTubeClient(PluginConfiguration config)

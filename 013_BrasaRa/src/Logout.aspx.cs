@@ -18,7 +18,7 @@ namespace BrasaRa
             {
                 returnUrl = null;
             }
-            var loginSaml = new Utilities();
+            var loginSaml = new SAML.Utilities();
             loginSaml.InitiateLogout(Response, returnUrl);
         }
 

@@ -1,3 +1,4 @@
+using Microsoft.Graph;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -41,5 +41,37 @@ namespace BrasaRa.DataObjects
         {
             get { return !ConfigurationManager.AppSettings["IsDevelopmentSite"].ToBool(false); }
         }
+
+        /// <summary>
+        /// Logger.DoAfterLog handler: mails an error or fatal entry to the developers (appSetting DeveloperEmailAddresses,
+        /// comma separated) through the SMTP server of appSetting SmtpServer (default 127.0.0.1) on production sites.
+        /// Failures to send are ignored: logging must not fail.
+        /// </summary>
+        public static void SendEmailToDevelopers(string level, string message, Exception exception)
+        {
+            string to = ConfigurationManager.AppSettings["DeveloperEmailAddresses"];
+            if (string.IsNullOrWhiteSpace(to) || !IsProductionSite)
+            {
+                return;
+            }
+            try
+            {
+                using (var mail = new System.Net.Mail.MailMessage())
+                using (var smtp = new System.Net.Mail.SmtpClient(ConfigurationManager.AppSettings["SmtpServer"] ?? "127.0.0.1"))
+                {
+                    mail.From = new System.Net.Mail.MailAddress(ConfigurationManager.AppSettings["SmtpFrom"] ?? "noreply@learning-portal.example");
+                    foreach (string address in to.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        mail.To.Add(address.Trim());
+                    }
+                    mail.Subject = level + ": " + (message.Length > 100 ? message.Substring(0, 100) : message);
+                    mail.Body = message + (exception == null ? string.Empty : Environment.NewLine + Environment.NewLine + exception);
+                    smtp.Send(mail);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
     }
 }

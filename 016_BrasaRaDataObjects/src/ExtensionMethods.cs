@@ -159,3 +159,56 @@ namespace BrasaRa.DataObjects
         }
     }
 }
+
+namespace BrasaRa.DataObjects
+{
+    public static class DateTimeExtensions
+    {
+        /// <summary>A UTC time in the given time zone.</summary>
+        public static DateTime ToLocalTime(this DateTime utc, SSTimeZone timeZone)
+        {
+            return TimeZoneUtils.ToLocalTime(timeZone, utc);
+        }
+    }
+}
+
+namespace BrasaRa.DataObjects
+{
+    public static class RelativeTimeExtensions
+    {
+        /// <summary>How long ago a UTC time was, e.g. "5 minutes ago", "yesterday", "3 days ago".</summary>
+        public static string ToRelativeTime(this DateTime utc)
+        {
+            TimeSpan span = DateTime.UtcNow - utc;
+            if (span.TotalSeconds < 60)
+            {
+                return "just now";
+            }
+            if (span.TotalMinutes < 60)
+            {
+                int minutes = (int)span.TotalMinutes;
+                return minutes == 1 ? "1 minute ago" : minutes + " minutes ago";
+            }
+            if (span.TotalHours < 24)
+            {
+                int hours = (int)span.TotalHours;
+                return hours == 1 ? "1 hour ago" : hours + " hours ago";
+            }
+            if (span.TotalDays < 2)
+            {
+                return "yesterday";
+            }
+            if (span.TotalDays < 30)
+            {
+                return (int)span.TotalDays + " days ago";
+            }
+            if (span.TotalDays < 365)
+            {
+                int months = (int)(span.TotalDays / 30);
+                return months == 1 ? "1 month ago" : months + " months ago";
+            }
+            int years = (int)(span.TotalDays / 365);
+            return years == 1 ? "1 year ago" : years + " years ago";
+        }
+    }
+}

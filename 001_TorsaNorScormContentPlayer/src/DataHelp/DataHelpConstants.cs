@@ -3,7 +3,6 @@ using System.Resources;
 using System.Web;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Util.Resources;
 
 namespace TorsaNor.ScormContentPlayer.DataHelp
 {

@@ -88,6 +88,13 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
         public string GetNullableString(string columnName) { return ToStringValue(GetObject(columnName)); }
         public string GetNullableString(int index) { return ToStringValue(GetObject(index)); }
 
+        /// <summary>The column's text, or defaultValue when the column is null.</summary>
+        public string GetNullableString(string columnName, string defaultValue) { return ToStringValue(GetObject(columnName)) ?? defaultValue; }
+
+        /// <summary>The column's value as the database gave it; null for a database null.</summary>
+        public object GetNullableObject(string columnName) { return GetObject(columnName); }
+        public object GetNullableObject(int index) { return GetObject(index); }
+
         public string GetUuidString(string columnName) { return ToUuidString(GetObject(columnName)); }
         public string GetUuidString(int index) { return ToUuidString(GetObject(index)); }
 

@@ -3,7 +3,6 @@ using System.Data.Common;
 
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 
-using TorsaNor.ScormContentPlayer.Utils;
 
 namespace TorsaNor.ScormContentPlayer.DataHelp {
     public class EngineSPParam : SPParam {

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Collections;
 
-using SchemaDoc;
 
 namespace TorsaNor.ScormContentPlayer.DataHelp
 {

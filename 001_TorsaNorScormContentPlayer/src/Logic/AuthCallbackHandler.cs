@@ -6,7 +6,6 @@ using TorsaNor.ScormContentPlayer.Logic.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.Caching;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Service;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
 

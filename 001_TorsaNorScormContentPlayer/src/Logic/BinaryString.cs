@@ -89,7 +89,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         /// <summary>
         /// A null reference converts to null instead of throwing.
         /// </summary>
-        public static explicit operator string(BinaryString toConvert) {
+        public static implicit operator string(BinaryString toConvert) {
             if(toConvert == null)
             {
                 return null;

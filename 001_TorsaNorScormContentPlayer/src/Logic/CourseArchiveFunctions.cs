@@ -3,10 +3,7 @@ using System.Collections;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
-using TorsaNor.ScormContentPlayer.Configuration;
-using TorsaNor.ScormContentPlayer.Integration;
-using TorsaNor.ScormContentPlayer.Logic.CourseAssemblyManager.Sequencing;
-using TorsaNor.ScormContentPlayer.Logic.Database;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic

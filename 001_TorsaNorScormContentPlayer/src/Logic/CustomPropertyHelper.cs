@@ -14,7 +14,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         /// </summary>
         public static void WriteCustomPropertyMetadataToManifest(string filePathToManifest, PackageProperties packageProperties)
         {
-            Manifest manifest = ParsingManifests.ManifestFactory.ParseManifest(filePathToManifest, null);
+            Manifest manifest = ManifestFactory.ParseManifest(filePathToManifest, null);
             if (manifest.LearningStandard.IsScorm2004())
             {
                 WriteScorm2004Metadata(manifest, filePathToManifest, packageProperties);

@@ -13,7 +13,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using log4net;
-using TorsaNor.Engine.ApiModel.V1.Models;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.Api;
 using TorsaNor.ScormContentPlayer.Logic.Caching;
@@ -2857,7 +2856,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             {
                 action = GetPensDuplicateAction(command, config);
                 Logger.InfoFormat("PensImport: duplicate package ID, taking action: {0}", action);
-                if (action == PensDuplicateAction.NOTHING)
+                if (action == PensDuplicateAction.REJECT)
                 {
                     throw new PensException(PensError.Error.PARAMETER_PACKAGE_ID_DUPLICATE
                         , new Exception("duplicate package ID, a package with the same ID has been " +
@@ -3002,7 +3001,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             {
                 return "acknowledge command receipt";
             }
-            if (command.InternalStep == PensInternalStep.RETRIEVED)
+            if (command.InternalStep == PensInternalStep.DOWNLOAD)
             {
                 return "download";
             }
@@ -4005,7 +4004,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 return new List<Statement>();
             }
 
-            if (tinCanVersion == TinCanVersion.Unknown)
+            if (tinCanVersion == TinCanVersion.UNKNOWN)
             {
                 return new List<Statement>();
             }
@@ -4081,7 +4080,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 return new List<Statement>();
             }
 
-            if (tinCanVersion == TinCanVersion.Unknown || tinCanVersion == TinCanVersion.V0_95)
+            if (tinCanVersion == TinCanVersion.UNKNOWN || tinCanVersion == TinCanVersion.V0_95)
             {
                 throw new ArgumentOutOfRangeException("tinCanVersion", "Specified version is less than 1.x.  Engine should not be generating statements in a deprecated standard.");
             }

@@ -8,7 +8,6 @@ using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
-using TorsaNor.ScormContentPlayer.Logic.Settings;
 using TorsaNor.ScormContentPlayer.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic

@@ -3,7 +3,6 @@ using System.Web;
 using System.Xml;
 using TorsaNor.ScormContentPlayer;
 using TorsaNor.ScormContentPlayer.DataHelp;
-using TorsaNor.ScormContentPlayer.Logic.Cloud;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
@@ -193,7 +192,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             string NewLearningStandardString)
         {
             var originalLearningStandard = new LearningStandard(NewLearningStandardString);
-            if (originalLearningStandard.Value != LearningStandard.LearningStandardValue.UNKNOWN)
+            if (originalLearningStandard.Value != LearningStandardValue.UNKNOWN)
             {
                 if (originalLearningStandard.IsScorm2004())
                 {

@@ -1,13 +1,14 @@
 using System;
 using System.Data.Common;
 using System.Linq;
-using TorsaNor.Translator.CMI;
 
 namespace TorsaNor.ScormContentPlayer.Logic {
     /// <summary>
     /// Convenience exception for handling exceptions that result from an unhandled error in the processing of a request
     /// </summary>
     public class RuntimeErrorException : Exception {
+        private static readonly Logging.ILogger Logger = Logging.LoggingFacade.GetLogger(typeof(RuntimeErrorException));
+
         /// <summary>
         /// Logs twice on every construction, even when never thrown. e must not be null, since
         /// e.Message is read while building the base message.

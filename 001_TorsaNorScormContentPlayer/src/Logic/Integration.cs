@@ -22,6 +22,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         private static readonly object SyncRoot = new object();
         private static readonly List<IBackgroundProcessor> BackgroundProcessors = new List<IBackgroundProcessor>();
         private static DefaultIntegration _implementation;
+        private static bool pluginsLoaded;
 
         #endregion
 
@@ -74,6 +75,13 @@ namespace TorsaNor.ScormContentPlayer.Logic
             }
             if (!skipAfterLoaded)
             {
+                // The engine starts here: its plugins (the built-in content connectors and any in
+                // the Plugins setting) are loaded once, with the integration's settings.
+                if (!pluginsLoaded)
+                {
+                    Plugins.EnginePluginManager.LoadPlugins();
+                    pluginsLoaded = true;
+                }
                 implementation.AfterIntegrationLoaded();
             }
         }

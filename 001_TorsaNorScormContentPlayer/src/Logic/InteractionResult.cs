@@ -36,6 +36,14 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			}
 		}
 
+		/// <summary>
+		/// A stored result whose parts may be absent: no value reads as 0, no numeric value as 0.
+		/// </summary>
+		public InteractionResult(int? value, double? numericValue)
+			: this(value ?? 0, numericValue ?? 0)
+		{
+		}
+
 		public InteractionResult(string vocab)
 		{
 			// MinValue marks the value as not numeric. Only the Real branch replaces it.

@@ -9,7 +9,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
     using TorsaNor.ScormContentPlayer.Util.Exceptions;
     using TorsaNor.ScormContentPlayer.Logic.Json;
     using TorsaNor.ScormContentPlayer.Util.Encryption;
-    using TorsaNor.ScormContentPlayer.Logic.Lti.AssignmentAndGradesCommon;
+    using static TorsaNor.ScormContentPlayer.Logic.Lti.AssignmentAndGradesCommon;
 
     /// <summary>
     /// Encodes a JWT based on the rs-256 signing algorithm

@@ -7,8 +7,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Metrics;
 using TorsaNor.ScormContentPlayer.DataHelp;
-using TorsaNor.ScormContentPlayer.Delivery;
-using TorsaNor.ScormContentPlayer.Import;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.Api;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
@@ -18,13 +16,9 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
-using TorsaNor.ScormContentPlayer.Retrieve;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using TorsaNor.ScormContentPlayer.Util.JsonUtilities;
 using TorsaNor.ScormContentPlayer.Util.Metrics;
-using TorsaNor.ScormEngine.Packaging;
-using Manifest = TorsaNor.ScormContentPlayer.Util.Manifest;
 
 namespace TorsaNor.ScormContentPlayer.Logic {
     public sealed class LaunchRequest : SignableRequest {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Web;
 
-using TorsaNor.ScormContentPlayer.Logic.Db;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

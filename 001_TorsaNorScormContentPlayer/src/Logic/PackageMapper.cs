@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using System.Text;
-using TorsaNor.ScormContentPlayer.Exceptions;
 
 using Package = TorsaNor.ScormContentPlayer.Logic.Package;
 using TimeLimitAction = TorsaNor.ScormContentPlayer.Logic.TimeLimitAction;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using TorsaNor.Engine.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

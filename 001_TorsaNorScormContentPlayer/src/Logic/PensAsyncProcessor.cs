@@ -4,7 +4,6 @@ using System.Threading;
 using log4net;
 
 using TorsaNor.ScormContentPlayer.Util;
-using TorsaNor.ScormContentPlayer.VirtualFileStorage;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 

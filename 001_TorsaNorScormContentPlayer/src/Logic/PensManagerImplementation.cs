@@ -538,7 +538,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
             //process retry info
 
-            if (retry.Action == PensShouldRetryAction.none)
+            if (retry.Action == PensShouldRetryAction.fail)
                 Command.ShouldProcess = false;
             else if (retry.Action == PensShouldRetryAction.retry)
                 Command.ProcessAfter = retry.RetryAfter;
@@ -549,7 +549,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             //any exceptions, bail out and then gateway exception will get returned.
             if (synchronous)
             {
-                if (retry.Action == PensShouldRetryAction.none || retry.Action == PensShouldRetryAction.retry)
+                if (retry.Action == PensShouldRetryAction.fail || retry.Action == PensShouldRetryAction.retry)
                 {
                     Save(true);
                     throw ex;

@@ -1,16 +1,5 @@
 using System;
-using TorsaNor.Utilities.Json;
-using TorsaNor.Logic;
-using TorsaNor.Logic.Payment;
-using TorsaNor.InformalDatabase;
-using TorsaNor.ClientEngine.Reportage;
-using TorsaNor.ClientEngine.Reportage.Service.Pens;
-using TorsaNor.Logic.Notifiers.Mail;
-using TorsaNor.HostedEngine.DataAccess;
-using TorsaNor.TaskQueue;
 using System.Xml.Serialization;
-using TorsaNor.Storage.Api;
-using TorsaNor.Storage.Api.Logic;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

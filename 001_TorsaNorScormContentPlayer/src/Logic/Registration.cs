@@ -6,7 +6,6 @@ using System.Xml;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.Engine.api.model;
-using TorsaNor.ScormContentPlayer.Postback;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {
@@ -1513,7 +1512,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             if (FirstAccessUtc != null)
                 summary.FirstAccessDateUTC = FirstAccessUtc;
 
-            summary.CompletionStatus = (setProgress ? (setCompletion ? Completion.COMPLETED : Completion.INCOMPLETE) : Completion.UNKNOWN);
+            summary.CompletionStatus = (setProgress ? (setCompletion ? Completion.COMPLETE : Completion.INCOMPLETE) : Completion.UNKNOWN);
             summary.SuccessStatus = (setProgressMeasure ? (setSuccess ? Success.PASSED : Success.FAILED) : Success.UNKNOWN);
             summary.ScoreIsKnown = setScore;
 

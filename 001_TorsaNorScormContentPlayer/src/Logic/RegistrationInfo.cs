@@ -1,4 +1,3 @@
-using TorsaNor.ScormEngine.Rest;
 using System;
 using System.Collections;
 using System.Xml;

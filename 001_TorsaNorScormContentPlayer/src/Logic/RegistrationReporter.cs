@@ -3,7 +3,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Schema;
 
-using TorsaNor.Engine.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {
@@ -122,7 +122,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			bool comp = activity.AttemptCompletionStatus;
 			// Completion is only meaningful when progress is known; without it the status is
 			// unknown whatever the completion flag says.
-			Completion completion = progress ? (comp ? Completion.COMPLETED : Completion.INCOMPLETE) : Completion.UNKNOWN;
+			Completion completion = progress ? (comp ? Completion.COMPLETE : Completion.INCOMPLETE) : Completion.UNKNOWN;
 
 			bool ostatus = obj.ProgressStatus;
 			bool osat = obj.SatisfiedStatus;
@@ -316,7 +316,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 					}
 					// NONE is written as empty rather than as its name.
 					xml.Append(getStringNameValueXmlElement("time_limit_action",
-						lo.TimeLimitAction.Value == TimeLimitActionValue.NONE ?
+						lo.TimeLimitAction.Value == TimeLimitActionValue.Undefined ?
 						"" : lo.TimeLimitAction.ToString()));
 					xml.Append("</static>");
 					xml.Append("</runtime>");

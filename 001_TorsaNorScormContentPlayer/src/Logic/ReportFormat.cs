@@ -1,5 +1,5 @@
 using System;
-using TorsaNor.Engine.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

@@ -1,5 +1,4 @@
 using System;
-using TorsaNor.ScormContentPlayer.Config;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using System.Reflection;

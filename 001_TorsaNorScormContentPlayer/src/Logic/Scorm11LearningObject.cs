@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Xml;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using TorsaNor.ScormContentPlayer.Util;
-using Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 #endregion
 

@@ -4,7 +4,7 @@ using System;
 using System.IO;
 using System.Xml;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 #endregion
 

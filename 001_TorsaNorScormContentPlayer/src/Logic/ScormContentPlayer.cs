@@ -2,10 +2,8 @@ using System;
 using System.Security.Cryptography;
 
 
-using TorsaNor.Translator.Lms;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

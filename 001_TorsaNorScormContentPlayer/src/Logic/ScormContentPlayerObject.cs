@@ -3,7 +3,7 @@ using System.Collections;
 using System.Xml.Serialization;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Config;
+using TorsaNor.ScormContentPlayer.Logic.Helpers;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

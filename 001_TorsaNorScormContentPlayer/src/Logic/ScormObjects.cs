@@ -4,7 +4,7 @@ using System.Xml;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using TorsaNor.ScormContentPlayer.Logic.Exceptions;
-using TorsaNor.ScormContentPlayer.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 using System.Web;
 

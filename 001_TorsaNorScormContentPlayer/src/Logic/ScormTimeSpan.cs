@@ -139,6 +139,11 @@ namespace TorsaNor.ScormContentPlayer.Logic
             return Value == UNDEFINED ? null : ToCmiString();
         }
 
+        public static explicit operator long(ScormTimeSpan timeSpan)
+        {
+            return timeSpan.Value;
+        }
+
         public override string ToString()
         {
             return ToIso8601String();

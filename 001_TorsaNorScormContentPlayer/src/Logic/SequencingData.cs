@@ -613,7 +613,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                                 }
                             }
 
-                            if (seqRule.Action.Value == SequencingRuleActionValue.NULL)
+                            if (seqRule.Action.Value == SequencingActionValue.UNDEFINED)
                             {
                                 this.AddParserWarning(Integration.Implementation.GetString(ImportHelper.GetError(ErrorCodes.SequenceWithoutValidAction), elementName));
                                 problemFound = true;
@@ -622,7 +622,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             if (!problemFound)
                             {
                                 // This rule has a type set on it.  Make sure that it matches the one referenced by the current element
-                                if (seqRule.RuleType.Value != (SequencingRuleContextValue)de.Key && seqRule.RuleType.Value != SequencingRuleContextValue.NULL)
+                                if (seqRule.RuleType.Value != (SequencingRuleContextValue)de.Key && seqRule.RuleType.Value != SequencingRuleContextValue.UNKNOWN)
                                 {
                                     this.AddParserWarning(Integration.Implementation.GetString(ImportHelper.GetError(ErrorCodes.SequencingActionDoesNotMatchRuleTypeError), seqRule.Action.ToString(), elementInfo.elementName));
                                     // use the rule's own type instead

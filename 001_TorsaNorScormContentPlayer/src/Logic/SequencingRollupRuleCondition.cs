@@ -1,11 +1,9 @@
 using System;
 using System.Text;
 using System.Xml;
-using ScormVersion = TorsaNor.ScormContentPlayer.Util.ScormProperties.ScormVersion;
 
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using TorsaNor.ScormContentPlayer.Enums;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {

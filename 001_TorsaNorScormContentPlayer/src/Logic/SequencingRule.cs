@@ -5,7 +5,6 @@ using System.Xml;
 
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using TorsaNor.ScormContentPlayer.Enums;
 
 
 namespace TorsaNor.ScormContentPlayer.Logic

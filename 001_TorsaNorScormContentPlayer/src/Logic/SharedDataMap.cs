@@ -4,8 +4,6 @@ using System.Xml;
 
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using TorsaNor.ScormContentPlayer.Enums;
-using ScormVersion = TorsaNor.ScormContentPlayer.Util.ScormProperties.ScormVersion;
 
 namespace TorsaNor.ScormContentPlayer.Logic {
     /// <summary>

@@ -26,7 +26,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         /// the request's jwt parameter, drops every parameter the token already holds, and sends
         /// the rebuilt token instead.
         /// </summary>
-        protected void UpdateToken(IDictionary<string, string> deliverParameters, ExternalConfiguration externalConfig, string[] updatableKeys)
+        protected void UpdateToken(IDictionary<string, string> deliverParameters, ExternalConfiguration externalConfig, params string[] updatableKeys)
         {
             // because the api launch links enable this we need to handle the jwt param
             if (externalConfig.Settings.ApiUseSignedLaunchLinks)

@@ -1,6 +1,5 @@
 using System;
 using Metrics;
-using TorsaNor.ScormContentPlayer.EngineWebService;
 using TorsaNor.ScormContentPlayer.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic
@@ -21,6 +20,11 @@ namespace TorsaNor.ScormContentPlayer.Logic
         public NullableBoolean(bool Value)
         {
             this.Value = Value;
+        }
+
+        public static explicit operator bool(NullableBoolean value)
+        {
+            return value.Value;
         }
 
         public override bool Equals(object obj)
@@ -110,6 +114,11 @@ namespace TorsaNor.ScormContentPlayer.Logic
         public NullableDouble(double Value)
         {
             this.Value = Value;
+        }
+
+        public static explicit operator double(NullableDouble value)
+        {
+            return value.Value;
         }
 
         /// <summary>

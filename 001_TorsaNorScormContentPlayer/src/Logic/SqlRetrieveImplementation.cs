@@ -1662,7 +1662,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             IDataHelper dh = externalConfig.CreateDataHelper();
             string schemaPrefix = ConfigurationManager.GetBaseSettings().SchemaPrefix;
             string regIdColumnList = Integration.Implementation.GetExternalRegistrationIdObject().BuildColumnNames("r");
-            string xapiStanardId = ((int)LearningStandardValue.TIN_CAN).ToString();
+            string xapiStanardId = ((int)LearningStandardValue.TINCAN).ToString();
             string cmi5StanardId = ((int)LearningStandardValue.CMI5).ToString();
 
             string sql = string.Format(@"

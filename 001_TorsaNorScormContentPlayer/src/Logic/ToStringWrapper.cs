@@ -111,7 +111,6 @@ namespace TorsaNor.ScormContentPlayer.Logic
 namespace TorsaNor.ScormContentPlayer.Logic.Utilities
 {
 
-    using Diagnostics;
 
     public class NoRedactionToStringWrapper : ToStringWrapper
     {

@@ -77,7 +77,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         /// <summary>
         /// Throws for any value other than YES or NO rather than guessing a bool.
         /// </summary>
-        public static explicit operator bool(YesNo value)
+        public static implicit operator bool(YesNo value)
         {
             switch(value.Value)
             {

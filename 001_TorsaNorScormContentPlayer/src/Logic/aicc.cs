@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Web;
-using TorsaNor.ScormContentPlayer.CrossDomain;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Api;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;

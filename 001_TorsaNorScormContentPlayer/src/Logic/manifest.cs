@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using TorsaNor.ScormContentPlayer.Util;
-using TorsaNor.ScormContentPlayer.Logic.Config;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 

@@ -1,7 +1,5 @@
-using TorsaNor.Engine.Integration;
-using TorsaNor.Engine.Util;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
-using TorsaNor.TinCan.Transport;
 
 namespace TorsaNor.ScormContentPlayer.Util
 {

@@ -13,7 +13,7 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Drawing;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Import;
+using static TorsaNor.ScormContentPlayer.Logic.Import;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using TorsaNor.ScormContentPlayer.Util;
 

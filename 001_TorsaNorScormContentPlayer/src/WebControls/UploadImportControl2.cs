@@ -12,7 +12,7 @@ using System.Security;
 using AjaxPro;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
-using TorsaNor.ScormContentPlayer.Logic.Import;
+using TorsaNor.ScormContentPlayer.Logic;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;

@@ -33,7 +33,7 @@ using ScormEngine = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Impleme
 
 namespace TorsaNor.Engine.api.implementation
 {
-    public class CourseServiceImplementation : ApiBaseImplementation, v2.CoursesApiService,
+    public partial class CourseServiceImplementation : ApiBaseImplementation, v2.CoursesApiService,
         v2.Modules.CourseService
     {
         private CourseSchemaFactory courseFactory = new CourseSchemaFactory();

@@ -10,7 +10,7 @@ namespace TorsaNor.Engine.api.module
 
 	public partial class ConfigurationModule : NancyModule
 	{
-		IConfiguration _implementation;
+		// (declared once, in ConfigurationModule.cs) IConfiguration _implementation;
 
 		/// <summary>
 		/// Authentication is delegated wholesale to the shared Authentication helper.

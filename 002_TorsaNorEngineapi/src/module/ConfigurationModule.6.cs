@@ -9,7 +9,7 @@ namespace TorsaNor.Engine.api.module
     {
         #region Members
 
-        private IConfiguration _implementation;
+        // (declared once, in ConfigurationModule.cs) private IConfiguration _implementation;
 
         #endregion
 

@@ -8,7 +8,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class CoursesModule : NancyModule
     {
-        private definition.ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private definition.ICourses _implementation;
         
 	    private object GetCourseConfiguration(dynamic parameters) {
             string courseId = NancyHelper.GetStringValueOrFirstValue(parameters.courseId, "courseId");

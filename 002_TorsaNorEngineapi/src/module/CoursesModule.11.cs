@@ -17,7 +17,7 @@ namespace TorsaNor.Engine.api.module {
     /// </summary>
     public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
         
         /// <summary>
         /// Handles the import-link request: tenant comes from the route, course and the optional

@@ -9,7 +9,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
         /// <summary>
         /// Lists the tenant's courses as JSON. The tenant comes from the route, while

@@ -6,9 +6,9 @@ using TorsaNor.ScormContentPlayer.Logic;
 
 namespace TorsaNor.Engine.api.module
 {
-    public class CoursesModule : NancyModule
+    public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
         private object cb(dynamic parameters)
         {

@@ -16,7 +16,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
         /// <summary>
         /// Saves course settings for a tenant; the body is bound as SettingsPostSchema, and route

@@ -13,9 +13,9 @@ namespace TorsaNor.Engine.api.module
     /// This API allows you to find out details about and manage courses uploaded to the service.  
     /// </summary>
     /// <exclude />
-    public class CoursesModule : NancyModule
+    public partial class CoursesModule : NancyModule
     {
-        private definition.ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private definition.ICourses _implementation;
 
         #region Configuration methods
 
@@ -28,9 +28,9 @@ namespace TorsaNor.Engine.api.module
         {
             // Extract parameters
 
-            string settingId = NancyHelper.GetStringValueOrFirstValue(parameters, "settingId");
-            string courseId = NancyHelper.GetStringValueOrFirstValue(parameters, "courseId");
-            string tenant = NancyHelper.GetStringValueOrFirstValue(parameters, "tenant");
+            string settingId = NancyHelper.GetStringValueOrFirstValue(parameters.settingId, "settingId");
+            string courseId = NancyHelper.GetStringValueOrFirstValue(parameters.courseId, "courseId");
+            string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");
             
 		/*
         NOTE regarding version - version is not in the path for this endpoint. This looks like a bug, but we can't change it because changing it would break current customers.
@@ -46,7 +46,7 @@ namespace TorsaNor.Engine.api.module
 		// parser together with the tenant.
 		string configuration = "";
 		if (Request.Query.configuration.HasValue) {
-           configuration = NancyHelper.GetStringValueOrFirstValue(Request.Query, "configuration");
+           configuration = NancyHelper.GetStringValueOrFirstValue(Request.Query.configuration, "configuration");
         }
 
         ScormContentPlayer.Logic.ExternalConfiguration externalConfiguration = ExternalIdHelper.ParseExternalConfiguration(configuration, tenant);

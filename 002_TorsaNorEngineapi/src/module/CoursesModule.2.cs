@@ -6,8 +6,8 @@ namespace TorsaNor.Engine.api.module {
         /// <summary>
         /// A single implementation instance is created per module instance and serves both routes.
         /// </summary>
-        private TorsaNor.Engine.api.definition.ICourses _implementation;
-        public CoursesModule() : base("/courses") {
+        // (declared once, in CoursesModule.cs) private TorsaNor.Engine.api.definition.ICourses _implementation;
+        public CoursesModule() : base(NancyHelper.ApiRoot + "v1") {
             _implementation = new TorsaNor.Engine.api.implementation.CoursesImplementation();
 
             // Registered in the constructor, so the filter runs before both routes below; the
@@ -16,7 +16,7 @@ namespace TorsaNor.Engine.api.module {
 
             // Declared before "/{courseId}" so that "importJobs" is matched as its own route
             // rather than taken as a course id.
-            Get["/importJobs"] = parameters => {
+            Get["/{tenant}/courses/importJobs/{importJobId}"] = parameters => {
                 string importJobId = NancyHelper.GetStringValueOrFirstValue(parameters.importJobId, "importJobId");
                 string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");
 
@@ -32,7 +32,7 @@ namespace TorsaNor.Engine.api.module {
                 return Response.AsJson(_implementation.getCoursesImportJobs(externalConfiguration, importJobId)).WithStatusCode(200);
             };
 
-            Get["/{courseId}"] = parameters => {
+            Get["/{tenant}/courses/{courseId}"] = parameters => {
                 string courseId = NancyHelper.GetStringValueOrFirstValue(parameters.courseId, "courseId");
                 string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");
 
@@ -48,6 +48,8 @@ namespace TorsaNor.Engine.api.module {
 
                 return Response.AsJson(_implementation.getCourseLastVersion(externalConfiguration, externalId)).WithStatusCode(200);
             };
+
+            RegisterHandlerRoutes();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace TorsaNor.Engine.api.module
 
     public partial class CoursesModule : NancyModule
     {
-        private definition.ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private definition.ICourses _implementation;
 
         /// <summary>
         /// Handles the PUT that sets a custom course title; answers 204 with no body, so callers

@@ -16,7 +16,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
 /// <summary>
 /// Handles a PUT that stores one setting; the request body is bound to a SettingSchema before any

@@ -11,7 +11,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
         private dynamic GetCourseXapiActivityId(dynamic parameters){
             string courseId = NancyHelper.GetStringValueOrFirstValue(parameters.courseId, "courseId");

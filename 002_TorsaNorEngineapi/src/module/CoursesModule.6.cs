@@ -8,7 +8,7 @@ using TorsaNor.Engine.api.util;
 namespace TorsaNor.Engine.api.module {
     public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
         /// <summary>
         /// Answers with 204 No Content and no body.

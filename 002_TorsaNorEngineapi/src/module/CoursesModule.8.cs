@@ -7,9 +7,9 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class CoursesModule : NancyModule
     {
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
-        private object GetCourseConfiguration(dynamic parameters)
+        private object GetCourseConfigurationForSetting(dynamic parameters)
         {
             string settingId = NancyHelper.GetStringValueOrFirstValue(parameters.settingId, "settingId");
             string courseId = NancyHelper.GetStringValueOrFirstValue(parameters.courseId, "courseId");

@@ -9,7 +9,7 @@ namespace TorsaNor.Engine.api.module {
 
     public partial class CoursesModule : NancyModule {
 
-        private ICourses _implementation;
+        // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
         /// <summary>
         /// Returns course details as JSON with status 200. The tenant always feeds the

@@ -6,9 +6,9 @@ using TorsaNor.ScormContentPlayer.Logic;
 
 namespace TorsaNor.Engine.api.module
 {
-    public class RegistrationsModule : NancyModule
+    public partial class RegistrationsModule : NancyModule
     {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         object DeleteRegistrationProgress(dynamic parameters)
         {

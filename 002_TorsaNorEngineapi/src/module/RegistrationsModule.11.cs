@@ -11,7 +11,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class RegistrationsModule : NancyModule
     {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
         // Delete registration configuration - at this level
         
             private object DeleteRegistrationConfiguration(dynamic parameters)

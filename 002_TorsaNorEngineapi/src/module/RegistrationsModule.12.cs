@@ -7,7 +7,7 @@ using TorsaNor.ScormContentPlayer.Logic;
 
 namespace TorsaNor.Engine.api.module {
     public partial class RegistrationsModule : NancyModule {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         /// <summary>
         /// Answers GET progress for one registration; the route must carry registrationId and

@@ -11,7 +11,7 @@ namespace TorsaNor.Engine.api.module
 {
 	public partial class RegistrationsModule : NancyModule
 	{
-		private IRegistrations _implementation;
+		// (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
 		/// <summary>
 		/// Handles a request for one registration's launch history. The registration id and tenant

@@ -6,7 +6,7 @@ using TorsaNor.Engine.api.util;
 
 namespace TorsaNor.Engine.api.module {
     public partial class RegistrationsModule : NancyModule {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         /// <summary>
         /// Both route values may come as a single string or several values; the first one is used.

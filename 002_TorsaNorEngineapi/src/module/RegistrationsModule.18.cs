@@ -11,9 +11,9 @@ using TorsaNor.Engine.api.implementation;
 
 namespace TorsaNor.Engine.api.module
 {
-    public class RegistrationsModule : NancyModule
+    public partial class RegistrationsModule : NancyModule
     {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
         /// <summary>
         /// Route handler returning a registration's configuration settings as JSON with status 200.
         /// </summary>

@@ -11,7 +11,7 @@ namespace TorsaNor.Engine.api.module
 {
 	public partial class RegistrationsModule : NancyModule
 	{
-		private IRegistrations _implementation;
+		// (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 		/// <summary>
 		/// Handles the registration progress request: route values give the registration id and
 		/// tenant, the query may add an instance number and a configuration string, and the

@@ -9,7 +9,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class RegistrationsModule : NancyModule
     {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         /// <summary>
         /// Returns the response from the authentication filter.

@@ -10,7 +10,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class RegistrationsModule : NancyModule
     {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
     
         private dynamic PutRegistrationConfiguration(dynamic parameters) 
         {

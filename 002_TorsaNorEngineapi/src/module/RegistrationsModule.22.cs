@@ -14,7 +14,7 @@ namespace TorsaNor.Engine.api.module {
         /// <summary>
         /// Supplies the count; only read by this method, never assigned here.
         /// </summary>
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         ///<summary>
         ///Get the amount of Registrations in the system based on the given filter criteria.

@@ -7,7 +7,7 @@ using Nancy.ModelBinding;
 namespace TorsaNor.Engine.api.module {
     public partial class RegistrationsModule : NancyModule {
         //implementation setup
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         private dynamic cs(dynamic parameters) {
             string registrationId = NancyHelper.GetStringValueOrFirstValue(parameters.registrationId, "registrationId");

@@ -13,7 +13,7 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class RegistrationsModule : NancyModule
     {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         /// <summary>
         /// Starts a new attempt of an existing registration for the tenant and answers 204 with no

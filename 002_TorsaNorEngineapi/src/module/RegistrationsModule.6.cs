@@ -16,7 +16,7 @@ namespace TorsaNor.Engine.api.module
 		/// <summary>
 		/// Handles the registration requests that this module routes.
 		/// </summary>
-		private IRegistrations _implementation;
+		// (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
 		private Object GetRegistrationConfiguration(dynamic parameters)
 		{

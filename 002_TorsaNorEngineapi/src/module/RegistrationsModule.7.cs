@@ -24,7 +24,7 @@ namespace TorsaNor.Engine.api.module
         /// <summary>
         /// Implementation that produces the identifier returned as JSON by this handler.
         /// </summary>
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         // <summary>
         //     GET method handler for URL pattern ^/registrations/(?<registrationId>.*?)/xapi/registrationId$

@@ -12,18 +12,18 @@ namespace TorsaNor.Engine.api.module
 {
     public partial class RegistrationsModule : NancyModule
     {
-        private IRegistrations _implementation;
+        // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
         dynamic GetRegistration(dynamic parameters)
         {
-            string regToken = NancyHelper.GetStringValueOrFirstValue(parameters, "registrationId");
-            string tenant = NancyHelper.GetStringValueOrFirstValue(parameters, "tenant");
+            string regToken = NancyHelper.GetStringValueOrFirstValue(parameters.registrationId, "registrationId");
+            string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");
             // Stays empty when the query has no configuration, so the tenant from the route is
             // still passed to the parser without a configuration token.
             var configToken = "";
             if (Request.Query.configuration.HasValue)
             {
-                configToken = NancyHelper.GetStringValueOrFirstValue(Request.Query,
+                configToken = NancyHelper.GetStringValueOrFirstValue(Request.Query.configuration,
                     "configuration");
             }
             // -1 is the value used when the query carries no instance number; the lookup receives

@@ -4,8 +4,8 @@ using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.api.implementation;
 
 namespace TorsaNor.Engine.api.module {
-  public class RegistrationsModule : NancyModule {
-    private definition.IRegistrations _implementation;
+  public partial class RegistrationsModule : NancyModule {
+    // (declared once, in RegistrationsModule.cs) private definition.IRegistrations _implementation;
 
     /// <summary>
     /// Deletes the shared cross-attempt data for one enrolment and answers 204 with no body; the

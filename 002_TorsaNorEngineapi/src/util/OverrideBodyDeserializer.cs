@@ -1,10 +1,10 @@
-extern alias RSUtilities;
+// One assembly here: the Util namespace is in this build, so no extern alias is needed.
 using Nancy;
 using Newtonsoft.Json;
 using Nancy.ModelBinding;
 using Nancy.ModelBinding.DefaultBodyDeserializers;
 using TorsaNor.ScormContentPlayer.Logic.Json;
-using RSUtilities::TorsaNor.ScormContentPlayer.Util;
+using TorsaNor.ScormContentPlayer.Util;
 using System;
 using System.IO;
 

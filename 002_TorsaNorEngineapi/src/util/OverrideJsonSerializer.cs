@@ -1,11 +1,11 @@
-extern alias RSUtilities;
+// One assembly here: the Util namespace is in this build, so no extern alias is needed.
 using Nancy;
 using Nancy.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
 using TorsaNor.ScormContentPlayer.Logic.Json;
-using RSUtilities::TorsaNor.ScormContentPlayer.Util;
+using TorsaNor.ScormContentPlayer.Util;
 using System.Collections.Generic;
 using System.IO;
 

@@ -156,6 +156,7 @@ namespace TorsaNor.Engine.api.model
 		public string DescriptionLanguage { get; set; }
         
 	}
+#if false // ActivityType and CourseLearningStandard stand twice: Enums.cs holds the ones the engine fills (UNKNOWN…, SCORM_11…).
         
 	/// <summary>
 	/// Values follow declaration order, with Course as 0 and the value of any unset property;
@@ -186,4 +187,5 @@ namespace TorsaNor.Engine.api.model
         				cmi1p3,
         
 	}
+#endif
 }

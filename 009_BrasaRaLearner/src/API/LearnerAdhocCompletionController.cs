@@ -12,11 +12,11 @@ namespace BrasaRa.Learner.API
 	public class LearnerAdhocCompletionController : _ApiControllerBase
 		{                     
 		[HttpGet]
-		public SharedModels.AdhocCompletion.Model Get(int id = 0, [FromUri] List<int> agencyIds = null, int planId = 0, bool approvalRequest = false)
+		public DataObjects.SharedModels.AdhocCompletion.Model Get(int id = 0, [FromUri] List<int> agencyIds = null, int planId = 0, bool approvalRequest = false)
 			{
-			SharedModels.AdhocCompletion.Model m = (id == 0)
-				? SharedModels.AdhocCompletion.Create(User.CurrentUserID, agencyIds, planId, 0, approvalRequest)
-				: SharedModels.AdhocCompletion.Get(id);
+			DataObjects.SharedModels.AdhocCompletion.Model m = (id == 0)
+				? DataObjects.SharedModels.AdhocCompletion.Create(User.CurrentUserID, agencyIds, planId, 0, approvalRequest)
+				: DataObjects.SharedModels.AdhocCompletion.Get(id);
 
 			foreach (var agency in m.RegulatoryAgenciesForEditing)
 				{
@@ -28,7 +28,7 @@ namespace BrasaRa.Learner.API
 			}
 
 		[HttpPost]
-		public void Save(SharedModels.AdhocCompletion.Model m)
+		public void Save(DataObjects.SharedModels.AdhocCompletion.Model m)
 			{
 			// Make sure we stamp this with the current user
 			AdhocCompletion a = new AdhocCompletion();
@@ -44,7 +44,7 @@ namespace BrasaRa.Learner.API
 					throw new Exception("You cannot save changes to this record because you did not create it.");
 				}
 
-			SharedModels.AdhocCompletion.Save(m);
+			DataObjects.SharedModels.AdhocCompletion.Save(m);
 			}
 
 		// We break out saving with file upload as a separate API call because we need to parse the massive
@@ -57,12 +57,12 @@ namespace BrasaRa.Learner.API
 			DataObjects.Json.ApiUploadHelpers.UploadResponseMessage<int>(() =>
 				{
 				System.Web.Script.Serialization.JavaScriptSerializer js = new System.Web.Script.Serialization.JavaScriptSerializer();
-				SharedModels.AdhocCompletion.Model m = js.Deserialize<SharedModels.AdhocCompletion.Model>(HttpContext.Current.Request.Unvalidated["saveParams"]);
+				DataObjects.SharedModels.AdhocCompletion.Model m = js.Deserialize<DataObjects.SharedModels.AdhocCompletion.Model>(HttpContext.Current.Request.Unvalidated["saveParams"]);
 				User u = User.GetCurrentUser(true);
 				m.UserId = u.ID;
 				m.LearnerFirstName = u.FirstName;
 				m.LearnerLastName = u.LastName;
-				SharedModels.AdhocCompletion.Save(m);
+				DataObjects.SharedModels.AdhocCompletion.Save(m);
 
 				return 1;
 				},
@@ -77,7 +77,7 @@ namespace BrasaRa.Learner.API
 			a.Retrieve(id);
 			if (a.UserIDCreatedBy != User.CurrentUserID)
 				throw new Exception("You cannot save delete this record because you did not create it.");
-			SharedModels.AdhocCompletion.Delete(id);
+			DataObjects.SharedModels.AdhocCompletion.Delete(id);
 			}
 		}
 	}

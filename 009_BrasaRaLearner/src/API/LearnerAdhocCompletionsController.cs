@@ -10,7 +10,7 @@ namespace BrasaRa.Learner.API
 		{
 		public class LearnerCompletionsModel
 			{
-			public List<SharedModels.AdhocCompletion.Model> Completions;
+			public List<DataObjects.SharedModels.AdhocCompletion.Model> Completions;
 			public bool MoreAvailable;
 			public bool Working;
 			}

@@ -13,7 +13,7 @@ namespace BrasaRa.Learner.API
 
 		public BrasaRa.DataObjects.SharedModels.EvaluationSubmission Get(int id)
 			{
-			SharedModels.EvaluationSubmission s = SharedModels.EvaluationSubmission.Get(id);
+			DataObjects.SharedModels.EvaluationSubmission s = DataObjects.SharedModels.EvaluationSubmission.Get(id);
 			if (s.User.ID != User.CurrentUserID)
 				throw new Exception("Permission denied.  This evaluation belongs to someone else.");
 			return s;

@@ -8,6 +8,8 @@ using BrasaRa.DataObjects.Resources;
 using BrasaRa.DataObjects.Extensions;
 using BrasaRa.DataObjects.SharedModels;
 using BrasaRa.DataObjects.Entities;
+using TrainingCourse = BrasaRa.DataObjects.Entities.TrainingCourse;
+using EvaluationSubmission = BrasaRa.DataObjects.Entities.EvaluationSubmission;
 
 namespace BrasaRa.Learner.Models
 {
@@ -106,7 +108,7 @@ namespace BrasaRa.Learner.Models
             TrainingCourses tc = new TrainingCourses();
             // The eLearning-only flag is true only when exactly one course type is selected and it
             // is ELearning.
-            System.Data.DataSet ds = tc.RetrieveTrainingCourseFiltersForLearner(userID, courseTypes.Count()==1 && courseTypes[0]==(int)TrainingCourse.TrainingCourseType.ELearning,
+            System.Data.DataSet ds = tc.RetrieveTrainingCourseFiltersForLearner(userID, courseTypes.Count()==1 && courseTypes[0]==(int)DataObjects.TrainingCourse.TrainingCourseType.ELearning,
                                                                                 searchText:searchText, selectedTags: selectedTags, selectedAudiences: selectedAudiences, selectedSponsors: selectedSponsors);
 
             SponsorFilters = new List<FilterItem>();
@@ -159,9 +161,9 @@ namespace BrasaRa.Learner.Models
             // not offered.
             CourseTypeFilters = new List<FilterItem>()
             {
-                new FilterItem{ Id=(int)TrainingCourse.TrainingCourseType.ELearning, Text=DataUtils.GetGlobalResource("Video")},
-                new FilterItem{ Id=(int)TrainingCourse.TrainingCourseType.InstructorLed, Text=DataUtils.GetGlobalResource("InstructorLed")},
-                new FilterItem{ Id=(int)TrainingCourse.TrainingCourseType.Assessment, Text=DataUtils.GetGlobalResource("Assessment")}
+                new FilterItem{ Id=(int)DataObjects.TrainingCourse.TrainingCourseType.ELearning, Text=DataUtils.GetGlobalResource("Video")},
+                new FilterItem{ Id=(int)DataObjects.TrainingCourse.TrainingCourseType.InstructorLed, Text=DataUtils.GetGlobalResource("InstructorLed")},
+                new FilterItem{ Id=(int)DataObjects.TrainingCourse.TrainingCourseType.Assessment, Text=DataUtils.GetGlobalResource("Assessment")}
             };
         }
 
@@ -238,9 +240,9 @@ namespace BrasaRa.Learner.Models
             //Filter by course types
             if (!courseTypes.IsNullOrEmpty())
             {
-                var hasElearning = courseTypes.Contains((int)TrainingCourse.TrainingCourseType.ELearning);
-                var isBoth = courseTypes.Contains((int)TrainingCourse.TrainingCourseType.Both);
-                var isAssessment = courseTypes.Contains((int)TrainingCourse.TrainingCourseType.Assessment);
+                var hasElearning = courseTypes.Contains((int)DataObjects.TrainingCourse.TrainingCourseType.ELearning);
+                var isBoth = courseTypes.Contains((int)DataObjects.TrainingCourse.TrainingCourseType.Both);
+                var isAssessment = courseTypes.Contains((int)DataObjects.TrainingCourse.TrainingCourseType.Assessment);
                 // Only one course-type branch applies, in the order Both, Assessment, ELearning,
                 // then InstructorLed. For example, selecting ELearning and Assessment together
                 // returns only assessments.

@@ -2,6 +2,7 @@ using ImageResizer;
 using NinjaNye.SearchExtensions;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.Entities;
+using TrainingCourse = BrasaRa.DataObjects.Entities.TrainingCourse;
 using BrasaRa.DataObjects.Extensions;
 using BrasaRa.DataObjects.SharedModels;
 using System;

@@ -1,5 +1,4 @@
 using System.Configuration;
-using Microsoft.Owin.Logging;
 using log4net;
 using log4net.Appender;
 using log4net.Config;

@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ComponentSpace.Saml2;
 using Microsoft.SqlServer.Server;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.SharedModels.Reports;

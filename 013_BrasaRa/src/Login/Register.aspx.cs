@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Nancy.Helpers;
+using System.Web;
 using BrasaRa.DataObjects;
 using Profiscience.DataAccess;
 using BrasaRa.WebComponents;

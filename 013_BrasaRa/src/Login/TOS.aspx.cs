@@ -2,18 +2,8 @@ using System;
 using BrasaRa.DataObjects;
 using BrasaRa.WebComponents;
 using System.Web;
-using Nancy;
-using ComponentSpace.Saml2.Configuration;
-using ComponentSpace.Saml2.Schema;
-using ComponentSpace.Saml2.Metadata;
 using BrasaRa.DataObjects.Entities;
 using BrasaRa.DataObjects.SharedModels;
-using ComponentSpace.Saml2;
-using ComponentSpace.Saml2.Assertions;
-using ComponentSpace.Saml2.CodeServices;
-using ComponentSpace.Saml2.Encoding;
-using ComponentSpace.Saml2.Messages;
-using ComponentSpace.Saml2.Utility;
 
 namespace BrasaRa.Login
 {

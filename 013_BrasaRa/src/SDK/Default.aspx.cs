@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 
 using BrasaRa.DataObjects;
 using System.Web.Http;
-using System.Web.Http.Cors;
 
 namespace BrasaRa.SDK
 {

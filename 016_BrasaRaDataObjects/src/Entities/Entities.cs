@@ -50,15 +50,18 @@ namespace BrasaRa.DataObjects.Entities
         public bool Active { get; set; }
         public DateTime DateModified { get; set; }
 
-        private ICollection<LearningSitePageContent> _contents;
-        public ICollection<LearningSitePageContent> LearningSitePageContents { get { return Children(ref _contents); } set { _contents = value; } }
+        private ICollection<LearningSitePageContent> _learningSitePageContents;
+        public ICollection<LearningSitePageContent> LearningSitePageContents { get { return Children(ref _learningSitePageContents); } set { _learningSitePageContents = value; } }
 
-        private ICollection<LearningSitePageStyle> _styles;
-        public ICollection<LearningSitePageStyle> LearningSitePageStyles { get { return Children(ref _styles); } set { _styles = value; } }
+        private ICollection<LearningSitePageStyle> _learningSitePageStyles;
+        public ICollection<LearningSitePageStyle> LearningSitePageStyles { get { return Children(ref _learningSitePageStyles); } set { _learningSitePageStyles = value; } }
     }
 
-    public class LearningSitePageContent
+    public class LearningSitePageContent : EntityBase
     {
+        private LearningSitePage _learningSitePage;
+        public LearningSitePage LearningSitePage { get { return Parent(ref _learningSitePage); } set { _learningSitePage = value; } }
+
         public int ID { get; set; }
         public int PageID { get; set; }
         public string Title { get; set; }
@@ -134,7 +137,7 @@ namespace BrasaRa.DataObjects.Entities
         public string CommentText { get; set; }
         public string Token { get; set; }
         public int CommentStatus { get; set; }
-        public DateTime CreateTime { get; set; }
+        public DateTime? CreateTime { get; set; }
         public bool Hidden { get; set; }
     }
 
@@ -156,6 +159,9 @@ namespace BrasaRa.DataObjects.Entities
         public bool IsTodo { get; set; }
         public bool IsDeleted { get; set; }
         public string Answers { get; set; }
+        public int? Rating { get; set; }
+        public int? InstructorRating { get; set; }
+        public string Comments { get; set; }
     }
 
     public class UserAudience
@@ -184,5 +190,47 @@ namespace BrasaRa.DataObjects.Entities
         public int ID { get; set; }
         public int TrainingCourseID { get; set; }
         public int UserID { get; set; }
+    }
+}
+
+namespace BrasaRa.DataObjects.Entities
+{
+    public class UserPreference
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+}
+
+namespace BrasaRa.DataObjects.Entities
+{
+    public class ActivityLogEntry
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public int ObjectID { get; set; }
+        public int? SubjectUserID { get; set; }
+        public int ActivityTypeID { get; set; }
+        public int? TargetUserID { get; set; }
+        public string Description { get; set; }
+        public DateTime DateCreated { get; set; }
+    }
+
+    public class PageRole
+    {
+        public int ID { get; set; }
+        public string Page { get; set; }
+        public string RoleName { get; set; }
+    }
+
+    /// <summary>A culture the site offers (the Cultures table).</summary>
+    public class Cultures_RetrieveAllResult
+    {
+        public string LocaleID { get; set; }
+        public string Name { get; set; }
+        public bool IsLocalized { get; set; }
+        public bool IsEnabled { get; set; }
     }
 }

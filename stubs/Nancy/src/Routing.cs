@@ -68,7 +68,7 @@ namespace Nancy
                 var group = match.Groups[name];
                 if (group.Success)
                 {
-                    captures[name] = Uri.UnescapeDataString(group.Value);
+                    captures[name] = group.Value;
                 }
             }
             return captures;

@@ -65,6 +65,18 @@ namespace TorsaNor.ScormContentPlayer.Logic.Api
     public enum AuthType
     {
         basic,
-        oauth2
+        oauth2,
+        // No credential needed; the API modules list it next to the scoped method.
+        None,
+        // The names the API modules use for the two methods: the scoped (OAuth2) one that
+        // ApiCallHooks.Authorize looks up, and the one without a credential.
+        OAuth2 = oauth2,
+        OAuth = oauth2,
+        OAUTH = oauth2,
+        APP = oauth2,
+        EXTERNAL = oauth2,
+        ClientCredentials = oauth2,
+        NONE = None,
+        UNAUTHENTICATED = None
     }
 }

@@ -1,5 +1,4 @@
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
-using TorsaNor.ScormContentPlayer.Logic.ImportExport.Utility;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Util;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.Entities;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.Enums;
 using TorsaNor.ScormContentPlayer.Logic.Encryption;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
@@ -122,7 +120,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration {
         }
 
         //protected so that callers must actually get encrypted version if they want it
-        protected string InternalGetSettingById(string id, bool exceptionOnEmpty) {
+        protected string InternalGetSettingById(string id, bool exceptionOnEmpty = true) {
             return SettingValueInfo.GetValueIfNotNull(InternalGetSettingInfoById(id, exceptionOnEmpty));
         }
 

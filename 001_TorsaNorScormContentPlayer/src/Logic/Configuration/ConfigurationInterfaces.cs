@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.Overridable;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade;
 using TorsaNor.ScormContentPlayer.Util;
 using System.Collections;
@@ -27,12 +26,15 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
     }
 
     /// <summary>
-    /// Server is 0, so an unset permission reads as Server.
+    /// Server is 0, so an unset permission reads as Server. None, as the caller's permission, means no
+    /// restriction; Instance marks settings of one engine instance.
     /// </summary>
     public enum ConfigurationSettingPermission
     {
         Server = 0,
         Application,
+        None,
+        Instance,
     }
 
     /// <summary>
@@ -203,6 +205,36 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
         /// a value, not whether the location is reachable.
         /// </summary>
         bool IsPlayerDebugLogsStorageLocationProvided { get; }
+    }
+
+    /// <summary>
+    /// Settings read at registration (launch) scope, on top of the system and base settings.
+    /// </summary>
+    public interface IRegistrationSettings : GeneratedConfigurationSettings.IRegistrationSettings, ISystemSettings
+    {
+    }
+
+    /// <summary>
+    /// Settings read at tenant scope. A tenant also sets the registration runtime settings its registrations start
+    /// from, so they are readable through it, as are the system and base settings.
+    /// </summary>
+    public interface ITenantSettings : GeneratedConfigurationSettings.ITenantSettings, IRegistrationSettings
+    {
+    }
+
+    /// <summary>
+    /// Settings read at package or learning-standard scope. They are the registration runtime settings as a
+    /// package defines them, so a package's settings serve a launch that has no registration of its own.
+    /// </summary>
+    public interface IPackageSettings : IRegistrationSettings
+    {
+    }
+
+    /// <summary>
+    /// Settings that only exist in the application configuration (appSettings).
+    /// </summary>
+    public interface ISpecialSettings : GeneratedConfigurationSettings.ISpecialSettings, IGetSetting
+    {
     }
 
     /// <summary>

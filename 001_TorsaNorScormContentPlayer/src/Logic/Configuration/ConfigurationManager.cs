@@ -37,7 +37,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
         public static ISystemSettings GetSystemSettingsAtBaseLevel()
         {
-            return __BaseConfigurationManager.BaseSettings;
+            return (ISystemSettings)__BaseConfigurationManager.BaseSettings;
         }
 
         public static ISystemSettings GetSystemSettings()

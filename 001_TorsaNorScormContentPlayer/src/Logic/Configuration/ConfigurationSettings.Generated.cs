@@ -2,7 +2,6 @@ using Metrics;
 using System;
 using NodaTime;
 
-using TorsaNor.ScormContentPlayer.Logic.ExternalServices;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Security;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {
@@ -78,6 +77,19 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 		public string LaunchPageUrl
 		{
 			get { return Implementation.GetScormEngineUrl("UrlToCentralLaunchPage", "defaultui/launch"); }
+		}
+
+		/// <summary>
+		/// Value of setting with id app.BadPlayerXapiErrorMessages. The setting has no definition among the generated
+		/// ones, so it is read from the stores as given; unset, the list is empty.
+		/// </summary>
+		public string[] BadPlayerXapiErrorMessages
+		{
+			get
+			{
+				SettingValueInfo value = GetFromStore(new List<string> { "app.BadPlayerXapiErrorMessages" });
+				return value == null ? new string[0] : ParseDelimitedString(value.Value);
+			}
 		}
 
 		public bool IsXapiFilesPathProvided

@@ -9,7 +9,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 	/// lookup and the parse, because nothing is cached here. All getters are virtual, so a subclass
 	/// can replace how a single setting is resolved without changing the registration below.
 	/// </summary>
-	public class GeneratedConfigurationSettings : BaseConfigurationSettings
+	public partial class GeneratedConfigurationSettings : BaseConfigurationSettings
 	{
 		#region Player: SCORM and Section Requirements
 

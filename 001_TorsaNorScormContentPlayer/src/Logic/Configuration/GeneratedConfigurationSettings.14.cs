@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.Mssql2005;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.Oracle;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.Postgres;
-using TorsaNor.ScormContentPlayer.Logic.Email;
-using TorsaNor.ScormContentPlayer.Logic.Extensions;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.SSO;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

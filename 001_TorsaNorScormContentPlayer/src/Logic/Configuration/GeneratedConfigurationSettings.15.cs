@@ -5,15 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using log4net;
 using NodaTime;
-using TorsaNor.CommonUtils;
-using TorsaNor.ScormContentPlayer.Logic.AuthorizationLevel;
-using TorsaNor.ScormContentPlayer.Logic.Data.DAO;
-using TorsaNor.ScormContentPlayer.Logic.Domain;
 using TorsaNor.ScormContentPlayer.Logic.Exceptions;
-using TorsaNor.ScormContentPlayer.Logic.RegistrationCreation;
-using TorsaNor.ScormContentPlayer.Logic.Services;
-using TorsaNor.ScormContentPlayer.Logic.Services.Settings;
-using TorsaNor.ScormContentPlayer.Logic.Utility;
 
 #endregion
 

@@ -4,12 +4,6 @@ using System.Diagnostics;
 using System.Xml.Schema;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Schema;
-using TorsaNor.Engine.Common.application.configuration;
-using TorsaNor.Engine.DataAccess.Configuration.MockImplementations;
-using TorsaNor.Engine.translator;
-using TorsaNor.Ecommerce.Core.ScormDotNet;
-using TorsaNor.ScormContentPlayer.Logic.Ecommerce.Core.DirtyCode.Enums;
-using TorsaNor.ScormContentPlayer.Logic.SharedConstants;
 
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration

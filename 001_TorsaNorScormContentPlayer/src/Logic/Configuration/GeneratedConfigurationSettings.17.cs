@@ -2,15 +2,8 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using TorsaNor.ScormContentPlayer.Logic.Caching;
-using model;
-using TorsaNor.HostedEngine.Security.Cmi5;
-using TorsaNor.ScormContentPlayer.Logic.LookAheadSequencer;
-using TorsaNor.ScormContentPlayer.Logic.PackageProperties;
-using TorsaNor.ScormContentPlayer.Logic.Player.Behaviors;
-using TorsaNor.ScormContentPlayer.Logic.Security;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.StatementPipe;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.Statements;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

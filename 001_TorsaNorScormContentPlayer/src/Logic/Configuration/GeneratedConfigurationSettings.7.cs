@@ -5,8 +5,6 @@ using System.Linq;
 using NodaTime;
 using log4net;
 using Oracle.ManagedDataAccess.Client;
-using TorsaNor.Engine.Database;
-using TorsaNor.Engine.ApiModel.GeneratedEnums;
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {
 	public partial class GeneratedConfigurationSettings : BaseConfigurationSettings

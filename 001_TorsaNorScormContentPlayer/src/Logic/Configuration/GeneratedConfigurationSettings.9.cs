@@ -1,6 +1,4 @@
 using System;
-using TorsaNor.ScormContentPlayer.Logic.Constants;
-using TorsaNor.ScormContentPlayer.Logic.Diagnostics;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration {

@@ -2244,7 +2244,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
         /// readonly, so it is created once when the type is initialised and is never replaced.
         /// </summary>
         private static readonly ILogger Logger =
-            LogManager.GetLogger(typeof(GeneratedConfigurationSettings).FullName);
+            LoggingFacade.GetLogger(typeof(GeneratedConfigurationSettings).FullName);
 
         /// <summary>
         /// Alias table that maps an alternate setting name to its setting definition. It starts as

@@ -3,8 +3,6 @@ using System.Configuration;
 
 using log4net;
 
-using TorsaNor.Utils;
-using TorsaNor.Utils.Configuration;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

@@ -2,10 +2,6 @@ using System;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using TorsaNor.ScormContentPlayer.Logic.Management;
-using TorsaNor.ScormContentPlayer.Logic.Validation;
-using CyririoTools.Json;
-using TorsaNor.ScormContentPlayer.Logic.Textual;
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using TorsaNor.Scorm.PlayerConfigStore;
-using TorsaNor.Scorm.PlayerConfigStore.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration

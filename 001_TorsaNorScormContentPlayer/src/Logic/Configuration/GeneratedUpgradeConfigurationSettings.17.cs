@@ -2,11 +2,6 @@ using System;
 
 using log4net;
 using NodaTime;
-using TorsaNor.HostedEngine.Security;
-using TorsaNor.HostedEngine.Util;
-using TorsaNor.ScormContentPlayer.Logic.Adal;
-using Version = TorsaNor.HostedEngine.Client.Version;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.Migration;
 
 // Note: This file is partially-generated from the XML configuration settings definitions configuration file - DO NOT EDIT!
 

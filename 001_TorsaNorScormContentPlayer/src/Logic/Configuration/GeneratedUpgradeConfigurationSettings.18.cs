@@ -80,16 +80,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerDebugControlAuditSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugControlAuditSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerDebugControlAuditSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture control data at the audit level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture control data at the audit level");
 			AllSettings.Add(PlayerDebugControlAuditSettingId, playerDebugControlAuditSettingDefinition);
 			AllAliases.Add(PlayerDebugControlAuditSettingId, playerDebugControlAuditSettingDefinition);
 
@@ -99,16 +99,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerDebugControlDetailedSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugControlDetailedSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerDebugControlDetailedSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture control data at the detailed level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture control data at the detailed level");
 			AllSettings.Add(PlayerDebugControlDetailedSettingId, playerDebugControlDetailedSettingDefinition);
 			AllAliases.Add(PlayerDebugControlDetailedSettingId, playerDebugControlDetailedSettingDefinition);
 
@@ -118,16 +118,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerDebugRteAuditSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugRteAuditSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerDebugRteAuditSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture RunTime data at the audit level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture RunTime data at the audit level");
 			AllSettings.Add(PlayerDebugRteAuditSettingId, playerDebugRteAuditSettingDefinition);
 			AllAliases.Add(PlayerDebugRteAuditSettingId, playerDebugRteAuditSettingDefinition);
 
@@ -137,16 +137,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerDebugRteDetailedSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugRteDetailedSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerDebugRteDetailedSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture RunTime data at the detailed level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture RunTime data at the detailed level");
 			AllSettings.Add(PlayerDebugRteDetailedSettingId, playerDebugRteDetailedSettingDefinition);
 			AllAliases.Add(PlayerDebugRteDetailedSettingId, playerDebugRteDetailedSettingDefinition);
 
@@ -156,16 +156,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerDebugSequencingAuditSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugSequencingAuditSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerDebugSequencingAuditSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture Sequencing data at the audit level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture Sequencing data at the audit level");
 			AllSettings.Add(PlayerDebugSequencingAuditSettingId, playerDebugSequencingAuditSettingDefinition);
 			AllAliases.Add(PlayerDebugSequencingAuditSettingId, playerDebugSequencingAuditSettingDefinition);
 
@@ -175,16 +175,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerDebugSequencingDetailedSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugSequencingDetailedSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerDebugSequencingDetailedSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture Sequencing data at the detailed level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture Sequencing data at the detailed level");
 			AllSettings.Add(PlayerDebugSequencingDetailedSettingId, playerDebugSequencingDetailedSettingDefinition);
 			AllAliases.Add(PlayerDebugSequencingDetailedSettingId, playerDebugSequencingDetailedSettingDefinition);
 
@@ -196,16 +196,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// is scoped to SCORM 2004 4th edition only.
 			SettingDefinition playerDebugSequencingSimpleSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugSequencingSimpleSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new[] { LearningStandardValue.SCORM_2004_4TH_EDITION },
+					id: PlayerDebugSequencingSimpleSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new[] { LearningStandardValue.SCORM_2004_4TH_EDITION },
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"Capture sequencing debugging information in a more human readable fashion than the very technical Audit or Detailed level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"Capture sequencing debugging information in a more human readable fashion than the very technical Audit or Detailed level");
 			AllSettings.Add(PlayerDebugSequencingSimpleSettingId, playerDebugSequencingSimpleSettingDefinition);
 			AllAliases.Add(PlayerDebugSequencingSimpleSettingId, playerDebugSequencingSimpleSettingDefinition);
 
@@ -216,16 +216,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// The LookAhead debug settings are scoped to the SCORM 2004 editions only.
 			SettingDefinition playerDebugLookAheadAuditSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugLookAheadAuditSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new[] { LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
+					id: PlayerDebugLookAheadAuditSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new[] { LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture LookAhead Sequencing data at the audit level");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture LookAhead Sequencing data at the audit level");
 			AllSettings.Add(PlayerDebugLookAheadAuditSettingId, playerDebugLookAheadAuditSettingDefinition);
 			AllAliases.Add(PlayerDebugLookAheadAuditSettingId, playerDebugLookAheadAuditSettingDefinition);
 
@@ -237,16 +237,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// performance as the reason.
 			SettingDefinition playerDebugLookAheadDetailedSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugLookAheadDetailedSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new[] { LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
+					id: PlayerDebugLookAheadDetailedSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new[] { LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "false",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should the debugger capture LookAhead Sequencing data at the detailed level (use care when setting this to true, it can have a noticable performance impact)");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should the debugger capture LookAhead Sequencing data at the detailed level (use care when setting this to true, it can have a noticable performance impact)");
 			AllSettings.Add(PlayerDebugLookAheadDetailedSettingId, playerDebugLookAheadDetailedSettingDefinition);
 			AllAliases.Add(PlayerDebugLookAheadDetailedSettingId, playerDebugLookAheadDetailedSettingDefinition);
 
@@ -256,16 +256,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerDebugIncludeTimestampsSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerDebugIncludeTimestampsSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerDebugIncludeTimestampsSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: "Should debug information include timestamps and measurements of how long individual functions are taking for performance monitoring");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: "Should debug information include timestamps and measurements of how long individual functions are taking for performance monitoring");
 			AllSettings.Add(PlayerDebugIncludeTimestampsSettingId, playerDebugIncludeTimestampsSettingDefinition);
 			AllAliases.Add(PlayerDebugIncludeTimestampsSettingId, playerDebugIncludeTimestampsSettingDefinition);
 
@@ -275,16 +275,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition enableClientDebuggerSettingDefinition =
 				new SettingDefinition(
-					settingId: EnableClientDebuggerSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: EnableClientDebuggerSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "false",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"If true, enables activating the debugger by typing ?????. This setting will also cause the user to be prompted whether they wish to see the debugger if an error occurs.");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"If true, enables activating the debugger by typing ?????. This setting will also cause the user to be prompted whether they wish to see the debugger if an error occurs.");
 			AllSettings.Add(EnableClientDebuggerSettingId, enableClientDebuggerSettingDefinition);
 			AllAliases.Add(EnableClientDebuggerSettingId, enableClientDebuggerSettingDefinition);
 
@@ -296,16 +296,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// ParseEnum in the PlayerCaptureHistory getter.
 			SettingDefinition playerCaptureHistorySettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerCaptureHistorySettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerCaptureHistorySettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "Enum.YesNoValue",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "UNDEFINED",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"Specifies if the course should return attempt information to the server");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"Specifies if the course should return attempt information to the server");
 			AllSettings.Add(PlayerCaptureHistorySettingId, playerCaptureHistorySettingDefinition);
 			AllAliases.Add(PlayerCaptureHistorySettingId, playerCaptureHistorySettingDefinition);
 
@@ -317,16 +317,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// PlayerCaptureHistoryDetailed getter.
 			SettingDefinition playerCaptureHistoryDetailedSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerCaptureHistoryDetailedSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: PlayerCaptureHistoryDetailedSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "Enum.YesNoValue",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "UNDEFINED",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"Specifies if the course should return detailed attempt information to the server");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"Specifies if the course should return detailed attempt information to the server");
 			AllSettings.Add(PlayerCaptureHistoryDetailedSettingId, playerCaptureHistoryDetailedSettingDefinition);
 			AllAliases.Add(PlayerCaptureHistoryDetailedSettingId, playerCaptureHistoryDetailedSettingDefinition);
 
@@ -461,16 +461,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerCommMaxFailedSubmissionsSettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerCommMaxFailedSubmissionsSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
+					id: PlayerCommMaxFailedSubmissionsSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
 					settingType: "nonNegativeInt",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: null,
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"Specifies the maximum number of times the client to server communication can fail before the system stops trying and the learner is notified that there is an error.");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"Specifies the maximum number of times the client to server communication can fail before the system stops trying and the learner is notified that there is an error.");
 			AllSettings.Add(PlayerCommMaxFailedSubmissionsSettingId, playerCommMaxFailedSubmissionsSettingDefinition);
 			AllAliases.Add(PlayerCommMaxFailedSubmissionsSettingId, playerCommMaxFailedSubmissionsSettingDefinition);
 
@@ -480,16 +480,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition playerCommCommitFrequencySettingDefinition =
 				new SettingDefinition(
-					settingId: PlayerCommCommitFrequencySettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
+					id: PlayerCommCommitFrequencySettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
 					settingType: "nonNegativeInt",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: null,
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"The frequency (in milliseconds) with which the application will check for dirty data and try to send it to the server.");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"The frequency (in milliseconds) with which the application will check for dirty data and try to send it to the server.");
 			AllSettings.Add(PlayerCommCommitFrequencySettingId, playerCommCommitFrequencySettingDefinition);
 			AllAliases.Add(PlayerCommCommitFrequencySettingId, playerCommCommitFrequencySettingDefinition);
 
@@ -501,16 +501,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// communication settings.
 			SettingDefinition preferSendBeaconSettingDefinition =
 				new SettingDefinition(
-					settingId: PreferSendBeaconSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
+					id: PreferSendBeaconSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "false",
-					derivedFromSettingId: null,
-					oemOnly: true,
-					summary: @"Use Navigator.sendBeacon() instead of synchronous XMLHttpRequest when we don't need a response, if supported by the browser.");
+					fallbackSettingId: null,
+					isHidden: true,
+					description: @"Use Navigator.sendBeacon() instead of synchronous XMLHttpRequest when we don't need a response, if supported by the browser.");
 			AllSettings.Add(PreferSendBeaconSettingId, preferSendBeaconSettingDefinition);
 			AllAliases.Add(PreferSendBeaconSettingId, preferSendBeaconSettingDefinition);
 
@@ -523,16 +523,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 				// type admits.
 				SettingDefinition persistRuntimeSettingDefinition =
 					new SettingDefinition(
-						settingId: MaxPersistRuntimeDataAttemptsSettingId,
-						settingLevel: ConfigurationSettingsLevel.Registration,
-						permissionLevel: ConfigurationSettingPermission.Application,
-						learningStandardValueScope: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
+						id: MaxPersistRuntimeDataAttemptsSettingId,
+						level: ConfigurationSettingsLevel.Registration,
+						permission: ConfigurationSettingPermission.Application,
+						learningStandards: new[] { LearningStandardValue.SCORM_11, LearningStandardValue.SCORM_12, LearningStandardValue.SCORM_2004_2ND_EDITION, LearningStandardValue.SCORM_2004_3RD_EDITION, LearningStandardValue.SCORM_2004_4TH_EDITION },
 						settingType: "positiveInt",
-						cloudProperty: "DeliveryAttempts",
+						aliases: "DeliveryAttempts",
 						defaultValue: "1",
-						derivedFromSettingId: null,
-						oemOnly: false,
-						summary: "Maximum number of attempts to save course runtime data.");
+						fallbackSettingId: null,
+						isHidden: false,
+						description: "Maximum number of attempts to save course runtime data.");
 				AllSettings.Add(MaxPersistRuntimeDataAttemptsSettingId, persistRuntimeSettingDefinition);
 				AllAliases.Add(MaxPersistRuntimeDataAttemptsSettingId, persistRuntimeSettingDefinition);
 				// The alias matches the cloudProperty given above, so a lookup by
@@ -895,16 +895,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// built into each package.
 			SettingDefinition dispatchBaseUrlSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchBaseUrlSettingId,
-					settingLevel: ConfigurationSettingsLevel.System,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchBaseUrlSettingId,
+					level: ConfigurationSettingsLevel.System,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "absoluteHttpUri",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: null,
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"The fully-qualified URL to the '/dispatch' path under the Engine application. This value is used when building dispatch packages for export, so the URL *must* be fully-qualified and accessible from client LMSs. If this value ever changes, then all dispatch packages must be re-exported!");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"The fully-qualified URL to the '/dispatch' path under the Engine application. This value is used when building dispatch packages for export, so the URL *must* be fully-qualified and accessible from client LMSs. If this value ever changes, then all dispatch packages must be re-exported!");
 			AllSettings.Add(DispatchBaseUrlSettingId, dispatchBaseUrlSettingDefinition);
 			AllAliases.Add(DispatchBaseUrlSettingId, dispatchBaseUrlSettingDefinition);
 
@@ -918,16 +918,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// it.
 			SettingDefinition dispatchPollingBaseUrlSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchPollingBaseUrlSettingId,
-					settingLevel: ConfigurationSettingsLevel.System,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchPollingBaseUrlSettingId,
+					level: ConfigurationSettingsLevel.System,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "absoluteHttpUri",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: null,
-					derivedFromSettingId: DispatchBaseUrlSettingId,
-					oemOnly: false,
-					summary: @"The fully-qualified URL to the '/dispatch' path under the Engine application. This is the value that will be used to poll Engine when a non-SCORM course is launched.");
+					fallbackSettingId: DispatchBaseUrlSettingId,
+					isHidden: false,
+					description: @"The fully-qualified URL to the '/dispatch' path under the Engine application. This is the value that will be used to poll Engine when a non-SCORM course is launched.");
 			AllSettings.Add(DispatchPollingBaseUrlSettingId, dispatchPollingBaseUrlSettingDefinition);
 			AllAliases.Add(DispatchPollingBaseUrlSettingId, dispatchPollingBaseUrlSettingDefinition);
 
@@ -937,16 +937,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition dispatchDebugPreferLti10SettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchDebugPreferLti10SettingId,
-					settingLevel: ConfigurationSettingsLevel.Tenant,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchDebugPreferLti10SettingId,
+					level: ConfigurationSettingsLevel.Tenant,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "false",
-					derivedFromSettingId: null,
-					oemOnly: true,
-					summary: @"Force LTI launches to use LTI 1.0 reporting instead of LTI 1.1, when available.");
+					fallbackSettingId: null,
+					isHidden: true,
+					description: @"Force LTI launches to use LTI 1.0 reporting instead of LTI 1.1, when available.");
 			AllSettings.Add(DispatchDebugPreferLti10SettingId, dispatchDebugPreferLti10SettingDefinition);
 			AllAliases.Add(DispatchDebugPreferLti10SettingId, dispatchDebugPreferLti10SettingDefinition);
 
@@ -958,16 +958,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// matches the "30 days" in the summary. Keep the two in step if either changes.
 			SettingDefinition dispatchLtiSessionTimeSecondsSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchLtiSessionTimeSecondsSettingId,
-					settingLevel: ConfigurationSettingsLevel.Tenant,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchLtiSessionTimeSecondsSettingId,
+					level: ConfigurationSettingsLevel.Tenant,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "int",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "2592000",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"The maximum amount of time for an LTI session. This affects the lifetime of the LTI reporter objects, which are created per-launch and eventually deleted, so this setting should be high. The default is 30 days.");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"The maximum amount of time for an LTI session. This affects the lifetime of the LTI reporter objects, which are created per-launch and eventually deleted, so this setting should be high. The default is 30 days.");
 			AllSettings.Add(DispatchLtiSessionTimeSecondsSettingId, dispatchLtiSessionTimeSecondsSettingDefinition);
 			AllAliases.Add(DispatchLtiSessionTimeSecondsSettingId, dispatchLtiSessionTimeSecondsSettingDefinition);
 
@@ -980,16 +980,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// ConfigurationSettingException.
 			SettingDefinition dispatchStatusAuthoritativeSourceSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchStatusAuthoritativeSourceSettingId,
-					settingLevel: ConfigurationSettingsLevel.Tenant,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchStatusAuthoritativeSourceSettingId,
+					level: ConfigurationSettingsLevel.Tenant,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "Enum.DispatchStatusAuthoritativeSourceValue",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "Root_Preferred",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"Use this setting to control how Dispatch status updates in the player behave with respect to determining success, completion, and score based on the root activity, the lookahead sequencer, or a combination.");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"Use this setting to control how Dispatch status updates in the player behave with respect to determining success, completion, and score based on the root activity, the lookahead sequencer, or a combination.");
 			AllSettings.Add(DispatchStatusAuthoritativeSourceSettingId, dispatchStatusAuthoritativeSourceSettingDefinition);
 			AllAliases.Add(DispatchStatusAuthoritativeSourceSettingId, dispatchStatusAuthoritativeSourceSettingDefinition);
 
@@ -1000,16 +1000,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// The default "Never" has to name a member of DispatchLaunchStateOverrideValue.
 			SettingDefinition dispatchLaunchStateOverrideSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchLaunchStateOverrideSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchLaunchStateOverrideSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "Enum.DispatchLaunchStateOverrideValue",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "Never",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"When launching (or re-launching) dispatched content, should the status (completion, success, score) passed from Engine be pushed as an update to the dispatch target?");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"When launching (or re-launching) dispatched content, should the status (completion, success, score) passed from Engine be pushed as an update to the dispatch target?");
 			AllSettings.Add(DispatchLaunchStateOverrideSettingId, dispatchLaunchStateOverrideSettingDefinition);
 			AllAliases.Add(DispatchLaunchStateOverrideSettingId, dispatchLaunchStateOverrideSettingDefinition);
 
@@ -1021,16 +1021,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// keeps older Dispatch learner identifiers compatible.
 			SettingDefinition dispatchPrependDestinationIdForLearnerSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchPrependDestinationIdForLearnerSettingId,
-					settingLevel: ConfigurationSettingsLevel.System,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchPrependDestinationIdForLearnerSettingId,
+					level: ConfigurationSettingsLevel.System,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "true",
-					derivedFromSettingId: null,
-					oemOnly: true,
-					summary: @"Enable this setting to make sure learner identifiers created in the Engine instance are unique to a destination. Switch to 'false' to maintain backwards compatibility with Dispatch data prior to 20.1.x.");
+					fallbackSettingId: null,
+					isHidden: true,
+					description: @"Enable this setting to make sure learner identifiers created in the Engine instance are unique to a destination. Switch to 'false' to maintain backwards compatibility with Dispatch data prior to 20.1.x.");
 			AllSettings.Add(DispatchPrependDestinationIdForLearnerSettingId, dispatchPrependDestinationIdForLearnerSettingDefinition);
 			AllAliases.Add(DispatchPrependDestinationIdForLearnerSettingId, dispatchPrependDestinationIdForLearnerSettingDefinition);
 
@@ -1041,16 +1041,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// The default is in milliseconds: 1500 means one poll every 1.5 seconds.
 			SettingDefinition dispatchPollingFrequencySettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchPollingFrequencySettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchPollingFrequencySettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "int",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "1500",
-					derivedFromSettingId: null,
-					oemOnly: true,
-					summary: @"Frequency (in milliseconds) the dispatch package will poll back to Engine for an updated registration state. Used by non-SCORM content packages only.");
+					fallbackSettingId: null,
+					isHidden: true,
+					description: @"Frequency (in milliseconds) the dispatch package will poll back to Engine for an updated registration state. Used by non-SCORM content packages only.");
 			AllSettings.Add(DispatchPollingFrequencySettingId, dispatchPollingFrequencySettingDefinition);
 			AllAliases.Add(DispatchPollingFrequencySettingId, dispatchPollingFrequencySettingDefinition);
 
@@ -1061,16 +1061,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// The default "Continue" has to name a member of DispatchPollingFailureActionValue.
 			SettingDefinition dispatchPollingFailureActionSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchPollingFailureActionSettingId,
-					settingLevel: ConfigurationSettingsLevel.Tenant,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchPollingFailureActionSettingId,
+					level: ConfigurationSettingsLevel.Tenant,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "Enum.DispatchPollingFailureActionValue",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "Continue",
-					derivedFromSettingId: null,
-					oemOnly: true,
-					summary: @"Use this setting to control what happens when polling the Engine instance has a failure (also see DispatchHideGetRegistrationErrorDuringTeardown). Used by non-SCORM content packages only.");
+					fallbackSettingId: null,
+					isHidden: true,
+					description: @"Use this setting to control what happens when polling the Engine instance has a failure (also see DispatchHideGetRegistrationErrorDuringTeardown). Used by non-SCORM content packages only.");
 			AllSettings.Add(DispatchPollingFailureActionSettingId, dispatchPollingFailureActionSettingDefinition);
 			AllAliases.Add(DispatchPollingFailureActionSettingId, dispatchPollingFailureActionSettingDefinition);
 
@@ -1080,16 +1080,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
 			SettingDefinition dispatchHideGetRegistrationErrorDuringTeardownSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchHideGetRegistrationErrorDuringTeardownSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchHideGetRegistrationErrorDuringTeardownSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "bool",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "false",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"Controls if an error should be shown to the learner if the browser cancels a GetRegistration request while the page is being torn down. This most commonly happens when a Tin Can, AICC, or cmi5 is dispatched and launched in an iframe, and the iframe is torn down in the middle of a GetRegistration request.");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"Controls if an error should be shown to the learner if the browser cancels a GetRegistration request while the page is being torn down. This most commonly happens when a Tin Can, AICC, or cmi5 is dispatched and launched in an iframe, and the iframe is torn down in the middle of a GetRegistration request.");
 			AllSettings.Add(DispatchHideGetRegistrationErrorDuringTeardownSettingId, dispatchHideGetRegistrationErrorDuringTeardownSettingDefinition);
 			AllAliases.Add(DispatchHideGetRegistrationErrorDuringTeardownSettingId, dispatchHideGetRegistrationErrorDuringTeardownSettingDefinition);
 
@@ -1102,16 +1102,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// ParsePositiveInteger in the getter.
 			SettingDefinition dispatchLaunchTokenExpirySettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchLaunchTokenExpirySettingId,
-					settingLevel: ConfigurationSettingsLevel.Tenant,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchLaunchTokenExpirySettingId,
+					level: ConfigurationSettingsLevel.Tenant,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "positiveInt",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "60",
-					derivedFromSettingId: null,
-					oemOnly: false,
-					summary: @"Number of seconds from pre-launch configuration URL retrieval until launch token expiration.");
+					fallbackSettingId: null,
+					isHidden: false,
+					description: @"Number of seconds from pre-launch configuration URL retrieval until launch token expiration.");
 			AllSettings.Add(DispatchLaunchTokenExpirySettingId, dispatchLaunchTokenExpirySettingDefinition);
 			AllAliases.Add(DispatchLaunchTokenExpirySettingId, dispatchLaunchTokenExpirySettingDefinition);
 
@@ -1123,16 +1123,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 			// DispatchMasteryScoreOverrideBehaviorValue.
 			SettingDefinition dispatchMasteryScoreOverrideBehaviorSettingDefinition =
 				new SettingDefinition(
-					settingId: DispatchMasteryScoreOverrideBehaviorSettingId,
-					settingLevel: ConfigurationSettingsLevel.Registration,
-					permissionLevel: ConfigurationSettingPermission.Application,
-					learningStandardValueScope: new LearningStandardValue[0],
+					id: DispatchMasteryScoreOverrideBehaviorSettingId,
+					level: ConfigurationSettingsLevel.Registration,
+					permission: ConfigurationSettingPermission.Application,
+					learningStandards: new LearningStandardValue[0],
 					settingType: "Enum.DispatchMasteryScoreOverrideBehaviorValue",
-					cloudProperty: "",
+					aliases: "",
 					defaultValue: "DoNothing",
-					derivedFromSettingId: null,
-					oemOnly: true,
-					summary: @"Tell dispatch what, if anything, should be done if a score greater or equal to mastery score is achieved.");
+					fallbackSettingId: null,
+					isHidden: true,
+					description: @"Tell dispatch what, if anything, should be done if a score greater or equal to mastery score is achieved.");
 			AllSettings.Add(DispatchMasteryScoreOverrideBehaviorSettingId, dispatchMasteryScoreOverrideBehaviorSettingDefinition);
 			AllAliases.Add(DispatchMasteryScoreOverrideBehaviorSettingId, dispatchMasteryScoreOverrideBehaviorSettingDefinition);
 

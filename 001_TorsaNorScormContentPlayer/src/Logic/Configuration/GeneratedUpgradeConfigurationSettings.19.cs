@@ -3,7 +3,6 @@
 using System;
 using IsolationLevel = System.Data.IsolationLevel;
 using System.Collections.Generic;
-using TorsaNor.ScormContentPlayer.DAL.metadata;
 using TorsaNor.ScormContentPlayer.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration {

@@ -81,7 +81,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
             }
         }
         
-        public virtual TorsaNor.ScormContentPlayer.Logic.Configuration.Lti11PrivacySettingValue Lti11PrivacySettings
+        public virtual TorsaNor.ScormContentPlayer.Logic.Lti11PrivacySettingValue Lti11PrivacySettings
         {
             get
             {
@@ -108,7 +108,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
             }
         }
         
-        public virtual TorsaNor.ScormContentPlayer.Logic.Configuration.Lti13PrivacySettingValue Lti13PrivacySettings
+        public virtual TorsaNor.ScormContentPlayer.Logic.Lti13PrivacySettingValue Lti13PrivacySettings
         {
             get
             {

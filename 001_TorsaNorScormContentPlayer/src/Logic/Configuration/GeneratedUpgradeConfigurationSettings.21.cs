@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Storage;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

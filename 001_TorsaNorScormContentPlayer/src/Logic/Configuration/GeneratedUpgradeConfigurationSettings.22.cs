@@ -4,37 +4,9 @@ using System.Collections.Generic;
 using System.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using TorsaNor.Web.Utilities;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade;
-using TorsaNor.ScormContentPlayer.Logic.UserCount;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation;
-using TorsaNor.ScormContentPlayer.Logic.ScormCloud;
-using TorsaNor.Web.Utilities.Json;
-using TorsaNor.Web.Utilities.Xml;
-using LaunchTypeValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.LaunchTypeValue;
-using ResetRunTimeDataTimingValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.ResetRunTimeDataTimingValue;
-using LookaheadSequencerModeValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.LookaheadSequencerModeValue;
-using StatusDisplayValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.StatusDisplayValue;
-using DispatchStatusAuthoritativeSourceValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.DispatchStatusAuthoritativeSourceValue;
-using DispatchLaunchStateOverrideValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.DispatchLaunchStateOverrideValue;
-using DispatchPollingFailureActionValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.DispatchPollingFailureActionValue;
-using DispatchMasteryScoreOverrideBehaviorValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.DispatchMasteryScoreOverrideBehaviorValue;
-using PDFContentScalingValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.PDFContentScalingValue;
-using AudioVideoPlayerValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.AudioVideoPlayerValue;
-using Lti11PrivacySettingValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.Lti11PrivacySettingValue;
-using Lti13PrivacySettingValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.Lti13PrivacySettingValue;
-using Go1ProvisionBehaviorValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.Go1ProvisionBehaviorValue;
-using YesNoValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.YesNoValue;
-using InvalidMenuItemActionValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.InvalidMenuItemActionValue;
-using ExitActionValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.ExitActionValue;
-using ScoreRollupMethodValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.ScoreRollupMethodValue;
-using StatusRollupMethodValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.StatusRollupMethodValue;
-using ReturnToLmsActionValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.ReturnToLmsActionValue;
-using RsopSynchModeType = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.RsopSynchModeType;
-using CompletionStatusValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.CompletionStatusValue;
-using InternetExplorerCompatibilityModeValue = TorsaNor.ScormContentPlayer.Logic.Configuration.Types.InternetExplorerCompatibilityModeValue;
-using RedactedValueTypes = TorsaNor.ScormContentPlayer.Logic.Database.Types.RedactedValueTypes;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration {
     public partial class GeneratedUpgradeConfigurationSettings : BaseConfigurationSettings {

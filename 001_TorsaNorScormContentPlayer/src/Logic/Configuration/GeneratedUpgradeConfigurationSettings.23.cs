@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TorsaNor.ScormContentPlayer.Logic.ScormEngine.Configuration;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration {
 	public partial class GeneratedUpgradeConfigurationSettings : BaseConfigurationSettings {

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using AjaxPro;
 using Newtonsoft.Json;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Integration.Security.Authorization;
-using TorsaNor.ScormContentPlayer.Logic.Integration.Security.Encryption;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade;
-using DateTimeDto = TorsaNor.ScormContentPlayer.Logic.Configuration.DateTimeDto;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using log4net;
-using TorsaNor.Translator.CommonAndTincan;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
-using TorsaNor.HostedEngine.Client;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

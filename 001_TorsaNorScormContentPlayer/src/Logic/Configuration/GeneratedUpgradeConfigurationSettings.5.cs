@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
-using TorsaNor.Utils;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Eventing;
-using TorsaNor.ScormContentPlayer.Logic.Model;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Schema;
-using TorsaNor.Utils.KeyValueStore;
-using TorsaNor.ScormContentPlayer.Logic.CourseDefined.Json.Schema;
-using TorsaNor.ScormContentPlayer.Logic.AppStartup;
-using TorsaNor.ScormContentPlayer.Logic.AppStartup.KeyValueStoreSetup;
 // Used so that doc comments can include <see cref=""/> elements
 using System.Security.Policy;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation;
@@ -218,16 +211,16 @@ public virtual bool UsePlayerForTinCanLaunches {
         private static void InitializeXapiSettings() {
             // Register setting XapiEnabled
 var settingXapiEnabledDefinition = new SettingDefinition(
-    name:"xAPIEnabled",
+    id:"xAPIEnabled",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"bool",
+    settingType:"bool",
     aliases:"TinCanEnabled,XapiEnabled",
     defaultValue:"true",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description:""); //@XapiEnabled
 AllSettings.Add("xAPIEnabled", settingXapiEnabledDefinition);
 AllAliases.Add("xAPIEnabled", settingXapiEnabledDefinition);
@@ -236,16 +229,16 @@ AllAliases["XapiEnabled"] = settingXapiEnabledDefinition; // noop when same as o
 
             // Register setting XapiRewriteStatementModifier
 var settingXapiRewriteStatementModifierDefinition = new SettingDefinition(
-    name:"xAPIRewriteStatementModifier",
+    id:"xAPIRewriteStatementModifier",
     level:ConfigurationSettingsLevel.Registration,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"mergedJson",
+    settingType:"mergedJson",
     aliases:"XapiRewriteStatementModifier", // this is an alias from a previous release name
     defaultValue:null,
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description: "If cyririoRewrite=true is passed on the statements request, then this " +
                     "setting will be used to modify statements as they are returned. It is expected " +
                     "to be a JSON object with an 'overlay' and/or a 'knownRegistrationOverlay' property. " +
@@ -260,16 +253,16 @@ AllAliases["XapiRewriteStatementModifier"] = settingXapiRewriteStatementModifier
 
             // Register setting XapiRewriteStatementSchemeId
 var settingXapiRewriteStatementSchemeIdDefinition = new SettingDefinition(
-    name:"xAPIRewriteStatementSchemeId",
+    id:"xAPIRewriteStatementSchemeId",
     level:ConfigurationSettingsLevel.Tenant,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"string",
+    settingType:"string",
     aliases:"XapiRewriteStatementSchemeId", // this is an alias from a previous release name
     defaultValue:"",
-    templateVars:null,
-    deprecated:true,
+    fallbackSettingId:null,
+    isHidden:true,
     description: "An identifier for the overall scheme used to rewrite statements, for use in determining rewritten " +
                     "statement IDs. This setting is included in the hash used to create new statement IDs. So as long as " +
                     "this setting is not changed, a given statement ID will always generate the same new statement ID, both " +
@@ -282,16 +275,16 @@ AllAliases["XapiRewriteStatementSchemeId"] = settingXapiRewriteStatementSchemeId
 
             // Register setting XapiFacilitiesFactoryClassName
 var settingXapiFacilitiesFactoryClassNameDefinition = new SettingDefinition(
-    name:"xAPIFacilitiesFactoryClassName",
+    id:"xAPIFacilitiesFactoryClassName",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Server,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"string",
+    settingType:"string",
     aliases:"TinCanFacilitiesFactoryClassName,XapiFacilitiesFactoryClassName",
     defaultValue:"TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation.DefaultTinCanFacilitiesFactory",
-    templateVars:null,
-    deprecated:true,
+    fallbackSettingId:null,
+    isHidden:true,
     description: "The name of the class to use when building a set of xAPI facilities."
 ); //@XapiFacilitiesFactoryClassName
 AllSettings.Add("xAPIFacilitiesFactoryClassName", settingXapiFacilitiesFactoryClassNameDefinition);
@@ -301,16 +294,16 @@ AllAliases["XapiFacilitiesFactoryClassName"] = settingXapiFacilitiesFactoryClass
 
             // Register setting XapiFacilitiesFactoryAssemblyName
 var settingXapiFacilitiesFactoryAssemblyNameDefinition = new SettingDefinition(
-    name:"xAPIFacilitiesFactoryAssemblyName",
+    id:"xAPIFacilitiesFactoryAssemblyName",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Server,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"string",
+    settingType:"string",
     aliases:"TinCanFacilitiesFactoryAssemblyName,XapiFacilitiesFactoryAssemblyName",
     defaultValue:"TorsaNor.Engine",
-    templateVars:null,
-    deprecated:true,
+    fallbackSettingId:null,
+    isHidden:true,
     description: "The name of the assembly to use when loading xAPIFacilitiesFactoryClassName. Ignored on Java."
 ); //@XapiFacilitiesFactoryAssemblyName
 AllSettings.Add("xAPIFacilitiesFactoryAssemblyName", settingXapiFacilitiesFactoryAssemblyNameDefinition);
@@ -320,16 +313,16 @@ AllAliases["XapiFacilitiesFactoryAssemblyName"] = settingXapiFacilitiesFactoryAs
 
             // Register setting XapiMaxRequestSizeInBytes
 var settingXapiMaxRequestSizeInBytesDefinition = new SettingDefinition(
-    name:"xAPIMaxRequestSizeInBytes",
+    id:"xAPIMaxRequestSizeInBytes",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"nonNegativeInt",
+    settingType:"nonNegativeInt",
     aliases:"TinCanMaxRequestSizeInBytes,XapiMaxRequestSizeInBytes",
     defaultValue:"5242880",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description:"The maximum number of bytes to accept in an xAPI request before returning an error. The default is 5 mebibytes."); //@XapiMaxRequestSizeInBytes
 AllSettings.Add("xAPIMaxRequestSizeInBytes", settingXapiMaxRequestSizeInBytesDefinition);
 AllAliases.Add("xAPIMaxRequestSizeInBytes", settingXapiMaxRequestSizeInBytesDefinition);
@@ -338,16 +331,16 @@ AllAliases["XapiMaxRequestSizeInBytes"] = settingXapiMaxRequestSizeInBytesDefini
 
             // Register setting XapiObjectStoreRepairs
 var settingXapiObjectStoreRepairsDefinition = new SettingDefinition(
-    name:"xAPIObjectStoreRepairs",
+    id:"xAPIObjectStoreRepairs",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"DelimitedEnum.TinCan.Implementation.ObjectKeyRepairTypes",
+    settingType:"DelimitedEnum.TinCan.Implementation.ObjectKeyRepairTypes",
     aliases:"XapiObjectStoreRepairs", // this is an alias from a previous release name
     defaultValue:"",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description: "Some customers who upgraded to Engine 2015.1 from earlier versions of Engine and were using xAPI may" +
                     " experience bugs arising from the keys in the upgraded object store not matching the scheme used in 2015.1 and later." +
                     " Setting this allows customers to fix this issue by automatically searching for certain objects based on the location" +
@@ -360,16 +353,16 @@ AllAliases["XapiObjectStoreRepairs"] = settingXapiObjectStoreRepairsDefinition; 
 
             // Register setting XapiEnablePublicEndpoint
 var settingXapiEnablePublicEndpointDefinition = new SettingDefinition(
-    name:"xAPIEnablePublicEndpoint",
+    id:"xAPIEnablePublicEndpoint",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"bool",
+    settingType:"bool",
     aliases:"TinCanEnablePublicEndpoint,XapiEnablePublicEndpoint",
     defaultValue:"false",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description:"If set, allows unauthenticated access to a public xAPI endpoint."); //@XapiEnablePublicEndpoint
 AllSettings.Add("xAPIEnablePublicEndpoint", settingXapiEnablePublicEndpointDefinition);
 AllAliases.Add("xAPIEnablePublicEndpoint", settingXapiEnablePublicEndpointDefinition);
@@ -378,16 +371,16 @@ AllAliases["XapiEnablePublicEndpoint"] = settingXapiEnablePublicEndpointDefiniti
 
             // Register setting XapiLaunchTokenLifeInSeconds
 var settingXapiLaunchTokenLifeInSecondsDefinition = new SettingDefinition(
-    name:"xAPILaunchTokenLifeInSeconds",
+    id:"xAPILaunchTokenLifeInSeconds",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"int",
+    settingType:"int",
     aliases:"TinCanLaunchTokenLifeInSeconds,XapiLaunchTokenLifeInSeconds",
     defaultValue:"28800",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description:"Sets the initial life of the TinCan Launch Token. This time is only set when the token is first created. Default is 8 hours."); //@XapiLaunchTokenLifeInSeconds
 AllSettings.Add("xAPILaunchTokenLifeInSeconds", settingXapiLaunchTokenLifeInSecondsDefinition);
 AllAliases.Add("xAPILaunchTokenLifeInSeconds", settingXapiLaunchTokenLifeInSecondsDefinition);
@@ -396,16 +389,16 @@ AllAliases["XapiLaunchTokenLifeInSeconds"] = settingXapiLaunchTokenLifeInSeconds
 
             // Register setting XapiLaunchTokenUpdateLifeInSeconds
 var settingXapiLaunchTokenUpdateLifeInSecondsDefinition = new SettingDefinition(
-    name:"xAPILaunchTokenUpdateLifeInSeconds",
+    id:"xAPILaunchTokenUpdateLifeInSeconds",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"int",
+    settingType:"int",
     aliases:"TinCanLaunchTokenUpdateLifeInSeconds,XapiLaunchTokenUpdateLifeInSeconds",
     defaultValue:"0",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description:"Sets the updated life of the TinCan Launch Token. This time will be added to the expiry every time the token is accessed. Default is 0."); //@XapiLaunchTokenUpdateLifeInSeconds
 AllSettings.Add("xAPILaunchTokenUpdateLifeInSeconds", settingXapiLaunchTokenUpdateLifeInSecondsDefinition);
 AllAliases.Add("xAPILaunchTokenUpdateLifeInSeconds", settingXapiLaunchTokenUpdateLifeInSecondsDefinition);
@@ -414,16 +407,16 @@ AllAliases["XapiLaunchTokenUpdateLifeInSeconds"] = settingXapiLaunchTokenUpdateL
 
             // Register setting XapiLaunchTokenCleanupIntervalInSeconds
 var settingXapiLaunchTokenCleanupIntervalInSecondsDefinition = new SettingDefinition(
-    name:"xAPILaunchTokenCleanupIntervalInSeconds",
+    id:"xAPILaunchTokenCleanupIntervalInSeconds",
     level:ConfigurationSettingsLevel.System,
     permission:ConfigurationSettingPermission.Server,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"positiveInt",
+    settingType:"positiveInt",
     aliases:"XapiLaunchTokenCleanupIntervalInSeconds", // this is an alias from a previous release name
     defaultValue:"7200",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description:"How long to wait between each execution of the background task that cleans up expired xAPI launch tokens. Default is 2 hours."); //@XapiLaunchTokenCleanupIntervalInSeconds
 AllSettings.Add("xAPILaunchTokenCleanupIntervalInSeconds", settingXapiLaunchTokenCleanupIntervalInSecondsDefinition);
 AllAliases.Add("xAPILaunchTokenCleanupIntervalInSeconds", settingXapiLaunchTokenCleanupIntervalInSecondsDefinition);
@@ -431,16 +424,16 @@ AllAliases["XapiLaunchTokenCleanupIntervalInSeconds"] = settingXapiLaunchTokenCl
 
             // Register setting UsePlayerForTinCanLaunches
 var settingUsePlayerForTinCanLaunchesDefinition = new SettingDefinition(
-    name:"UsePlayerForTinCanLaunches",
+    id:"UsePlayerForTinCanLaunches",
     level:ConfigurationSettingsLevel.Registration,
     permission:ConfigurationSettingPermission.Application,
-    learningStandardVal:new LearningStandardValue[] {
+    learningStandards:new LearningStandardValue[] {
 },
-    typeId:"bool",
+    settingType:"bool",
     aliases:"UsePlayerForTinCanLaunches", // this is an alias from a previous release name
     defaultValue:"true",
-    templateVars:null,
-    deprecated:false,
+    fallbackSettingId:null,
+    isHidden:false,
     description:"Sets whether Tin Can launches should use Engine's player rather than launching the course directly."); //@UsePlayerForTinCanLaunches
 AllSettings.Add("UsePlayerForTinCanLaunches", settingUsePlayerForTinCanLaunchesDefinition);
 AllAliases.Add("UsePlayerForTinCanLaunches", settingUsePlayerForTinCanLaunchesDefinition);

@@ -1,4 +1,3 @@
-using TorsaNor.ScormContentPlayer.Config.Engine;
 using System;
 using System.Web.SessionState;
 

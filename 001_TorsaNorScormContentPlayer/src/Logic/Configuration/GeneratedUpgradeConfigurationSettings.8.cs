@@ -1,5 +1,4 @@
 using System;
-using TorsaNor.ScormContentPlayer.Logic.Enums;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;

@@ -1,15 +1,12 @@
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration {
 	using System;
     using TorsaNor.ScormContentPlayer.DataHelp;
-    using TorsaNor.ScormContentPlayer.DataLayer.Entities;
-    using TorsaNor.ScormContentPlayer.Logic.Storage;
-    using TorsaNor.ScormContentPlayer.Logic.Storage.Entities;
     using TorsaNor.ScormContentPlayer.Logic.Exceptions;
     using TorsaNor.ScormContentPlayer;
     using TorsaNor.ScormContentPlayer.Logic;
     using TorsaNor.ScormContentPlayer.Util;
-    using TorsaNor.ScormContentPlayer.Logic.Configuration.Util;
     using log4net;
+    using Velox = TorsaNor.ScormContentPlayer.Logic;
     public partial class GeneratedUpgradeConfigurationSettings : BaseConfigurationSettings {
 	
 		/// <summary>

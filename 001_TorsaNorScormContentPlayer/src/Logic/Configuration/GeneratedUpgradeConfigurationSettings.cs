@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.Data.Common;
-using TorsaNor.ScormContentPlayer.Logic.Database;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 
@@ -702,7 +701,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 		/// type that declares that initializer, which is this class. A single logger is shared by
 		/// all instances.
 		/// </summary>
-		private static readonly ILogger Logger = TorsaNor.ScormContentPlayer.Logic.Logging.Log.GetLogger(System.Reflection.MethodBase.GetCurrentMethod());
+		private static readonly ILogger Logger = TorsaNor.ScormContentPlayer.Logic.Logging.LoggingFacade.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 		#endregion
 

@@ -9,7 +9,6 @@ using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util.Collections;
-using TorsaNor.ScormContentPlayer.Util.ExtensionMethods;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

@@ -1,4 +1,3 @@
-using TorsaNor.ScormContentPlayer.DataHelp.Models;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 {

@@ -1,7 +1,6 @@
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade;
-using TorsaNor.ScormContentPlayer.Logic.Upgrade.Cloning;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Configuration {
     /// <summary>
@@ -27,7 +26,21 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration {
         /// <summary>
         /// Custom external config for the upgrade
         /// </summary>
+        public override ExternalPackageId GetExternalPackageIdObject() {
+            return new UpgradeExternalPackageId();
+        }
+
+        public override ExternalRegistrationId GetExternalRegistrationIdObject() {
+            return new UpgradeExternalRegistrationId();
+        }
+
         private class UpgradeExternalConfig : ExternalConfiguration {
+        }
+
+        private class UpgradeExternalPackageId : ExternalPackageId {
+        }
+
+        private class UpgradeExternalRegistrationId : ExternalRegistrationId {
         }
     }
 }

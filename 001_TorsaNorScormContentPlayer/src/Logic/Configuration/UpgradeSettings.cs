@@ -9,7 +9,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
     /// <summary>
     /// Interface to settings for data upgrade.
     /// </summary>
-    public sealed class UpgradeSettings : GeneratedUpgradeConfigurationSettings, IUpgradeSettings
+    public sealed class UpgradeSettings : GeneratedUpgradeConfigurationSettings, IUpgradeSettings, IWriteableUpgradeSettings
     {
         public UpgradeSettings(IWriteableKeyValueStore store) : base(store, ConfigurationSettingsLevel.Upgrade)
         {

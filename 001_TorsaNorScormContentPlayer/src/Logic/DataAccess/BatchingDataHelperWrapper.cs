@@ -27,6 +27,48 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess {
             return -1;
         }
 
+        /// <summary>
+        /// Each parameter set is queued as its own statement, to run at Commit.
+        /// </summary>
+        public override void ExecuteSQLNonQueryBatch(string sql, IList<ArrayList> parameterList)
+        {
+            foreach (ArrayList parameters in parameterList) {
+                ExecuteSQLNonQuery(sql, parameters);
+            }
+        }
+
+        // Reads, and inserts whose identity is needed at once, are not queued: they run straight away.
+
+        public override int ExecuteSQLReturnInt(string sql, ArrayList parameters)
+        {
+            return Wrapped.ExecuteSQLReturnInt(sql, parameters);
+        }
+
+        public override int ExecuteSQLReturnInt(string sql, ArrayList parameters, bool throwExceptionOnNull)
+        {
+            return Wrapped.ExecuteSQLReturnInt(sql, parameters, throwExceptionOnNull);
+        }
+
+        public override string ExecuteSQLReturnString(string sql, ArrayList parameters)
+        {
+            return Wrapped.ExecuteSQLReturnString(sql, parameters);
+        }
+
+        public override object ExecuteSQLReturnIdentity(string identityColumn, string insertSql, ArrayList insertParameters)
+        {
+            return Wrapped.ExecuteSQLReturnIdentity(identityColumn, insertSql, insertParameters);
+        }
+
+        public override DbRow[] ExecuteSQLReturnDbRows(string sql, ArrayList parameters)
+        {
+            return Wrapped.ExecuteSQLReturnDbRows(sql, parameters);
+        }
+
+        public override DbRow[] ExecuteSQLReturnDbRows(string sql, ArrayList parameters, int pageSize, int pageNum)
+        {
+            return Wrapped.ExecuteSQLReturnDbRows(sql, parameters, pageSize, pageNum);
+        }
+
         public override void Commit()
         {
             if (statements == null) {

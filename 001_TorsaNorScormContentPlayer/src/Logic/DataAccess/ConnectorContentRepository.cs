@@ -9,7 +9,6 @@ using TorsaNor.ScormContentPlayer.DataHelp.Upserts;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Logging.Error;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 using NodaTime;

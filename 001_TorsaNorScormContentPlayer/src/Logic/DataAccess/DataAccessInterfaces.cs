@@ -48,8 +48,8 @@ namespace TorsaNor.ScormContentPlayer.DataHelp.Upserts.Sequences
     /// </summary>
     public interface ISequenceUtility
     {
-        void DisableSequences(DataAccess.DataHelperFactory dataHelperFactory, string tableName);
-        void EnableSequences(DataAccess.DataHelperFactory dataHelperFactory, string tableName);
+        void DisableSequences(Logic.DataAccess.DataHelperFactory dataHelperFactory, string tableName);
+        void EnableSequences(Logic.DataAccess.DataHelperFactory dataHelperFactory, string tableName);
     }
 }
 

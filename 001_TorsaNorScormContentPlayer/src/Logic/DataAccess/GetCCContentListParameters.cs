@@ -314,7 +314,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
             // LONG columns such as the updated time are turned back into numbers so they compare
             // numerically and not as text.
             SPParamType type = SchemaInfo.Current.GetParamType(key);
-            if (type == SPParamType.LONG)
+            if (type == SPParamType.BIGINT)
             {
                 return Convert.ToInt64(value);
             }

@@ -142,7 +142,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess {
 
 			// Matching is on the SHA-1 of the package id, the same hash that Save stores in
 			// pens_package_id_sha1, so both sides must keep using one hash function.
-			string idHash = EncryptUtils.GetSha1Hash(pensPackageId);
+			byte[] idHash = EncryptUtils.GetSha1Hash(pensPackageId);
 			parms.Add(new EngineSPParam("@pens_package_id_sha1", idHash));
 
 			return Load(parms);
@@ -184,7 +184,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess {
 
 			IDataHelper helper = _dataHelperFactory.CreateDataHelper();
 
-			int id = helper.ExecuteSQLReturnIdentity("pens_command_id", sqlQuery, parms);
+			int id = Convert.ToInt32(helper.ExecuteSQLReturnIdentity("pens_command_id", sqlQuery, parms));
 			// Writes the generated identity back, so a later Save on the same instance updates
 			// this row instead of inserting a duplicate.
 			commandToInsert.Id = id.ToString();

@@ -65,7 +65,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess {
 
 
             // insert into the right table depending on system/tenant context
-            int rowsInserted = GetQueryHelper(PluginConfigurationTableName).Insert(parms);
+            GetQueryHelper(PluginConfigurationTableName).Insert(parms);
         }
 
         /// <summary>

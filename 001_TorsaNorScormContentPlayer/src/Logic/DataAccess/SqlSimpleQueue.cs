@@ -5,7 +5,6 @@ using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Trace;
 using TorsaNor.ScormContentPlayer.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic.DataAccess

@@ -1,5 +1,4 @@
 using System.Text;
-using TorsaNor.ScormContentPlayer.Logic.Util;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Encryption;
 

@@ -5,7 +5,6 @@ using System.Text;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Encryption {
     /// <summary>

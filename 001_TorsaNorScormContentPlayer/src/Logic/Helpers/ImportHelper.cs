@@ -6,7 +6,6 @@ using System.Web;
 using Metrics;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic.Api;
-using TorsaNor.ScormContentPlayer.Logic.Clone;
 using TorsaNor.ScormContentPlayer.Logic.Cmi5;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.FileStorage;

@@ -406,7 +406,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Lti
             var message = new OauthMessage(request, uri, true);
             var consumer = new OauthConsumer("about:blank", null, true, authHeaders["oauth_consumer_key"], secret, null, null);
             var accessor = new OauthAccessor(consumer);
-            OAuthUtilities.Validate(message, accessor);
+            OAuthUtil.Validate(message, accessor);
         }
 
         /**

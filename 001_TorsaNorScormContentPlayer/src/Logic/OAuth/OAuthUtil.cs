@@ -16,6 +16,7 @@ using X509Certificate2 = System.Security.Cryptography.X509Certificates.X509Certi
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 
 using TorsaNor.ScormContentPlayer.Util;
+using TorsaNor.ScormContentPlayer.Util.Collections;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using TorsaNor.ScormContentPlayer.Logic.Config;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Plugins

@@ -29,7 +29,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.RecordingMetrics
             _reportText = new StringBuilder();
         }
 
-        public void AddGauge<T>(string name, MetricData.MetricValueSource<T> gauge, string[] labels)
+        public void AddGauge<T>(string name, MetricValueSource<T> gauge, string[] labels)
         {
             try
             {

@@ -20,7 +20,11 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
     [JsonConverter(typeof(JsonEnumConverter<TinCanVersion>))]
     public enum TinCanVersion
     {
-        V0_9,
+        /// <summary>
+        /// No version known (e.g. a statement not yet stamped); kept out of the way of V0_9 = 0.
+        /// </summary>
+        UNKNOWN = -1,
+        V0_9 = 0,
         V0_95,
 
         /// <summary>

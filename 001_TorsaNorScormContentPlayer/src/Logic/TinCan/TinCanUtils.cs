@@ -331,7 +331,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
         public static JsonConverterConfiguration GetNullableTypeConvertersForVersion(TinCanVersion version)
         {
             TinCanVersionFamily family = TinCanVersionHelper.GetVersionFamily(version);
-            bool isActivitySingleOrDualType = family != TinCanVersionFamily.V0_90 && family != TinCanVersionFamily.V0_95;
+            bool isActivitySingleOrDualType = family != TinCanVersionFamily.V0_9 && family != TinCanVersionFamily.V0_95;
             return NullableTypeConverters.CreateAllNullableTypeConverters(isActivitySingleOrDualType);
         }
 

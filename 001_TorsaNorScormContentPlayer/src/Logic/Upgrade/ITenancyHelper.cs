@@ -1,6 +1,5 @@
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Upgrade

@@ -115,7 +115,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade {
 
             var conditions = GetWhereConditions(parameterList);
             conditions.AddRange(this.extraWhereConditions);
-            parameterList.AddRange(this.extraWhereParameters);
+            CommonFunctions.AddRange(parameterList, this.extraWhereParameters);
 
             if (conditions.Count > 0) {
                 builder.Append(@"
@@ -162,7 +162,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade {
             IList<SPParam> parameterList = new List<SPParam>(keyParameters);
             string query = BuildQueryAndAppendWhereParams(parameterList, count: true);
             System.Collections.ArrayList parameters = GetQueryParameters(parameterList);
-            TransactionalSqlHelper helper =
+            IDataHelper helper =
                 this.Environment.CreateDataHelper();
             int count = helper.ExecuteSQLReturnInt(query, parameters);
             if (count < 0) {

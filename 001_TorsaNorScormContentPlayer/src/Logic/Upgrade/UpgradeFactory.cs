@@ -231,7 +231,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade {
 
             // This is built even when indexingFlag is false. The row-copy phases below still
             // register with it, but it only runs if it was added here.
-            PrepareTablesPhase prepareIndexes = new PrepareTablesPhase(withRenamedCopies: false);
+            PrepareTablesPhase prepareIndexes = new PrepareTablesPhase(deferred: false);
             AddPhase(upgradeTool, prepareIndexes, indexingFlag);
 
             CountUpgradeableRowsPhase countRows = new CountUpgradeableRowsPhase();
@@ -292,7 +292,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade {
             AddPhase(upgradeTool, new SchemaAuditPhase(), alterTableFlag);
 
             // indexes for renamed copies.
-            PrepareTablesPhase prepareCopyIndexes = new PrepareTablesPhase(withRenamedCopies: true);
+            PrepareTablesPhase prepareCopyIndexes = new PrepareTablesPhase(deferred: true);
             // Indexes on the renamed copies can be prepared only after the copies are committed,
             // so this set is separate from prepareIndexes. The deferred phases below register with
             // it only when alterTableFlag is set.

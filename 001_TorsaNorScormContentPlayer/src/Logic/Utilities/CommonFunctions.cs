@@ -24,7 +24,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Utilities
                     throw new ArgumentNullException("enumValue");
                 }
 
-                throw new Exceptions.InvalidArgumentException("null is not a valid " + enumName);
+                throw new Util.Exceptions.InvalidArgumentException("null is not a valid " + enumName);
             }
 
             // strings are allowed, other values themselves must be of the correct type

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-using TorsaNor.ScormContentPlayer.Logic.Diagnostics;
-using TorsaNor.ScormContentPlayer.Logic.LearnerExperience;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Utilities
 {

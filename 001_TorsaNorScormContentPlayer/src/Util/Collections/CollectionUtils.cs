@@ -43,6 +43,16 @@ namespace TorsaNor.ScormContentPlayer.Util.Collections
             items.Reverse();
         }
 
+        public static void Sort<T>(T[] items)
+        {
+            Array.Sort(items);
+        }
+
+        public static void Reverse<T>(T[] items)
+        {
+            Array.Reverse(items);
+        }
+
         public static byte[][] CreateBytesArray(int length)
         {
             return new byte[length][];

@@ -9,6 +9,11 @@ namespace TorsaNor.ScormContentPlayer.Util.Streaming
     /// </summary>
     public class MultipartOutputStream : OutputStream
     {
+        /// <summary>
+        /// The Content-Type parameter that names the boundary ("multipart/mixed;boundary=...").
+        /// </summary>
+        public const string BOUNDARY_OPT = "boundary=";
+
         private string boundary;
         private byte[] boundaryBytes;
 

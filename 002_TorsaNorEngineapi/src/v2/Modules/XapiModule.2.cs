@@ -14,7 +14,7 @@ namespace TorsaNor.Engine.api.v2.Modules {
     /// parameters, run the before hook, call the service, build the response, then run the after
     /// hook.
     /// </summary>
-    public sealed class XapiModule: NancyModule {
+    public sealed partial class XapiModule: NancyModule {
         /// <summary>
         /// Initializes a new instance of the <see cref="XapiModule"/> class.
         /// </summary>

@@ -13,25 +13,24 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
-using TorsaNor.ScormContentPlayer.Logic.Lti.AssignmentAndGradesCommon;
-using TorsaNor.ScormContentPlayer.Logic.Lti.Lti13Common;
+using static TorsaNor.ScormContentPlayer.Logic.Lti.AssignmentAndGradesCommon;
+using static TorsaNor.ScormContentPlayer.Logic.Lti.Lti13Common;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
-using TorsaNor.ScormContentPlayer.Logic.Resources;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Encryption;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using ScormEngine = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Implementation;
+using ScormEngine = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
 using System.Security.Cryptography.X509Certificates;
 using Nancy;
 using System.Xml.XPath;
-using TorsaNor.ScormContentPlayer.Logic.Client;
 using TorsaNor.Engine.api;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.Plugins.ContentConnector.Lti13.src.Conversion;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
+using ItemValuePairSchema = TorsaNor.Engine.api.v2.Models.ItemValuePairSchema;
 
 namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 	/// <summary>
@@ -155,6 +154,13 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 			return importRequest;
 		}
 
+		/// <summary>
+		/// Imports need the link metadata, so only the two-argument overload is supported.
+		/// </summary>
+		public ImportRequestSchema BuildImportRequest(string connectorIdForContent) {
+			throw new NotSupportedException();
+		}
+
 		public bool IsGlobalConfigAllowed {
 			get {
 				return true;
@@ -273,7 +279,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 			oidcParams.iss = platformIssuer;
 
 			if (!externalRegId.IsInstanceInitialized) {
-				externalRegId.InstanceId = ScormEngine.GetMaxInstanceId(externalRegId, externalConfig);
+				externalRegId.InstanceId = ScormEngine.Implementation.GetMaxInstanceId(externalRegId, externalConfig);
 			}
 
 			// We're using the following format here of instance less registration id||tenantname
@@ -382,7 +388,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 			registrationId.ParseFromString(regId);
 			if(!registrationId.IsInstanceInitialized) {
 				//If we weren't given instance information of the registration id we use then we assume the max instance id 
-				registrationId.InstanceId = ScormEngine.GetMaxInstanceId(registrationId, config);
+				registrationId.InstanceId = ScormEngine.Implementation.GetMaxInstanceId(registrationId, config);
 			}
 
 			//validate the login hint

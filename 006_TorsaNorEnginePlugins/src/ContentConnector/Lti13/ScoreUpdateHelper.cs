@@ -6,7 +6,7 @@ using NodaTime;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.Plugins.Lti13Plugin.Models;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Delivery;
+using static TorsaNor.ScormContentPlayer.Logic.Delivery;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;

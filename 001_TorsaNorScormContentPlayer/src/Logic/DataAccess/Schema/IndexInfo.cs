@@ -150,9 +150,9 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema {
 
         public override int GetHashCode() {
             // Lower-cased values keep the hash in line with the case-insensitive Equals.
-            int hashCode = Common.Legacy.CommonFunctions.GenerateHashCode(Name.ToLowerInvariant(), Unique);
+            int hashCode = CommonFunctions.GenerateHashCode(Name.ToLowerInvariant(), Unique);
             foreach (string column in _columns) {
-                hashCode = Common.Legacy.CommonFunctions.AddToHashCode(hashCode, column.ToLowerInvariant());
+                hashCode = CommonFunctions.AddToHashCode(hashCode, column.ToLowerInvariant());
             }
             return hashCode;
         }

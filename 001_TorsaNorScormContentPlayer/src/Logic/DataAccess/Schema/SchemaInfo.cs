@@ -402,7 +402,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema {
 
           // The two API learner tables are left out of the order unless the integration is an API
           // integration.
-          if (!Dispatch.Integration.Implementation.IsApiIntegration() && //Not an API Integration
+          if (!Integration.Implementation.IsApiIntegration() && //Not an API Integration
               APIDynamicTables.Contains(table.Name)                      //AND this is a dynamic CMI Table
             ) {
             continue; // Ignore this table

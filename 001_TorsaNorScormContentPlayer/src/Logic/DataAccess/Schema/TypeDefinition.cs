@@ -180,7 +180,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema {
         /// <summary>
         /// Gets whether or not this column can be set to auto_increment and still be correct
         /// </summary>
-        public bool CanAutoIncrement { get { return ParamType.CanCastToLong(); } }
+        public bool CanAutoIncrement { get { return SPParamTypeHelper.CanCastToLong(ParamType); } }
 
         /// <summary>
         /// Gets whether or not the default value is valid

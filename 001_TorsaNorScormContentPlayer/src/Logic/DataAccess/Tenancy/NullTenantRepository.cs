@@ -108,5 +108,54 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy
             // Without tenancy there is no tenant list, so this returns an empty collection.
             return new List<Tenant>();
         }
+
+        /// <summary>
+        /// Without tenancy a tenant is known by its id only; its name is the id's text.
+        /// </summary>
+        public Tenant UnconditionalGet(int tenantId)
+        {
+            return new Tenant(tenantId, tenantId.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        public Tenant Get(int tenantId)
+        {
+            return UnconditionalGet(tenantId);
+        }
+
+        public ICollection<Tenant> GetAll(TenantQueryObject queryObject)
+        {
+            return GetAll();
+        }
+
+        public void Rename(int tenantId, string newTenantName)
+        {
+            throw new NotSupportedException("Tenants cannot be renamed without tenancy.");
+        }
+
+        public void Deactivate(int tenantId)
+        {
+            throw new NotSupportedException("Tenants cannot be deactivated without tenancy.");
+        }
+
+        public void Reactivate(int tenantId)
+        {
+            throw new NotSupportedException("Tenants cannot be reactivated without tenancy.");
+        }
+
+        public void Delete(int tenantId)
+        {
+            throw new NotSupportedException("Tenants cannot be deleted without tenancy.");
+        }
+
+        public void DeleteAll()
+        {
+            throw new NotSupportedException("Tenants cannot be deleted without tenancy.");
+        }
+
+        /// <summary>The length of EngineTenant.tenant_name in the engine schema.</summary>
+        public int MaxTenantNameLength
+        {
+            get { return Schema.SchemaInfo.Current.GetTable("EngineTenant").GetColumn("tenant_name").TypeDefinition.Length.Value; }
+        }
     }
 }

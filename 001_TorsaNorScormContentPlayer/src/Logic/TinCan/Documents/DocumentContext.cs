@@ -6,5 +6,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Documents
 	/// </summary>
 	public abstract class DocumentContext
 	{
+		/// <summary>
+		/// 1.0 contexts are the latest form; older versions' contexts override this.
+		/// </summary>
+		public virtual DocumentContext UpConvert()
+		{
+			return this;
+		}
 	}
 }

@@ -116,7 +116,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
         public string ActivityObjectKey(string activityId)
         {
             var activityIdHash = UriHash(activityId);
-            if (TinCanVersionFamily == TinCanVersionFamily.V0_9_x) {
+            if (TinCanVersionFamily == TinCanVersionFamily.V0_9) {
                 return Join(ActivityObjectRoot, activityIdHash);
             } else {
                 String versionString = TinCanVersionHelper.StringValue(TinCanVersionFamily.V1_0_x);

@@ -330,7 +330,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation {
                     // __Version is only taken from the stored row when it is a known value other
                     // than 0.95. Otherwise the version left by deserialization or upconversion is
                     // kept.
-                    if (statementMetadata.Version != TinCanVersion.Unknown && statementMetadata.Version != TinCanVersion.V0_95) {
+                    if (statementMetadata.Version != TinCanVersion.UNKNOWN && statementMetadata.Version != TinCanVersion.V0_95) {
                         statement.__Version = statementMetadata.Version;
                     }
                     statements.Add(statement);

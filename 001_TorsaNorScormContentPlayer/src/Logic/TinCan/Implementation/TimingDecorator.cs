@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
 using TorsaNor.ScormContentPlayer.Util;
-using TorsaNor.ScormContentPlayer.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 

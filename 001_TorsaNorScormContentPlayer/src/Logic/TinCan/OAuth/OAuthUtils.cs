@@ -1,4 +1,4 @@
-using TorsaNor.ScormContentPlayer.Integration;
+using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.OAuth 

@@ -6,7 +6,6 @@ using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.Upgrade;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade.Migrations.Conditions;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade.Batching;

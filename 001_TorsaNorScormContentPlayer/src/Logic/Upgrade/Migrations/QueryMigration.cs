@@ -32,7 +32,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Migrations
     /// <returns>The first value of the first result row, or null if there is none</returns>
     public object Apply(string tableName, string columnName, IDictionary<string, object> rowValues)
     {
-      IList paramList = new ArrayList();
+      ArrayList paramList = new ArrayList();
       // The row dictionary is indexed with columnName, so the row must hold a value under that
       // name.
       paramList.Add(new SPParam("value", rowValues[columnName]));

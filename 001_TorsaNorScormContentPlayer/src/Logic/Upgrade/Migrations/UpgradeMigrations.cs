@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Migrations
 {

@@ -1,5 +1,4 @@
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Constants.Event;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 

@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.Mutation;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
-using TorsaNor.ScormContentPlayer.Logic.Db;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
-using TorsaNor.ScormContentPlayer.Util.Extensions;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases
 {

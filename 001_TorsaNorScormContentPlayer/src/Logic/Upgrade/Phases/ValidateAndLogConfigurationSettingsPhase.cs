@@ -1,6 +1,5 @@
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Upgrade.Exceptions;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases
 {

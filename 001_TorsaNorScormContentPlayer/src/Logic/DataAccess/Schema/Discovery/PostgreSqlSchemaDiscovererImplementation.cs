@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TorsaNor.ScormContentPlayer.DataHelp;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Canonicalization;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
 

@@ -6,13 +6,14 @@ using TorsaNor.ScormContentPlayer.Logic.Logging;
 namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Modification
 {
     /// <summary>
-    /// An ordered list of DDL statements built by an IDdlGenerator, run one after another by Execute.
+    /// An ordered list of DDL statements built by an IDdlGenerator, each with the parameters it binds (if
+    /// any), run one after another by Execute.
     /// </summary>
     public class DdlStatements
     {
         private static readonly ILogger Logger = LoggingFacade.GetLogger(typeof(DdlStatements));
 
-        private readonly List<string> statements = new List<string>();
+        private readonly List<KeyValuePair<string, ArrayList>> statements = new List<KeyValuePair<string, ArrayList>>();
 
         public DdlStatements()
         {
@@ -30,7 +31,17 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Modification
 
         public void Add(string statement)
         {
-            statements.Add(statement);
+            Add(statement, new ArrayList());
+        }
+
+        public void Add(string statement, ArrayList parameters)
+        {
+            statements.Add(new KeyValuePair<string, ArrayList>(statement, parameters));
+        }
+
+        public void Add(string statement, params SPParam[] parameters)
+        {
+            Add(statement, new ArrayList(parameters));
         }
 
         /// <summary>
@@ -57,10 +68,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Modification
 
         public void Execute(IDataHelper dataHelper)
         {
-            foreach (string statement in statements)
+            foreach (KeyValuePair<string, ArrayList> statement in statements)
             {
-                Logger.DebugFormat("Executing DDL: {0}", statement);
-                dataHelper.ExecuteSQLNonQuery(statement, new ArrayList());
+                Logger.DebugFormat("Executing DDL: {0}", statement.Key);
+                dataHelper.ExecuteSQLNonQuery(statement.Key, statement.Value);
             }
         }
     }

@@ -390,7 +390,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation
                 if (rows.Length == 1)
                 {
                     var version = (TinCanVersion)rows[0].GetInt("version");
-                    if (version != TinCanVersion.version_1_0_0)
+                    if (version != TinCanVersion.V1_0_0)
                     {
                         throw new NotFoundException("Statement with ID " + statementIds[0] + " was not found."
                                                     + "  However, a version " + version + " statement was found with"

@@ -4,11 +4,8 @@ using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
-using TorsaNor.ScormContentPlayer.Logic.Db;
-using TorsaNor.ScormContentPlayer.Logic.Db.Schema;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade.Batching;
-using TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.Convert;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.DeduplicateExternalKeys

@@ -11,9 +11,7 @@ using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade.Batching;
 using TorsaNor.ScormContentPlayer.Util;
-using TorsaNor.ScormContentPlayer.Logic.Migration.Retention;
 using TorsaNor.ScormContentPlayer.Logic.Api;
-using TorsaNor.ScormContentPlayer.Logic.Warnings;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.LwsRegistrationConfiguration
 {

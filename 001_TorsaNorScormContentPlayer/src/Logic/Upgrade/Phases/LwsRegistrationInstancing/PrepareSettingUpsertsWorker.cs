@@ -34,7 +34,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.LwsRegistrationInstan
                     var configValueAsString = GetWhenToRestartRegistrationValue(whenToRestartRegistrationAsString);
                     // The setting is stored as the enum's ordinal value written as a string, not
                     // as its name.
-                    var whenToRestartRegistrationValue = configValueAsString.OrdinalValue();
+                    var whenToRestartRegistrationValue = EnumUtil.OrdinalValue(configValueAsString);
 
                     var packageIds = GetAllPackageIds(row);
                     // One source course can match several target packages, and each one gets its

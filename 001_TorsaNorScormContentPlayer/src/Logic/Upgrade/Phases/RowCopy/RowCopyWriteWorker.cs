@@ -5,7 +5,6 @@ using TorsaNor.ScormContentPlayer.DataHelp.Upserts;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade.Batching;
-using TorsaNor.ScormContentPlayer.Logic.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.RowCopy {
     public class RowCopyWriteWorker : WritingBatchWorker<IList<IList<SPParam>>> {

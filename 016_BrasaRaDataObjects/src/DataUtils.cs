@@ -1,0 +1,89 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace BrasaRa.DataObjects
+{
+    /// <summary>Text and date helpers shared by the site.</summary>
+    public class DataUtils
+    {
+        /// <summary>A localised string of the site's global resources (App_GlobalResources/GlobalResources), or the key when there is none.</summary>
+        public static string GetGlobalResource(string key)
+        {
+            try
+            {
+                object value = HttpContext.GetGlobalResourceObject("GlobalResources", key);
+                if (value != null)
+                {
+                    return value.ToString();
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return key;
+        }
+
+        public static string GetShortMonthDateString(DateTime? date)
+        {
+            return date.HasValue ? date.Value.ToString("MMM d, yyyy", CultureInfo.CurrentCulture) : null;
+        }
+
+        public static string GetShortMonthDateTimeString(DateTime? date)
+        {
+            return date.HasValue ? date.Value.ToString("MMM d, yyyy h:mm tt", CultureInfo.CurrentCulture) : null;
+        }
+
+        public static string GetLongDateTimeString(DateTime date, SSTimeZone timeZone)
+        {
+            return date.ToString("dddd, MMMM d, yyyy h:mm tt", CultureInfo.CurrentCulture) + " " + TimeZoneUtils.GetAbbreviation(timeZone, TimeZoneUtils.ToUniversalTime(timeZone, date));
+        }
+
+        /// <summary>Reads a date written in ISO 8601 (SQL style 126: yyyy-mm-ddThh:mi:ss), or null.</summary>
+        public static DateTime? ConvertSQL126StringToDateTime(string value)
+        {
+            DateTime result;
+            if (DateTime.TryParseExact(value, new[] { "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.fff", "yyyy-MM-dd HH:mm:ss" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
+            {
+                return result;
+            }
+            return null;
+        }
+
+        private static readonly Regex UrlPattern = new Regex(@"(?<![""'=>])\b(https?://[^\s<]+)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+
+        /// <summary>Turns the bare web addresses in a text into links.</summary>
+        public static string CreateLinksFromText(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+            return UrlPattern.Replace(text, m => "<a href=\"" + m.Value + "\" target=\"_blank\">" + m.Value + "</a>");
+        }
+
+        /// <summary>Wraps each paragraph of a plain text in &lt;p&gt;; text that already holds HTML stays as it is.</summary>
+        public static string FormatParagraphsAsHtml(string text)
+        {
+            if (string.IsNullOrEmpty(text) || Regex.IsMatch(text, @"<\s*(p|div|br|ul|ol|table)\b", RegexOptions.IgnoreCase))
+            {
+                return text;
+            }
+            string[] paragraphs = Regex.Split(text.Replace("\r\n", "\n"), @"\n\s*\n");
+            return string.Join("", paragraphs.Select(p => "<p>" + p.Trim().Replace("\n", "<br />") + "</p>"));
+        }
+
+        /// <summary>Makes site-relative links ("~/..." and "/...") absolute to the site's root.</summary>
+        public static string ConvertFromRelativeLinks(string html)
+        {
+            if (string.IsNullOrEmpty(html))
+            {
+                return html;
+            }
+            string root = Paths.ApplicationRootUrl().TrimEnd('/');
+            return Regex.Replace(html, @"(href|src)=""~?/(?!/)", m => m.Groups[1].Value + "=\"" + root + "/");
+        }
+    }
+}

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.EntityFrameworkCore;
+
+namespace BrasaRa.DataObjects.Entities
+{
+    /// <summary>A certificate template (the Certificates table).</summary>
+    public class CertificateRow
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+    }
+
+    /// <summary>A certificate sent to a learner for a course, event, resource, activity or plan (the CertificatesIssued table); FileName is the PDF under Data/Certificates.</summary>
+    public class CertificatesIssued : EntityBase
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public DateTime DateSent { get; set; }
+        public string FileName { get; set; }
+        public int? CertificateID { get; set; }
+        public int? TrainingCourseID { get; set; }
+        public int? CalendarEventID { get; set; }
+        public int? ResourceID { get; set; }
+        public int? AdhocCompletionID { get; set; }
+        public int? LearningPlanEnrolledUserPeriodID { get; set; }
+        public int? Scorm_SS_CompletionID { get; set; }
+        public int? TrainingCourseCompletionOverrideID { get; set; }
+
+        private CertificateRow _certificate;
+        public CertificateRow Certificate { get { return Parent(ref _certificate); } set { _certificate = value; } }
+        private TrainingCourse _trainingCourse;
+        public TrainingCourse TrainingCourse { get { return Parent(ref _trainingCourse); } set { _trainingCourse = value; } }
+        private CalendarEvent _calendarEvent;
+        public CalendarEvent CalendarEvent { get { return Parent(ref _calendarEvent); } set { _calendarEvent = value; } }
+        private ResourceRow _resource;
+        public ResourceRow Resource { get { return Parent(ref _resource); } set { _resource = value; } }
+        private AdhocCompletionRow _adhocCompletion;
+        public AdhocCompletionRow AdhocCompletion { get { return Parent(ref _adhocCompletion); } set { _adhocCompletion = value; } }
+        private LearningPlanEnrolledUserPeriod _learningPlanEnrolledUserPeriod;
+        public LearningPlanEnrolledUserPeriod LearningPlanEnrolledUserPeriod { get { return Parent(ref _learningPlanEnrolledUserPeriod); } set { _learningPlanEnrolledUserPeriod = value; } }
+        private Scorm_SS_Completion _scorm_SS_Completion;
+        public Scorm_SS_Completion Scorm_SS_Completion { get { return Parent(ref _scorm_SS_Completion); } set { _scorm_SS_Completion = value; } }
+        private TrainingCourseCompletionOverride _trainingCourseCompletionOverride;
+        public TrainingCourseCompletionOverride TrainingCourseCompletionOverride { get { return Parent(ref _trainingCourseCompletionOverride); } set { _trainingCourseCompletionOverride = value; } }
+    }
+
+    /// <summary>A learner's enrolment in a learning plan (the LearningPlanEnrolledUsers table).</summary>
+    public class LearningPlanEnrolledUser : EntityBase
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int UserID { get; set; }
+        public bool Subscribed { get; set; }
+        public bool SelfEnrolled { get; set; }
+        public bool CreatedByManager { get; set; }
+        public int? UserIDCreatedBy { get; set; }
+        public DateTime? InitialStartDate { get; set; }
+        public DateTime? InitialDeadlineDate { get; set; }
+        public bool PendingEnrollmentNotification { get; set; }
+        public DateTime DateCreated { get; set; }
+
+        private LearningPlanRow _learningPlan;
+        public LearningPlanRow LearningPlan { get { return Parent(ref _learningPlan); } set { _learningPlan = value; } }
+    }
+
+    /// <summary>One period (start to deadline) of a learner's plan enrolment, completed or not.</summary>
+    public class LearningPlanEnrolledUserPeriod : EntityBase
+    {
+        public int ID { get; set; }
+        public int LearningPlanEnrolledUserID { get; set; }
+        public DateTime StartDate { get; set; }
+        public DateTime? DeadlineDate { get; set; }
+        public DateTime? DateCompleted { get; set; }
+
+        private LearningPlanEnrolledUser _learningPlanEnrolledUser;
+        public LearningPlanEnrolledUser LearningPlanEnrolledUser { get { return Parent(ref _learningPlanEnrolledUser); } set { _learningPlanEnrolledUser = value; } }
+    }
+
+    /// <summary>An e-learning (SCORM) attempt of a learner (the Scorm_SS_Completions table).</summary>
+    public class Scorm_SS_Completion
+    {
+        public int ID { get; set; }
+        public int user_id { get; set; }
+        public int training_course_id { get; set; }
+        public int training_course_package_number { get; set; }
+        public int attempt_id { get; set; }
+        public int CompletionStatusID { get; set; }
+        public DateTime? Completion_date { get; set; }
+        public decimal? Score { get; set; }
+        public long total_seconds_tracked { get; set; }
+        public bool Dropped { get; set; }
+    }
+
+    /// <summary>A completion recorded by hand (by an administrator, or a learner's self-attestation).</summary>
+    public class TrainingCourseCompletionOverride
+    {
+        public int ID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public int UserID { get; set; }
+        public int TrainingCourseCompletionStatusID { get; set; }
+        public DateTime Date { get; set; }
+        public bool IsSelfAttested { get; set; }
+        public int? UserIDCreatedBy { get; set; }
+    }
+
+    /// <summary>A scheduled session of a course (the CalendarEvents table); a multi-day event has child sessions (ParentID).</summary>
+    public partial class CalendarEvent : EntityBase
+    {
+        public int ID { get; set; }
+        public int? ParentID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public string Title { get; set; }
+        public DateTime StartTime { get; set; }
+        public DateTime EndTime { get; set; }
+        public DateTime StartTimeUTC { get; set; }
+        public DateTime EndTimeUTC { get; set; }
+        public int TimeZoneID { get; set; }
+        public int? TrainingRoomID { get; set; }
+        public string RoomNumber { get; set; }
+        public int SessionNumber { get; set; }
+        public bool PhysicalMeetingEnabled { get; set; }
+        public int PhysicalSeatsAvailable { get; set; }
+        public bool VirtualMeetingEnabled { get; set; }
+        public string VirtualMeetingURL { get; set; }
+        public int VirtualSeatsAvailable { get; set; }
+        public bool IsFeatured { get; set; }
+        public bool Cancelled { get; set; }
+
+        private TrainingRoom _trainingRoom;
+        public TrainingRoom TrainingRoom { get { return Parent(ref _trainingRoom); } set { _trainingRoom = value; } }
+    }
+
+    public class TrainingRoom
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public int CompanyLocationID { get; set; }
+    }
+
+    public class CompanyLocation
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+    }
+
+    /// <summary>A learner's registration for an event.</summary>
+    public class CalendarEventRegistrant
+    {
+        public int ID { get; set; }
+        public int CalendarEventID { get; set; }
+        public int UserID { get; set; }
+        public bool Attended { get; set; }
+        public bool Virtual { get; set; }
+        public DateTime DateRegistered { get; set; }
+    }
+
+    public partial class DataContext
+    {
+        public Table<CertificateRow> Certificates { get { return GetTable<CertificateRow>(); } }
+        public Table<CertificatesIssued> CertificatesIssueds { get { return GetTable<CertificatesIssued>(); } }
+        public Table<LearningPlanEnrolledUser> LearningPlanEnrolledUsers { get { return GetTable<LearningPlanEnrolledUser>(); } }
+        public Table<LearningPlanEnrolledUserPeriod> LearningPlanEnrolledUserPeriods { get { return GetTable<LearningPlanEnrolledUserPeriod>(); } }
+        public Table<Scorm_SS_Completion> Scorm_SS_Completions { get { return GetTable<Scorm_SS_Completion>(); } }
+        public Table<TrainingCourseCompletionOverride> TrainingCourseCompletionOverrides { get { return GetTable<TrainingCourseCompletionOverride>(); } }
+        public Table<CalendarEvent> CalendarEvents { get { return GetTable<CalendarEvent>(); } }
+        public Table<TrainingRoom> TrainingRooms { get { return GetTable<TrainingRoom>(); } }
+        public Table<CompanyLocation> CompanyLocations { get { return GetTable<CompanyLocation>(); } }
+        public Table<CalendarEventRegistrant> CalendarEventRegistrants { get { return GetTable<CalendarEventRegistrant>(); } }
+    }
+
+    internal partial class LmsDbContext
+    {
+        partial void OnModelCreatingCertificates(ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<CertificateRow>().ToTable("Certificates");
+            modelBuilder.Entity<CertificatesIssued>().ToTable("CertificatesIssued");
+            modelBuilder.Entity<LearningPlanEnrolledUser>().ToTable("LearningPlanEnrolledUsers");
+            modelBuilder.Entity<LearningPlanEnrolledUserPeriod>().ToTable("LearningPlanEnrolledUserPeriods");
+            modelBuilder.Entity<Scorm_SS_Completion>().ToTable("Scorm_SS_Completions");
+            modelBuilder.Entity<TrainingCourseCompletionOverride>().ToTable("TrainingCourseCompletionOverrides");
+            modelBuilder.Entity<CalendarEvent>().ToTable("CalendarEvents");
+            modelBuilder.Entity<TrainingRoom>().ToTable("TrainingRooms");
+            modelBuilder.Entity<CompanyLocation>().ToTable("CompanyLocations");
+            modelBuilder.Entity<CalendarEventRegistrant>().ToTable("CalendarEventRegistrants");
+            var issued = modelBuilder.Entity<CertificatesIssued>();
+            issued.HasOne(c => c.Certificate).WithMany().HasForeignKey(c => c.CertificateID);
+            issued.HasOne(c => c.TrainingCourse).WithMany().HasForeignKey(c => c.TrainingCourseID);
+            issued.HasOne(c => c.CalendarEvent).WithMany().HasForeignKey(c => c.CalendarEventID);
+            issued.HasOne(c => c.Resource).WithMany().HasForeignKey(c => c.ResourceID);
+            issued.HasOne(c => c.AdhocCompletion).WithMany().HasForeignKey(c => c.AdhocCompletionID);
+            issued.HasOne(c => c.LearningPlanEnrolledUserPeriod).WithMany().HasForeignKey(c => c.LearningPlanEnrolledUserPeriodID);
+            issued.HasOne(c => c.Scorm_SS_Completion).WithMany().HasForeignKey(c => c.Scorm_SS_CompletionID);
+            issued.HasOne(c => c.TrainingCourseCompletionOverride).WithMany().HasForeignKey(c => c.TrainingCourseCompletionOverrideID);
+            modelBuilder.Entity<LearningPlanEnrolledUser>().HasOne(e => e.LearningPlan).WithMany().HasForeignKey(e => e.LearningPlanID);
+            modelBuilder.Entity<LearningPlanEnrolledUserPeriod>().HasOne(p => p.LearningPlanEnrolledUser).WithMany().HasForeignKey(p => p.LearningPlanEnrolledUserID);
+            modelBuilder.Entity<CalendarEvent>().HasOne(e => e.TrainingRoom).WithMany().HasForeignKey(e => e.TrainingRoomID);
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+
+namespace BrasaRa.DataObjects
+{
+    /// <summary>The site's folders and addresses.</summary>
+    public static class Paths
+    {
+        // kept at start for the background jobs, which run without a request
+        private static string _persistedRootUrl;
+        private static string _persistedFolder;
+
+        /// <summary>The site's folder on disk.</summary>
+        public static string ApplicationFolder()
+        {
+            return _persistedFolder ?? HostingEnvironment.ApplicationPhysicalPath ?? AppDomain.CurrentDomain.BaseDirectory;
+        }
+
+        /// <summary>The site's address with its virtual folder, e.g. "http://127.0.0.1:8080/" (with a closing slash when asked).</summary>
+        public static string ApplicationRootUrl(bool withTrailingSlash = false)
+        {
+            string url = ApplicationUrl();
+            return withTrailingSlash ? url + "/" : url;
+        }
+
+        /// <summary>The site's address without a closing slash.</summary>
+        public static string ApplicationUrl()
+        {
+            HttpContext context = HttpContext.Current;
+            if (context != null)
+            {
+                try
+                {
+                    HttpRequest request = context.Request;
+                    return (request.Url.GetLeftPart(UriPartial.Authority) + request.ApplicationPath).TrimEnd('/');
+                }
+                catch (HttpException)
+                {
+                }
+            }
+            if (_persistedRootUrl != null)
+            {
+                return _persistedRootUrl;
+            }
+            string host = ConfigurationManager.AppSettings["hostname"] ?? "127.0.0.1";
+            string folder = ConfigurationManager.AppSettings["VelreVioFolder"] ?? "/";
+            return ("http://" + host + folder).TrimEnd('/');
+        }
+
+        /// <summary>The URL of one of the site's images (under ~/shared/images/), e.g. GetImage("grids/spacer.gif").</summary>
+        public static string GetImage(string name)
+        {
+            return (HttpContext.Current != null ? VirtualPathUtility.ToAbsolute("~/") : ApplicationRootUrl(true)) + "shared/images/" + name;
+        }
+
+        public static string VelreVioUrl()
+        {
+            return ApplicationUrl();
+        }
+
+        public static void PersistApplicationPathsForHangfire()
+        {
+            _persistedRootUrl = ApplicationUrl();
+            _persistedFolder = ApplicationFolder();
+        }
+
+        public static string DataDefaultFolder()
+        {
+            return Path.Combine(ApplicationFolder(), "Data", "Default");
+        }
+
+        public static string DataDefaultLogosFolder()
+        {
+            return Path.Combine(DataDefaultFolder(), "Logos");
+        }
+
+        public static string DataDefaultLogosUrl()
+        {
+            return ApplicationUrl() + "/Data/Default/Logos/";
+        }
+
+        /// <summary>The folder of a course's attachments, relative to the site, e.g. "Data/TrainingCourses/12/Attachments".</summary>
+        public static string GetCourseAttachmentFileFolderRelativePath(int trainingCourseId)
+        {
+            return "Data/TrainingCourses/" + trainingCourseId + "/Attachments";
+        }
+    }
+}
