@@ -18,6 +18,17 @@ namespace BrasaRa.ScormEngineIntegration
 	/// </summary>
 	public class VelreVioIntegration : TorsaNor.ScormContentPlayer.Logic.DefaultIntegration
 	{
+		/// <summary>
+		/// Makes this the engine's integration (the site's start creates it once), unless the engine has one already.
+		/// </summary>
+		public VelreVioIntegration()
+		{
+			if (!TorsaNor.ScormContentPlayer.Logic.Integration.HasIntegrationLoaded)
+			{
+				TorsaNor.ScormContentPlayer.Logic.Integration.Implementation = this;
+			}
+		}
+
 
 		/// <summary>
 		/// This gets added to the RedirectOnExitUrl via GetRedirectOnExitUrl 
@@ -158,7 +169,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default launch type</returns>
 		public override LaunchType DefaultScoLaunchType(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new LaunchType(LaunchTypeValue.FrameSet);
+			return new LaunchType(LaunchTypeValue.FRAMESET);
 		}
 
 		/// <summary>
@@ -171,7 +182,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default setting</returns>
 		public override YesNo DefaultShowHelp(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.No);
+			return new YesNo(YesNoValue.NO);
 		}
 
 		/// <summary>
@@ -184,7 +195,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default setting</returns>
 		public override YesNo DefaultShowProgressBar(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.No);
+			return new YesNo(YesNoValue.NO);
 		}
 
 		/// <summary>
@@ -210,7 +221,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default setting</returns>
 		public override StatusDisplay DefaultStatusDisplay(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new StatusDisplay(StatusDisplayValue.CompletionOnly);
+			return new StatusDisplay(StatusDisplayValue.COMPLETION_ONLY);
 		}
 
 		/// <summary>
@@ -223,9 +234,9 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default status/pass-fail rollup method</returns>
 		public override StatusRollupMethod DefaultStatusRollupMode(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			StatusRollupMethod statusMethod = new StatusRollupMethod(StatusRollupMethodValue.CompleteWhenAllUnitsComplete, 0);
+			StatusRollupMethod statusMethod = new StatusRollupMethod(StatusRollupMethodValue.COMPLETE_WHEN_ALL_UNITS_COMPLETE, 0);
 			if (singleSco) {
-				statusMethod = new StatusRollupMethod(StatusRollupMethodValue.StatusProvidedByCourse, 0);
+				statusMethod = new StatusRollupMethod(StatusRollupMethodValue.STATUS_PROVIDED_BY_COURSE, 0);
 			}
 			return statusMethod;
 		}
@@ -240,7 +251,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default setting</returns>
 		public override YesNo DefaultEnableChoiceNav(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.Yes);
+			return new YesNo(YesNoValue.YES);
 		}
 
 
@@ -262,7 +273,7 @@ namespace BrasaRa.ScormEngineIntegration
 			ScoreRollupMethod scoreMethod = base.DefaultScoreRollupMode(learningStandard, singleSco, externalConfig);
 
 			if (singleSco) {
-				scoreMethod = new ScoreRollupMethod(ScoreRollupMethodValue.ScoreProvidedByCourse, 1);
+				scoreMethod = new ScoreRollupMethod(ScoreRollupMethodValue.SCORE_PROVIDED_BY_COURSE, 1);
 			}
 
 			return scoreMethod;
@@ -278,7 +289,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default setting</returns>
 		public override YesNo DefaultShowCloseItem(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.No);
+			return new YesNo(YesNoValue.NO);
 		}
 
 		/// <summary>
@@ -291,7 +302,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default setting</returns>
 		public override YesNo DefaultEnableFlowNav(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.No);
+			return new YesNo(YesNoValue.NO);
 		}
 
 		/// <summary>
@@ -304,7 +315,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default invalid menu item action</returns>
 		public override InvalidMenuItemAction DefaultInvalidMenuItemAction(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new InvalidMenuItemAction(InvalidMenuItemActionValue.Nothing);
+			return new InvalidMenuItemAction(InvalidMenuItemActionValue.SHOW);
 		}
 
 		/// <summary>
@@ -343,7 +354,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default setting</returns>
 		public override YesNo DefaultShowTitleBar(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.No);
+			return new YesNo(YesNoValue.NO);
 		}
 
 		/// <summary>
@@ -356,7 +367,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default Nav Bar display setting</returns>
 		public override YesNo DefaultShowNavBar(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.Yes);
+			return new YesNo(YesNoValue.YES);
 		}
 
 		/// <summary>
@@ -369,7 +380,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// <returns>Default finish button display setting</returns>
 		public override YesNo DefaultShowFinishButton(LearningStandard learningStandard, bool singleSco, ExternalConfiguration externalConfig)
 		{
-			return new YesNo(YesNoValue.Yes);
+			return new YesNo(YesNoValue.YES);
 		}
 
 		/// <summary>
@@ -452,7 +463,7 @@ namespace BrasaRa.ScormEngineIntegration
 			if (rolledUp)
 			{
 				DataSet ds = VelreVioDb.ScormCompletionRetrieveByAttempt(externalRegId.UserId, externalRegId.TrainingCourseId, externalRegId.TrainingCoursePackageNumber, externalRegId.AttemptId);
-				if (ExtensionMethods.ToInt(ds.Tables[0].Rows[0]["CompletionStatusID"], 0) == CompletedSuccessfully)
+				if (BrasaRa.DataObjects.ExtensionMethods.ToInt(ds.Tables[0].Rows[0]["CompletionStatusID"], 0) == CompletedSuccessfully)
 				{
 					DateTime completionDate;
 					try
@@ -595,16 +606,16 @@ namespace BrasaRa.ScormEngineIntegration
 			VelreVioConfiguration config = GetVelreVioConfiguration(externalConfig);
 			if (config.InFrameNoNavNoToc) {
 				// Hide the course structure
-				reg.Package.Properties.ShowCourseStructure = false;
+				reg.Package.Properties.ShowCourseStructure = new YesNo(false);
 
 				// Turn off everything else that makes no sense in-frame
-				reg.Package.Properties.CourseStructureStartsOpen = false;
-				reg.Package.Properties.ShowNavBar = false;
-				reg.Package.Properties.ShowHelp = false;
-				reg.Package.Properties.ShowFinishButton = false;
+				reg.Package.Properties.CourseStructureStartsOpen = new YesNo(false);
+				reg.Package.Properties.ShowNavBar = new YesNo(false);
+				reg.Package.Properties.ShowHelp = new YesNo(false);
+				reg.Package.Properties.ShowFinishButton = new YesNo(false);
 
-				reg.Package.Properties.ScoLaunchType = new LaunchType(LaunchTypeValue.FrameSet);
-				reg.Package.Properties.AlwaysFlowToFirstSco = true;
+				reg.Package.Properties.ScoLaunchType = new LaunchType(LaunchTypeValue.FRAMESET);
+				reg.Package.Properties.AlwaysFlowToFirstSco = new YesNo(true);
 			}
 
 			Logger.Debug("StartSco = " + config.StartSco);

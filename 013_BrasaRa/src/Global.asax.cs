@@ -1,6 +1,7 @@
 using Profiscience.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic;
 using BrasaRa.DataObjects;
+using BrasaRa.DataObjects.Jobs;
 using BrasaRa.WebComponents;
 using System;
 using System.Configuration;
@@ -36,7 +37,7 @@ namespace BrasaRa
             var cookie = Response.Cookies[AspNetSessionId];
             if (cookie != null && config.IsSameSiteCookieEnabled)
             {
-                cookie.SameSite = SameSiteMode.None;
+                CookieSameSite.SetNone(cookie);
                 cookie.Secure = true;
             }
 

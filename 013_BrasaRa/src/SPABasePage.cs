@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Specialized;
+using System.Runtime.CompilerServices;
 using System.Globalization;
 using System.IO;
 using System.Web;
@@ -106,12 +108,33 @@ namespace BrasaRa
       AppleTouchIcon = VelreVioRoot + systemConfig.AppleTouchIcon;
 
       // The pushed stylesheet path uses the same Version folder as DistPath.
-      Response.PushPromise("~/_dist/" + Version + "/styles.Common.css", "GET", null);
-      Response.PushPromise(LanguageResourcesSrc, "GET", null);
+      PushPromise("~/_dist/" + Version + "/styles.Common.css", "GET", null);
+      PushPromise(LanguageResourcesSrc, "GET", null);
 
       // no-store plus Expires 0 make the host page refetch each time, so a new rev takes effect.
       Response.Headers.Set("Cache-Control", "no-store");
       Response.Headers.Set("Expires", "0");
+    }
+
+    /// <summary>
+    /// HTTP/2 server push of an asset the page will ask for (HttpResponse.PushPromise). Mono's System.Web has no
+    /// PushPromise: there the hint is skipped and the browser fetches the asset when the page asks for it.
+    /// </summary>
+    protected void PushPromise(string path, string method, NameValueCollection headers)
+    {
+      try
+      {
+        ResponsePushPromise(path, method, headers);
+      }
+      catch (MissingMethodException)
+      {
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void ResponsePushPromise(string path, string method, NameValueCollection headers)
+    {
+      Response.PushPromise(path, method, headers);
     }
 
     protected bool IsDevServer()

@@ -129,7 +129,7 @@ namespace BrasaRa
     {
       try
       {
-        string tempFolderPath = HttpContext.Current.Server.MapPath("~\\Data\\Temp");
+        string tempFolderPath = HttpContext.Current.Server.MapPath("~/Data/Temp"); // '/' separators: Mono's MapPath maps no backslashes
 
         if (!Directory.Exists(tempFolderPath))
         {
@@ -247,7 +247,7 @@ namespace BrasaRa
     /// </summary>
     static void ThrowExceptionIfCannotWriteToDataFolder()
     {
-      string appFolderPath = HttpContext.Current.Server.MapPath(HttpContext.Current.Request.ApplicationPath + "\\Data");
+      string appFolderPath = HttpContext.Current.Server.MapPath("~/Data"); // '/' separators: Mono's MapPath maps no backslashes
       string tempFolderPath = appFolderPath + "\\Temp";
 
       if (!Directory.Exists(appFolderPath))
@@ -303,7 +303,7 @@ namespace BrasaRa
       FieldInfo formsAuthCookieName = typeof(FormsAuthentication).GetField(
         "_FormsName",
         BindingFlags.Static | BindingFlags.NonPublic
-      );
+      ) ?? typeof(FormsAuthentication).GetField("cookieName", BindingFlags.Static | BindingFlags.NonPublic); // Mono's System.Web names it cookieName
 
       if (formsAuthCookieName == null)
       {

@@ -40,7 +40,7 @@ namespace BrasaRa.WebComponents
 
             if (systemConfiguration.IsSameSiteCookieEnabled)
             {
-                cookie.SameSite = SameSiteMode.None;
+                CookieSameSite.SetNone(cookie);
                 cookie.Secure = true;
             }
 
@@ -306,9 +306,9 @@ Error Message: {0}";
             log.AddLogEntry(userId, 0, default(int?), isSuccess ? ActivityLog.ActivityTypeID.Login : ActivityLog.ActivityTypeID.LoginFailed, default(int?), email);
         }
 
-        private static User SignIn(User user, bool PersistLoginWithCookie = false)
+        public static User SignIn(User user, bool createCookie = false)
         {
-            if (PersistLoginWithCookie)
+            if (createCookie)
             {
                 Authentication.Cookie.SaveEmailToCookie(user.eMail);
             }
@@ -318,7 +318,7 @@ Error Message: {0}";
                 CreateSession(user);
             }
         
-            CreateAuthenticationTicket(user, PersistLoginWithCookie);
+            CreateAuthenticationTicket(user, createCookie);
 
             return user;
         }
@@ -336,7 +336,7 @@ Error Message: {0}";
                 var systemConfiguration = new SystemConfiguration();
                 if(systemConfiguration.IsSameSiteCookieEnabled)
                 {
-                    cookie.SameSite = SameSiteMode.None;
+                    CookieSameSite.SetNone(cookie);
                     cookie.Secure = true;
                 }
 
@@ -349,7 +349,7 @@ Error Message: {0}";
 
                 if (systemConfiguration.IsSameSiteCookieEnabled)
                 {
-                    sessionCookie.SameSite = SameSiteMode.None;
+                    CookieSameSite.SetNone(sessionCookie);
                     sessionCookie.Secure = true;
                 }
 
@@ -381,7 +381,7 @@ Error Message: {0}";
 
                 if(systemConfiguration.IsSameSiteCookieEnabled)
                 {
-                    cookie.SameSite = SameSiteMode.None;
+                    CookieSameSite.SetNone(cookie);
                     cookie.Secure = true;
                 }
 

@@ -179,7 +179,7 @@ namespace BrasaRa.WebComponents
             var sscfg = new SystemConfiguration();
             if (sscfg.IsSameSiteCookieEnabled)
             {
-                UserCookie.SameSite = System.Web.SameSiteMode.None;
+                CookieSameSite.SetNone(UserCookie);
                 UserCookie.Secure = true;
             }
             httpResponse.Cookies.Add(UserCookie);

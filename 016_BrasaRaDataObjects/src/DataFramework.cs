@@ -1,7 +1,7 @@
 namespace BrasaRa.DataObjects
 {
     /// <summary>Access to the data layer from the pages: the settings.</summary>
-    public class DataFramework
+    public partial class DataFramework
     {
         private SystemConfiguration _configuration;
 

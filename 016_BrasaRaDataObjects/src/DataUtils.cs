@@ -9,12 +9,34 @@ namespace BrasaRa.DataObjects
     /// <summary>Text and date helpers shared by the site.</summary>
     public class DataUtils
     {
+        /// <summary>A week of the calendar (imported by name in the plan editor; no member is called).</summary>
+        public class Week
+        {
+        }
+
         /// <summary>A localised string of the site's global resources (App_GlobalResources/GlobalResources), or the key when there is none.</summary>
         public static string GetGlobalResource(string key)
         {
             try
             {
                 object value = HttpContext.GetGlobalResourceObject("GlobalResources", key);
+                if (value != null)
+                {
+                    return value.ToString();
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return key;
+        }
+
+        /// <summary>A global resource in the given culture (the invariant one gives the site's neutral text).</summary>
+        public static string GetGlobalResource(string key, CultureInfo culture)
+        {
+            try
+            {
+                object value = HttpContext.GetGlobalResourceObject("GlobalResources", key, culture);
                 if (value != null)
                 {
                     return value.ToString();

@@ -13,7 +13,7 @@ namespace BrasaRa.DataObjects
         /// <summary>The LMS database's connection string: the appSetting "ConnectionString" unless set here.</summary>
         public static string ConnectionString
         {
-            get { return _connectionString ?? ConfigurationManager.AppSettings["ConnectionString"]; }
+            get { return _connectionString ?? ConfigurationManager.AppSettings?["ConnectionString"]; }
             set { _connectionString = value; }
         }
 
@@ -39,7 +39,7 @@ namespace BrasaRa.DataObjects
 
         public static bool IsProductionSite
         {
-            get { return !ConfigurationManager.AppSettings["IsDevelopmentSite"].ToBool(false); }
+            get { return !(ConfigurationManager.AppSettings?["IsDevelopmentSite"]).ToBool(false); }
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace BrasaRa.DataObjects
             {
                 return;
             }
-            string sender = string.IsNullOrWhiteSpace(from) ? (ConfigurationManager.AppSettings["MailFrom"] ?? "lms@localhost") : from;
+            string sender = string.IsNullOrWhiteSpace(from) ? (ConfigurationManager.AppSettings?["MailFrom"] ?? "lms@localhost") : from;
             using (var message = new MailMessage())
             {
                 message.From = new MailAddress(sender);
@@ -36,8 +36,8 @@ namespace BrasaRa.DataObjects
 
         private static SmtpClient CreateClient()
         {
-            string server = ConfigurationManager.AppSettings["SmtpServer"] ?? "127.0.0.1";
-            int port = ConfigurationManager.AppSettings["SmtpPort"].ToInt(25);
+            string server = ConfigurationManager.AppSettings?["SmtpServer"] ?? "127.0.0.1";
+            int port = (ConfigurationManager.AppSettings?["SmtpPort"]).ToInt(25);
             return new SmtpClient(server, port);
         }
     }

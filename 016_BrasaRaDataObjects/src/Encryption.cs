@@ -69,5 +69,53 @@ namespace BrasaRa.DataObjects
                 return "";
             }
         }
+
+        /// <summary>Encrypts with a key shared with another site (e.g. the SharePoint access ID): AES, key = SHA-256 of the shared key.</summary>
+        public static string Encrypt(string plainText, string sharedKey)
+        {
+            using (Aes aes = Aes.Create())
+            using (var sha = SHA256.Create())
+            {
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(sharedKey ?? ""));
+                aes.GenerateIV();
+                using (var output = new MemoryStream())
+                {
+                    output.Write(aes.IV, 0, aes.IV.Length);
+                    using (var crypto = new CryptoStream(output, aes.CreateEncryptor(), CryptoStreamMode.Write))
+                    {
+                        byte[] data = Encoding.UTF8.GetBytes(plainText ?? "");
+                        crypto.Write(data, 0, data.Length);
+                    }
+                    return Convert.ToBase64String(output.ToArray());
+                }
+            }
+        }
+
+        /// <summary>The plain text of a value made by Encrypt(text, sharedKey), or "" when it was not made with that key.</summary>
+        public static string Decrypt(string cipherText, string sharedKey)
+        {
+            try
+            {
+                byte[] data = Convert.FromBase64String(cipherText);
+                using (Aes aes = Aes.Create())
+                using (var sha = SHA256.Create())
+                {
+                    aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(sharedKey ?? ""));
+                    byte[] iv = new byte[16];
+                    Array.Copy(data, iv, 16);
+                    aes.IV = iv;
+                    using (var input = new MemoryStream(data, 16, data.Length - 16))
+                    using (var crypto = new CryptoStream(input, aes.CreateDecryptor(), CryptoStreamMode.Read))
+                    using (var reader = new StreamReader(crypto, Encoding.UTF8))
+                    {
+                        return reader.ReadToEnd();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
     }
 }

@@ -100,6 +100,16 @@ namespace BrasaRa.DataObjects
             return double.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
         }
 
+        public static decimal ToDecimal(this object value, decimal defaultValue = 0)
+        {
+            if (value == null || value is DBNull)
+            {
+                return defaultValue;
+            }
+            decimal result;
+            return decimal.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+        }
+
         public static string ToStringOrDefault(this object value, string defaultValue = "")
         {
             if (value == null || value is DBNull)
@@ -139,6 +149,11 @@ namespace BrasaRa.DataObjects
             return null;
         }
 
+        public static bool IsObjectNullOrEmpty(this object value)
+        {
+            return value == null || value is DBNull || value.ToString().Trim().Length == 0;
+        }
+
         public static bool IsNullOrEmpty(this IEnumerable list)
         {
             if (list == null)
@@ -150,6 +165,24 @@ namespace BrasaRa.DataObjects
                 return false;
             }
             return true;
+        }
+
+        public static DateTime EndOfWeek(this DateTime date, DayOfWeek startOfWeek)
+        {
+            return date.StartOfWeek(startOfWeek).AddDays(7).AddTicks(-1);
+        }
+
+        public static DateTime StartOfMonth(this DateTime date)
+        {
+            return new DateTime(date.Year, date.Month, 1, 0, 0, 0, date.Kind);
+        }
+
+        /// <summary>How many calendar weeks (Sunday to Saturday) the month of the date touches.</summary>
+        public static int WeeksInMonth(this DateTime date)
+        {
+            DateTime first = date.StartOfMonth();
+            DateTime last = first.AddMonths(1).AddDays(-1);
+            return (int)((last.StartOfWeek(DayOfWeek.Sunday) - first.StartOfWeek(DayOfWeek.Sunday)).TotalDays / 7) + 1;
         }
 
         public static DateTime StartOfWeek(this DateTime date, DayOfWeek startOfWeek)
@@ -164,6 +197,43 @@ namespace BrasaRa.DataObjects
 {
     public static class DateTimeExtensions
     {
+        /// <summary>A time of the given zone in UTC (null stays null as DateTime.MinValue is not meant: the value must be set).</summary>
+        public static DateTime ToUniversalTime(this DateTime? local, SSTimeZone timeZone)
+        {
+            return TimeZoneUtils.ToUniversalTime(timeZone, local.Value);
+        }
+
+        public static DateTime ToUniversalTime(this DateTime local, SSTimeZone timeZone)
+        {
+            return TimeZoneUtils.ToUniversalTime(timeZone, local);
+        }
+
+        public static int? ToNullableInt(this double value)
+        {
+            if (double.IsNaN(value) || double.IsInfinity(value))
+            {
+                return null;
+            }
+            return (int)value;
+        }
+
+        public static string GetShortMonthDateTimeString(this DateTime local)
+        {
+            return DataUtils.GetShortMonthDateTimeString(local);
+        }
+
+        public static string GetShortMonthDateTimeString(this DateTime local, SSTimeZone timeZone)
+        {
+            return DataUtils.GetShortMonthDateTimeString(local) + " " + TimeZoneUtils.GetAbbreviation(timeZone, TimeZoneUtils.ToUniversalTime(timeZone, local));
+        }
+
+        /// <summary>"Monday, March 2, 2026 9:00 AM - 11:00 AM EST" (the end's date too when it is another day).</summary>
+        public static string GetLongDateTimeRangeString(this DateTime localStart, DateTime localEnd, SSTimeZone timeZone)
+        {
+            string end = localEnd.Date == localStart.Date ? localEnd.ToString("h:mm tt") : localEnd.ToString("dddd, MMMM d, yyyy h:mm tt");
+            return localStart.ToString("dddd, MMMM d, yyyy h:mm tt") + " - " + end + " " + TimeZoneUtils.GetAbbreviation(timeZone, TimeZoneUtils.ToUniversalTime(timeZone, localStart));
+        }
+
         /// <summary>A UTC time in the given time zone.</summary>
         public static DateTime ToLocalTime(this DateTime utc, SSTimeZone timeZone)
         {

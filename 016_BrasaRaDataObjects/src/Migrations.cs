@@ -23,6 +23,10 @@ namespace BrasaRa.DataObjects
                 CreateMissingTables();
                 Apply("2026-01-01 Completion statuses", SeedCompletionStatuses);
                 Apply("2026-01-01 Cultures", SeedCultures);
+                Apply("2026-01-01 Onboarding game", SeedOnboardingGame);
+                Apply("2026-12-13 User organisation columns", AddUserOrganisationColumns);
+                Apply("2026-12-13 Page roles of the web parts and admin pages", SeedSitePageRoles);
+                Apply("2026-12-13 Course external id", dc => dc.Db.Database.ExecuteSqlRaw("ALTER TABLE \"TrainingCourses\" ADD COLUMN IF NOT EXISTS \"ExternalID\" text"));
             }
         }
 
@@ -101,6 +105,90 @@ namespace BrasaRa.DataObjects
                 if (!dc.TrainingCourseCompletionStatuses.Any(s => s.ID == status.ID))
                 {
                     dc.TrainingCourseCompletionStatuses.InsertOnSubmit(new TrainingCourseCompletionStatus { ID = status.ID, Name = status.Name });
+                }
+            }
+        }
+
+        private static void SeedOnboardingGame(DataContext dc)
+        {
+            var badges = new[]
+            {
+                new OnboardingGameBadge { ID = (int)LearningSiteOnboarding.BadgeID.VisitedYourAchievements, Name = "Achiever", HowTo = "Visit your achievements.", Points = 1 },
+                new OnboardingGameBadge { ID = (int)LearningSiteOnboarding.BadgeID.Wishlist5Points, Name = "Wishful", HowTo = "Add a course to your wish list.", Points = 5 },
+                new OnboardingGameBadge { ID = (int)LearningSiteOnboarding.BadgeID.SaveToPersonalLearningPlan4Points, Name = "Planner", HowTo = "Save a course to a personal learning plan.", Points = 4 },
+                new OnboardingGameBadge { ID = (int)LearningSiteOnboarding.BadgeID.OnlineCoursePreLaunch2Points, Name = "Starter", HowTo = "Start an online course.", Points = 2 }
+            };
+            foreach (var badge in badges)
+            {
+                badge.HowTo_Default = badge.HowTo;
+                badge.IsEnabled = true;
+                dc.OnboardingGameBadges.InsertOnSubmit(badge);
+            }
+            dc.OnboardingGameLevels.InsertOnSubmit(new OnboardingGameLevel { ID = 1, Name = "Newcomer", ImageSrc = "/learner/images/level1.png", PointsRequired = 0 });
+            dc.OnboardingGameLevels.InsertOnSubmit(new OnboardingGameLevel { ID = 2, Name = "Explorer", ImageSrc = "/learner/images/level2.png", PointsRequired = 5 });
+            dc.OnboardingGameLevels.InsertOnSubmit(new OnboardingGameLevel { ID = 3, Name = "Pro", ImageSrc = "/learner/images/level3.png", PointsRequired = 12 });
+        }
+
+        /// <summary>Company, Section and Department of the users, for databases whose users table predates them.</summary>
+        private static void AddUserOrganisationColumns(DataContext dc)
+        {
+            dc.Db.Database.ExecuteSqlRaw("ALTER TABLE \"DataImportUsers\" ADD COLUMN IF NOT EXISTS \"Company\" text, ADD COLUMN IF NOT EXISTS \"Section\" text, ADD COLUMN IF NOT EXISTS \"Department\" text");
+        }
+
+        /// <summary>The role map rows of the SharePoint web parts (any user) and of the user manager and page-role pages (administrators).</summary>
+        private static void SeedSitePageRoles(DataContext dc)
+        {
+            string[] userPages =
+            {
+                "~/sharepoint/learningsite/plansinprogress.aspx",
+                "~/velnolia/learningsite/bestratedvideos.aspx",
+                "~/velnolia/learningsite/currentevents.aspx",
+                "~/velnolia/learningsite/featuredcourses.aspx",
+                "~/velnolia/learningsite/featuredevents.aspx",
+                "~/velnolia/learningsite/featuredplans.aspx",
+                "~/velnolia/learningsite/featuredvideos.aspx",
+                "~/velnolia/learningsite/learningactivityfeed.aspx",
+                "~/velnolia/learningsite/learningopportunityfeed.aspx",
+                "~/velnolia/learningsite/newcourses.aspx",
+                "~/velnolia/learningsite/newplans.aspx",
+                "~/velnolia/learningsite/newvideos.aspx",
+                "~/velnolia/learningsite/trendingresources.aspx",
+                "~/velnolia/learningsite/trendingvideos.aspx",
+                "~/velnolia/custom/myrecentactivity.aspx",
+                "~/velnolia/custom/recentactivity.aspx",
+                "~/velnolia/custom/todolist.aspx",
+                "~/velnolia/custom/trainingcourses.aspx",
+                "~/velnolia/custom/trainingevents.aspx",
+                "~/velnolia/custom/trainingresources.aspx",
+                "~/spoc/bestratedvideos.aspx",
+                "~/spoc/currentevents.aspx",
+                "~/spoc/featuredcourses.aspx",
+                "~/spoc/featuredevents.aspx",
+                "~/spoc/featuredplans.aspx",
+                "~/spoc/featuredvideos.aspx",
+                "~/spoc/importantdeadlines.aspx",
+                "~/spoc/learningactivityfeed.aspx",
+                "~/spoc/learningopportunityfeed.aspx",
+                "~/spoc/myrecentactivity.aspx",
+                "~/spoc/newcourses.aspx",
+                "~/spoc/newplans.aspx",
+                "~/spoc/newvideos.aspx",
+                "~/spoc/plansinprogress.aspx",
+                "~/spoc/recentactivity.aspx",
+                "~/spoc/todolist.aspx",
+                "~/spoc/trainingcourses.aspx",
+                "~/spoc/trainingevents.aspx",
+                "~/spoc/trainingresources.aspx",
+                "~/spoc/trendingvideos.aspx"
+            };
+            string[] adminPages = { "~/adminusermanager.aspx", "~/diagnostics/pageroledisplay.aspx", "~/diagnostics/pagerolecoverage.aspx" };
+            var rows = userPages.Select(page => new PageRole { Page = page, RoleName = "User" })
+                .Concat(adminPages.SelectMany(page => new[] { "US Administrator", "SS Administrator" }.Select(role => new PageRole { Page = page, RoleName = role })));
+            foreach (PageRole row in rows)
+            {
+                if (!dc.PageRoles.Any(r => r.Page == row.Page && r.RoleName == row.RoleName))
+                {
+                    dc.PageRoles.InsertOnSubmit(row);
                 }
             }
         }

@@ -37,16 +37,17 @@ namespace BrasaRa.DataObjects
                     HttpRequest request = context.Request;
                     return (request.Url.GetLeftPart(UriPartial.Authority) + request.ApplicationPath).TrimEnd('/');
                 }
-                catch (HttpException)
+                catch (Exception)
                 {
+                    // outside a hosted request (a background job, or a request's context without its application) the settings below give the address
                 }
             }
             if (_persistedRootUrl != null)
             {
                 return _persistedRootUrl;
             }
-            string host = ConfigurationManager.AppSettings["hostname"] ?? "127.0.0.1";
-            string folder = ConfigurationManager.AppSettings["VelreVioFolder"] ?? "/";
+            string host = ConfigurationManager.AppSettings?["hostname"] ?? "127.0.0.1";
+            string folder = ConfigurationManager.AppSettings?["VelreVioFolder"] ?? "/";
             return ("http://" + host + folder).TrimEnd('/');
         }
 
@@ -54,6 +55,37 @@ namespace BrasaRa.DataObjects
         public static string GetImage(string name)
         {
             return (HttpContext.Current != null ? VirtualPathUtility.ToAbsolute("~/") : ApplicationRootUrl(true)) + "shared/images/" + name;
+        }
+
+        /// <summary>Custom certificate templates, one folder each: ~/Data/Templates/Certificates/Custom (no closing separator).</summary>
+        public static string GetCertificatesCustomTemplateFolder()
+        {
+            return Path.Combine(ApplicationFolder(), "Data", "Templates", "Certificates", "Custom");
+        }
+
+        /// <summary>Custom sign-in sheet templates, one folder each (with a closing separator: callers append the name).</summary>
+        public static string GetSignInSheetsCustomTemplateFolder()
+        {
+            return Path.Combine(ApplicationFolder(), "Data", "Templates", "SignInSheets", "Custom") + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>The sign-in sheet templates shipped with the site: ~/shared/templates/SignInSheets (no closing separator).</summary>
+        public static string GetSignInSheetsBuiltInTemplateFolder()
+        {
+            return Path.Combine(ApplicationFolder(), "shared", "templates", "SignInSheets");
+        }
+
+        /// <summary>Uploaded sign-in sheet templates waiting to be installed (no closing separator).</summary>
+        public static string GetSignInSheetsTempTemplateFolder()
+        {
+            return Path.Combine(ApplicationFolder(), "Data", "Temp", "SignInSheets");
+        }
+
+        /// <summary>An app-relative URL ("~/...") as an absolute URL of this site.</summary>
+        public static string ResolveServerUrl(string url)
+        {
+            string path = url.StartsWith("~/", StringComparison.Ordinal) ? url.Substring(2) : url.TrimStart('/');
+            return ApplicationRootUrl(true) + path;
         }
 
         public static string VelreVioUrl()

@@ -16,6 +16,15 @@ namespace BrasaRa.DataObjects
         public int Id { get; private set; }
         public TimeZoneInfo TimeZoneInfo { get; private set; }
 
+        /// <summary>The zone's display name, e.g. "(UTC-05:00) Eastern Time (US &amp; Canada)".</summary>
+        public string DisplayName { get { return TimeZoneInfo.DisplayName; } }
+
+        /// <summary>The short name of the zone's standard time, e.g. "EST" (see TimeZoneUtils.GetAbbreviation).</summary>
+        public string StandardAbbreviation { get { return TimeZoneUtils.GetAbbreviation(this, new DateTime(DateTime.UtcNow.Year, 1, 15, 12, 0, 0, DateTimeKind.Utc)); } }
+
+        /// <summary>The number of time zones the site offers (ids 0 to Count - 1).</summary>
+        public static int Count { get { return Zones.Length; } }
+
         public static SSTimeZone Get(int id)
         {
             if (id < 0 || id >= Zones.Length)

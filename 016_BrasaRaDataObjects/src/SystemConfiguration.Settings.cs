@@ -14,7 +14,7 @@ namespace BrasaRa.DataObjects
         public string ExplorerTileGroupOrder { get { return GetString("ExplorerTileGroupOrder"); } set { SetSystemConfigurationValue("ExplorerTileGroupOrder", value); } }
         public string ExplorerTileGroupOrder_Default { get { return GetString("ExplorerTileGroupOrder_Default"); } set { SetSystemConfigurationValue("ExplorerTileGroupOrder_Default", value); } }
         public string FavIcon { get { return GetString("FavIcon"); } set { SetSystemConfigurationValue("FavIcon", value); } }
-        public string FirstDayOfYear { get { return GetString("FirstDayOfYear"); } set { SetSystemConfigurationValue("FirstDayOfYear", value); } }
+        public DateTime FirstDayOfYear { get { return ("2000/" + GetString("FirstDayOfYear")).ToDateTime(new DateTime(2000, 1, 1)); } set { SetSystemConfigurationValue("FirstDayOfYear", value.ToString("MM/dd")); } }
         public bool HideManagerSiteLink { get { return GetBool("HideManagerSiteLink"); } set { SetSystemConfigurationValue("HideManagerSiteLink", value); } }
         public bool InFrameNoNavNoToc { get { return GetBool("InFrameNoNavNoToc"); } set { SetSystemConfigurationValue("InFrameNoNavNoToc", value); } }
         public string InternetExplorerMessage { get { return GetString("InternetExplorerMessage"); } set { SetSystemConfigurationValue("InternetExplorerMessage", value); } }
@@ -58,12 +58,12 @@ namespace BrasaRa.DataObjects
         public string LearnerOnboardingGameLabelForFeedbackMessage { get { return GetString("LearnerOnboardingGameLabelForFeedbackMessage"); } set { SetSystemConfigurationValue("LearnerOnboardingGameLabelForFeedbackMessage", value); } }
         public string LearnerOnboardingGameLabelForLikeMessage { get { return GetString("LearnerOnboardingGameLabelForLikeMessage"); } set { SetSystemConfigurationValue("LearnerOnboardingGameLabelForLikeMessage", value); } }
         public string LearnerOnboardingGameLabelForUnLikeMessage { get { return GetString("LearnerOnboardingGameLabelForUnLikeMessage"); } set { SetSystemConfigurationValue("LearnerOnboardingGameLabelForUnLikeMessage", value); } }
-        public string LearnerOnboardingGameStartDate { get { return GetString("LearnerOnboardingGameStartDate"); } set { SetSystemConfigurationValue("LearnerOnboardingGameStartDate", value); } }
+        public DateTime LearnerOnboardingGameStartDate { get { return GetString("LearnerOnboardingGameStartDate").ToDateTime(); } set { SetSystemConfigurationValue("LearnerOnboardingGameStartDate", value); } }
         public string LearningCenterLogo1 { get { return GetString("LearningCenterLogo1"); } set { SetSystemConfigurationValue("LearningCenterLogo1", value); } }
         public string LearningCenterLogo1Style { get { return GetString("LearningCenterLogo1Style"); } set { SetSystemConfigurationValue("LearningCenterLogo1Style", value); } }
         public string LearningCenterLogo2 { get { return GetString("LearningCenterLogo2"); } set { SetSystemConfigurationValue("LearningCenterLogo2", value); } }
         public string LearningCenterLogo2Style { get { return GetString("LearningCenterLogo2Style"); } set { SetSystemConfigurationValue("LearningCenterLogo2Style", value); } }
-        public string LearningPlansDefaultDeadlineDate { get { return GetString("LearningPlansDefaultDeadlineDate"); } set { SetSystemConfigurationValue("LearningPlansDefaultDeadlineDate", value); } }
+        public DateTime LearningPlansDefaultDeadlineDate { get { return GetString("LearningPlansDefaultDeadlineDate").ToDateTime(new DateTime(DateTime.UtcNow.Year, 12, 31)); } set { SetSystemConfigurationValue("LearningPlansDefaultDeadlineDate", value); } }
         public bool LearningSite_OptimizeSearchResultOverSearchPerformance { get { return GetBool("LearningSite_OptimizeSearchResultOverSearchPerformance"); } set { SetSystemConfigurationValue("LearningSite_OptimizeSearchResultOverSearchPerformance", value); } }
         public string LearningSiteApp_SplashScreenForIPad { get { return GetString("LearningSiteApp_SplashScreenForIPad"); } set { SetSystemConfigurationValue("LearningSiteApp_SplashScreenForIPad", value); } }
         public string LearningSiteApp_SplashScreenForIPadPro1 { get { return GetString("LearningSiteApp_SplashScreenForIPadPro1"); } set { SetSystemConfigurationValue("LearningSiteApp_SplashScreenForIPadPro1", value); } }

@@ -31,6 +31,18 @@ namespace BrasaRa.DataObjects
             }
         }
 
+        /// <summary>The label of one rating (1 to 5): "Poor" to "Excellent"; with a count, the average and how many.</summary>
+        public static string GetRatingLabel(double rating, int? count = null, bool single = true)
+        {
+            if (count.HasValue)
+            {
+                return GetRatingLabel(rating, count.Value);
+            }
+            string[] labels = { "NotRated", "Poor", "Fair", "Good", "VeryGood", "Excellent" };
+            int index = (int)Math.Round(Math.Max(0, Math.Min(5, rating)));
+            return DataUtils.GetGlobalResource(labels[index]);
+        }
+
         public static string GetRatingLabel(double average, int count)
         {
             if (count == 0)

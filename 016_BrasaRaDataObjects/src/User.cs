@@ -19,7 +19,7 @@ namespace BrasaRa.DataObjects
             public string Guid { get; set; }
         }
 
-        private DataImportUser _row = new DataImportUser { LocationID = -9999 };
+        private DataImportUser _row = new DataImportUser { LocationID = -9999, PreferredOfficeLocationID = -9999 };
         private Dictionary<string, bool> _settings;
 
         public User()
@@ -82,6 +82,8 @@ namespace BrasaRa.DataObjects
         public string EMail { get { return _row.EMail; } set { _row.EMail = value; } }
         public string NetworkAlias { get { return _row.NetworkAlias; } set { _row.NetworkAlias = value; } }
         public string ExternalID { get { return _row.ExternalID; } set { _row.ExternalID = value; } }
+        public string WorkPhone { get { return _row.WorkPhone; } set { _row.WorkPhone = value; } }
+        public string LearningSiteOnboardingGameAlert { get { return _row.LearningSiteOnboardingGameAlert; } set { _row.LearningSiteOnboardingGameAlert = value; } }
         public string JobTitle { get { return _row.JobTitle; } set { _row.JobTitle = value; } }
         public int LocationID { get { return _row.LocationID; } set { _row.LocationID = value; } }
         public string Location { get { return _row.Location; } set { _row.Location = value; } }
@@ -92,7 +94,7 @@ namespace BrasaRa.DataObjects
         public bool Disabled { get { return _row.Disabled; } set { _row.Disabled = value; } }
         public int TimeZoneID { get { return _row.TimeZoneID; } set { _row.TimeZoneID = value; } }
         public string PreferredLanguage { get { return string.IsNullOrEmpty(_row.PreferredLanguage) ? new SystemConfiguration().DefaultLanguage : _row.PreferredLanguage; } set { _row.PreferredLanguage = value; } }
-        public int? PreferredOfficeLocationID { get { return _row.PreferredOfficeLocationID; } set { _row.PreferredOfficeLocationID = value; } }
+        public int PreferredOfficeLocationID { get { return _row.PreferredOfficeLocationID; } set { _row.PreferredOfficeLocationID = value; } }
         public string CustomFieldValue1 { get { return _row.CustomFieldValue1; } set { _row.CustomFieldValue1 = value; } }
         public string CustomFieldValue2 { get { return _row.CustomFieldValue2; } set { _row.CustomFieldValue2 = value; } }
         public string CustomFieldValue3 { get { return _row.CustomFieldValue3; } set { _row.CustomFieldValue3 = value; } }
@@ -104,14 +106,56 @@ namespace BrasaRa.DataObjects
         public string CustomFieldValue9 { get { return _row.CustomFieldValue9; } set { _row.CustomFieldValue9 = value; } }
         public string CustomFieldValue10 { get { return _row.CustomFieldValue10; } set { _row.CustomFieldValue10 = value; } }
 
+        private static SystemConfiguration.ManagerApprovalPolicyValue Policy(string value)
+        {
+            SystemConfiguration.ManagerApprovalPolicyValue policy;
+            return Enum.TryParse(value, out policy) ? policy : SystemConfiguration.ManagerApprovalPolicyValue.Off;
+        }
+
+        /// <summary>Whether this user, as a manager, approves the courses the reports take.</summary>
+        public SystemConfiguration.ManagerApprovalPolicyValue TrainingCourseApprovalPolicy
+        {
+            get { return Policy(_row.TrainingCourseApprovalPolicy); }
+            set { _row.TrainingCourseApprovalPolicy = value.ToString(); }
+        }
+
+        /// <summary>Whether this user, as a manager, approves the events the reports register for.</summary>
+        public SystemConfiguration.ManagerApprovalPolicyValue CalendarEventApprovalPolicy
+        {
+            get { return Policy(_row.CalendarEventApprovalPolicy); }
+            set { _row.CalendarEventApprovalPolicy = value.ToString(); }
+        }
+
+        /// <summary>The course approval policy of the user's manager (Off when the user has none).</summary>
         public SystemConfiguration.ManagerApprovalPolicyValue ManagerTrainingCourseApprovalPolicy
         {
-            get
+            get { return HasManager ? Get(DirectManagerID.Value, true).TrainingCourseApprovalPolicy : SystemConfiguration.ManagerApprovalPolicyValue.Off; }
+        }
+
+        /// <summary>The user's assistants (who may act for the user).</summary>
+        public List<SharedModels.FilterItem> GetUsersImpersonatedBy()
+        {
+            int id = ID;
+            using (DataContext dc = Database.DataContext())
             {
-                SystemConfiguration.ManagerApprovalPolicyValue value;
-                return Enum.TryParse(_row.ManagerTrainingCourseApprovalPolicy, out value) ? value : SystemConfiguration.ManagerApprovalPolicyValue.Off;
+                var ids = dc.UserAssistants.Where(a => a.UserID == id).Select(a => a.AssistantUserID).ToList();
+                return dc.DataImportUsers.Where(u => ids.Contains(u.ID)).ToList()
+                    .Select(u => new SharedModels.FilterItem { Id = u.ID, Text = ((u.FirstName ?? "") + " " + (u.LastName ?? "")).Trim() }).ToList();
             }
-            set { _row.ManagerTrainingCourseApprovalPolicy = value.ToString(); }
+        }
+
+        public void SaveUsersImpersonatedBy(List<SharedModels.FilterItem> assistants)
+        {
+            int id = ID;
+            using (DataContext dc = Database.DataContext())
+            {
+                dc.UserAssistants.DeleteAllOnSubmit(dc.UserAssistants.Where(a => a.UserID == id));
+                foreach (var assistant in (assistants ?? new List<SharedModels.FilterItem>()).Where(a => a.Id != id).GroupBy(a => a.Id).Select(g => g.First()))
+                {
+                    dc.UserAssistants.InsertOnSubmit(new UserAssistant { UserID = id, AssistantUserID = assistant.Id });
+                }
+                dc.SubmitChanges();
+            }
         }
 
         public SSTimeZone ssTimeZone { get { return SSTimeZone.Get(TimeZoneID); } }

@@ -172,7 +172,11 @@ namespace Microsoft.Owin.Host.SystemWeb
                 }
             }
             var body = (MemoryStream)environment["owin.ResponseBody"];
-            body.WriteTo(response.OutputStream);
+            if (body.Length > 0)
+            {
+                // (Mono's response stream refuses a write of an empty buffer.)
+                response.OutputStream.Write(body.GetBuffer(), 0, (int)body.Length);
+            }
             context.ApplicationInstance.CompleteRequest();
         }
 

@@ -30,8 +30,9 @@ namespace BrasaRa.Site.Tests
                 Assert.DoesNotContain(messages, m => m.Contains("not at the default level"));
                 Assert.Contains(messages, m => m.Contains("first line"));
 
+                string path = file.File;
                 file.Close();
-                string text = File.ReadAllText(file.File);
+                string text = File.ReadAllText(path);
                 Assert.Contains("US: first line" + System.Environment.NewLine + App_Start.Log4NetIndentingRollingFileAppender.Indent + "second line", text);
                 // Entries that mention a connection string are kept out of the file.
                 Assert.DoesNotContain("secret", text);

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace BrasaRa.Tests
 {
+    [Collection("database")]
     public class StartupTests
     {
         [Fact]
@@ -14,11 +15,17 @@ namespace BrasaRa.Tests
             new DatabaseProvisioning().ProvisionDatabase(true, false);
             DatabaseProvisioning.TestConnectionString();
             Migrations.Run();
+            int applied;
+            using (var dc = Database.DataContext())
+            {
+                applied = dc.SystemMigrations.Count();
+            }
             Migrations.Run();
 
             using (var dc = Database.DataContext())
             {
-                Assert.Equal(2, dc.SystemMigrations.Count());
+                Assert.True(applied >= 3);
+                Assert.Equal(applied, dc.SystemMigrations.Count());
                 Assert.Contains(dc.TrainingCourseCompletionStatuses, s => s.ID == 101);
             }
             using (var connection = new NpgsqlConnection(Database.ConnectionString))

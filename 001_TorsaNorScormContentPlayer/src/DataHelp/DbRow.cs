@@ -8,7 +8,8 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
     /// <summary>
     /// One row of a query result: the column names (case-insensitive) and their values, plus the SQL that read it.
     /// Database nulls are held as null. The GetNullable* readers of value types give the NullConstants markers
-    /// for null; the plain readers convert the value as it is.
+    /// for null, and read a column the query did not return as null (optional columns, e.g. the heuristic
+    /// package properties); the plain readers convert the value as it is and require the column.
     /// </summary>
     public class DbRow {
         private readonly List<string> columnNames;
@@ -56,6 +57,15 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
             }
         }
 
+        public void Add(string columnName, object value) {
+            columnNames.Add(columnName);
+            values.Add(value);
+        }
+
+        public static bool DoConvertToBoolean(object value) {
+            return ToBoolean(value);
+        }
+
         public IDictionary<string, object> ToIDictionary() {
             var result = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < columnNames.Count; i++) {
@@ -72,6 +82,11 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
             return values[i];
         }
 
+        private object GetObjectIfPresent(string columnName) {
+            int i = IndexOf(columnName);
+            return i < 0 ? null : values[i];
+        }
+
         public object GetObject(int index) {
             if (index < 0 || index >= values.Count) {
                 throw new DataHelpException("Column index " + index + " is not in the result of: " + sql);
@@ -85,14 +100,14 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
         public string GetString(string columnName) { return ToStringValue(GetObject(columnName)) ?? ""; }
         public string GetString(int index) { return ToStringValue(GetObject(index)) ?? ""; }
 
-        public string GetNullableString(string columnName) { return ToStringValue(GetObject(columnName)); }
+        public string GetNullableString(string columnName) { return ToStringValue(GetObjectIfPresent(columnName)); }
         public string GetNullableString(int index) { return ToStringValue(GetObject(index)); }
 
         /// <summary>The column's text, or defaultValue when the column is null.</summary>
-        public string GetNullableString(string columnName, string defaultValue) { return ToStringValue(GetObject(columnName)) ?? defaultValue; }
+        public string GetNullableString(string columnName, string defaultValue) { return ToStringValue(GetObjectIfPresent(columnName)) ?? defaultValue; }
 
         /// <summary>The column's value as the database gave it; null for a database null.</summary>
-        public object GetNullableObject(string columnName) { return GetObject(columnName); }
+        public object GetNullableObject(string columnName) { return GetObjectIfPresent(columnName); }
         public object GetNullableObject(int index) { return GetObject(index); }
 
         public string GetUuidString(string columnName) { return ToUuidString(GetObject(columnName)); }
@@ -101,50 +116,50 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
         public int GetInt(string columnName) { return Convert.ToInt32(GetObject(columnName), CultureInfo.InvariantCulture); }
         public int GetInt(int index) { return Convert.ToInt32(GetObject(index), CultureInfo.InvariantCulture); }
 
-        public int GetNullableInt(string columnName) { return ToNullableInt(GetObject(columnName)); }
+        public int GetNullableInt(string columnName) { return ToNullableInt(GetObjectIfPresent(columnName)); }
         public int GetNullableInt(int index) { return ToNullableInt(GetObject(index)); }
 
         /// <summary>A null enum column reads as NullConstants.UndefinedEnum.</summary>
         public int GetNullableEnumInt(string columnName) {
-            object value = GetObject(columnName);
+            object value = GetObjectIfPresent(columnName);
             return value == null ? NullConstants.UndefinedEnum : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
         public long GetLong(string columnName) { return Convert.ToInt64(GetObject(columnName), CultureInfo.InvariantCulture); }
         public long GetLong(int index) { return Convert.ToInt64(GetObject(index), CultureInfo.InvariantCulture); }
 
-        public long GetNullableLong(string columnName) { return ToNullableLong(GetObject(columnName)); }
+        public long GetNullableLong(string columnName) { return ToNullableLong(GetObjectIfPresent(columnName)); }
         public long GetNullableLong(int index) { return ToNullableLong(GetObject(index)); }
 
         public double GetDouble(string columnName) { return Convert.ToDouble(GetObject(columnName), CultureInfo.InvariantCulture); }
         public double GetDouble(int index) { return Convert.ToDouble(GetObject(index), CultureInfo.InvariantCulture); }
 
-        public double GetNullableDouble(string columnName) { return ToNullableDouble(GetObject(columnName)); }
+        public double GetNullableDouble(string columnName) { return ToNullableDouble(GetObjectIfPresent(columnName)); }
         public double GetNullableDouble(int index) { return ToNullableDouble(GetObject(index)); }
 
         public bool GetBoolean(string columnName) { return ToBoolean(GetObject(columnName)); }
         public bool GetBoolean(int index) { return ToBoolean(GetObject(index)); }
 
-        public NullableBoolean GetNullableBoolean(string columnName) { return ToNullableBoolean(GetObject(columnName)); }
+        public NullableBoolean GetNullableBoolean(string columnName) { return ToNullableBoolean(GetObjectIfPresent(columnName)); }
         public NullableBoolean GetNullableBoolean(int index) { return ToNullableBoolean(GetObject(index)); }
 
-        public DateTime GetDateTime(string columnName) { return Convert.ToDateTime(GetObject(columnName), CultureInfo.InvariantCulture); }
-        public DateTime GetDateTime(int index) { return Convert.ToDateTime(GetObject(index), CultureInfo.InvariantCulture); }
+        public DateTime GetDateTime(string columnName) { return ToDateTime(GetObject(columnName)); }
+        public DateTime GetDateTime(int index) { return ToDateTime(GetObject(index)); }
 
         /// <summary>A null date reads as NullConstants.NullDateTime.</summary>
-        public DateTime GetNullableDateTime(string columnName) { return ToNullableDateTime(GetObject(columnName)); }
+        public DateTime GetNullableDateTime(string columnName) { return ToNullableDateTime(GetObjectIfPresent(columnName)); }
         public DateTime GetNullableDateTime(int index) { return ToNullableDateTime(GetObject(index)); }
 
         /// <summary>A null date reads as null.</summary>
         public NullableDateTime GetTrueNullableDateTime(string columnName) {
-            object value = GetObject(columnName);
+            object value = GetObjectIfPresent(columnName);
             return value == null ? null : new NullableDateTime(Convert.ToDateTime(value, CultureInfo.InvariantCulture));
         }
 
         public byte[] GetBytes(string columnName) { return ToBytes(GetObject(columnName)); }
         public byte[] GetBytes(int index) { return ToBytes(GetObject(index)); }
 
-        public byte[] GetNullableBytes(string columnName) { return GetObject(columnName) == null ? null : GetBytes(columnName); }
+        public byte[] GetNullableBytes(string columnName) { return ToBytes(GetObjectIfPresent(columnName)); }
         public byte[] GetNullableBytes(int index) { return GetObject(index) == null ? null : GetBytes(index); }
 
         private static string ToStringValue(object value) {
@@ -168,7 +183,9 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
                 return guid.ToString();
             }
             if (value is byte[] bytes && bytes.Length == 16) {
-                return new Guid(bytes).ToString();
+                // Ids are written as their hex digits in order (EncryptUtils.ConvertHexStringToData),
+                // so they are read back the same way, not in Guid's mixed byte order.
+                return TorsaNor.ScormContentPlayer.Util.EncryptUtils.ConvertDataToUuidString(bytes);
             }
             return ToStringValue(value).ToLowerInvariant();
         }
@@ -186,7 +203,18 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
         }
 
         private static DateTime ToNullableDateTime(object value) {
-            return value == null ? NullConstants.NullDateTime : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
+            return value == null ? NullConstants.NullDateTime : ToDateTime(value);
+        }
+
+        /// <summary>
+        /// Times kept as whole numbers (bigint columns such as the xAPI stored times) are
+        /// milliseconds since the Unix epoch, UTC.
+        /// </summary>
+        private static DateTime ToDateTime(object value) {
+            if (value is long || value is int) {
+                return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(Convert.ToInt64(value, CultureInfo.InvariantCulture));
+            }
+            return Convert.ToDateTime(value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -131,7 +131,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 return config.Settings.ApiTokenSecret;
 
             }
-            return ConfigurationManager.GetSystemSettings().ApiTokenSecret;
+            return ((ITenantSettings)ConfigurationManager.GetSystemSettings()).ApiTokenSecret;
         }
 
         public bool IsOneOfGranted(ICollection<string> scopes)

@@ -3238,6 +3238,15 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
         #region TinCan
 
+        /// <summary>
+        /// A context that acts with the system's (root) authority, for the engine's own statements,
+        /// documents and activities.
+        /// </summary>
+        public TCAPIContext TinCanBuildContext(ExternalConfiguration configuration)
+        {
+            return TinCanBuildContext(configuration, true);
+        }
+
         public TCAPIContext TinCanBuildContext(ExternalConfiguration configuration, bool includeSystemAsserter)
         {
             return TinCanBuildContext(TinCanVersionHelper.GetLatestVersion(), configuration, includeSystemAsserter);

@@ -725,7 +725,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         /// <summary>
         /// Takes an object id plus an explicit data helper.
         /// </summary>
-        Logic.Cmi5.LaunchData GetCmi5AuLaunchData(string scormObjectId, ExternalConfiguration externalConfig, IDataHelper dataHelper);
+        Logic.Cmi5.LaunchData GetCmi5AuLaunchData(string scormObjectId, ExternalConfiguration externalConfig, IDataHelper dataHelper = null);
 
         /// <summary>
         /// Attempts to get a Cmi5 Session object from the DB (Server)

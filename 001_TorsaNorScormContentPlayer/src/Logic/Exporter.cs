@@ -55,7 +55,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             if (externalConfig != null) {
                 return externalConfig.Settings;
             } else {
-                return ConfigurationManager.GetSystemSettings();
+                return (ITenantSettings)ConfigurationManager.GetSystemSettings();
             }  
         }
 
@@ -125,7 +125,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 
             IRegistrationSettings settings = externalPackage.GetSettings(externalConfig);
 
-            IStreamingFileStore outputPath = GetOfflineOutputPath(settings, externalPackage, externalConfig);
+            IStreamingFileStore outputPath = GetOfflineOutputPath((ITenantSettings)settings, externalPackage, externalConfig);
             if (outputPath == null) 
             {
                 return;
@@ -183,7 +183,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             IStreamingFileStore tempDirectoryStore = 
                 new LocalStreamingFileStore(Path.GetTempPath());
 
-            IStreamingFileStore outputPath = GetOfflineOutputPath(settings, externalPackage, externalConfig);
+            IStreamingFileStore outputPath = GetOfflineOutputPath((ITenantSettings)settings, externalPackage, externalConfig);
             if (outputPath == null) {
                 throw new InvalidOperationException("Unable to determine the output location for the offline package.");
             }
@@ -518,7 +518,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 
             try
             {
-                CopyDirectory(playerFileStore, targetPlayerDir, settings);
+                CopyDirectory(playerFileStore, targetPlayerDir, (ITenantSettings)settings);
                 using (FileOutputStream outputStream = new FileOutputStream(Path.Combine(Path.Combine(targetDirPath, "player"), "playerConfigurationUrl.json")))
                 {
                     // ASCII bytes are used, so the byte count equals the string length only while

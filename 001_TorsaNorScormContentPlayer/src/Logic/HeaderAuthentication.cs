@@ -14,6 +14,20 @@ namespace TorsaNor.ScormContentPlayer.Logic
             return ParseHeader( authHeader, false );
         }
 
+        /// <summary>
+        /// As ParseHeader(authHeader, allowBearer), with the user name of a key and secret pair
+        /// lowercased when lowerUsername is set.
+        /// </summary>
+        public static String[] ParseHeader( String authHeader, bool allowBearer = false, bool lowerUsername = false )
+        {
+            String[] parts = ParseHeader( authHeader, allowBearer );
+            if (lowerUsername && parts.Length == 2 && parts[0] != null)
+            {
+                parts[0] = parts[0].ToLowerInvariant();
+            }
+            return parts;
+        }
+
         public static String[] ParseHeader( String authHeader, bool allowBearer )
         {
             if (String.IsNullOrEmpty(authHeader))

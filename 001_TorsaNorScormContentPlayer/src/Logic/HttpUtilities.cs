@@ -50,6 +50,11 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 
 		public const string DEFAULT_CONTENT_TYPE = "text/plain";
 
+		public const string CONTENT_TYPE_HEADER = "Content-Type";
+		public const string CONTENT_LENGTH_HEADER = "Content-Length";
+		public const string CONTENT_TRANSFER_ENCODING_HEADER = "Content-Transfer-Encoding";
+		public const string ATTACHMENT_HASH_HEADER = "X-Experience-API-Hash";
+
 		public static void RespondWithStatus(HttpResponse response, int httpStatusCode, string message, string contentType) {
 			response.StatusCode = httpStatusCode;
 			response.ContentType = contentType;

@@ -56,5 +56,34 @@ namespace TorsaNor.ScormContentPlayer.Logic
             }
             return new LangString();
         }
+
+        /// <summary>
+        /// The entry for the first of the languages (in order of preference) that matches, exactly
+        /// or by primary language; else as for a single language with no match.
+        /// </summary>
+        public static LangString GetBestLanguageMatch(this LangDictionary dictionary, string[] languages, bool anyIfNoMatch)
+        {
+            if (languages == null || languages.Length == 0)
+            {
+                return GetBestLanguageMatch(dictionary, (string)null, anyIfNoMatch);
+            }
+            if (dictionary == null || dictionary.Count == 0)
+            {
+                return new LangString();
+            }
+            foreach (string language in languages)
+            {
+                if (string.IsNullOrEmpty(language))
+                {
+                    continue;
+                }
+                LangString match = GetBestLanguageMatch(dictionary, language, false);
+                if (!match.IsNull && match.Language != LangDictionary.UndeterminedLanguage)
+                {
+                    return match;
+                }
+            }
+            return GetBestLanguageMatch(dictionary, languages[languages.Length - 1], anyIfNoMatch);
+        }
     }
 }

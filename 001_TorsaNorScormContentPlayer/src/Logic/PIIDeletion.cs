@@ -151,7 +151,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
         /// </summary>
         public void Start() {
             var resultSchema = new PIIDeletionResultSchema();
-            resultSchema.SetEnum("JobStatus", "running");
+            EnumUtilities.SetEnum(resultSchema, "JobStatus", "running");
             resultSchema.JobId = JobId;
             objStore.set(objKey, jsonConverter.SerializeToJSON(resultSchema));
 
@@ -169,7 +169,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                 PIIDeletionResultSchema result =
                     (PIIDeletionResultSchema) jsonConverter.DeserializeJSON(rawResult, typeof (PIIDeletionResultSchema));
 
-                result.SetEnum("JobStatus", "complete");
+                EnumUtilities.SetEnum(result, "JobStatus", "complete");
                 objStore.set(objKey, jsonConverter.SerializeToJSON(result));
                 logger.DebugFormat("Finished process of removing PII with job id: {0}", JobId);
             }
@@ -182,14 +182,14 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                 if (rawResult == null) {
                     var result = new PIIDeletionResultSchema();
                     result.Message = e.Message;
-                    result.SetEnum("JobStatus", "error");
+                    EnumUtilities.SetEnum(result, "JobStatus", "error");
                     objStore.set(objKey, jsonConverter.SerializeToJSON(result));
                 }
                 else {
                     PIIDeletionResultSchema result =
                         (PIIDeletionResultSchema) jsonConverter.DeserializeJSON(rawResult, typeof(PIIDeletionResultSchema));
 
-                    result.SetEnum("JobStatus", "error");
+                    EnumUtilities.SetEnum(result, "JobStatus", "error");
                     result.Message = e.Message;
                     objStore.set(objKey, jsonConverter.SerializeToJSON(result));
                 }

@@ -59,6 +59,11 @@ namespace TorsaNor.ScormContentPlayer.Logic
             this.Value = Value;
         }
 
+        public static explicit operator DateTime(NullableDateTime value)
+        {
+            return value.Value;
+        }
+
         /// <summary>
         /// The NullConstants.NullDateTime sentinel becomes null. Any other date is wrapped.
         /// </summary>

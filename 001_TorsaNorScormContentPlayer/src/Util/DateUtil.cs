@@ -2,7 +2,7 @@ using System;
 
 namespace TorsaNor.ScormContentPlayer.Util
 {
-    public class DateUtil
+    public static class DateUtil
     {
         public static DateTime GetUtcDateNow()
         {
@@ -92,7 +92,7 @@ namespace TorsaNor.ScormContentPlayer.Util
             return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         }
 
-        public static DateTime ConvertToLocal(DateTime dateTime)
+        public static DateTime ConvertToLocal(this DateTime dateTime)
         {
             return dateTime.ToLocalTime();
         }

@@ -41,7 +41,7 @@ namespace TorsaNor.ScormContentPlayer.Util
             string value = request.QueryString[name];
             if (value == null)
             {
-                value = GetFormValue(request, name);
+                value = request.Form[name];
             }
             return value;
         }
@@ -228,9 +228,9 @@ namespace TorsaNor.ScormContentPlayer.Util
             response.OutputStream.Write(bytes, 0, bytes.Length);
         }
 
-        public static Stream GetResponseOutputStream(HttpResponse response)
+        public static OutputStream GetResponseOutputStream(HttpResponse response)
         {
-            return response.OutputStream;
+            return new OutputStream(response.OutputStream);
         }
 
         public static void EndResponse(HttpResponse response)

@@ -18,5 +18,13 @@ namespace TorsaNor.ScormContentPlayer.Util
             }
             return engine.GetName().Version.ToString();
         }
+
+        /// <summary>
+        /// The version of the assembly that holds the given type, e.g. a plugin's.
+        /// </summary>
+        public static string GetAssemblyVersion(System.Type type)
+        {
+            return type.Assembly.GetName().Version.ToString();
+        }
     }
 }

@@ -10,11 +10,13 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
-using TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
+using static TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 
+using SettingsPostSchema = TorsaNor.Engine.api.model.SettingsPostSchema;
+using SettingsIndividualSchema = TorsaNor.Engine.api.model.SettingsIndividualSchema;
 namespace TorsaNor.Engine.api.implementation
 {
     public class ApiBaseImplementation
@@ -33,8 +35,8 @@ namespace TorsaNor.Engine.api.implementation
                 {
                     scopeConfigureServer
                 }))
-                    ? ConfigurationSettingPermission.FullAccess
-                    : ConfigurationSettingPermission.ReadOnlyNonSecretNonAdministrative;
+                    ? ConfigurationSettingPermission.None
+                    : ConfigurationSettingPermission.Application;
             }
         }
         protected bool CanRequestSecretSettings
@@ -295,11 +297,11 @@ namespace TorsaNor.Engine.api.implementation
                 try {
                     //Convert the ScormContentPlayer enum to a string. Default to the existing value if the conversion fails.
                     YesNo yesNoValue = new YesNo(value);
-                    if (yesNoValue.Value == YesNoValue.Yes)
+                    if (yesNoValue.Value == YesNoValue.YES)
                     {
                         return "true";
                     }
-                    else if (yesNoValue.Value == YesNoValue.No)
+                    else if (yesNoValue.Value == YesNoValue.NO)
                     {
                         return "false";
                     }

@@ -18,7 +18,6 @@ using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
-using TorsaNor.Engine.api.apiModel;
 
 namespace TorsaNor.Engine.api.implementation
 {
@@ -524,7 +523,7 @@ namespace TorsaNor.Engine.api.implementation
             }
             if (importResult.ParserWarnings.Count() > 0)
             {
-                importResult.ParserWarnings.ForEach(x =>
+                Array.ForEach(importResult.ParserWarnings, x =>
                 {
                     job.ImportResult.ParserWarnings.Add(x);
                 });
@@ -720,7 +719,7 @@ namespace TorsaNor.Engine.api.implementation
                     {
                         ImportLti11LinkReferenceRequestSchema lti11MetaData = lti11ImportData;
                         // ad hoc times
-                        adHocSchema.LearningStandard = LearningStandardValue.lti.ToString();
+                        adHocSchema.LearningStandard = LearningStandardValue.LTI_11.ToString();
                         adHocSchema.WebPathToCourse = importWebPath = "";
                         adHocSchema.LaunchUrl = importUrl;
                         otherParameters = LtiImportHelper.GetLtiParametersFromImportSchemaForLti11(lti11MetaData);
@@ -744,7 +743,7 @@ namespace TorsaNor.Engine.api.implementation
                         // ad hoc times
                         otherParameters = LtiImportHelper.GetLtiParametersFromImportSchemaForLti13(lti13MetaData);
                         otherParameters.Add("connector_id", connectorId);
-                        adHocSchema.LearningStandard = LearningStandardValue.lti13.ToString();
+                        adHocSchema.LearningStandard = LearningStandardValue.LTI_13.ToString();
                         adHocSchema.WebPathToCourse = importWebPath = "";
                         adHocSchema.LaunchUrl = importUrl;
                         adHocSchema.Title = lti13MetaData.Title;
@@ -815,7 +814,7 @@ namespace TorsaNor.Engine.api.implementation
                                 localFile, 
                                 packageId, cfg, 
                                 mustCleanUp, 
-                                isDryRun ? ImportHelper.Mode.ValidateRequest : ImportHelper.Mode.SaveAuthoritatively, 
+                                isDryRun ? ImportHelper.Mode.DryRun : ImportHelper.Mode.NormalImport, 
                                 connectorId, connectorContentId, 
                                 this.courseMetadata, contentMIMEType
                                 );

@@ -128,7 +128,7 @@ namespace TorsaNor.Engine.api.implementation
             string fullPathToUploadFile = null;
             try
             {
-                ImportHelper.FileUploadData uploadData = ImportHelper.SaveUploadedFile(fileInfo, externalPackage, externalConfig);
+                ImportHelper.SaveUploadedFileResult uploadData = ImportHelper.SaveUploadedFile(fileInfo, externalPackage, externalConfig);
                 string uploadedFileKey = uploadData.UploadedFileKey;
 
                 fullPathToUploadFile = ImportHelper.GetFullPathToUploadedFile(uploadedFileKey, externalConfig);

@@ -81,7 +81,7 @@ namespace TorsaNor.Engine.api.implementation
                 schema.Cmi5PublisherId = homePageUrl + "cmi5/mediaFile/" + Guid.NewGuid().ToString();
             }
 
-            schema.LearningStandard = LearningStandardValue.media.ToString();
+            schema.LearningStandard = LearningStandardValue.CMI5.ToString();
             schema.WebPathToCourse = ImportHelper.GetWebPathToContent(contentDirectory, externalConfig);
             // Media courses launch through a shared placeholder rather than the media file itself.
             schema.LaunchUrl = ImportHelper.GetMediaContentAUPlaceholder(externalConfig);

@@ -10,6 +10,7 @@ using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using com.torsanor.scormengine.dispatch.db;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
+using Lti = TorsaNor.ScormContentPlayer.Logic.Lti;
 
 namespace TorsaNor.Engine.api.implementation
 {
@@ -24,10 +25,10 @@ namespace TorsaNor.Engine.api.implementation
             // COMPLETE adds child activities. FULL also adds runtime data, objectives and
             // interactions, and may create an xAPI registration ID. Any other format returns only
             // the summary and the root activity.
-            bool includeChildResults = format == ReportFormatValue.COMPLETE || format == ReportFormatValue.FULL;
-            bool includeInteractionsAndObjectives = format == ReportFormatValue.FULL;
-            bool includeRuntime = format == ReportFormatValue.FULL;
-            bool createXapiRegistrationIdIfAbsent = format == ReportFormatValue.FULL;
+            bool includeChildResults = format == ReportFormatValue.ACTIVITY_SUMMARY || format == ReportFormatValue.FULL_DETAIL;
+            bool includeInteractionsAndObjectives = format == ReportFormatValue.FULL_DETAIL;
+            bool includeRuntime = format == ReportFormatValue.FULL_DETAIL;
+            bool createXapiRegistrationIdIfAbsent = format == ReportFormatValue.FULL_DETAIL;
 
             return GetRegistrationReport(regId, cfg,
                 includeChildResults,
@@ -207,7 +208,7 @@ namespace TorsaNor.Engine.api.implementation
 
             // Setup the credit value
             EnumUtilities.SetEnum(schema, "RegistrationCompletion"
-                , (summary.CompletionStatus == Completion.COMPLETED ? "completed" : summary.CompletionStatus.ToString()));
+                , (summary.CompletionStatus == Completion.COMPLETE ? "completed" : summary.CompletionStatus.ToString()));
 
 
             // Setup the success value
@@ -301,7 +302,7 @@ namespace TorsaNor.Engine.api.implementation
             var attemptProgressStatus = act.AttemptProgressStatus;
             var attemptCompletionStatus = act.AttemptCompletionStatus;
             // Completion is known only when the attempt's progress status is set.
-            var completion = attemptProgressStatus ? (attemptCompletionStatus ? Completion.COMPLETED : Completion.INCOMPLETE) : Completion.UNKNOWN;
+            var completion = attemptProgressStatus ? (attemptCompletionStatus ? Completion.COMPLETE : Completion.INCOMPLETE) : Completion.UNKNOWN;
 
             var progressStatus = primObjective.ProgressStatus;
             var satisfiedStatus = primObjective.SatisfiedStatus;
@@ -311,7 +312,7 @@ namespace TorsaNor.Engine.api.implementation
             ar.Id = act.ItemIdentifier;
             ar.Title = lo.Title;
             EnumUtilities.SetEnum(ar, "ActivitySuccess", success.ToString());
-            EnumUtilities.SetEnum(ar, "ActivityCompletion", (completion == Completion.COMPLETED ? "completed" : completion.ToString()));
+            EnumUtilities.SetEnum(ar, "ActivityCompletion", (completion == Completion.COMPLETE ? "completed" : completion.ToString()));
 
             // Add the number of attempts
             ar.Attempts = act.ActivityAttemptCount;
@@ -395,11 +396,11 @@ namespace TorsaNor.Engine.api.implementation
 
                 // Add the current completion status related things
                 Completion aoCompletion = ao.CompletionStatus
-                    ? (ao.CompletionStatusValue ? Completion.COMPLETED : Completion.INCOMPLETE)
+                    ? (ao.CompletionStatusValue ? Completion.COMPLETE : Completion.INCOMPLETE)
                     : Completion.UNKNOWN;
                 // Objective completion is written upper-case as "COMPLETED", while registration
                 // and activity completion use lower-case "completed".
-                EnumUtilities.SetEnum(oReport, "ObjectiveCompletion", (aoCompletion == Completion.COMPLETED ? "COMPLETED" : aoCompletion.ToString()));
+                EnumUtilities.SetEnum(oReport, "ObjectiveCompletion", (aoCompletion == Completion.COMPLETE ? "COMPLETED" : aoCompletion.ToString()));
 
                 // Grab the differing RTE specific things hiding underneath
                 if (ao.ProgressMeasureStatus)
@@ -464,7 +465,7 @@ namespace TorsaNor.Engine.api.implementation
             }
 
             // When the action is None it is reported as an empty string, not as the name "None".
-            sp.TimeLimitAction = lo.TimeLimitAction.Value == TimeLimitActionValue.None ? "" : lo.TimeLimitAction.ToString();
+            sp.TimeLimitAction = lo.TimeLimitAction.Value == TimeLimitActionValue.Undefined ? "" : lo.TimeLimitAction.ToString();
 
             return sp;
         }
@@ -604,7 +605,7 @@ namespace TorsaNor.Engine.api.implementation
 
                 dstInteraction.Id = srcInteraction.Id;
                 // A Null interaction type is left as a null Type rather than passed to SetEnum.
-                if (srcInteraction.Type.Value == InteractionTypeValue.Null)
+                if (srcInteraction.Type.Value == InteractionTypeValue.Undefined)
                 {
                     dstInteraction.Type = null;
                 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using TorsaNor.Engine.api.model;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
+using static TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
@@ -15,10 +15,20 @@ using TorsaNor.Engine.api.implementation.Conversion;
 using TorsaNor.Engine.api.util;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
-using TorsaNor.ScormContentPlayer.Logic.Localization;
 using CourseSchema = TorsaNor.Engine.api.v2.Models.CourseSchema;
 using Logic = TorsaNor.ScormContentPlayer.Logic;
 
+using ActivityResultSchema = TorsaNor.Engine.api.model.ActivityResultSchema;
+using RuntimeSchema = TorsaNor.Engine.api.model.RuntimeSchema;
+using RuntimeInteractionSchema = TorsaNor.Engine.api.model.RuntimeInteractionSchema;
+using RuntimeObjectiveSchema = TorsaNor.Engine.api.model.RuntimeObjectiveSchema;
+using ObjectiveSchema = TorsaNor.Engine.api.model.ObjectiveSchema;
+using ScoreSchema = TorsaNor.Engine.api.model.ScoreSchema;
+using LearnerPreferenceSchema = TorsaNor.Engine.api.model.LearnerPreferenceSchema;
+using LearnerSchema = TorsaNor.Engine.api.model.LearnerSchema;
+using SharedDataEntrySchema = TorsaNor.Engine.api.model.SharedDataEntrySchema;
+using CommentSchema = TorsaNor.Engine.api.model.CommentSchema;
+using CompletionAmountSchema = TorsaNor.Engine.api.model.CompletionAmountSchema;
 namespace TorsaNor.Engine.api.implementation
 {
     /// <summary>
@@ -33,19 +43,19 @@ namespace TorsaNor.Engine.api.implementation
         private Logic.ReportFormatValue _format;
         private Logic.Package _pkg;
         /// <summary>
-        /// True only for EntireReport. Any other non-summary format still gets the activity tree,
+        /// True only for FULL_DETAIL. Any other non-summary format still gets the activity tree,
         /// but without objectives, runtime data or static properties.
         /// </summary>
         protected bool IncludeDetail
         {
-            get { return _format == Logic.ReportFormatValue.EntireReport; }
+            get { return _format == Logic.ReportFormatValue.FULL_DETAIL; }
         }
 
         private ApiRegistrationReporterV1(Logic.ExternalRegistrationId regId, Logic.ExternalConfiguration cfg, Logic.ReportFormatValue format)
         {
-            // Undefined is rejected before the registration is loaded, so a bad format never costs
+            // UNDEFINED is rejected before the registration is loaded, so a bad format never costs
             // a lookup.
-            if (format == Logic.ReportFormatValue.Undefined)
+            if (format == Logic.ReportFormatValue.UNDEFINED)
             {
                 throw new ArgumentException("Format must be defined");
             }
@@ -81,9 +91,9 @@ namespace TorsaNor.Engine.api.implementation
                                                         _cfg);
 
             registrationReport.RegistrationCompletionAmount = registrationInfo.CompletionAmount;
-            // Summary skips the activity tree. Every other defined format builds it, starting from
+            // COURSE_SUMMARY skips the activity tree. Every other defined format builds it, starting from
             // the first learning object as the root.
-            if (_format != Logic.ReportFormatValue.Summary)
+            if (_format != Logic.ReportFormatValue.COURSE_SUMMARY)
             {
                 // The whole tree is built by recursion from this root, so the report holds every
                 // descendant of LearningObjects[0].
@@ -169,7 +179,7 @@ namespace TorsaNor.Engine.api.implementation
             // Completed is sent as the lowercase "completed". Other completion values pass their
             // enum name to SetEnum as is.
             EnumUtilities.SetEnum(rrs, "RegistrationCompletion",
-                (summary.CompletionStatus == Logic.Completion.Completed ? "completed"
+                (summary.CompletionStatus == Logic.Completion.COMPLETE ? "completed"
                                                                         : summary.CompletionStatus.ToString()));
             EnumUtilities.SetEnum(rrs, "RegistrationSuccess", summary.SuccessStatus.ToString());
             rrs.TotalSecondsTracked = summary.TotalSecondsTracked;
@@ -260,9 +270,9 @@ namespace TorsaNor.Engine.api.implementation
             CourseSummarySchema result = new CourseSummarySchema();
             result.Id = src.Id;
             // NullableHelper unwraps the V2 nullable values. The second argument names the field.
-            result.Version = NullableHelper.GetValue(src.Version, "Version");
+            result.Version = NullableHelper.GetValue(src.Version, "Version", NonNullReason.IsRequired);
             result.Title = src.Title;
-            result.RegistrationCount = NullableHelper.GetValue(src.RegistrationCount, "RegistrationCount");
+            result.RegistrationCount = NullableHelper.GetValue(src.RegistrationCount, "RegistrationCount", NonNullReason.IsRequired);
             result.Updated = SwaggerDateHelper.GetIsoDateTime(src.Updated);
 
             if (src.CourseLearningStandard != null)
@@ -312,21 +322,21 @@ namespace TorsaNor.Engine.api.implementation
             bool attemptCompletion = act.AttemptCompletionStatus;
             // Completion is only Completed or Incomplete when attempt progress is known. Otherwise
             // it is Unknown.
-            Logic.Completion attemptCompletionEnum = attemptProgress ? (attemptCompletion ? Logic.Completion.Completed : Logic.Completion.Incomplete)
-                                                                   : Logic.Completion.Unknown;
+            Logic.Completion attemptCompletionEnum = attemptProgress ? (attemptCompletion ? Logic.Completion.COMPLETE : Logic.Completion.INCOMPLETE)
+                                                                   : Logic.Completion.UNKNOWN;
 
             bool objProgress = primaryObj.ProgressStatus;
             bool objSatisfied = primaryObj.SatisfiedStatus;
             // Success comes from the primary objective, not from the activity itself.
-            Logic.Success attemptSuccessEnum = objProgress ? (objSatisfied ? Logic.Success.Passed : Logic.Success.Failed)
-                                                                : Logic.Success.Unknown;
+            Logic.Success attemptSuccessEnum = objProgress ? (objSatisfied ? Logic.Success.PASSED : Logic.Success.FAILED)
+                                                                : Logic.Success.UNKNOWN;
 
             ar.Id = act.ItemIdentifier;
             ar.Active = act.Active;
             ar.Title = lo.Title;
 
             EnumUtilities.SetEnum(ar, "ActivitySuccess", attemptSuccessEnum.ToString());
-            EnumUtilities.SetEnum(ar, "ActivityCompletion", attemptCompletionEnum == Logic.Completion.Completed ? "completed" : attemptCompletionEnum.ToString());
+            EnumUtilities.SetEnum(ar, "ActivityCompletion", attemptCompletionEnum == Logic.Completion.COMPLETE ? "completed" : attemptCompletionEnum.ToString());
 
             ar.Attempts = act.ActivityAttemptCount;
             ar.ActivityProgressKnown = act.ActivityProgressStatus;
@@ -372,12 +382,12 @@ namespace TorsaNor.Engine.api.implementation
             }
 
             // Same mapping as the current attempt, but it uses the previous attempt's flags.
-            Logic.Completion prevAttemptCompletion = act.PrevAttemptProgressStatus ? (act.PrevAttemptCompletionStatus ? Logic.Completion.Completed
-                                                                                                                      : Logic.Completion.Incomplete)
-                                                                                    : Logic.Completion.Unknown;
+            Logic.Completion prevAttemptCompletion = act.PrevAttemptProgressStatus ? (act.PrevAttemptCompletionStatus ? Logic.Completion.COMPLETE
+                                                                                                                      : Logic.Completion.INCOMPLETE)
+                                                                                    : Logic.Completion.UNKNOWN;
 
             EnumUtilities.SetEnum(result, "PreviousAttemptCompletion",
-                prevAttemptCompletion == Logic.Completion.Completed ? "completed"
+                prevAttemptCompletion == Logic.Completion.COMPLETE ? "completed"
                                                                     : prevAttemptCompletion.ToString());
 
             result.Included = act.Included;
@@ -419,11 +429,11 @@ namespace TorsaNor.Engine.api.implementation
                 EnumUtilities.SetEnum(objective, "PreviousObjectiveSuccess", attemptSuccess);
 
                 Logic.Completion objCompletion = actObj.CompletionStatus ?
-                    (actObj.CompletionStatusValue ? Logic.Completion.Completed
-                                                  : Logic.Completion.Incomplete)
-                    : Logic.Completion.Unknown;
+                    (actObj.CompletionStatusValue ? Logic.Completion.COMPLETE
+                                                  : Logic.Completion.INCOMPLETE)
+                    : Logic.Completion.UNKNOWN;
                 EnumUtilities.SetEnum(objective, "ObjectiveCompletion",
-                    objCompletion == Logic.Completion.Completed ? "completed"
+                    objCompletion == Logic.Completion.COMPLETE ? "completed"
                                                                 : objCompletion.ToString());
 
                 if (actObj.ProgressMeasureStatus)
@@ -582,7 +592,7 @@ namespace TorsaNor.Engine.api.implementation
                 ris.LearnerResponse = art.LearnerResponse.ToString();
                 // A numeric result is written with the invariant culture. Other results use their
                 // lowercased enum text.
-                ris.Result = art.Result.Value == Logic.InteractionResultValue.Number
+                ris.Result = art.Result.Value == Logic.InteractionResultValue.Real
                     ? art.Result.NumericValue.ToString(CultureInfo.InvariantCulture)
                     : getValueString(art.Result.Value);
                 ris.Latency = art.Latency.ToCmiString();

@@ -11,7 +11,7 @@ using TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy;
 using TorsaNor.ScormContentPlayer.Logic.Encryption;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
-using TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
+using static TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
@@ -335,7 +335,7 @@ namespace TorsaNor.Engine.api.implementation {
             foreach (string s in newScopes)
             {
                 ValidateScope(s);
-                if(!authenticatingCredential.IsOneOfGranted(CollectionUtils.AsCollection(s))) {
+                if(!authenticatingCredential.IsOneOfGranted(CollectionUtils.AsCollection(new[] { s }))) {
                     throw new ForbiddenException("Credential to create has scope missing from current request credential: " + s);
                 }
             }
@@ -521,7 +521,7 @@ namespace TorsaNor.Engine.api.implementation {
 
             // When system data access is enabled the pipe repository gets no tenant configuration,
             // yet the tenant to rewrite is still passed explicitly below.
-            SqlXApiPipeRepository xapiPipeRepository = new SqlXApiPipeRepository(SystemDataAccess.Enabled ? null : configuration);
+            SqlXApiPipeRepository xapiPipeRepository = new SqlXApiPipeRepository(SystemDataAccess.Enabled ? null : configuration, 0);
             xapiPipeRepository.ReWritePasswordsForTenant(configuration.EngineTenant);            
         }
         

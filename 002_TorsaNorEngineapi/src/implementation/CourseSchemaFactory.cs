@@ -11,8 +11,8 @@ using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using System.Collections.Concurrent;
 using TorsaNor.Engine.api.util;
-using TorsaNor.ScormContentPlayer.Logic.Plugins.Utils;
 
+using CourseActivitySchema = TorsaNor.Engine.api.v2.Models.CourseActivitySchema;
 namespace TorsaNor.Engine.api.implementation
 {
     /// <summary>

@@ -35,13 +35,14 @@ namespace TorsaNor.Engine.api.implementation
             return string.IsNullOrEmpty(value) ? null : value;
         }
 
-        private static bool? QueryBool(string name)
+        /// <summary>A flag from the query string, or its default when the query does not name it.</summary>
+        private static bool? QueryBool(string name, bool defaultValue)
         {
             var value = Query(name);
             bool parsed;
             if (value == null)
             {
-                return null;
+                return defaultValue;
             }
             if (!bool.TryParse(value, out parsed))
             {
@@ -61,6 +62,12 @@ namespace TorsaNor.Engine.api.implementation
             {
                 throw new ArgumentException(string.Format("Parameter '{0}' has an invalid value: '{1}'", name, value), e);
             }
+        }
+
+        /// <summary>The uploadedContentType header: the MIME type of the uploaded content, a zip package when not given.</summary>
+        private static string UploadedContentType
+        {
+            get { return Current.Headers["uploadedContentType"] ?? "application/zip"; }
         }
 
         private static string PathValue(dynamic x, string name)
@@ -128,10 +135,10 @@ namespace TorsaNor.Engine.api.implementation
             if (Current.Path.TrimEnd('/').EndsWith("/importJobs", StringComparison.OrdinalIgnoreCase))
             {
                 return Operation("CreateFetchAndImportCourseJob", "/courses/importJobs", "Post", WriteScopes, courseId,
-                    c => CreateFetchAndImportCourseJob(c, courseId, Json<ImportFetchRequestSchema>(request.Body), QueryBool("mayCreateNewVersion")));
+                    c => CreateFetchAndImportCourseJob(c, courseId, Json<ImportFetchRequestSchema>(request.Body), QueryBool("mayCreateNewVersion", false)));
             }
             return Operation("ImportCourseWithoutUpload", "/courses", "Post", WriteScopes, courseId,
-                c => ImportCourseWithoutUpload(c, courseId, Json<ImportRequestSchema>(request.Body), QueryBool("mayCreateNewVersion"), QueryBool("dryRun")));
+                c => ImportCourseWithoutUpload(c, courseId, Json<ImportRequestSchema>(request.Body), QueryBool("mayCreateNewVersion", false), QueryBool("dryRun", false)));
         }
 
         /// <summary>POST /courses/importJobs/upload: the uploaded package is imported by a job.</summary>
@@ -139,8 +146,8 @@ namespace TorsaNor.Engine.api.implementation
         {
             var courseId = Query("courseId");
             return Operation("CreateUploadAndImportCourseJob", "/courses/importJobs/upload", "Post", WriteScopes, courseId,
-                c => CreateUploadAndImportCourseJob(c, courseId, QueryBool("mayCreateNewVersion"), request.File, request.FileDetail,
-                    request.FormValue("contentMetadata"), Current.Headers["uploadedContentType"]));
+                c => CreateUploadAndImportCourseJob(c, courseId, QueryBool("mayCreateNewVersion", false), request.File, request.FileDetail,
+                    request.FormValue("contentMetadata"), UploadedContentType));
         }
 
         /// <summary>POST /courses/upload: the uploaded package is imported now.</summary>
@@ -148,8 +155,8 @@ namespace TorsaNor.Engine.api.implementation
         {
             var courseId = Query("courseId");
             return Operation("UploadAndImportCourse", "/courses/upload", "Post", WriteScopes, courseId,
-                c => UploadAndImportCourse(c, courseId, QueryBool("mayCreateNewVersion"), QueryBool("dryRun"), request.File, request.FileDetail,
-                    request.FormValue("contentMetadata"), Current.Headers["uploadedContentType"]));
+                c => UploadAndImportCourse(c, courseId, QueryBool("mayCreateNewVersion", false), QueryBool("dryRun", false), request.File, request.FileDetail,
+                    request.FormValue("contentMetadata"), UploadedContentType));
         }
 
         public object DeleteCourseWithCourseId(dynamic x)
@@ -203,15 +210,15 @@ namespace TorsaNor.Engine.api.implementation
         {
             string courseId = PathValue(x, "courseId");
             return Operation("GetCourse", "/courses/{courseId}", "Get", ReadScopes, courseId,
-                c => GetCourse(c, courseId, QueryBool("includeRegistrationCount"), QueryBool("includeCourseMetadata")));
+                c => GetCourse(c, courseId, QueryBool("includeRegistrationCount", false), QueryBool("includeCourseMetadata", false)));
         }
 
         public object GetCourseConfigurationSettings(dynamic x)
         {
             string courseId = PathValue(x, "courseId");
             return Operation("GetCourseConfiguration", "/courses/{courseId}/configuration", "Get", ReadScopes, courseId,
-                c => GetCourseConfiguration(c, courseId, QueryBool("includeMetadata"), QueryBool("includeHiddenSettings"),
-                    QueryBool("includeSecretSettings"), QueryBool("processReplacementTokens")));
+                c => GetCourseConfiguration(c, courseId, QueryBool("includeMetadata", false), QueryBool("includeHiddenSettings", false),
+                    QueryBool("includeSecretSettings", false), QueryBool("processReplacementTokens", false)));
         }
 
         public object GetCourseConfigurationSettingsWithCourseIdAndVersionId(dynamic x)
@@ -219,8 +226,8 @@ namespace TorsaNor.Engine.api.implementation
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
             return Operation("GetCourseVersionConfiguration", "/courses/{courseId}/versions/{versionId}/configuration", "Get", ReadScopes, courseId,
-                c => GetCourseVersionConfiguration(c, courseId, versionId, QueryBool("includeMetadata"), QueryBool("includeHiddenSettings"),
-                    QueryBool("includeSecretSettings"), QueryBool("processReplacementTokens")));
+                c => GetCourseVersionConfiguration(c, courseId, versionId, QueryBool("includeMetadata", false), QueryBool("includeHiddenSettings", false),
+                    QueryBool("includeSecretSettings", false), QueryBool("processReplacementTokens", false)));
         }
 
         public object GetCourseConformanceData(dynamic x)
@@ -243,14 +250,14 @@ namespace TorsaNor.Engine.api.implementation
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
             return Operation("GetCourseVersionInfo", "/courses/{courseId}/versions/{versionId}", "Get", ReadScopes, courseId,
-                c => GetCourseVersionInfo(c, courseId, versionId, QueryBool("includeRegistrationCount"), QueryBool("includeCourseMetadata")));
+                c => GetCourseVersionInfo(c, courseId, versionId, QueryBool("includeRegistrationCount", false), QueryBool("includeCourseMetadata", false)));
         }
 
         public object GetCourseVersions(dynamic x)
         {
             string courseId = PathValue(x, "courseId");
             return Operation("GetCourseVersions", "/courses/{courseId}/versions", "Get", ReadScopes, courseId,
-                c => GetCourseVersions(c, courseId, QueryDate("since"), QueryDate("until"), QueryBool("includeRegistrationCount"), QueryBool("includeCourseMetadata")));
+                c => GetCourseVersions(c, courseId, QueryDate("since"), QueryDate("until"), QueryBool("includeRegistrationCount", false), QueryBool("includeCourseMetadata", false)));
         }
 
         public object GetCourseZip(dynamic x)
@@ -271,7 +278,7 @@ namespace TorsaNor.Engine.api.implementation
         public object GetCourses(Request request)
         {
             return Operation("GetCourses", "/courses", "Get", ReadScopes, null,
-                c => GetCourses(c, Query("more"), QueryDate("since"), QueryDate("until"), QueryBool("includeRegistrationCount"), QueryBool("includeCourseMetadata")));
+                c => GetCourses(c, Query("more"), QueryDate("since"), QueryDate("until"), QueryBool("includeRegistrationCount", false), QueryBool("includeCourseMetadata", false)));
         }
 
         public object GetImportJobStatusForImportJobId(dynamic x)

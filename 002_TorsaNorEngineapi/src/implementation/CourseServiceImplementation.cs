@@ -5,20 +5,16 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using NodaTime;
-using TorsaNor.Engine.api.exceptions;
 using TorsaNor.Engine.api.implementation.Conversion;
-using TorsaNor.Engine.api.PagingTokens;
 using TorsaNor.Engine.api.util;
-using TorsaNor.Engine.api.v2.Apis;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
+using static TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
-using TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
 using TorsaNor.ScormContentPlayer.Logic.Streaming;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
@@ -29,13 +25,13 @@ using CourseExportTypeGet = TorsaNor.ScormContentPlayer.Logic.CourseExportTypeGe
 using Scope = TorsaNor.ScormContentPlayer.Logic.Scope;
 using UpdatePolicy = TorsaNor.Engine.api.v2.Models.UpdatePolicy;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
-using ScormEngine = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Implementation;
 
 namespace TorsaNor.Engine.api.implementation
 {
     public partial class CourseServiceImplementation : ApiBaseImplementation, v2.CoursesApiService,
         v2.Modules.CourseService
     {
+        private static IScormEngineManagerImplementation ScormEngine => ScormEngineManager.Implementation;
         private CourseSchemaFactory courseFactory = new CourseSchemaFactory();
 
         #region Preview Methods
@@ -102,7 +98,7 @@ namespace TorsaNor.Engine.api.implementation
                 dictionary, launchLinkRequest.AdditionalValues, configuration, launchLinkRequest.Expiry.Value);
 
             retVal.LaunchLink = settings.LaunchPageUrl + "?" +
-                                UrlUtilities.MakeQueryString(dictionary, UrlUtilities.NullParamterHandling.Remove);
+                                UrlUtilities.MakeQueryString(dictionary, UrlUtilities.NullParamterHandling.Ignore);
 
             return retVal;
         }
@@ -119,7 +115,7 @@ namespace TorsaNor.Engine.api.implementation
         {
             var externalPackageId = ExternalIdHelper.ParseExternalPackageId(
                 courseId, configuration, ExternalIdHelper.Mode.Resource, -1);
-            DeleteCourse(externalPackageId, configuration, Scope.PACKAGE);
+            DeleteCourse(externalPackageId, configuration, Scope.ALL);
         }
 
         /*
@@ -133,7 +129,7 @@ namespace TorsaNor.Engine.api.implementation
             var externalPackageId = ExternalIdHelper.ParseExternalPackageId(
                 courseId, configuration, ExternalIdHelper.Mode.Resource, version);
 
-            DeleteCourse(externalPackageId, configuration, Scope.PACKAGE_VERSION);
+            DeleteCourse(externalPackageId, configuration, Scope.SPECIFIED_ON_EXTERNAL_ID);
         }
 
         /*
@@ -175,7 +171,7 @@ namespace TorsaNor.Engine.api.implementation
             var deleteInfo = new Dictionary<Package, ExternalPackageId>();
             // For a single version, files are queued only when that version's settings allow file
             // deletion. The result may therefore be empty, and then no files are deleted.
-            if (scope == Scope.PACKAGE_VERSION)
+            if (scope == Scope.SPECIFIED_ON_EXTERNAL_ID)
             {
                 var curAttemptDeleteFiles = externalPackage.GetSettings(configuration)
                     .ApiCourseDeleteAttemptDeleteFiles;
@@ -184,7 +180,7 @@ namespace TorsaNor.Engine.api.implementation
                     deleteInfo.Add(ScormEngine.GetPackage(externalPackage, configuration), externalPackage);
                 }
             }
-            else if (scope == Scope.PACKAGE)
+            else if (scope == Scope.ALL)
             {
                 // get a list of all of the courses indicated in the package table
                 var versionIds = Implementation.GetPackageVersionIds(externalPackage, configuration);
@@ -1161,7 +1157,7 @@ namespace TorsaNor.Engine.api.implementation
             // Any cached complete export is dropped first so a later download is rebuilt with the
             // new asset. This runs before the schema is validated, so even a request rejected
             // below still removes the export.
-            exporter.DeleteExportedZip(extCfg, requestedPkg, CourseExportTypeDelete.COMPLETE);
+            exporter.DeleteExportedZip(extCfg, requestedPkg, CourseExportTypeDelete.ALL);
 
             if (String.IsNullOrEmpty(schema.Destination))
             {

@@ -10,19 +10,14 @@ using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Api;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Captioning;
-using TorsaNor.ScormContentPlayer.Logic.Captioning.Terms;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
-using TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
+using static TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
 using TorsaNor.ScormContentPlayer.Logic.Streaming;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using TorsaNor.ScormContentPlayer.Util.Helpers;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
-using TorsaNor.ScormContentPlayer.Vocabularies;
-using TorsaNor.ScormContentPlayer.Util.AttemptExportLogs;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.api.implementation.Conversion;
 using api_v2_Models = TorsaNor.Engine.api.v2.Models;
@@ -128,7 +123,7 @@ namespace TorsaNor.Engine.api.implementation
         {
             // -1 means no version was given, which deletes every version. Any other value deletes
             // only that version.
-            Scope scope = (-1 == version) ? Scope.All : Scope.Version;
+            Scope scope = (-1 == version) ? Scope.ALL : Scope.SPECIFIED_ON_EXTERNAL_ID;
             // Set even for -1, because the scope decides what is deleted. The cast truncates
             // values outside the int range.
             courseId.VersionId = (int)version;
@@ -296,8 +291,8 @@ namespace TorsaNor.Engine.api.implementation
         public LinkSchema getCoursePackagePropertiesLink(ExternalConfiguration configuration, ExternalPackageId courseId, string cssUrl)
         {
             ApiToken tok = new ApiToken(configuration);
-            tok.SetValue(HttpParam.GetValue(HttpParameters.APIUSER), cssUrl);
-            tok.SetValue(HttpParam.GetValue(HttpParameters.PACKAGE_ID), courseId.PersistToString(true));
+            tok.SetValue(HttpParam.GetValue(HttpParameters.CSS_URL), cssUrl);
+            tok.SetValue(HttpParam.GetValue(HttpParameters.PACKAGE), courseId.PersistToString(true));
             
             IDictionary<string, string> queryStrings = new Dictionary<string, string>();
             queryStrings.Add("jwt", tok.BuildToken());
@@ -455,7 +450,7 @@ namespace TorsaNor.Engine.api.implementation
             // Fetches one row past the limit so the loop can tell a further page exists without a
             // separate count query. With a limit of 100, up to 101 rows come back, 100 are
             // returned and the 101st only triggers the "more" link.
-            DbRow[] rows = dh.ExecuteSQLReturnDbRows(sqlString, args, resultLimit + 1);
+            DbRow[] rows = dh.ExecuteSQLReturnDbRows(sqlString, args, resultLimit + 1, 1);
             int idx = 0;
             foreach (DbRow row in rows)
             {

@@ -12,6 +12,10 @@ using com.torsanor.scormengine.dispatch.db;
 using com.torsanor.scormengine.dispatch.model;
 
 
+using DestinationListSchema = TorsaNor.Engine.api.model.DestinationListSchema;
+using DestinationSchema = TorsaNor.Engine.api.model.DestinationSchema;
+using DispatchListSchema = TorsaNor.Engine.api.model.DispatchListSchema;
+using IntegerResultSchema = TorsaNor.Engine.api.model.IntegerResultSchema;
 namespace TorsaNor.Engine.api.implementation
 {
     /// <summary>

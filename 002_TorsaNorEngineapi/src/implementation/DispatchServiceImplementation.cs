@@ -17,11 +17,10 @@ using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
+using static TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
-using TorsaNor.ScormContentPlayer.LtiMessage;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
@@ -40,6 +39,11 @@ using LtiReporterSchema = TorsaNor.Engine.api.v2.Models.LtiReporterSchema;
 using NotFoundException = TorsaNor.ScormContentPlayer.Util.Exceptions.NotFoundException;
 using ValidationException = TorsaNor.ScormContentPlayer.Util.Exceptions.ValidationException;
 
+using DestinationListSchema = TorsaNor.Engine.api.v2.Models.DestinationListSchema;
+using DestinationSchema = TorsaNor.Engine.api.v2.Models.DestinationSchema;
+using LaunchPageResponseSchema = TorsaNor.Engine.api.v2.Models.LaunchPageResponseSchema;
+using DestinationIdSchema = TorsaNor.Engine.api.v2.Models.DestinationIdSchema;
+using DispatchIdSchema = TorsaNor.Engine.api.v2.Models.DispatchIdSchema;
 namespace TorsaNor.Engine.api.implementation
 {
     /// <summary>
@@ -700,7 +704,7 @@ namespace TorsaNor.Engine.api.implementation
         {
             // Only SCORM 1.2 and 2004 get an imsmanifest.xml, and only AICC gets dispatch.crs and
             // dispatch.des. Any other type adds no descriptor files here.
-            if (dispatchType.Value == DispatchTypeValue.SCORM12 || dispatchType.Value == DispatchTypeValue.SCORM2004)
+            if (dispatchType.Value == DispatchTypeValue.SCORM12 || dispatchType.Value == DispatchTypeValue.SCORM20043RDEDITION)
             {
                 var manifestResourceId = String.Format("com.torsanor.scormengine.dispatch.templates.{0}.v1.imsmanifest.xml", dispatchType.ToString().ToLowerInvariant());
                 string manifestTemplate = ResourceUtil.GetResourceFileText("TorsaNor.Engine.Dispatch", manifestResourceId);

@@ -14,6 +14,10 @@ using com.torsanor.scormengine.dispatch.db;
 using com.torsanor.scormengine.dispatch.model;
 
 
+using DispatchListSchema = TorsaNor.Engine.api.model.DispatchListSchema;
+using DispatchSchema = TorsaNor.Engine.api.model.DispatchSchema;
+using LaunchPageResponseSchema = TorsaNor.Engine.api.model.LaunchPageResponseSchema;
+using RegistrationCountSchema = TorsaNor.Engine.api.model.RegistrationCountSchema;
 namespace TorsaNor.Engine.api.implementation
 {
     /// <summary>
@@ -308,11 +312,11 @@ namespace TorsaNor.Engine.api.implementation
             }
 
             // Null values become empty parameters rather than being dropped.
-            this.LaunchUrl = url + "?" + UrlUtilities.MakeQueryString(queryParams, UrlUtilities.NullParamterHandling.IncludeAsEmpty);
+            this.LaunchUrl = url + "?" + UrlUtilities.MakeQueryString(queryParams, UrlUtilities.NullParamterHandling.Empty);
             statusCode = 200;
         }
 
-        public LaunchPageResponse(string title, string header, string message, string pipeUrl, int statusCode)
+        public LaunchPageResponse(string title, string header, string message, string pipeUrl, int statusCode = 200)
         {
             this.Title = title;
             this.Header = header;

@@ -3,9 +3,8 @@ using TorsaNor.Engine.api.implementation;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
-using TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
+using static TorsaNor.ScormContentPlayer.Logic.SystemDataAccess;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using EngineManagerImplementation = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Implementation;
 
 namespace TorsaNor.Engine.api.implementation
 {
@@ -13,8 +12,9 @@ namespace TorsaNor.Engine.api.implementation
 	/// Parses course, registration and tenant ids from API strings and checks that they exist
 	/// according to the mode.
 	/// </summary>
-	public class ExternalIdHelper
+	public static class ExternalIdHelper
 	{
+		private static IScormEngineManagerImplementation EngineManagerImplementation => ScormEngineManager.Implementation;
 		/// <summary>
 		/// Create skips the existence check; Resource reports a missing id as NotFound; Other
 		/// reports it as an invalid argument.
@@ -175,7 +175,7 @@ namespace TorsaNor.Engine.api.implementation
 			return regId;
 		}
 
-		public static void SetVersion(ExternalPackageId pkg, ExternalConfiguration cfg, long version)
+		public static void SetVersion(this ExternalPackageId pkg, ExternalConfiguration cfg, long version)
 		{
 			// The cast to int drops the high bits of the long without a check.
 			SetVersion(pkg, cfg, (int)version);
@@ -186,7 +186,7 @@ namespace TorsaNor.Engine.api.implementation
 			SetInstance(reg, (int?) instance);
 		}
 
-		public static void SetVersion(ExternalPackageId pkg, ExternalConfiguration cfg, int version)
+		public static void SetVersion(this ExternalPackageId pkg, ExternalConfiguration cfg, int version)
 		{
 			if (pkg.IsVersionInitialized)
 			{
@@ -260,7 +260,7 @@ namespace TorsaNor.Engine.api.implementation
 			return externalId;
 		}
 
-		public static String IdAsStringForV2Api(ExternalRegistrationId regId)
+		public static String IdAsStringForV2Api(this ExternalRegistrationId regId)
 		{
 			if (regId == null)
 				return null;
@@ -273,7 +273,7 @@ namespace TorsaNor.Engine.api.implementation
 			return regId.PersistToString(false);			
 		}
 
-		public static String IdAsStringForV2Api(ExternalPackageId pkgId)
+		public static String IdAsStringForV2Api(this ExternalPackageId pkgId)
 		{
 			if (pkgId == null)
 				return null;

@@ -60,7 +60,7 @@ namespace TorsaNor.Engine.api.implementation
 
             // Clients set to Version1 get the older schema shape; every other version gets the
             // current schema object.
-            var outputSchemaObject = (settings.ApiPostbackDataModelVersion != ApiVersion.Version1)
+            var outputSchemaObject = (settings.ApiPostbackDataModelVersion != ApiVersion.v1)
                                          ? (object) schema
                                          : implementation.Conversion.ImportResultSchemaConversionHelper.ToV1(schema);
 
@@ -99,7 +99,7 @@ namespace TorsaNor.Engine.api.implementation
                                 };
 
                 HttpUtilities.AddWebHookHeaders(importResultEntry.ExternalConfig, parms,
-                                                WebHookType.PostBackApi);
+                                                WebHookType.ImportResult);
 
                 HttpUtilities.MakeLoggedRequest(parms, Logger);
             }

@@ -1,4 +1,4 @@
-namespace TorsaNor.Engine.api.implementation
+namespace TorsaNor.Engine.api
 {
     /// <summary>
     /// Reason a parameter is treated as non-null.

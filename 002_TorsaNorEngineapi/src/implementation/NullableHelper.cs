@@ -7,7 +7,7 @@ namespace TorsaNor.Engine.api.implementation
 	/// Converts between nullable values and the MinValue sentinels the Engine uses to mean "no
 	/// value".
 	/// </summary>
-	public class NullableHelper
+	public static class NullableHelper
 	{
 		/// <summary>
 		/// This is a wrapper for the Nancy API to get around the issue of not being able to handle "bad" parameters.
@@ -22,7 +22,7 @@ namespace TorsaNor.Engine.api.implementation
 		/// If you *want* an exception, use: NonNullReason::IsRequired.
 		/// This will create a consistent error message to the API caller. 
 		/// </param>
-		public static T GetValue<T>(Nullable<T> nullableValue, string parameterName, NonNullReason reason)
+		public static T GetValue<T>(this Nullable<T> nullableValue, string parameterName, NonNullReason reason)
 			where T : struct
 		{
 			// Only a missing value throws; the reason argument just picks the error message.
@@ -50,7 +50,7 @@ namespace TorsaNor.Engine.api.implementation
 		/// The Engine C# Server API uses a special value of Int.MinValue to indicate no value was supplied.
 		/// This method will translate the Nullable value to Int.MinValue as necessary.
 		/// </summary>
-		public static int GetEngineInt(Nullable<int> src)
+		public static int GetEngineInt(this Nullable<int> src)
 		{
 			// For example, null becomes -2147483648 and FromEngineInt turns that back into null,
 			// so a real MinValue cannot make the round trip.
@@ -61,7 +61,7 @@ namespace TorsaNor.Engine.api.implementation
 			return src.Value;
 		}
 
-		public static Int64 GetEngineLong(Nullable<Int64> src)
+		public static Int64 GetEngineLong(this Nullable<Int64> src)
 		{
 			if (!src.HasValue)
 			{
@@ -70,7 +70,7 @@ namespace TorsaNor.Engine.api.implementation
 			return src.Value;
 		}
 
-		public static double GetEngineDouble(Nullable<double> src)
+		public static double GetEngineDouble(this Nullable<double> src)
 		{
 			if (!src.HasValue)
 			{
@@ -79,7 +79,7 @@ namespace TorsaNor.Engine.api.implementation
 			return src.Value;
 		}
 
-		public static Nullable<int> FromEngineInt(int src)
+		public static Nullable<int> FromEngineInt(this int src)
 		{
 			if (src == int.MinValue)
 			{
@@ -88,7 +88,7 @@ namespace TorsaNor.Engine.api.implementation
 			return src;
 		}
 
-		public static Nullable<double> FromEngineDouble(double src)
+		public static Nullable<double> FromEngineDouble(this double src)
 		{
 			// The comparison is exact; a computed value close to Double.MinValue but not equal to
 			// it stays a number.
@@ -99,7 +99,7 @@ namespace TorsaNor.Engine.api.implementation
 			return src;
 		}
 
-		public static Nullable<Int64> FromEngineLong(long src)
+		public static Nullable<Int64> FromEngineLong(this long src)
 		{
 			if (src == Int64.MinValue)
 			{

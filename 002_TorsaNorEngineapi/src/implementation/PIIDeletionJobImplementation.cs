@@ -1,7 +1,4 @@
 using TorsaNor.Engine.api.definition;
-using TorsaNor.Engine.api.definition.exceptions;
-using TorsaNor.Engine.api.filter;
-using TorsaNor.Engine.api.filter.authentication;
 using TorsaNor.Engine.api.implementation.Conversion;
 using TorsaNor.Engine.api.model;
 using TorsaNor.ScormContentPlayer.Logic;

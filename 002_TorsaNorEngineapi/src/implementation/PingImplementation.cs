@@ -1,5 +1,4 @@
 using TorsaNor.Engine.api.definition;
-using TorsaNor.Engine.api.filter;
 using TorsaNor.Engine.api.model;
 using TorsaNor.ScormContentPlayer.Logic;
 using Logic = TorsaNor.Engine.api.v2;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Com.TorsaNor.ScormEngine.CloudAuth.Model;
 using Nancy;
 using TorsaNor.Engine.api.v2;
 using TorsaNor.Engine.api.v2.Models;
@@ -10,7 +9,6 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using TorsaNor.ScormContentPlayer.Util.Logging;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
 
 namespace TorsaNor.Engine.api.implementation

@@ -203,7 +203,7 @@ namespace TorsaNor.Engine.api.implementation
                         // the batch.
                         try
                         {
-                            queue.MarkEvent(entry, MessageQueueEventType.PROCESSING);
+                            queue.MarkEvent(entry, MessageQueueEventType.BeganProcessing);
 
                             ProcessEntry(entry);
 
@@ -262,7 +262,7 @@ namespace TorsaNor.Engine.api.implementation
             // The meter is marked before Ack, so it counts the attempt even if Ack then throws.
             MarkMeter(true);
             queue.Ack(entry, "Processed");
-            queue.MarkEvent(entry, MessageQueueEventType.SUCCESS);
+            queue.MarkEvent(entry, MessageQueueEventType.ProcessedSuccessfully);
             Logger.DebugFormat("{0} processed {1} successfully.", Name, entry);
         }
 
@@ -270,7 +270,7 @@ namespace TorsaNor.Engine.api.implementation
         {
             MarkMeter(false);
             queue.Nack(entry, "Error processing batch", ex);
-            queue.MarkEvent(entry, MessageQueueEventType.FAILURE);
+            queue.MarkEvent(entry, MessageQueueEventType.ProcessedUnsuccessfully);
             // Logs the contents rather than the entry.
             Logger.DebugFormat("{0}: failed to process {1}.", Name, entry.Contents);
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
 using NodaTime;
-using TorsaNor.ScormContentPlayer.DataAccess;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Api;
@@ -12,16 +11,12 @@ using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
-using TorsaNor.ScormContentPlayer.Logic.Retrieve;
-using TorsaNor.ScormContentPlayer.Logic.RuntimeData;
+using static TorsaNor.ScormContentPlayer.Logic.Retrieve;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using TorsaNor.ScormContentPlayer.Util.Regex;
-using TorsaNor.ScormContentPlayer.Util.String;
-using TorsaNor.ScormContentPlayer.Util.Validate;
-using NonNullReason = TorsaNor.ScormContentPlayer.Util.String.NullableHelper.NonNullReason;
+using NonNullReason = TorsaNor.Engine.api.NonNullReason;
 using Integration = TorsaNor.ScormContentPlayer.Logic.Integration;
 using ScormEngineManager = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
 using Retrieve = TorsaNor.ScormContentPlayer.Logic.Retrieve;
@@ -377,7 +372,7 @@ namespace TorsaNor.Engine.api.implementation
                 try
                 {
                     Logger.Info("Post processing failed for new registration. Deleting registration: " + reg);
-                    ScormEngineManager.Implementation.DeleteRegistration(reg, configuration, Scope.REGISTRATION_INSTANCE);
+                    ScormEngineManager.Implementation.DeleteRegistration(reg, configuration, Scope.SPECIFIED_ON_EXTERNAL_ID);
                 }
                 catch (Exception e)
                 {
@@ -492,7 +487,7 @@ namespace TorsaNor.Engine.api.implementation
             var reg = ExternalIdHelper.ParseExternalRegistrationId(registrationId, configuration, ExternalIdHelper.Mode.Resource, -1);
             // Scope.REGISTRATION removes the registration as a whole, unlike the instance-scoped
             // deletes elsewhere.
-            ScormEngineManager.Implementation.DeleteRegistration(reg, configuration, Scope.REGISTRATION);
+            ScormEngineManager.Implementation.DeleteRegistration(reg, configuration, Scope.ALL);
         }
 
         public void DeleteRegistrationConfigurationSetting(ExternalConfiguration configuration, string registrationId, string settingId)
@@ -516,7 +511,7 @@ namespace TorsaNor.Engine.api.implementation
             var reg = ExternalIdHelper.ParseExternalRegistrationId(registrationId, configuration, ExternalIdHelper.Mode.Resource, -1);
             // Global data is reset only on the highest instance.
             reg.InstanceId = ScormEngineManager.Implementation.GetMaxInstanceId(reg, configuration);
-            ScormEngineManager.Implementation.ResetGlobalDataForRegistration(reg, configuration, Scope.REGISTRATION_INSTANCE);
+            ScormEngineManager.Implementation.ResetGlobalDataForRegistration(reg, configuration, Scope.SPECIFIED_ON_EXTERNAL_ID);
         }
 
         public void DeleteRegistrationProgress(ExternalConfiguration configuration, string registrationId)
@@ -1174,7 +1169,7 @@ namespace TorsaNor.Engine.api.implementation
                 {
                     string currentParamName = "@id_" + item;
                     additionalWhere += (item == 0 ? "" : ",") + currentParamName;
-                    sqlParams.Add(new SPParam(currentParamName, ids[item], SPParamType.String));
+                    sqlParams.Add(new SPParam(currentParamName, ids[item], SPParamType.NVARCHAR));
                 }
                 additionalWhere += ")";
             }
@@ -1262,7 +1257,7 @@ namespace TorsaNor.Engine.api.implementation
                 throw new NotFoundException(exceptionMessage);
             }
 
-            ScormEngineManager.Implementation.DeleteRegistration(reg, configuration, Scope.REGISTRATION_INSTANCE);
+            ScormEngineManager.Implementation.DeleteRegistration(reg, configuration, Scope.SPECIFIED_ON_EXTERNAL_ID);
         }
 
         public string LtiBasicOutcomes(string outcomesRequest)

@@ -143,7 +143,7 @@ namespace TorsaNor.Engine.api.implementation
                 try
                 {
                     Logger.Info("Post processing failed for new registration. Deleting registration: " + reg);
-                    ScormEngineManager.Implementation.DeleteRegistration(reg, cfg, Scope.Registration);
+                    ScormEngineManager.Implementation.DeleteRegistration(reg, cfg, Scope.ALL);
                 }
                 catch (Exception e)
                 {
@@ -217,7 +217,7 @@ namespace TorsaNor.Engine.api.implementation
             }
             else
             {
-                return ApiRegistrationReporterV1.GetRegistrationReport(reg, cfg);
+                return ApiRegistrationReporterV1.GetRegistrationReport(reg, cfg, ReportFormatValue.COURSE_SUMMARY);
             }
         }
 
@@ -481,7 +481,7 @@ RegistrationListSchemaConversionHelper.ToV1(
         public RegistrationSummarySchema getRegistrationProgressDetail(ExternalConfiguration cfg, long instance, ExternalRegistrationId reg)
         {
             ExternalIdHelper.SetInstance(reg, instance);
-            return ApiRegistrationReporterV1.GetRegistrationReport(reg, cfg, ReportFormatValue.DetailInfo);
+            return ApiRegistrationReporterV1.GetRegistrationReport(reg, cfg, ReportFormatValue.FULL_DETAIL);
         }
 
         /// <summary>
@@ -678,7 +678,7 @@ RegistrationListSchemaConversionHelper.ToV1(
         public void getRegistrationProgressForOffline(HttpRequest request, HttpResponse response)
         {
             // Access is checked before any parameter is read, and a denied call gets 403.
-            if (!Integration.Implementation.IsAllowed(request, SecureMethod.GetRegistrationProgressForOffline))
+            if (!Integration.Implementation.IsAllowed(request, SecureMethod.OFFLINE_SERVICES))
             {
                 HttpUtilities.RespondWithStatus(response, 403, "Access denied to GetRegistrationProgress");
                 return;

@@ -84,16 +84,16 @@ namespace TorsaNor.Engine.api.implementation
             // retried, failing every time.
             if (regSettings.ApiRollupRegistrationFormat.ToLowerInvariant().Equals("activity"))
             {
-                reportFormat = ReportFormatValue.Activity;
+                reportFormat = ReportFormatValue.ACTIVITY_SUMMARY;
             }
             else if (regSettings.ApiRollupRegistrationFormat.ToLowerInvariant().Equals("summary") ||
                      regSettings.ApiRollupRegistrationFormat.ToLowerInvariant().Equals("course"))
             {
-                reportFormat = ReportFormatValue.Summary;
+                reportFormat = ReportFormatValue.COURSE_SUMMARY;
             }
             else if (regSettings.ApiRollupRegistrationFormat.ToLowerInvariant().Equals("full"))
             {
-                reportFormat = ReportFormatValue.Complete;
+                reportFormat = ReportFormatValue.FULL_DETAIL;
             }
             else
             {
@@ -102,8 +102,8 @@ namespace TorsaNor.Engine.api.implementation
             }
 
             // Version1 uses the older reporter; every other version uses the current one.
-            var regReport = (regSettings.ApiPostbackDataModelVersion == ApiVersion.Version1)
-                                ? ApiRegistrationReporterV1.GetRegistrationReport(regId, extConfig, reportFormat)
+            var regReport = (regSettings.ApiPostbackDataModelVersion == ApiVersion.v1)
+                                ? (object)ApiRegistrationReporterV1.GetRegistrationReport(regId, extConfig, reportFormat)
                                 : ApiRegistrationReporter.GetRegistrationReport(regId, extConfig, reportFormat);
 
             var regReportJson = jsonConverter.SerializeToJSON(regReport);
@@ -139,7 +139,7 @@ namespace TorsaNor.Engine.api.implementation
 
                 // The webhook headers come from the entry's own ExternalConfig, not from the
                 // extConfig parsed above.
-                HttpUtilities.AddWebHookHeaders(queueEntry.ExternalConfig, parms, WebHookType.RegRollup);
+                HttpUtilities.AddWebHookHeaders(queueEntry.ExternalConfig, parms, WebHookType.RollupRegistration);
                 HttpUtilities.MakeLoggedRequest(parms, Logger);
             }
 

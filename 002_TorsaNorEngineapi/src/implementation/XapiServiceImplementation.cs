@@ -561,20 +561,20 @@ namespace TorsaNor.Engine.api.implementation
         private XapiCredentialPermissionsLevelSchema AssertainTinCanPermissionsType(TinCanPermissions perms)
         {
             XapiCredentialPermissionsLevelSchema schema = new XapiCredentialPermissionsLevelSchema();
-            // Falls back to ROLL_UP_ONLY when the permissions equal none of the three named
+            // Falls back to USER when the permissions equal none of the three named
             // presets, so custom sets are reported as roll-up.
-            ActivityProviderPermissionsLevel enumVal = ActivityProviderPermissionsLevel.ROLL_UP_ONLY;
+            ActivityProviderPermissionsLevel enumVal = ActivityProviderPermissionsLevel.USER;
             if (perms.Equals(TinCanPermissions.GetReadOnlyPermissions()))
             {
-                enumVal = ActivityProviderPermissionsLevel.READ_ONLY;
+                enumVal = ActivityProviderPermissionsLevel.READONLY;
             } 
             else if (perms.Equals(TinCanPermissions.GetRootPermissions()))
             {
-                enumVal = ActivityProviderPermissionsLevel.ALL;
+                enumVal = ActivityProviderPermissionsLevel.ROOT;
             } 
             else if(perms.Equals(TinCanPermissions.GetWriteOnlyPermissions()))
             {
-                enumVal = ActivityProviderPermissionsLevel.WRITE_ONLY;
+                enumVal = ActivityProviderPermissionsLevel.WRITEONLY;
             }
             EnumUtilities.SetEnum(schema, "XapiCredentialPermissionsLevel", enumVal.ToString());
 
@@ -673,17 +673,17 @@ namespace TorsaNor.Engine.api.implementation
             if(xApiCreds.PermissionsLevel != null)
             {
                 ActivityProviderPermissionsLevel permsLevel = (ActivityProviderPermissionsLevel)EnumUtilities.Parse(typeof(ActivityProviderPermissionsLevel), xApiCreds.PermissionsLevel.XapiCredentialPermissionsLevel, false);
-                // Levels not handled below, such as ROLL_UP_ONLY, get the default permissions.
+                // Levels not handled below, such as USER, get the default permissions.
                 perms = TinCanPermissions.GetDefaultPermissions();
                 switch(permsLevel)
                 {
-                    case ActivityProviderPermissionsLevel.WRITE_ONLY:
+                    case ActivityProviderPermissionsLevel.WRITEONLY:
                         perms = TinCanPermissions.GetWriteOnlyPermissions();
                     break;
-                    case ActivityProviderPermissionsLevel.READ_ONLY:
+                    case ActivityProviderPermissionsLevel.READONLY:
                         perms = TinCanPermissions.GetReadOnlyPermissions();
                     break;
-                    case ActivityProviderPermissionsLevel.ALL:
+                    case ActivityProviderPermissionsLevel.ROOT:
                         perms = TinCanPermissions.GetRootPermissions();
                         break;
                     default: break;

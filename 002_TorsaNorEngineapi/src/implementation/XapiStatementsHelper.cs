@@ -5,7 +5,6 @@ using TorsaNor.Engine.api.util;
 using API = TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Interactions.Cmi;
@@ -324,7 +323,7 @@ namespace TorsaNor.Engine.api.implementation
 			return result;
 		}
 
-		private static List<API.XapiAttachment> ConvertAttachments(Attachment[] src)
+		private static List<API.XapiAttachment> ConvertAttachments(IEnumerable<Attachment> src)
 		{
 			if(src == null)
 			{

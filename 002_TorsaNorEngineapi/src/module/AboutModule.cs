@@ -8,7 +8,7 @@ namespace TorsaNor.Engine.api.module
 {
 	public class AboutModule: NancyModule
 	{
-		private IAbout _implementation;
+		private IAbout _implementation = new implementation.AboutImplementation();
 
 		public AboutModule() : base(NancyHelper.ApiRoot + "v1"){
 			// Runs for every route in this module; in Nancy a non-null response from a Before hook

@@ -1,6 +1,5 @@
 using Nancy;
 using TorsaNor.Engine.api.definition;
-using TorsaNor.Engine.apiModel;
 using System.Web;
 
 namespace TorsaNor.Engine.api.module
@@ -10,6 +9,6 @@ namespace TorsaNor.Engine.api.module
         /// <summary>
         /// Requests are handed to this configuration implementation for handling.
         /// </summary>
-        private IConfiguration _implementation;
+        private IConfiguration _implementation = new implementation.ConfigurationImplementation();
     }
 }

@@ -2,10 +2,8 @@ using Nancy;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.model;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.Engine.Context;
 using Metrics;
 using TorsaNor.Engine.api.util;
-using TorsaNor.Engine.api.ext;
 
 namespace TorsaNor.Engine.api.module
 {

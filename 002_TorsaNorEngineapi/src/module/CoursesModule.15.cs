@@ -1,7 +1,6 @@
 using System;
 using System.Web;
 using System.IO;
-using NancyModuleWrapper;
 
 using TorsaNor.Engine.api.implementation;
 
@@ -10,14 +9,10 @@ using Nancy.ModelBinding;
 using Nancy.Responses;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
-using TorsaNor.Utilities;
 
 using TorsaNor.Engine.api.util;
 
 using TorsaNor.Engine.api.model;
-using TorsaNor.Engine.api.contract;
-using TorsaNor.Engine.api.exception;
-using TorsaNor.Engine.api.ModelBuilders;
 
 
 namespace TorsaNor.Engine.api.module

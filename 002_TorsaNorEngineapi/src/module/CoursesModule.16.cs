@@ -1,7 +1,6 @@
 using TorsaNor.Engine.api.definition;
 using TorsaNor.Engine.api.model;
 using TorsaNor.Engine.api.util;
-using TorsaNor.Engine.Util;
 using Nancy;
 using Nancy.ModelBinding;
 using TorsaNor.Engine.api.implementation;

@@ -1,5 +1,6 @@
 using System.Dynamic;
 using System.Net;
+using HttpStatusCode = Nancy.HttpStatusCode;
 
 using Nancy;
 using Nancy.Security;

@@ -3,9 +3,6 @@ using Nancy.ModelBinding;
 using TorsaNor.Engine.api;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.util;
-using crs = TorsaNor.Engine.api.model.response.course;
-using cfg = TorsaNor.Engine.api.model.response.configuration;
-using generic = TorsaNor.Engine.api.model.response.generic;
 
 namespace TorsaNor.Engine.api.module
 {

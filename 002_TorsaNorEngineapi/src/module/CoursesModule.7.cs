@@ -2,7 +2,6 @@ using Nancy;
 using Nancy.ModelBinding;
 using Nancy.Responses.Negotiation;
 using TorsaNor.Engine.api;
-using TorsaNor.Engine.apiModel.api.schema;
 using TorsaNor.Engine.api.definition;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.model;

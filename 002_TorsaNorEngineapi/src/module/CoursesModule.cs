@@ -1,7 +1,5 @@
 using Nancy;
 using TorsaNor.Engine.api.definition;
-using TorsaNor.Engine.apiModel.definition;
-using TorsaNor.Engine.apiModel.generated;
 
 namespace TorsaNor.Engine.api.module
 {

@@ -6,8 +6,6 @@ using TorsaNor.Engine.api.definition;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.model;
 using TorsaNor.Engine.api.util;
-using TorsaNor.Engine.api.validation;
-using TorsaNor.Engine.apiModel;
 
 namespace TorsaNor.Engine.api.module
 {
@@ -17,7 +15,7 @@ namespace TorsaNor.Engine.api.module
     /// </summary>
     public class PIIDeletionJobModule : NancyModule
     {
-        private IPIIDeletionJob _implementation;
+        private IPIIDeletionJob _implementation = new implementation.PIIDeletionJobImplementation();
         public PIIDeletionJobModule() : base(NancyHelper.ApiRoot + "v1")
         {
             // Runs before every route in this module, so both handlers execute only after the

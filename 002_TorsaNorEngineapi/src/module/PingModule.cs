@@ -8,7 +8,7 @@ namespace TorsaNor.Engine.api.module
 {
     public class PingModule : NancyModule
     {
-        private IPing _implementation;
+        private IPing _implementation = new implementation.PingImplementation();
 
         public PingModule() : base(NancyHelper.ApiRoot + "v1")
         {

@@ -1,7 +1,6 @@
 using Nancy;
 using TorsaNor.Engine.api.definition;
 using TorsaNor.Engine.api.implementation;
-using TorsaNor.Engine.api.middleware;
 using TorsaNor.Engine.api.util;
 using Nancy.Security;
 using TorsaNor.Engine.api.model;

@@ -1,11 +1,8 @@
-using System.Collections.Immutable;
 using Nancy;
 using Nancy.ModelBinding;
 using TorsaNor.Engine.api.model;
 using TorsaNor.Engine.api.definition;
-using TorsaNor.Engine.api.exceptions;
 using TorsaNor.Engine.api.util;
-using TorsaNor.ScormContentPlayer.Model;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.Engine.api.implementation;
 

@@ -4,10 +4,7 @@ using TorsaNor.Engine.api.definition;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.util;
 using NodaTime;
-using TorsaNor.Engine.apiModel.metric;
-using TorsaNor.Engine.apiModel;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.Engine.apiModel.util;
 
 namespace TorsaNor.Engine.api.module
 {

@@ -9,7 +9,6 @@ using TorsaNor.Engine.api.definition;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.model;
 using TorsaNor.Engine.api.util;
-using TorsaNor.Engine.apiModel;
 using TorsaNor.ScormContentPlayer.Logic;
 
 #endregion

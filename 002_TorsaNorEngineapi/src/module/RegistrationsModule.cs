@@ -1,7 +1,5 @@
 using Nancy;
 using TorsaNor.Engine.api.definition;
-using TorsaNor.Engine.apiModel.models;
-using TorsaNor.Engine.apiModel.serialization;
 namespace TorsaNor.Engine.api.module
 {
     public partial class RegistrationsModule : NancyModule

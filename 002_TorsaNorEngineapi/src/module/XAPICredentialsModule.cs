@@ -20,7 +20,7 @@ namespace TorsaNor.Engine.api.module
         /// <summary>
         /// Gets the implementation
         /// </summary>
-        private IXAPICredentials _implementation { get; set; }
+        private IXAPICredentials _implementation { get; set; } = new implementation.XAPICredentialsImplementation();
 
         #endregion Private Properties
 

@@ -8,7 +8,7 @@ namespace TorsaNor.Engine.api.module
 {
     public class XapiPipesModule : NancyModule
     {
-        private IXapiPipes _implementation;
+        private IXapiPipes _implementation = new implementation.XapiPipesImplementation();
         
         /// <summary>
         /// All routes sit under the API root plus "v1", so each path below is relative to that

@@ -9,7 +9,7 @@ namespace TorsaNor.Engine.api.module
 {
 	public class ZipModule : NancyModule
 	{
-		private DispatchServiceImplementation v2Implementation;
+		private DispatchServiceImplementation v2Implementation = new DispatchServiceImplementation();
 
 		public ZipModule()
 			: base(NancyHelper.ApiRoot + "v1")
@@ -27,7 +27,7 @@ namespace TorsaNor.Engine.api.module
 				ExternalConfiguration configuration = GetExternalConfiguration(Request.Query, tenant);
 				DispatchType type = GetDispatchType(Request.Query);
 			
-				var rsZippedDispatch = v2Implementation.GetDispatchZip(configuration, dispatchId, type.Value.ToString());
+				var rsZippedDispatch = v2Implementation.GetDispatchZip(configuration, dispatchId, type.ToString());
 			
 				// StreamResponse takes a delegate, so the zip stream is only read when Nancy
 				// writes the body. AsAttachment marks the response as a download under the given
@@ -43,7 +43,7 @@ namespace TorsaNor.Engine.api.module
 				ExternalConfiguration configuration = GetExternalConfiguration(Request.Query, tenant);
 				DispatchType type = GetDispatchType(Request.Query);
 			
-				var rsZippedDispatch = v2Implementation.GetDestinationDispatchZip(configuration, destinationId, type.Value.ToString());
+				var rsZippedDispatch = v2Implementation.GetDestinationDispatchZip(configuration, destinationId, type.ToString());
 			
 				return new StreamResponse(() => rsZippedDispatch.ContentStream, rsZippedDispatch.ContentType).AsAttachment(rsZippedDispatch.FileName);
 				
@@ -65,12 +65,12 @@ namespace TorsaNor.Engine.api.module
 		
 		private static DispatchType GetDispatchType(dynamic query)
 		{
-		    // With no type in the query, packages default to latest_registration.
+		    // With no type in the query, packages default to SCORM12.
 		    if(query.type.HasValue){
 		        string type = NancyHelper.GetStringValueOrFirstValue(query.type, "type");
 		        return new DispatchType(type);
 		    }else{
-		        return new DispatchType(DispatchTypeValue.latest_registration);
+		        return new DispatchType(DispatchTypeValue.SCORM12);
 		    }
 		}
 	}

@@ -7,7 +7,7 @@ using System;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.model;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
+using static TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 
 namespace TorsaNor.Engine.api.util {

@@ -3,7 +3,7 @@ using Nancy;
 using Nancy.ModelBinding;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
+using static TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 
 namespace TorsaNor.Engine.api.util {
     public class NancyHelper {

@@ -49,7 +49,7 @@ namespace TorsaNor.Engine.api.util
         public object Deserialize(string contentType, Stream bodyStream, BindingContext context)
         {
             // Each deserialization is timed for the metrics.
-            using (JsonConverterMetrics.BuildTimerContext(JsonConverterMetrics.ConverterMode.DESERIALIZE, JsonConverterMetrics.CalledVia.NANCY))
+            using (JsonConverterMetrics.BuildTimerContext(JsonConverterMetrics.ConverterMode.deserialize, JsonConverterMetrics.CalledVia.api, null))
             {
                 if (bodyStream.CanSeek)
                 {

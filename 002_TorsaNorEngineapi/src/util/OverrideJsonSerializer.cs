@@ -49,7 +49,7 @@ namespace TorsaNor.Engine.api.util
         {
             // The unclosable wrapper keeps outputStream open when the writers are disposed,
             // because Nancy still owns that stream. Disposing the writers flushes the output.
-            using (JsonConverterMetrics.BuildTimerContext(JsonConverterMetrics.ConverterMode.SERIALIZE, JsonConverterMetrics.CalledVia.NANCY))
+            using (JsonConverterMetrics.BuildTimerContext(JsonConverterMetrics.ConverterMode.serialize, JsonConverterMetrics.CalledVia.api, null))
             using (JsonTextWriter jsonTextWriter = new JsonTextWriter(new StreamWriter(new UnclosableStreamWrapper(outputStream))))
             {
                 serializer.Serialize(jsonTextWriter, model);

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using BrasaRa.DataObjects.SharedModels.Excel;
+using static BrasaRa.DataObjects.SharedModels.Excel;
 using System.Net.Http.Headers;
 using System.Net.Http;
 

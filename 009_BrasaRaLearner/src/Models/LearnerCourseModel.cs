@@ -10,6 +10,7 @@ using Newtonsoft.Json.Converters;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.SharedModels;
 using BrasaRa.WebComponents;
+using CalendarEvent = BrasaRa.DataObjects.Entities.CalendarEvent;
 
 namespace BrasaRa.Learner.Models
 {

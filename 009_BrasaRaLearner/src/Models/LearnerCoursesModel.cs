@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using NinjaNye.SearchExtensions;
 using BrasaRa.DataObjects;
-using BrasaRa.DataObjects.Resources;
+using static BrasaRa.DataObjects.Resources;
 using BrasaRa.DataObjects.Extensions;
 using BrasaRa.DataObjects.SharedModels;
 using BrasaRa.DataObjects.Entities;

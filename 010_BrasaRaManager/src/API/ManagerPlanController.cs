@@ -95,7 +95,7 @@ namespace BrasaRa.Manager.API
         }
 
         [HttpGetAttribute]
-        public static System.Collections.Generic.List<object> GetCoursesNotInPlan(int lpID)
+        public System.Collections.Generic.List<object> GetCoursesNotInPlan(int lpID)
         {
             var lp = new TrainingLearningPlan();
             lp.Retrieve(lpID);

@@ -204,7 +204,7 @@ namespace BrasaRa.Manager.Models
                 }
             }
             
-            return GetNotificationPreview(assignments.ManagerID, enrollmentHistory, TrainingLearningPlans.NotificationTypes.All, null, assignments.Assignments.Select(a => a.EmployeeID).ToList());
+            return ManagerPlanNotificationsModel.GetNotificationPreview(assignments.ManagerID, enrollmentHistory, TrainingLearningPlans.NotificationTypes.All, null, assignments.Assignments.Select(a => a.EmployeeID).ToList());
         }
 
         private static IEnumerable<AvailablePlan> GetSelectedPlans(string planIDsString)

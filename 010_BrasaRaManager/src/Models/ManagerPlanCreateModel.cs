@@ -55,7 +55,7 @@ namespace BrasaRa.Manager.Models
                 enrollmentHistory.Add(newPersonalPlanID);
             }
 
-            return GetNotificationPreview(impersonatedUser.ID, enrollmentHistory, TrainingLearningPlans.NotificationTypes.All, null, null);
+            return ManagerPlanNotificationsModel.GetNotificationPreview(impersonatedUser.ID, enrollmentHistory, TrainingLearningPlans.NotificationTypes.All, null, null);
         }
     }
 }

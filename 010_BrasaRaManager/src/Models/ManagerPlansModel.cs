@@ -10,7 +10,7 @@ using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.Entities;
 using BrasaRa.DataObjects.Legacy;
 using BrasaRa.DataObjects.SharedModels;
-using BrasaRa.DataObjects.SharedModels.Excel;
+using static BrasaRa.DataObjects.SharedModels.Excel;
 
 namespace BrasaRa.Manager.Models
 {

@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Web.Http;
+using System.Web.Http.Dispatcher;
 using System.Web.Http.ExceptionHandling;
 using System.Web.Http.Routing;
 using Microsoft.Web.Http.Routing;
@@ -13,8 +18,21 @@ namespace BrasaRa
   /// </summary>
   public static class WebApiConfig
   {
+    /// <summary>The assemblies of the site (BrasaRa*) that hold its Web API controllers.</summary>
+    private class SiteAssembliesResolver : DefaultAssembliesResolver
+    {
+      public override ICollection<Assembly> GetAssemblies()
+      {
+        return base.GetAssemblies().Where(a => a.GetName().Name.StartsWith("BrasaRa", StringComparison.Ordinal)).ToList();
+      }
+    }
+
     public static void Register(HttpConfiguration config)
     {
+      // Controllers are looked for in the site's own assemblies only: scanning every assembly in bin fails under Mono,
+      // where some types of third-party assemblies (e.g. Microsoft.Graph's) cannot be loaded.
+      config.Services.Replace(typeof(IAssembliesResolver), new SiteAssembliesResolver());
+
       var constraintResolver = new DefaultInlineConstraintResolver();
       constraintResolver.ConstraintMap.Add("apiVersion", typeof(ApiVersionRouteConstraint));
       config.MapHttpAttributeRoutes(constraintResolver);

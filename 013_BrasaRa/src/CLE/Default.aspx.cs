@@ -38,7 +38,7 @@ namespace BrasaRa.CLE
             
             base.Page_Load(sender, e);
             
-            Response.PushPromise($"~/_dist/{Version}/entry.CLE.js", "GET", null);
+            PushPromise($"~/_dist/{Version}/entry.CLE.js", "GET", null);
         }
     }
 }

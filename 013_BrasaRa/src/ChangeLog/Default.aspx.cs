@@ -24,7 +24,7 @@ namespace BrasaRa.ChangeLog
             var pipeline = pipelineBuilder.Build();
 
             Heading = Markdown.ToHtml(
-                    File.ReadAllText(Server.MapPath(@"~\changelog\heading.md")).Replace(":heart:",":heartpulse:"), pipeline)
+                    File.ReadAllText(Server.MapPath("~/changelog/heading.md")).Replace(":heart:",":heartpulse:"), pipeline)
                 .Replace("<li>added - ",
                     "<li class=\"badged\"><div class=\"change-label-container\"><em class=\"change-label change-added\">added</em></div>")
                 .Replace("<li>improved - ",
@@ -37,7 +37,7 @@ namespace BrasaRa.ChangeLog
                     "<li class=\"badged\"><div class=\"change-label-container\"><em class=\"change-label change-security\">security</em></div>");
 
 
-            var localMarkdown = File.ReadAllText(Server.MapPath(@"~\changelog\changelog.md"));
+            var localMarkdown = File.ReadAllText(Server.MapPath("~/changelog/changelog.md"));
 
 
             try

@@ -17,7 +17,7 @@ namespace BrasaRa.Learner
 
             // Pushes the versioned learner bundle early so the browser does not wait to find it in
             // the page.
-            Response.PushPromise("~/_dist/" + Version + "/entry.Learner.js", "GET", null);
+            PushPromise("~/_dist/" + Version + "/entry.Learner.js", "GET", null);
         }
     }
 }

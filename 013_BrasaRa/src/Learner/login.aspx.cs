@@ -1,6 +1,5 @@
 using Hangfire;
 using Newtonsoft.Json;
-using Profiscience.DataAccess.Strategies;
 using System;
 using System.Web;
 using System.Web.Security;

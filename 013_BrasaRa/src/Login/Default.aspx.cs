@@ -10,7 +10,6 @@ using Telerik.Web.UI;
 using System.Web.Services;
 using BrasaRa.DataObjects.SharedModels;
 using BrasaRa.Learner.Models;
-using BrasaRa.DataObjects.Authentication;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 
@@ -30,8 +29,8 @@ namespace BrasaRa.Login
             Model = JsonConvert.SerializeObject(new Login.LoginModel(Request, Response), new JsonSerializerSettings { ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver() });
 
             // Pushes the versioned script and stylesheet before the page markup asks for them.
-            Response.PushPromise("~/_dist/" + Version + "/entry.Login.js", "GET", null);
-            Response.PushPromise("~/_dist/" + Version + "/styles.Login.css", "GET", null);
+            PushPromise("~/_dist/" + Version + "/entry.Login.js", "GET", null);
+            PushPromise("~/_dist/" + Version + "/styles.Login.css", "GET", null);
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Web;
 using BrasaRa.DataObjects;
-using Profiscience.DataAccess;
 using BrasaRa.WebComponents;
 using BrasaRa.DataObjects.Entities;
 using BrasaRa.DataObjects.SharedModels;

@@ -16,7 +16,7 @@ namespace BrasaRa.Manager
 
             // Pushes the versioned manager bundle early so the browser does not wait to find it in
             // the page.
-            Response.PushPromise("~/_dist/" + Version + "/entry.Manager.js", "GET", null);
+            PushPromise("~/_dist/" + Version + "/entry.Manager.js", "GET", null);
         }
     }
 }

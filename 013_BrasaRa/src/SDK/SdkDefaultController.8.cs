@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using WebApiThrottle;
-using static BrasaRa.DataObjects.OAuth2;
+using BrasaRa.DataObjects.OAuth2;
 
 namespace BrasaRa.SDK
 {
@@ -175,7 +175,7 @@ namespace BrasaRa.SDK
         public TokenData Token(Guid client_id, Guid client_secret)
         {
             // Exchanges client credentials for a token scoped to the SDK service type.
-            return DataObjects.OAuth2.Token(client_id, client_secret, ServiceTypes.SDK);
+            return DataObjects.OAuth2.OAuth2.Token(client_id, client_secret, ServiceTypes.SDK);
         }
 
         /// <summary>

@@ -122,39 +122,7 @@ namespace BrasaRa.SDK
             public string Status;
         }
 
-        /// <summary>
-        /// IdentifierField names which field of each user is used to match existing accounts.
-        /// </summary>
-        public class ImportModel
-        {
-            public List<UserImportModelForSdk> Users;
-            public string IdentifierField;
-        }
-
-        /// <summary>
-        /// Counters summarise the whole import; Details holds one entry per user processed.
-        /// </summary>
-        public class ImportResult
-        {
-            public int Processed;
-            public int Added;
-            public int Disabled;
-            public int Errors;
-            public int Updates;
-            public int Warnings;
-            public List<ImportResultDetail> Details;
-        }
-
-        // inner class for import detail
-        public class ImportResultDetail
-        {
-            public string Identifier;
-            public string Status;
-            public string Message;
-            public string WarningMessage;
-            public bool HasWarning;
-            public bool HasError;
-        }
+        // ImportModel, ImportResult and ImportResultDetail are built once, in SdkDefaultController.8.cs.
 
         /// <summary>
         /// A minimal endpoint for checking that a token issued for the SDK API is accepted.

@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using BrasaRa.DataObjects;
+using Apps = BrasaRa.DataObjects.Apps;
 using System.Web.Http;
 using System.Web.Http.Routing;
 

@@ -98,10 +98,10 @@ namespace BrasaRa.UserControls
                 {
                     String defaultPath = "../scripts";
 
-                    scriptsUrlPrefix = ConfigurationManager.GetBaseSettings().RusticiEngineScriptsUrl;
+                    scriptsUrlPrefix = ConfigurationManager.GetBaseSettings().CyririoEngineScriptsUrl;
                     if (scriptsUrlPrefix.Length == 0)
                     {
-                        scriptsUrlPrefix = ConfigurationManager.GetBaseSettings().RusticiEngineUrl;
+                        scriptsUrlPrefix = ConfigurationManager.GetBaseSettings().CyririoEngineUrl;
                         if (scriptsUrlPrefix.Length == 0)
                         {
                             scriptsUrlPrefix = defaultPath;
@@ -150,9 +150,9 @@ namespace BrasaRa.UserControls
             String reportsHelperUrl = Integration.Implementation.GetConfigurationSetting("ReportsHelperPageUrl", "");
             if (reportsHelperUrl == "")
             {
-                reportsHelperUrl = ConfigurationManager.GetBaseSettings().RusticiEngineUrl;
+                reportsHelperUrl = ConfigurationManager.GetBaseSettings().CyririoEngineUrl;
                 if (reportsHelperUrl == "")  //if they didn't put either in, throw an exception
-                    throw new TorsaNor.ScormContentPlayer.Logic.ScormContentPlayerApplicationException("Could not find the 'ReportsHelperPageUrl' configuration setting or the generic 'RusticiEngineUrl' setting.  Check that at least one of those settings exists in all required web.config files.");
+                    throw new TorsaNor.ScormContentPlayer.Logic.ScormContentPlayerApplicationException("Could not find the 'ReportsHelperPageUrl' configuration setting or the generic 'CyririoEngineUrl' setting.  Check that at least one of those settings exists in all required web.config files.");
 
                 if (!reportsHelperUrl.EndsWith("/"))
                     reportsHelperUrl += "/reportsHelper.aspx";

@@ -12,14 +12,13 @@ using log4net.Repository.Hierarchy;
 using Microsoft.Owin.Logging;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.Entities;
-using BrasaRa.DataObjects.ObjectDataSource;
+using static BrasaRa.DataObjects.ObjectDataSource;
+using BrasaRa.DataObjects.Attributes.FilterAttributes;
 using System.Net.Http.Formatting;
 using Newtonsoft.Json;
 using BrasaRa.DataObjects.OAuth2;
 using BrasaRa.DataObjects.XAPI.NBI;
-using BrasaRa.Instructor.Controllers;
 using BrasaRa.Instructor.Models;
-using BrasaRa.Instructor.Models.Helpers;
 
 namespace BrasaRa.XAPI
 {

@@ -13,6 +13,7 @@ using System.Xml.Xsl;
 using BrasaRa.DataObjects;
 using BrasaRa.WebComponents;
 using BrasaRa.WebServices;
+using Apps = BrasaRa.DataObjects.Apps;
 
 namespace BrasaRa.spoc
 {

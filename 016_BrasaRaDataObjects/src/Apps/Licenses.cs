@@ -13,6 +13,9 @@ namespace BrasaRa.DataObjects.Apps
         public static bool CleSite { get { return IsLicensed("CleSite"); } }
         public static bool CpdSite { get { return IsLicensed("CpdSite"); } }
         public static bool BackgroundJobs { get { return IsLicensed("BackgroundJobs"); } }
+        public static bool Sdk { get { return IsLicensed("Sdk"); } }
+        public static bool Xapi { get { return IsLicensed("Xapi"); } }
+        public static bool LinkedInLearning { get { return IsLicensed("LinkedInLearning"); } }
 
         private static bool IsLicensed(string app)
         {

@@ -93,7 +93,7 @@ namespace BrasaRa.DataObjects.Entities
     }
 
     /// <summary>A completion recorded by hand (by an administrator, or a learner's self-attestation).</summary>
-    public class TrainingCourseCompletionOverride
+    public partial class TrainingCourseCompletionOverride
     {
         public int ID { get; set; }
         public int TrainingCourseID { get; set; }
@@ -109,8 +109,9 @@ namespace BrasaRa.DataObjects.Entities
     {
         public int ID { get; set; }
         public int? ParentID { get; set; }
-        public int TrainingCourseID { get; set; }
+        public int? TrainingCourseID { get; set; }
         public string Title { get; set; }
+        public string Description { get; set; }
         public DateTime StartTime { get; set; }
         public DateTime EndTime { get; set; }
         public DateTime StartTimeUTC { get; set; }
@@ -118,24 +119,70 @@ namespace BrasaRa.DataObjects.Entities
         public int TimeZoneID { get; set; }
         public int? TrainingRoomID { get; set; }
         public string RoomNumber { get; set; }
-        public int SessionNumber { get; set; }
+        public int? SessionNumber { get; set; }
         public bool PhysicalMeetingEnabled { get; set; }
         public int PhysicalSeatsAvailable { get; set; }
+        public int SeatingCapacity { get; set; }
         public bool VirtualMeetingEnabled { get; set; }
         public string VirtualMeetingURL { get; set; }
         public int VirtualSeatsAvailable { get; set; }
+        public int VirtualMeetingCapacity { get; set; }
+        public DateTime? DateRegistrationCloses { get; set; }
+        public string OnlineNotAllowedLocationIDsCSV { get; set; }
+        public int? CoordinatorUserID { get; set; }
+        public int? CalendarEventContactTypeID { get; set; }
         public bool IsFeatured { get; set; }
         public bool Cancelled { get; set; }
 
         private TrainingRoom _trainingRoom;
         public TrainingRoom TrainingRoom { get { return Parent(ref _trainingRoom); } set { _trainingRoom = value; } }
+        private TrainingCourse _trainingCourse;
+        public TrainingCourse TrainingCourse { get { return Parent(ref _trainingCourse); } set { _trainingCourse = value; } }
+        private DataImportUser _user;
+        /// <summary>The event's coordinator.</summary>
+        public DataImportUser User { get { return Parent(ref _user); } set { _user = value; } }
+        private CalendarEventContactType _calendarEventContactType;
+        public CalendarEventContactType CalendarEventContactType { get { return Parent(ref _calendarEventContactType); } set { _calendarEventContactType = value; } }
     }
 
-    public class TrainingRoom
+    public class TrainingRoom : EntityBase
     {
         public int ID { get; set; }
         public string Name { get; set; }
-        public int CompanyLocationID { get; set; }
+        public int? CompanyLocationID { get; set; }
+
+        private CompanyLocation _companyLocation;
+        public CompanyLocation CompanyLocation { get { return Parent(ref _companyLocation); } set { _companyLocation = value; } }
+    }
+
+    /// <summary>A role a person has at an event (coordinator, instructor...), named by a settings key.</summary>
+    public class CalendarEventContactType
+    {
+        public int ID { get; set; }
+        public string ResourceKey { get; set; }
+    }
+
+    public class CalendarEventDepartment : EntityBase
+    {
+        public int ID { get; set; }
+        public int CalendarEventID { get; set; }
+        public int DepartmentID { get; set; }
+
+        private DepartmentRow _department;
+        public DepartmentRow Department { get { return Parent(ref _department); } set { _department = value; } }
+    }
+
+    public class CalendarEventContact : EntityBase
+    {
+        public int ID { get; set; }
+        public int CalendarEventID { get; set; }
+        public int UserID { get; set; }
+        public int? CalendarEventContactTypeID { get; set; }
+
+        private DataImportUser _user;
+        public DataImportUser User { get { return Parent(ref _user); } set { _user = value; } }
+        private CalendarEventContactType _calendarEventContactType;
+        public CalendarEventContactType CalendarEventContactType { get { return Parent(ref _calendarEventContactType); } set { _calendarEventContactType = value; } }
     }
 
     public class CompanyLocation
@@ -144,14 +191,17 @@ namespace BrasaRa.DataObjects.Entities
         public string Name { get; set; }
     }
 
-    /// <summary>A learner's registration for an event.</summary>
-    public class CalendarEventRegistrant
+    /// <summary>A person on an event's roster: registered (CourseCompletionStatusID 2), on standby, or a contact of the event.</summary>
+    public class TrainingCourseScheduleRegistrant
     {
         public int ID { get; set; }
         public int CalendarEventID { get; set; }
         public int UserID { get; set; }
+        public int CourseCompletionStatusID { get; set; }
+        public bool OnStandBy { get; set; }
+        public bool OnVirtualRoster { get; set; }
+        public bool IsEventContact { get; set; }
         public bool Attended { get; set; }
-        public bool Virtual { get; set; }
         public DateTime DateRegistered { get; set; }
     }
 
@@ -166,7 +216,10 @@ namespace BrasaRa.DataObjects.Entities
         public Table<CalendarEvent> CalendarEvents { get { return GetTable<CalendarEvent>(); } }
         public Table<TrainingRoom> TrainingRooms { get { return GetTable<TrainingRoom>(); } }
         public Table<CompanyLocation> CompanyLocations { get { return GetTable<CompanyLocation>(); } }
-        public Table<CalendarEventRegistrant> CalendarEventRegistrants { get { return GetTable<CalendarEventRegistrant>(); } }
+        public Table<TrainingCourseScheduleRegistrant> TrainingCourseScheduleRegistrants { get { return GetTable<TrainingCourseScheduleRegistrant>(); } }
+        public Table<CalendarEventContactType> CalendarEventContactTypes { get { return GetTable<CalendarEventContactType>(); } }
+        public Table<CalendarEventDepartment> CalendarEventDepartments { get { return GetTable<CalendarEventDepartment>(); } }
+        public Table<CalendarEventContact> CalendarEventContacts { get { return GetTable<CalendarEventContact>(); } }
     }
 
     internal partial class LmsDbContext
@@ -182,7 +235,17 @@ namespace BrasaRa.DataObjects.Entities
             modelBuilder.Entity<CalendarEvent>().ToTable("CalendarEvents");
             modelBuilder.Entity<TrainingRoom>().ToTable("TrainingRooms");
             modelBuilder.Entity<CompanyLocation>().ToTable("CompanyLocations");
-            modelBuilder.Entity<CalendarEventRegistrant>().ToTable("CalendarEventRegistrants");
+            modelBuilder.Entity<TrainingCourseScheduleRegistrant>().ToTable("TrainingCourseScheduleRegistrants");
+            modelBuilder.Entity<CalendarEventContactType>().ToTable("CalendarEventContactTypes");
+            modelBuilder.Entity<CalendarEventDepartment>().ToTable("CalendarEventDepartments");
+            modelBuilder.Entity<CalendarEventContact>().ToTable("CalendarEventContacts");
+            modelBuilder.Entity<CalendarEvent>().HasOne(e => e.TrainingCourse).WithMany().HasForeignKey(e => e.TrainingCourseID);
+            modelBuilder.Entity<CalendarEvent>().HasOne(e => e.User).WithMany().HasForeignKey(e => e.CoordinatorUserID);
+            modelBuilder.Entity<CalendarEvent>().HasOne(e => e.CalendarEventContactType).WithMany().HasForeignKey(e => e.CalendarEventContactTypeID);
+            modelBuilder.Entity<TrainingRoom>().HasOne(r => r.CompanyLocation).WithMany().HasForeignKey(r => r.CompanyLocationID);
+            modelBuilder.Entity<CalendarEventDepartment>().HasOne(d => d.Department).WithMany().HasForeignKey(d => d.DepartmentID);
+            modelBuilder.Entity<CalendarEventContact>().HasOne(c => c.User).WithMany().HasForeignKey(c => c.UserID);
+            modelBuilder.Entity<CalendarEventContact>().HasOne(c => c.CalendarEventContactType).WithMany().HasForeignKey(c => c.CalendarEventContactTypeID);
             var issued = modelBuilder.Entity<CertificatesIssued>();
             issued.HasOne(c => c.Certificate).WithMany().HasForeignKey(c => c.CertificateID);
             issued.HasOne(c => c.TrainingCourse).WithMany().HasForeignKey(c => c.TrainingCourseID);

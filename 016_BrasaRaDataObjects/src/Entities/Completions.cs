@@ -99,3 +99,137 @@ namespace BrasaRa.DataObjects.Entities
         partial void OnModelCreatingCertificates(ModelBuilder modelBuilder);
     }
 }
+
+namespace BrasaRa.DataObjects.Entities
+{
+    /// <summary>A course of a learning plan.</summary>
+    public class LearningPlanCourse
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public int SortOrder { get; set; }
+    }
+
+    public partial class DataContext
+    {
+        public Table<LearningPlanCourse> LearningPlanCourses { get { return GetTable<LearningPlanCourse>(); } }
+    }
+
+    internal partial class LmsDbContext
+    {
+        partial void OnModelCreatingPlans(Microsoft.EntityFrameworkCore.ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<LearningPlanCourse>().ToTable("LearningPlanCourses");
+        }
+    }
+}
+
+namespace BrasaRa.DataObjects.Entities
+{
+    /// <summary>A learner's request for a manager's approval to take a course or event (the TrainingApprovals table).</summary>
+    public class TrainingApprovalRow
+    {
+        public int ID { get; set; }
+        public int TrainingTypeID { get; set; }
+        public int? TrainingCourseID { get; set; }
+        public int? CalendarEventID { get; set; }
+        public int RegistrantUserID { get; set; }
+        public int ApprovalCode { get; set; }
+        public string EmployeeReason { get; set; }
+        public string ManagerReason { get; set; }
+        public int? ApproverUserID { get; set; }
+        public DateTime LastRequestDate { get; set; }
+        public DateTime StatusUpdateDate { get; set; }
+    }
+
+    public partial class DataContext
+    {
+        public Table<TrainingApprovalRow> TrainingApprovals { get { return GetTable<TrainingApprovalRow>(); } }
+    }
+
+    internal partial class LmsDbContext
+    {
+        partial void OnModelCreatingApprovals(Microsoft.EntityFrameworkCore.ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<TrainingApprovalRow>().ToTable("TrainingApprovals");
+        }
+    }
+}
+
+namespace BrasaRa.DataObjects.Entities
+{
+    public class LearningPlanAudience
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int AudienceID { get; set; }
+    }
+
+    public class LearningPlanDepartment
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int DepartmentID { get; set; }
+    }
+
+    /// <summary>A plan to complete before another.</summary>
+    public class LearningPlanPrerequisite
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int PrerequisiteLearningPlanID { get; set; }
+    }
+
+    /// <summary>Credits a plan requires (of which at most CreditsMaxSelfStudy by self study).</summary>
+    public class LearningPlanRequiredCredit
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int CreditID { get; set; }
+        public decimal CreditsRequired { get; set; }
+        public decimal CreditsMaxSelfStudy { get; set; }
+    }
+
+    /// <summary>A version of a plan's rules (its courses and dates), the newest active.</summary>
+    public class LearningPlanRuleset
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int Version { get; set; }
+        public bool IsActive { get; set; }
+        public string CourseIDsAdded { get; set; }
+        public string CourseIDsDeleted { get; set; }
+        public DateTime DateCreated { get; set; }
+    }
+
+    public class LearningPlanTag
+    {
+        public int ID { get; set; }
+        public int LearningPlanID { get; set; }
+        public int TagID { get; set; }
+    }
+
+    public partial class DataContext
+    {
+        public Table<LearningPlanAudience> LearningPlanAudiences { get { return GetTable<LearningPlanAudience>(); } }
+        public Table<LearningPlanDepartment> LearningPlanDepartments { get { return GetTable<LearningPlanDepartment>(); } }
+        public Table<LearningPlanTag> LearningPlanTags { get { return GetTable<LearningPlanTag>(); } }
+        public Table<LearningPlanRuleset> LearningPlanRulesets { get { return GetTable<LearningPlanRuleset>(); } }
+        public Table<LearningPlanPrerequisite> LearningPlanPrerequisites { get { return GetTable<LearningPlanPrerequisite>(); } }
+        public Table<LearningPlanRequiredCredit> LearningPlanRequiredCredits { get { return GetTable<LearningPlanRequiredCredit>(); } }
+    }
+
+    internal partial class LmsDbContext
+    {
+        partial void OnModelCreatingPlanLists(Microsoft.EntityFrameworkCore.ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<LearningPlanAudience>().ToTable("LearningPlanAudiences");
+            modelBuilder.Entity<LearningPlanDepartment>().ToTable("LearningPlanDepartments");
+            modelBuilder.Entity<LearningPlanTag>().ToTable("LearningPlanTags");
+            modelBuilder.Entity<LearningPlanRuleset>().ToTable("LearningPlanRulesets");
+            modelBuilder.Entity<LearningPlanPrerequisite>().ToTable("LearningPlanPrerequisites");
+            modelBuilder.Entity<LearningPlanRequiredCredit>().ToTable("LearningPlanRequiredCredits");
+        }
+    }
+}

@@ -30,7 +30,7 @@ namespace BrasaRa.DataObjects.Entities
         public bool HasGenericContent { get; set; }
         public bool HasPublishedOnDemandContent { get; set; }
         public int OnDemandContentType { get; set; }
-        public int? OnDemandLearningFormatID { get; set; }
+        public int OnDemandLearningFormatID { get; set; }
         public int ThirdPartyProfileID { get; set; }
         public string ThirdPartyUrl { get; set; }
         public int? EvaluationFormID { get; set; }
@@ -41,6 +41,19 @@ namespace BrasaRa.DataObjects.Entities
         public bool IsExemptFromManagerApproval { get; set; }
         public int MaxAttempts { get; set; }
         public string UrlToThumbnail { get; set; }
+        /// <summary>The course's id in an outside catalogue (LinkedIn Learning).</summary>
+        public string ExternalID { get; set; }
+        public int NumberOfSessions { get; set; }
+        public int MinutesPerSession { get; set; }
+        public int MultiDayCount { get; set; }
+        public bool ForcePreReqCompliance { get; set; }
+        public bool ShowScoreInLearningSite { get; set; }
+        public bool ShowCompletionBanner { get; set; }
+        public string ViewGenericContentButtonText { get; set; }
+        public string GenericContentConfirmationButtonText { get; set; }
+        public string GenericContentConfirmationText { get; set; }
+        public string GenericContentConfirmationTitle { get; set; }
+        public string GenericContentInstructions { get; set; }
         public DateTime DateCreated { get; set; }
         public DateTime DateEdited { get; set; }
 
@@ -80,6 +93,44 @@ namespace BrasaRa.DataObjects.Entities
         public DepartmentRow Department { get { return Parent(ref _department); } set { _department = value; } }
     }
 
+    /// <summary>A course that must be completed before another (the TrainingCoursePrerequisites table).</summary>
+    public class TrainingCoursePrerequisite
+    {
+        public int ID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public int PrerequisiteTrainingCourseID { get; set; }
+    }
+
+    /// <summary>A learner's wish-list entry (subscription) for a course.</summary>
+    public class TrainingCourseSubscription
+    {
+        public int ID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public int UserID { get; set; }
+        public DateTime DateCreated { get; set; }
+    }
+
+    /// <summary>A file of a course; SCORM packages are numbered and versioned.</summary>
+    public class TrainingCourseFileAttachment
+    {
+        public int ID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public string FileName { get; set; }
+        public bool IsScormPackage { get; set; }
+        public int PackageNumber { get; set; }
+        public int VersionNumber { get; set; }
+        public bool IsPublic { get; set; }
+    }
+
+    /// <summary>A course recommended with another (an endorsement).</summary>
+    public class TrainingCourseEndorsement
+    {
+        public int ID { get; set; }
+        public int TrainingCourseID { get; set; }
+        public int EndorsedTrainingCourseID { get; set; }
+        public string Comment { get; set; }
+    }
+
     public class TrainingCourseTag
     {
         public int ID { get; set; }
@@ -94,6 +145,7 @@ namespace BrasaRa.DataObjects.Entities
         public int CreditID { get; set; }
         public decimal CreditsAwarded { get; set; }
         public decimal SelfStudyCreditsAwarded { get; set; }
+        public DateTime? AwardExpirationDate { get; set; }
     }
 
     public class TrainingCourseCompletion
@@ -211,6 +263,10 @@ namespace BrasaRa.DataObjects.Entities
         public Table<TrainingCourseCredit> TrainingCourseCredits { get { return GetTable<TrainingCourseCredit>(); } }
         public Table<TrainingCourseCompletion> TrainingCourseCompletions { get { return GetTable<TrainingCourseCompletion>(); } }
         public Table<TrainingCourseResource> TrainingCourseResources { get { return GetTable<TrainingCourseResource>(); } }
+        public Table<TrainingCoursePrerequisite> TrainingCoursePrerequisites { get { return GetTable<TrainingCoursePrerequisite>(); } }
+        public Table<TrainingCourseSubscription> TrainingCourseSubscriptions { get { return GetTable<TrainingCourseSubscription>(); } }
+        public Table<TrainingCourseFileAttachment> TrainingCourseFileAttachments { get { return GetTable<TrainingCourseFileAttachment>(); } }
+        public Table<TrainingCourseEndorsement> TrainingCourseEndorsements { get { return GetTable<TrainingCourseEndorsement>(); } }
         public Table<DepartmentRow> Departments { get { return GetTable<DepartmentRow>(); } }
         public Table<ResourceRow> Resources { get { return GetTable<ResourceRow>(); } }
         public Table<AudienceRow> Audiences { get { return GetTable<AudienceRow>(); } }
@@ -229,6 +285,10 @@ namespace BrasaRa.DataObjects.Entities
             modelBuilder.Entity<TrainingCourseCompletion>().ToTable("TrainingCourseCompletions");
             modelBuilder.Entity<TrainingCourseResource>().ToTable("TrainingCourseResources");
             modelBuilder.Entity<DepartmentRow>().ToTable("Departments");
+            modelBuilder.Entity<TrainingCoursePrerequisite>().ToTable("TrainingCoursePrerequisites");
+            modelBuilder.Entity<TrainingCourseSubscription>().ToTable("TrainingCourseSubscriptions");
+            modelBuilder.Entity<TrainingCourseFileAttachment>().ToTable("TrainingCourseFileAttachments");
+            modelBuilder.Entity<TrainingCourseEndorsement>().ToTable("TrainingCourseEndorsements");
             modelBuilder.Entity<ResourceRow>().ToTable("Resources");
             modelBuilder.Entity<ResourceAudience>().ToTable("ResourceAudiences");
             modelBuilder.Entity<ResourceDepartment>().ToTable("ResourceDepartments");

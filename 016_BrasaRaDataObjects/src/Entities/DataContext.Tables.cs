@@ -41,6 +41,8 @@ namespace BrasaRa.DataObjects.Entities
             modelBuilder.Entity<LearningSitePage>().HasMany(p => p.LearningSitePageContents).WithOne(c => c.LearningSitePage).HasForeignKey(c => c.PageID);
             modelBuilder.Entity<LearningSitePage>().HasMany(p => p.LearningSitePageStyles).WithOne().HasForeignKey(c => c.PageID);
             modelBuilder.Entity<EvaluationSubmission>().ToTable("EvaluationSubmissions");
+            modelBuilder.Entity<EvaluationSubmission>().HasOne(e => e.TrainingCourse).WithMany().HasForeignKey(e => e.CourseID);
+            modelBuilder.Entity<EvaluationSubmission>().HasOne(e => e.CalendarEvent).WithMany().HasForeignKey(e => e.CalendarEventID);
             modelBuilder.Entity<UserAudience>().ToTable("UserAudiences");
             modelBuilder.Entity<Like>().ToTable("Likes");
             modelBuilder.Entity<TrainingCourseCompletionStatus>().ToTable("TrainingCourseCompletionStatuses").Property(e => e.ID).ValueGeneratedNever();
@@ -49,7 +51,31 @@ namespace BrasaRa.DataObjects.Entities
             modelBuilder.Entity<PageRole>().ToTable("PageRoles");
             modelBuilder.Entity<Cultures_RetrieveAllResult>().ToTable("Cultures").HasKey(e => e.LocaleID);
             OnModelCreatingCourses(modelBuilder);
+            OnModelCreatingOnboarding(modelBuilder);
+            OnModelCreatingPlans(modelBuilder);
+            OnModelCreatingApprovals(modelBuilder);
+            OnModelCreatingUsers(modelBuilder);
+            OnModelCreatingPlanLists(modelBuilder);
+            OnModelCreatingNotifications(modelBuilder);
+            OnModelCreatingSite(modelBuilder);
+            OnModelCreatingXApi(modelBuilder);
         }
+
+        partial void OnModelCreatingNotifications(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingSite(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingXApi(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingPlanLists(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingUsers(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingApprovals(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingPlans(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingOnboarding(ModelBuilder modelBuilder);
 
         partial void OnModelCreatingCourses(ModelBuilder modelBuilder);
     }

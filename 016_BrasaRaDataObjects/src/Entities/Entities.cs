@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 
 namespace BrasaRa.DataObjects.Entities
@@ -102,8 +103,9 @@ namespace BrasaRa.DataObjects.Entities
         public bool IsEmployee { get; set; }
         public int TimeZoneID { get; set; }
         public string PreferredLanguage { get; set; }
-        public int? PreferredOfficeLocationID { get; set; }
-        public string ManagerTrainingCourseApprovalPolicy { get; set; }
+        public int PreferredOfficeLocationID { get; set; }
+        public string TrainingCourseApprovalPolicy { get; set; }
+        public string CalendarEventApprovalPolicy { get; set; }
         public int CommentAbility { get; set; }
         public DateTime? LastLogin { get; set; }
         public DateTime? LastRequest { get; set; }
@@ -119,6 +121,11 @@ namespace BrasaRa.DataObjects.Entities
         public string CustomFieldValue10 { get; set; }
         /// <summary>The user's social and teaching privacy switches and preferences, as JSON (name → value).</summary>
         public string Settings { get; set; }
+        public string LearningSiteOnboardingGameAlert { get; set; }
+        public string WorkPhone { get; set; }
+        public string Company { get; set; }
+        public string Section { get; set; }
+        public string Department { get; set; }
     }
 
     public class UserRoleMembership
@@ -148,8 +155,13 @@ namespace BrasaRa.DataObjects.Entities
         public DateTime? LastSeenTime { get; set; }
     }
 
-    public class EvaluationSubmission
+    public class EvaluationSubmission : EntityBase
     {
+        private TrainingCourse _trainingCourse;
+        public TrainingCourse TrainingCourse { get { return Parent(ref _trainingCourse); } set { _trainingCourse = value; } }
+        private CalendarEvent _calendarEvent;
+        public CalendarEvent CalendarEvent { get { return Parent(ref _calendarEvent); } set { _calendarEvent = value; } }
+
         public int ID { get; set; }
         public int UserID { get; set; }
         public int CourseID { get; set; }
@@ -232,5 +244,29 @@ namespace BrasaRa.DataObjects.Entities
         public string Name { get; set; }
         public bool IsLocalized { get; set; }
         public bool IsEnabled { get; set; }
+    }
+}
+
+namespace BrasaRa.DataObjects.Entities
+{
+    /// <summary>Someone who may act for a user (the user's assistant).</summary>
+    public class UserAssistant
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public int AssistantUserID { get; set; }
+    }
+
+    public partial class DataContext
+    {
+        public Table<UserAssistant> UserAssistants { get { return GetTable<UserAssistant>(); } }
+    }
+
+    internal partial class LmsDbContext
+    {
+        partial void OnModelCreatingUsers(Microsoft.EntityFrameworkCore.ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<UserAssistant>().ToTable("UserAssistants");
+        }
     }
 }

@@ -27,6 +27,12 @@ namespace BrasaRa.DataObjects.Legacy
 
         public ManagerGlobals Globals { get; set; }
 
+        /// <summary>The manager whose people the page shows (the signed-in one, or one an administrator acts for).</summary>
+        public int SelectedImpersonateManagerFilterValue;
+        /// <summary>Whose people: -3 direct reports, -1 everyone down the chain, else an audience.</summary>
+        public int SelectedDepthOfInterestFilterValue;
+        public int SelectedLocationFilterValue;
+
         public LegacyManagerAppModel()
         {
             var config = new SystemConfiguration();

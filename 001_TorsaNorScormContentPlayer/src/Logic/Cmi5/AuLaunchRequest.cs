@@ -2,7 +2,6 @@ using HttpException = System.Web.HttpException;
 using ConfigurationManager = TorsaNor.ScormContentPlayer.Logic.Configuration.ConfigurationManager;
 using HttpRequest = System.Web.HttpRequest;
 using HttpResponse = System.Web.HttpResponse;
-using IntEnum = TorsaNor.ScormContentPlayer.Logic.Util.IntEnum;
 using LoggingFacade = TorsaNor.ScormContentPlayer.Logic.Logging.LoggingFacade;
 using MetricsUtil = TorsaNor.ScormContentPlayer.Util.Metrics.MetricsUtil;
 using Timer = Metrics.Timer;

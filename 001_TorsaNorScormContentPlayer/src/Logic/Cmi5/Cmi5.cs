@@ -5,7 +5,6 @@ using System.Web;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.V102;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using TorsaNor.ScormContentPlayer.Logic.ScormSpecialization;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;

@@ -238,7 +238,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Cmi5
             document.Id = "LMS.LaunchData";
             document.ContentType = "application/json";
             document.Contents = HttpUtil.StringToBytes(launchData.ToJSONString());
-            launchContext.TinCanImplementation.SaveDocument(launchContext, document, null);
+            launchContext.TinCanImplementation.SaveDocument(launchContext, document, null, false);
 
             TinCan.Statement initializeStatement = StatementType.Launched.PrepareStatement(actor, session, launchUrl);
             launchContext.TinCanImplementation.StoreStatements(launchContext, new TinCan.Statement[] { initializeStatement });

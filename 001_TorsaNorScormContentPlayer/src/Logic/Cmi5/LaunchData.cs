@@ -1,5 +1,4 @@
 using System;
-using TorsaNor.ScormContentPlayer.Api.Domain;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10.Json.TypeConverters;
@@ -59,7 +58,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Cmi5
         
         private String scormObjectId;
         private ExternalConfiguration extCfg;
-        private LaunchMode launchMode = null;
+        private LaunchMode launchMode;
         private String returnURL;
         private Context contextTemplate ;
         private LaunchMethod launchMethod;

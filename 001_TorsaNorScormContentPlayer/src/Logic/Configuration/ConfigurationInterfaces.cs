@@ -208,17 +208,18 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
     }
 
     /// <summary>
-    /// Settings read at registration (launch) scope, on top of the system and base settings.
+    /// Settings read at registration (launch) scope. Settings cascade, so the tenant, system and base settings a
+    /// registration runs under are readable through it too.
     /// </summary>
-    public interface IRegistrationSettings : GeneratedConfigurationSettings.IRegistrationSettings, ISystemSettings
+    public interface IRegistrationSettings : GeneratedConfigurationSettings.IRegistrationSettings, GeneratedConfigurationSettings.ITenantSettings, ISystemSettings
     {
     }
 
     /// <summary>
     /// Settings read at tenant scope. A tenant also sets the registration runtime settings its registrations start
-    /// from, so they are readable through it, as are the system and base settings.
+    /// from, so tenant settings serve wherever registration settings are asked for.
     /// </summary>
-    public interface ITenantSettings : GeneratedConfigurationSettings.ITenantSettings, IRegistrationSettings
+    public interface ITenantSettings : IRegistrationSettings
     {
     }
 

@@ -23,6 +23,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
             // AllSettings must be created before the group initializers run, because each of them
             // adds to it straight away.
             AllSettings = new Dictionary<string, SettingDefinition>();
+            AllAliases = new Dictionary<string, SettingDefinition>(StringComparer.OrdinalIgnoreCase);
 
             InitializeIntegrationLayerSettings();
             InitializeXapiSettings();

@@ -37,14 +37,20 @@ namespace TorsaNor.ScormContentPlayer.Logic.Json
 
         public JsonConverterConfiguration Configuration { get; private set; }
 
+        /// <summary>
+        /// Set while a validating deserialization runs on this thread.
+        /// </summary>
+        [ThreadStatic]
+        private static bool validating;
+
         private bool Strict
         {
-            get { return Configuration.Options != null && Configuration.Options.Strict; }
+            get { return validating || Configuration.Options != null && Configuration.Options.Strict; }
         }
 
         private bool CaseSensitive
         {
-            get { return Strict && Configuration.Options.CaseSensitiveOnJava; }
+            get { return Strict && Configuration.Options != null && Configuration.Options.CaseSensitiveOnJava; }
         }
 
         #region Text
@@ -74,20 +80,22 @@ namespace TorsaNor.ScormContentPlayer.Logic.Json
         }
 
         /// <summary>
-        /// With validate set, a result that can validate itself (IValidatable) is validated.
+        /// With validate set, the JSON is read strictly whatever the options say: unknown
+        /// properties and wrongly typed values are refused. (The objects' own rules, such as a
+        /// statement's id, are checked by their users once they are complete.)
         /// </summary>
         public object DeserializeJSON(string json, Type type, bool validate)
         {
-            var result = Unpack(ParseToPlain(json), type);
-            if (validate)
+            bool wasValidating = validating;
+            validating = validating || validate;
+            try
             {
-                var validatable = result as TinCan.IValidatable;
-                if (validatable != null)
-                {
-                    validatable.Validate();
-                }
+                return Unpack(ParseToPlain(json), type);
             }
-            return result;
+            finally
+            {
+                validating = wasValidating;
+            }
         }
 
         public T DeserializeJSON<T>(string json)

@@ -1,3 +1,4 @@
+using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Json
@@ -7,7 +8,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Json
     /// properties and wrongly typed values are refused) and, in strict mode, whether property
     /// names must match in case. ToString is the cache key of configured converters.
     /// </summary>
-    public partial class JsonConverterXapiOptions
+    public class JsonConverterXapiOptions
     {
         public JsonConverterXapiOptions() : this(TinCanVersion.V1_0_3) // the latest, as TinCanVersionHelper.GetLatestVersion() gives
         {
@@ -20,24 +21,26 @@ namespace TorsaNor.ScormContentPlayer.Logic.Json
             CaseSensitiveOnJava = true;
         }
 
+        /// <summary>
+        /// Options for the tenant whose settings are given (they are kept for the converter's users;
+        /// the JSON form itself does not depend on them).
+        /// </summary>
+        public JsonConverterXapiOptions(TinCanVersion tinCanVersion, ITenantSettings settings) : this(tinCanVersion)
+        {
+            Settings = settings;
+        }
+
         public TinCanVersion TinCanVersion { get; set; }
 
         public bool Strict { get; set; }
 
         public bool CaseSensitiveOnJava { get; set; }
 
+        public ITenantSettings Settings { get; set; }
+
         public override string ToString()
         {
-            return "TinCanVersion=" + TinCanVersion + ";Strict=" + Strict + ";CaseSensitiveOnJava=" + CaseSensitiveOnJava + SettingsKey();
-        }
-
-        partial void AppendSettingsKey(ref string key);
-
-        private string SettingsKey()
-        {
-            string key = "";
-            AppendSettingsKey(ref key);
-            return key;
+            return "TinCanVersion=" + TinCanVersion + ";Strict=" + Strict + ";CaseSensitiveOnJava=" + CaseSensitiveOnJava;
         }
     }
 }

@@ -1,6 +1,5 @@
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using TorsaNor.ScormContentPlayer.Util;
-using TorsaNor.ScormContentPlayer.Logic.Config;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Lti

@@ -3,7 +3,6 @@ using System;
 using System.Web;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using System.Security.Cryptography;
-using TorsaNor.Engine.ApiModel.Directory;
 using TorsaNor.ScormContentPlayer.Logic.Helpers;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
 using System.Diagnostics;

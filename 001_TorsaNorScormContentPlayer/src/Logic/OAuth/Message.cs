@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Web;
+using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using DevDefined.OAuth.Framework;
 
 namespace TorsaNor.ScormContentPlayer.Logic.OAuth
@@ -23,6 +25,36 @@ namespace TorsaNor.ScormContentPlayer.Logic.OAuth
                 prepared = HttpContext.Current.Items["OAuthContext"] as OAuthContext;
             }
             Context = prepared ?? (OAuthContext)new OAuthContextBuilder(uri => url == null ? uri : new Uri(url)).FromHttpRequest(request);
+        }
+
+        /// <summary>
+        /// With checkBodyHash, the request body is read into the context and must match the
+        /// oauth_body_hash parameter (OAuth request body hash, as LTI outcomes requests are signed).
+        /// </summary>
+        public Message(HttpRequest request, string url, bool checkBodyHash) : this(request, url)
+        {
+            if (!checkBodyHash)
+            {
+                return;
+            }
+            Stream body = request.InputStream;
+            if (body.CanSeek)
+            {
+                body.Position = 0;
+            }
+            using (var copy = new MemoryStream())
+            {
+                body.CopyTo(copy);
+                Context.RawContent = copy.ToArray();
+            }
+            if (body.CanSeek)
+            {
+                body.Position = 0;
+            }
+            if (string.IsNullOrEmpty(Context.BodyHash) || Context.BodyHash != Context.GenerateBodyHash())
+            {
+                throw new InvalidArgumentException("oauth_body_hash does not match the request body");
+            }
         }
 
         public OAuthContext Context { get; private set; }

@@ -172,7 +172,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.OAuth
             {
                 // Web errors are rethrown with the target URL attached so failures can be told
                 // apart by endpoint.
-                throw HttpUtil.WrapWebExceptionWithDetails(ex, request.Url);
+                throw HttpUtil.WrapWebExceptionWithDetails(ex, new Uri(request.Url));
             }
         }
     }

@@ -4,20 +4,27 @@ using System.Collections.Generic;
 namespace TorsaNor.ScormContentPlayer.Logic.OAuth
 {
     /// <summary>
-    /// Extra named values carried with an OAuth object (not part of its JSON form).
+    /// Extra named values carried with an OAuth object; they are stored with it (e.g. the id of a
+    /// pending authorization request on an accessor).
     /// </summary>
     [Serializable]
     public class PropertyContainer
     {
-        private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+        private Dictionary<string, string> properties = new Dictionary<string, string>();
 
-        public object GetProperty(string name)
+        public Dictionary<string, string> Properties
         {
-            object value;
+            get { return properties; }
+            set { properties = value ?? new Dictionary<string, string>(); }
+        }
+
+        public string GetProperty(string name)
+        {
+            string value;
             return properties.TryGetValue(name, out value) ? value : null;
         }
 
-        public void SetProperty(string name, object value)
+        public void SetProperty(string name, string value)
         {
             properties[name] = value;
         }

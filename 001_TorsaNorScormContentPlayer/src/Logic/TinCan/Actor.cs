@@ -158,6 +158,29 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
         }
 
         /// <summary>
+        /// With reverseSerialization, the id an object-valued identifying property (an account) got
+        /// when its members were written in the other order; older rows may carry it.
+        /// </summary>
+        public virtual string GetInternalId(bool reverseSerialization)
+        {
+            var ifp = __InverseFunctionalProperty;
+            if (!reverseSerialization || ifp == null || ifp.Value is string)
+            {
+                return GetInternalId();
+            }
+            var json = Newtonsoft.Json.Linq.JObject.Parse(TinCanJsonConverter.Instance.SerializeToJSON(ifp.Value));
+            var reversed = new Newtonsoft.Json.Linq.JObject();
+            var properties = new List<Newtonsoft.Json.Linq.JProperty>(json.Properties());
+            properties.Reverse();
+            foreach (var property in properties)
+            {
+                reversed.Add(property.Name, property.Value);
+            }
+            string value = reversed.ToString(Newtonsoft.Json.Formatting.None);
+            return EncryptUtils.ConvertDataToHexString(EncryptUtils.GetSha1Hash(ifp.Key + ":" + value));
+        }
+
+        /// <summary>
         /// One id for each identifying property set on the actor.
         /// </summary>
         public virtual Set<string> GetInternalIds()

@@ -9,14 +9,7 @@ using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Json;
 
-using Err = TorsaNor.ScormContentPlayer.Sys.Err;
-using MD5Hasher = TorsaNor.ScormContentPlayer.Util.MD5Hasher;
-using PktTables = TorsaNor.ScormContentPlayer.Logic.Database.PktTables;
-using PgSQL = TorsaNor.ScormContentPlayer.Logic.Database.PgSQL;
-using TCAPI = TorsaNor.ScormContentPlayer.Logic.Database.TCAPI;
-using Prefs = TorsaNor.ScormContentPlayer.Logic.Database.Prefs;
 
-using TorsaNor.ScormContentPlayer.Logic.TinCan.V09.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V09;
 using TorsaNor.ScormContentPlayer.Logic.Caching;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;

@@ -8,7 +8,6 @@ using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V09;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.V09.DataAccess;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Json;

@@ -1,4 +1,3 @@
-using TorsaNor.ScormContentPlayer.Logic.TinCan.MetaDataInstances;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan
 {

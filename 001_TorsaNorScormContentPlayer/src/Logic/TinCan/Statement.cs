@@ -5,7 +5,6 @@ using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V095;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Json;
-using TorsaNor.ScormContentPlayer.Logic.Dao.TinCan;
 
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Collections;
@@ -336,12 +335,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan {
 			}
 
 			return rhs.id.Equals(id) 
-				&& Object.Equals(rhs.actor, actor)
-				&& Object.Equals(rhs.verb, verb)
-				&& Object.Equals(rhs._object, _object)
-				&& Object.Equals(rhs.result, result)
-				&& Object.Equals(rhs.context, context)				
-				&& Object.Equals(rhs.authority, authority);
+				&& object.Equals(rhs.actor, actor)
+				&& object.Equals(rhs.verb, verb)
+				&& object.Equals(rhs._object, _object)
+				&& object.Equals(rhs.result, result)
+				&& object.Equals(rhs.context, context)				
+				&& object.Equals(rhs.authority, authority);
 		}
 
 		/// <summary>
@@ -423,7 +422,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan {
 
 
 
-        [JsonConverter(typeof(JsonStrictConverter))]
+        [Newtonsoft.Json.JsonConverter(typeof(JsonStrictConverter))]
         public virtual String Id {
 			get { return id; }
 			// Ids are stored lowercased, so "ABC-1" and "abc-1" are the same id for Equals and

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 
-using TorsaNor.ScormContentPlayer.Logic.Dao.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Json;
 

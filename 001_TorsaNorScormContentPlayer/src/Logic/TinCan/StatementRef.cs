@@ -19,7 +19,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan {
             this.id = statementId;
         }
 
-        [JsonConverter(typeof(JsonStrictConverter))]
+        [Newtonsoft.Json.JsonConverter(typeof(JsonStrictConverter))]
         public string Id {
             get { return id; }
             set {

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;
-using Activity = TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Activity;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan
 {

@@ -30,6 +30,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
             "X-Experience-API-Version";
         protected static string TCAPI_CONSISTENT_THROUGH_HEADER_NAME =
             "X-Experience-API-Consistent-Through";
+        protected const string CHARSET_UTF8 = "; charset=utf-8";
 
         protected static string METHOD_ABOUT = "about";
         public static string METHOD_CONTENT = "content";

@@ -5,7 +5,6 @@ using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using Activity = TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Activity;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -26,7 +26,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan {
 			this.display = display;
 		}
 
-		[JsonConverter(typeof(JsonStrictConverter))]
+		[Newtonsoft.Json.JsonConverter(typeof(JsonStrictConverter))]
 		public string Id {
 			get { return id; }
 			set { id = value; }

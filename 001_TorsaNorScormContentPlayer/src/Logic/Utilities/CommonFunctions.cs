@@ -13,7 +13,7 @@ using NodaTime;
 
 namespace TorsaNor.ScormContentPlayer.Logic.Utilities
 {
-    public class EnumUtilities
+    public static class EnumUtilities
     {
         private static string GetEnumStringValue(object enumValue, string enumName, bool throwRuntimeException)
         {
@@ -37,12 +37,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.Utilities
             return enumAsString;
         }
 
-        public static void SetEnum(object targetObject, string propertyName, object enumValue)
+        public static void SetEnum(this object targetObject, string propertyName, object enumValue)
         {
             SetEnum(targetObject, propertyName, enumValue, true);
         }
 
-        public static void SetEnum(object targetObject, string propertyName, object enumValue, bool throwRuntimeExceptionForNull)
+        public static void SetEnum(this object targetObject, string propertyName, object enumValue, bool throwRuntimeExceptionForNull)
         {
             string enumAsString = GetEnumStringValue(enumValue, propertyName, throwRuntimeExceptionForNull);
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace TorsaNor.ScormContentPlayer.Util.Collections
+namespace TorsaNor.ScormContentPlayer.Util
 {
     /// <summary>
     /// A key and a value that compare by value, so a pair can be used as a dictionary key.

@@ -30,6 +30,11 @@ namespace TorsaNor.ScormContentPlayer.Util.Collections
             UnionWith(items);
         }
 
+        public void AddRange(IEnumerable<T> items)
+        {
+            UnionWith(items);
+        }
+
         /// <summary>
         /// Copies the values into a new array whose element type is elementType.
         /// </summary>

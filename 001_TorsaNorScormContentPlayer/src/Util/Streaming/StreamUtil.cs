@@ -6,7 +6,7 @@ namespace TorsaNor.ScormContentPlayer.Util.Streaming {
     /// <summary>
     /// Utilities for working with streams.
     /// </summary>
-    public class StreamUtil {
+    public static class StreamUtil {
         /// <summary>
         /// Read all data from the inputStream.
         /// </summary>
@@ -36,7 +36,7 @@ namespace TorsaNor.ScormContentPlayer.Util.Streaming {
         /// </summary>
         /// <param name="inStream"></param>
         /// <returns></returns>
-        public static InputStream WrapInputStream(Stream inStream) {
+        public static InputStream WrapInputStream(this Stream inStream) {
             return new InputStream(inStream);
         }
 

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 namespace TorsaNor.Engine.api.implementation.Conversion
 {
-    public class CourseActivitySchemaConversionHelper
+    public static class CourseActivitySchemaConversionHelper
     {
         /// <summary>
         /// Converts a v2 course activity to v1, recursing through children. A null input gives
         /// null.
         /// </summary>
-        public static TorsaNor.Engine.api.model.CourseActivitySchema ToV1(TorsaNor.Engine.api.v2.Models.CourseActivitySchema src)
+        public static TorsaNor.Engine.api.model.CourseActivitySchema ToV1(this TorsaNor.Engine.api.v2.Models.CourseActivitySchema src)
         {
             if (src == null)
             {

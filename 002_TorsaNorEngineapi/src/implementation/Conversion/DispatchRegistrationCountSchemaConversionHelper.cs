@@ -1,5 +1,4 @@
 using v2Models = TorsaNor.Engine.api.v2.Models;
-using v2Enums = TorsaNor.Engine.api.v2.Enums;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.api.model;
 

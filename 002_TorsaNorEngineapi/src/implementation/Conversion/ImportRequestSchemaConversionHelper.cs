@@ -1,6 +1,5 @@
 using System;
 using v2Models = TorsaNor.Engine.api.v2.Models;
-using v2Enums = TorsaNor.Engine.api.v2.Enums;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.api.model;
 
@@ -9,9 +8,9 @@ namespace TorsaNor.Engine.api.implementation.Conversion
 	/// <summary>
 	/// Chooses one of three v2 import request kinds from which v1 fields are set.
 	/// </summary>
-	class ImportRequestSchemaConversionHelper
+	static class ImportRequestSchemaConversionHelper
 	{
-		public static v2Models.ImportRequestSchema ToV2(model.ImportRequestSchema src)
+		public static v2Models.ImportRequestSchema ToV2(this model.ImportRequestSchema src)
 		{
 			if(src == null)
 			{

@@ -3,14 +3,15 @@ using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.api.model;
 
+using ImportResultSchema = TorsaNor.Engine.api.model.ImportResultSchema;
 namespace TorsaNor.Engine.api.implementation.Conversion
 {
 	/// <summary>
 	/// Flattens a v2 import job result into the v1 import result.
 	/// </summary>
-	public class ImportResultSchemaConversionHelper
+	public static class ImportResultSchemaConversionHelper
 	{
-		public static ImportResultSchema ToV1(ImportJobResultSchema src)
+		public static ImportResultSchema ToV1(this ImportJobResultSchema src)
 		{
 			if (src == null)
 			{

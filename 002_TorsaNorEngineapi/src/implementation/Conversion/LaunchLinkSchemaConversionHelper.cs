@@ -6,9 +6,9 @@ namespace TorsaNor.Engine.api.implementation.Conversion
     /// <summary>
     /// Copies the launch link from v2 into the v1 launch link model; null gives null.
     /// </summary>
-    public class LaunchLinkSchemaConversionHelper
+    public static class LaunchLinkSchemaConversionHelper
     {
-        public static v1VityModels.LaunchLinkSchema ToV1(v2VityModels.LaunchLinkSchema src)
+        public static v1VityModels.LaunchLinkSchema ToV1(this v2VityModels.LaunchLinkSchema src)
         {
             if (src == null)
             {

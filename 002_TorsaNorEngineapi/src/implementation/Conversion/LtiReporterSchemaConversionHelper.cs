@@ -1,6 +1,5 @@
 using System;
 using v2Models = TorsaNor.Engine.api.v2.Models;
-using v2Enums = TorsaNor.Engine.api.v2.Enums;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.api.model;
 

@@ -6,7 +6,7 @@ namespace TorsaNor.Engine.api.implementation.Conversion
 	/// <summary>
 	/// Copies course title and description with their language tags between versions.
 	/// </summary>
-	public class MetadataSchemaConversionHelper
+	public static class MetadataSchemaConversionHelper
 	{
 		public static MetadataSchema ToV2(model.Metadata src)
 		{
@@ -22,7 +22,7 @@ namespace TorsaNor.Engine.api.implementation.Conversion
 				DescriptionLanguage = src.DescriptionLanguage
 			};
 		}
-		public static model.Metadata ToV1(MetadataSchema src)
+		public static model.Metadata ToV1(this MetadataSchema src)
 		{
 			if (src == null)
 			{

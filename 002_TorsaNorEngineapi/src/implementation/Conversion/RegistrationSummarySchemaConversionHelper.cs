@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TorsaNor.Engine.api.util;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
+using static TorsaNor.ScormContentPlayer.Logic.ScormEngineManager;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using V1 = TorsaNor.Engine.api.model;
 using V2 = TorsaNor.Engine.api.v2.Models;

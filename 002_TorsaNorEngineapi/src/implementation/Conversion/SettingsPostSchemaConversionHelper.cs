@@ -7,10 +7,10 @@ namespace TorsaNor.Engine.api.implementation.Conversion
     /// Wraps a list of settings entries; the entries themselves are converted by
     /// SettingsIndividualSchemaConversionHelper.
     /// </summary>
-    public class SettingsPostSchemaConversionHelper
+    public static class SettingsPostSchemaConversionHelper
     {
         public static SettingsPostSchema ToV2(
-            model.SettingsPostSchema src)
+            this model.SettingsPostSchema src)
         {
             if (src == null)
             {
@@ -26,7 +26,7 @@ namespace TorsaNor.Engine.api.implementation.Conversion
         }
 
         public static model.SettingsPostSchema ToV1(
-            SettingsPostSchema src)
+            this SettingsPostSchema src)
         {
             if (src == null)
             {

@@ -6,10 +6,10 @@ namespace TorsaNor.Engine.api.implementation.Conversion
     /// <summary>
     /// Title wrapper; Title is copied as is, including null.
     /// </summary>
-    public class TitleSchemaConversionHelper
+    public static class TitleSchemaConversionHelper
     {
         public static TitleSchema ToV2(
-            model.TitleSchema src)
+            this model.TitleSchema src)
         {
             if (src == null)
             {

@@ -6,7 +6,7 @@ namespace TorsaNor.Engine.api.implementation.Conversion
     /// <summary>
     /// A full credential with Id; the field handling matches the post helper.
     /// </summary>
-    public class XapiCredentialsSchemaConversionHelper
+    public static class XapiCredentialsSchemaConversionHelper
     {
         public static XapiCredentialSchema ToV2(
             model.XapiCredentialsSchema src)
@@ -100,7 +100,7 @@ namespace TorsaNor.Engine.api.implementation.Conversion
         /// PermissionsLevel are assigned directly without conversion.
         /// </summary>
         public static XapiCredentialSchema ToPost(
-            XapiCredentialPutSchema src)
+            this XapiCredentialPutSchema src)
         {
             if (src == null)
             {

@@ -1,7 +1,6 @@
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.StatementPipe;
-using Datalayer = TorsaNor.ScormContentPlayer.Datalayer;
 using v1Models = TorsaNor.Engine.api.model;
 
 namespace TorsaNor.Engine.api.implementation.Conversion {

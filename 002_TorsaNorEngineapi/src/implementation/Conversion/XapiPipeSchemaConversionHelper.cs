@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.StatementPipe;
-using Datalayer = TorsaNor.ScormContentPlayer.Datalayer;
 using v1Models = TorsaNor.Engine.api.model;
 
 namespace TorsaNor.Engine.api.implementation.Conversion {

@@ -2,18 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using Com.TorsaNor.ScormEngine.CloudAuth.Model;
 using NodaTime;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
-using TorsaNor.ScormContentPlayer.Logic.Cyririo.LtiRegistration;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using com.torsanor.scormengine.dispatch;
 using com.torsanor.scormengine.dispatch.db;
 using com.torsanor.scormengine.dispatch.model;
-using Rfc822DateTime.Utilities;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
@@ -119,7 +116,7 @@ namespace TorsaNor.Engine.api.implementation.dispatch
 
             // Null values such as ltiOutcomeUrl are left out of the query string instead of being
             // sent as empty parameters.
-            return '?' + UrlUtilities.MakeQueryString(queryParaMap, UrlUtilities.NullParamterHandling.omit);
+            return '?' + UrlUtilities.MakeQueryString(queryParaMap, UrlUtilities.NullParamterHandling.Ignore);
         }
 
         public string GetScoreReportingParameters()
@@ -127,7 +124,7 @@ namespace TorsaNor.Engine.api.implementation.dispatch
             if (!string.IsNullOrEmpty(LtiOutcomeInfo))
             {
                 IDictionary<string, string> queryParaMap = new Dictionary<string, string>();
-                queryParaMap.Add("methodName", TorsaNor.ScormContentPlayer.Logic.Dispatch.DispatchRequestType.SCORE_UPDATE.ToString());
+                queryParaMap.Add("methodName", TorsaNor.ScormContentPlayer.Logic.Dispatch.DispatchRequestType.AssignmentandGradeServices.ToString());
                 queryParaMap.Add("tenant", ExternalConfig.EngineTenantName);
                 queryParaMap.Add("ltiOutcomeInfo", LtiOutcomeInfo);
                 // _SCORE_ and _STATE_ are sent literally as placeholders, not as values known at

@@ -5,7 +5,6 @@ namespace TorsaNor.Engine.api.v2.Modules
 
     using Sharpility.Extensions;
 
-    using TorsaNor.Engine.api.v2.Constants;
     using ScormContentPlayer.Logic.Api;
 
     /// <summary>

@@ -2,7 +2,6 @@ using System.Linq;
 
 using Nancy;
 using TorsaNor.Engine.api.implementation;
-using TorsaNor.Engine.api.apiModel;
 using TorsaNor.Engine.api.util;
 using TorsaNor.Engine.api.v2.Utils;
 using TorsaNor.ScormContentPlayer.Logic.Api;

@@ -1,9 +1,6 @@
 using System;
 using Newtonsoft.Json;
-using TorsaNor.Engine.api.Utils;
 using TorsaNor.Engine.api.v2.Models;
-using TorsaNor.Engine.core;
-using TorsaNor.HostedEngine.Client;
 using TorsaNor.ScormContentPlayer.Logic;
 
 namespace TorsaNor.Engine.api.v2.Modules

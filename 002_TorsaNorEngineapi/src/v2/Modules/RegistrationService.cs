@@ -1,7 +1,5 @@
 using System;
 using NodaTime;
-using TorsaNor.Engine.api.Utils;
-using TorsaNor.Engine.api.v1.Services;
 using TorsaNor.Engine.api.v2.Models;
 using ScormEngineConfiguration = TorsaNor.ScormContentPlayer.Logic.ExternalConfiguration;
 

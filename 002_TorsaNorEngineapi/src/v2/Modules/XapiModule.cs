@@ -1,13 +1,7 @@
 using Nancy;
 using Nancy.ModelBinding;
 using NodaTime;
-using TorsaNor.Engine.Api.Handlers.Managers;
-using TorsaNor.Engine.api.Converters;
-using TorsaNor.Engine.api.Exceptions;
-using TorsaNor.Engine.ApiModel.V2.Generated;
 using TorsaNor.ScormContentPlayer.Logic.Api;
-using TorsaNor.ScormContentPlayer.Logic.Api.Status;
-using TorsaNor.ScormContentPlayer.Util.Helpers;
 using System;
 using System.Linq;
 

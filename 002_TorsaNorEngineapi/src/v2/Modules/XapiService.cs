@@ -1,10 +1,7 @@
 using System;
 using Newtonsoft.Json;
-using TorsaNor.Engine.api.Utils;
 using TorsaNor.Engine.api.v2.Models;
-using TorsaNor.Engine.core;
 using Logic = TorsaNor.ScormContentPlayer.Logic;
-using ScormEngineException = TorsaNor.Engine.core.ScormEngineException;
 
 namespace TorsaNor.Engine.api.v2.Modules
 {

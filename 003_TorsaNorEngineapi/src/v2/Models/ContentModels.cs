@@ -46,9 +46,21 @@ namespace TorsaNor.Engine.api.v2.Models
     {
         public string Description { get; set; }
 
-        public string Context { get; set; }
+        public LtiLinkMetadataSchemaContext Context { get; set; }
 
-        public Dictionary<string, string> CustomParameters { get; set; }
+        public List<ItemValuePairSchema> CustomParameters { get; set; }
+    }
+
+    /// <summary>The LTI context (course) a link is launched in.</summary>
+    public class LtiLinkMetadataSchemaContext
+    {
+        public string ContextId { get; set; }
+
+        public List<string> ContextType { get; set; }
+
+        public string ContextTitle { get; set; }
+
+        public string ContextLabel { get; set; }
     }
 
     public class PluginVersionSchema
@@ -63,6 +75,10 @@ namespace TorsaNor.Engine.api.v2.Models
         public PluginVersionSchema Version { get; set; }
 
         public object Info { get; set; }
+
+        public string PluginType { get; set; }
+
+        public bool? Installed { get; set; }
     }
 
     /// <summary>One activity of a course's activity tree.</summary>

@@ -100,6 +100,8 @@ namespace TorsaNor.Engine.api.v2.Models
     {
         public string Id { get; set; }
 
+        public string Lti13SubjectIdentifier { get; set; }
+
         public int? Instance { get; set; }
 
         public string XapiRegistrationId { get; set; }

@@ -16,6 +16,8 @@ namespace TorsaNor.Engine.api.v2.Models
     {
         public string Version { get; set; }
 
+        public string ExportedHash { get; set; }
+
         public string Path { get; set; }
     }
 
@@ -40,9 +42,9 @@ namespace TorsaNor.Engine.api.v2.Models
 
         public List<string> ValidScopes { get; set; }
 
-        public Dictionary<string, PluginInformationSchema> Plugins { get; set; }
+        public List<PluginInformationSchema> Plugins { get; set; }
 
-        public List<string> ContentConnectorTypes { get; set; }
+        public List<ConnectorTypeSchema> ContentConnectorTypes { get; set; }
     }
 
     public class UserCountDetailSchema
@@ -87,15 +89,13 @@ namespace TorsaNor.Engine.api.v2.Models
     {
         public string Id { get; set; }
 
-        public int? InstanceId { get; set; }
+        public int? Instance { get; set; }
 
-        public string LaunchTime { get; set; }
+        public string LaunchHistoryId { get; set; }
 
-        public string LaunchTimeUtc { get; set; }
+        public ZonedDateTime? LaunchTime { get; set; }
 
-        public string ExitTime { get; set; }
-
-        public string ExitTimeUtc { get; set; }
+        public ZonedDateTime? ExitTime { get; set; }
 
         public CompletionStatusEnum? CompletionStatus { get; set; }
 
@@ -107,9 +107,7 @@ namespace TorsaNor.Engine.api.v2.Models
 
         public string HistoryLog { get; set; }
 
-        public string LastRuntimeUpdate { get; set; }
-
-        public string LastRuntimeUpdateUtc { get; set; }
+        public ZonedDateTime? LastRuntimeUpdate { get; set; }
     }
 
     public class LaunchHistoryListSchema
@@ -129,6 +127,26 @@ namespace TorsaNor.Engine.api.v2.Models
         public string EffectiveValueSourceLevel { get; set; }
 
         public string Description { get; set; }
+
+        public SettingMetadata Metadata { get; set; }
+    }
+
+    /// <summary>What the engine's setting definition says about a setting.</summary>
+    public class SettingMetadata
+    {
+        public string DataType { get; set; }
+
+        public string Default { get; set; }
+
+        public string Fallback { get; set; }
+
+        public string Level { get; set; }
+
+        public string SettingDescription { get; set; }
+
+        public List<SettingValidValue> ValidValues { get; set; }
+
+        public List<string> LearningStandards { get; set; }
     }
 
     public class SettingListSchema
@@ -156,7 +174,7 @@ namespace TorsaNor.Engine.api.v2.Models
 
     public class LtiReporterIdSchema
     {
-        public string Id { get; set; }
+        public string LtiReporterId { get; set; }
     }
 
     public class Lti13ToolConfigurationSchema

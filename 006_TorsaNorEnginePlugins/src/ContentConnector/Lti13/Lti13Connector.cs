@@ -31,6 +31,8 @@ using TorsaNor.Engine.Plugins.ContentConnector.Lti13.src.Conversion;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using ItemValuePairSchema = TorsaNor.Engine.api.v2.Models.ItemValuePairSchema;
+using RotateKeysSchema = TorsaNor.Engine.Plugins.Lti13Plugin.Models.RotateKeysSchema;
+using JsonWebKeySetSchema = TorsaNor.Engine.Plugins.Lti13Plugin.Models.JsonWebKeySetSchema;
 
 namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 	/// <summary>
@@ -48,7 +50,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 		private LtiUserConfig _ltiToolConfig;
 		private LtiInternalConfig _internalConfig;
 
-		public static LearningStandard learningStandard = new LearningStandard(LearningStandardValue.Lti13);
+		public static LearningStandard learningStandard = new LearningStandard(LearningStandardValue.LTI_13);
 
 		/// <summary>
 		/// The order matters here. Every check runs before UpdateUserConfig, so a rejected tool
@@ -485,16 +487,16 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 				jwtClaims.Add(Lti13Common.CUSTOM_CLAIMS, CommonFunctions.ItemValuePairListToDictionary(importedParams.customParameters));
 			}
 
-			// All adds the learner's names and then falls through to the anonymous claims, so both
+			// LEARNER_NAME_ONLY adds the learner's names and then falls through to the anonymous claims, so both
 			// values send the same base set. Any other value throws.
 			switch(registrationSettings.Lti13PrivacySettings) {
-				case Lti13PrivacySettingValue.All:
+				case Lti13PrivacySettingValue.LEARNER_NAME_ONLY:
 					var learner = Implementation.GetLearnerInformation(externalRegId, config);
 					jwtClaims.Add(Lti13Common.LEARNER_FIRST_NAME, learner.FirstName);
 					jwtClaims.Add(Lti13Common.LEARNER_LAST_NAME, learner.LastName);
 					jwtClaims.Add(Lti13Common.LEARNER_FULL_NAME, learner.FirstName + " " + learner.LastName);
-					goto case Lti13PrivacySettingValue.AnonymousAssignmentAndGrades;
-				case Lti13PrivacySettingValue.AnonymousAssignmentAndGrades:
+					goto case Lti13PrivacySettingValue.NO_LEARNER_INFO;
+				case Lti13PrivacySettingValue.NO_LEARNER_INFO:
 					jwtClaims.Add(Lti13Common.LTI_VERSION_CLAIM, Lti13Common.LTI_13_VERSION);
 					jwtClaims.Add(Lti13Common.LTI_MESSAGE_TYPE_CLAIM, Lti13Common.RESOURCE_LINK_REQUEST);
 					jwtClaims.Add(Lti13Common.DEPLOYMENT_ID_CLAIM, PluginConfig.ConfigurationId);

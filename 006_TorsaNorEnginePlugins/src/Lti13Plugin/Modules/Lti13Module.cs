@@ -131,12 +131,24 @@ namespace TorsaNor.Engine.Plugins.Lti13Plugin.Modules
             // The browser's preflight for the POST above.
             Options["/plugin/lti13/{connectorId}/authorizations"] = parameters =>
             {
+                var operationMetaData = new OperationMetaData("OptionsAuthorizationRequest", "/plugin/lti13/{connectorId}/authorizations", "Options");
+                operationMetaData.AuthMethods.Add( AuthType.None, new OperationAuthMetadata( new string[0]));
+
                 var connectorId = Parameters.ValueOf<string>(parameters, this.Context.Request, "connectorId", ParameterType.Path);
                 var registrationId = Parameters.ValueOf<string>(parameters, this.Context.Request, "registrationId", ParameterType.Query);
 
+                operationMetaData.AddParameter("connectorId", connectorId);
+                operationMetaData.AddParameter("registrationId", registrationId);
+
+                ApiCallHooks.Before(operationMetaData, null);
+
                 service.OptionsAuthorizationRequest(connectorId, registrationId);
 
-                return new Response() {StatusCode = HttpStatusCode.OK};
+                var result = new Response() {StatusCode = HttpStatusCode.OK};
+
+                ApiCallHooks.After(operationMetaData);
+
+                return result;
             };
 
             // Called by the tool with its signed client assertion, as OAuth 2 form fields.

@@ -12,6 +12,12 @@ namespace Profiscience.DataAccess
     /// </summary>
     public class Database
     {
+        /// <summary>The LMS database's connection string.</summary>
+        public static string connectionString
+        {
+            get { return BrasaRa.DataObjects.Database.GetVelreVioConnectionString(); }
+        }
+
         protected virtual string ConnectionString
         {
             get { return BrasaRa.DataObjects.Database.GetVelreVioConnectionString(); }
@@ -57,6 +63,42 @@ namespace Profiscience.DataAccess
                     return (value == null || value is DBNull) ? defaultValue : Convert.ToInt32(value);
                 }
             }
+        }
+
+        /// <summary>
+        /// Runs the procedure. Output parameters (the first, e.g. a new row's @ID) get the values of the function's
+        /// result row; the result is the number of rows it returned (1 for a procedure that added one row).
+        /// </summary>
+        protected int ExecuteNonQuery(string procedureName, params SqlParameter[] parameters)
+        {
+            var inputs = (parameters ?? new SqlParameter[0]).Where(p => p.Direction == ParameterDirection.Input || p.Direction == ParameterDirection.InputOutput).ToArray();
+            var outputs = (parameters ?? new SqlParameter[0]).Where(p => p.Direction != ParameterDirection.Input).ToList();
+            using (var connection = new NpgsqlConnection(ConnectionString))
+            {
+                connection.Open();
+                using (NpgsqlCommand command = CreateCommand(connection, procedureName, inputs))
+                using (NpgsqlDataReader reader = command.ExecuteReader())
+                {
+                    int rows = 0;
+                    while (reader.Read())
+                    {
+                        if (rows == 0)
+                        {
+                            for (int i = 0; i < outputs.Count && i < reader.FieldCount; i++)
+                            {
+                                outputs[i].Value = reader.GetValue(i);
+                            }
+                        }
+                        rows++;
+                    }
+                    return rows;
+                }
+            }
+        }
+
+        /// <summary>Checks that the database has the schema version the code expects; subclasses that have none to check leave it empty.</summary>
+        public virtual void TestDatabaseVersion()
+        {
         }
     }
 }

@@ -6,7 +6,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage
     /// A shared cache: an object store with locks, entries that may expire after expireSeconds, and batch reads
     /// and writes. A miss reads as null.
     /// </summary>
-    public interface ICache : IObjectStore, ILockProvider
+    public interface ICache : IExpirableObjectStore, ILockProvider
     {
         void set(string key, int expireSeconds, object val);
 

@@ -5,8 +5,6 @@ using TorsaNor.ScormContentPlayer.Logic.TinCan.Documents;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions;
-using TorsaNor.ScormContentPlayer.Util.Extensions;
-using TorsaNor.ScormContentPlayer.Logic.Constants;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 {

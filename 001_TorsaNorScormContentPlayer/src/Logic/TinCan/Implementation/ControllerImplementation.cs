@@ -8,14 +8,11 @@ using log4net;
 
 using TorsaNor.ScormContentPlayer.Logic.Cmi5;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.AccountReporting;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
-using TorsaNor.ScormContentPlayer.Logic.Message;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Interactions.Cmi;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Json;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.ObjectModel;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V09;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V095.Implementation;
@@ -23,9 +20,8 @@ using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10.Implementation;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using TorsaNor.ScormContentPlayer.Util.Streaming;
-using TorsaNor.ScormContentPlayer.Util.Util;
-using TorsaNor.ScormContentPlayer.Util.Xml;
 using LogManager = TorsaNor.ScormContentPlayer.Logic.Logging.LoggingFacade;
+using StatementTypes = TorsaNor.ScormContentPlayer.Logic.Cmi5.StatementTypes;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 {

@@ -17,7 +17,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation {
         #endregion
         #region Object Store
         public JsonConverter CreateJsonConverter(TinCanVersion version, ExternalConfiguration config) {
-            if (version == TinCanVersion.UNKNOWN) {
+            if (version == TinCanVersion.UNKNOWN || version == TinCanVersion.V0_9) {
                 // With an unknown version, the non-strict 0.9 converter is used, and the
                 // settings-based options are skipped.
                 return TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Json.TinCanJsonConverter.NonStrictInstance;

@@ -1,4 +1,3 @@
-using PlayerCommon = TorsaNor.ScormContentPlayer.DataHelp.PlayerCommon;
 using System.Collections.Generic;
 using System;
 using System.Text.RegularExpressions;

@@ -1,10 +1,6 @@
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.FileStorage;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.FileStorage.Huidb;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.DirectFileStorage;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage.Exceptions;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage.Memory;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using Npgsql;
 

@@ -1,6 +1,5 @@
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation

@@ -11,7 +11,6 @@ using static TorsaNor.ScormContentPlayer.Logic.Integration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using TorsaNor.ScormContentPlayer.Util.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Documents;
 
@@ -129,7 +128,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation {
             return StoreStatements(ctx, statements, null);
         }
 
-        public String[] StoreStatements(TCAPIContext ctx, Statement[] statements, Streaming.MultipartInputStream attachments)
+        public String[] StoreStatements(TCAPIContext ctx, Statement[] statements, Util.Streaming.MultipartInputStream attachments)
         {
             long startTime = DateUtil.GetMillisecondsSinceEpoch(DateTime.UtcNow);
             try
@@ -144,7 +143,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation {
             }
         }
 
-        public String[] StoreStatements(TCAPIContext ctx, Statement[] statements, Streaming.MultipartInputStream attachments, HashSet<string> duplicateAttachmentSha2s)
+        public String[] StoreStatements(TCAPIContext ctx, Statement[] statements, Util.Streaming.MultipartInputStream attachments, HashSet<string> duplicateAttachmentSha2s)
         {
             long startTime = DateUtil.GetMillisecondsSinceEpoch(DateTime.UtcNow);
             try
@@ -476,7 +475,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation {
             }
         }
 
-        public Streaming.InputStream GetAttachment(String attachmentKey)
+        public Util.Streaming.InputStream GetAttachment(String attachmentKey)
         {
             long startTime = DateUtil.GetMillisecondsSinceEpoch(DateTime.UtcNow);
             try
@@ -489,7 +488,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation {
             }
         }
 
-        public void SetAttachment(String attachmentKey, Streaming.InputStream inStream)
+        public void SetAttachment(String attachmentKey, Util.Streaming.InputStream inStream)
         {
             long startTime = DateUtil.GetMillisecondsSinceEpoch(DateTime.UtcNow);
             try

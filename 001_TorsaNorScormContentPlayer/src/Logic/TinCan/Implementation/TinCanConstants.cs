@@ -1,5 +1,4 @@
 using System;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.Persistence;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 {
@@ -17,6 +16,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
         public static string TINCAN_BASE_DOMAIN = "TinCan";
 
         public static String STATEMENTS_TABLE = "TinCanStatementIndex";
+        public static String ACTOR_PROPERTIES_TABLE = "TinCanActorProperties";
         public static String TARGET_STATEMENTS_TABLE = "TinCanTargetStatement";
         public static String TARGET_STATEMENTS_VIRT_TABLE = "Virtual_Table_TinCanTargetStatements";
         public static String DOCUMENTS_TABLE = "TinCanDocuments";

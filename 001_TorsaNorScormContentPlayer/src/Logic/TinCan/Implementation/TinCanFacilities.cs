@@ -1,5 +1,4 @@
 using TorsaNor.ScormContentPlayer.DataHelp;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.Database;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.FileStorage;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using TorsaNor.ScormContentPlayer.Logic.Json;

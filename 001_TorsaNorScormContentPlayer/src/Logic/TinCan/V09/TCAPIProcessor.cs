@@ -937,7 +937,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09
 			set { normalizedRequestUrl = value; }
 		}
 
-		protected override TCAPIContext LatestVersionContext
+		protected override TinCan.TCAPIContext LatestVersionContext
 		{
 			// Content requests use the up-converted context, so they need the context built
 			// earlier in this request.

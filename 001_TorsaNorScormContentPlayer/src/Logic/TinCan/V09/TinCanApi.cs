@@ -1,12 +1,8 @@
 using System.Web;
-using DevDefined.OAuth.Utility;
 using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
-using TorsaNor.Utility;
-using TorsaNor.Utility.Extensions;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09
 {
@@ -74,6 +70,14 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09
             ExternalRegistrationId = newer.ExternalRegistrationId;
             ExternalConfiguration = newer.ExternalConfiguration;
             ContentRequest = newer.ContentRequest;
+        }
+
+        /// <summary>
+        /// Lets a 0.9 context be passed where the shared (1.0) components expect a context.
+        /// </summary>
+        public static implicit operator TinCan.TCAPIContext(TCAPIContext context)
+        {
+            return context == null ? null : context.UpConvert();
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using TorsaNor.ScormContentPlayer.Logic.Dao.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Json;
 

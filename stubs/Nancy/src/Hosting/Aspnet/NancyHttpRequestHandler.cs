@@ -69,6 +69,8 @@ namespace Nancy.Hosting.Aspnet
         private static void WriteResponse(HttpResponse response, Response nancyResponse)
         {
             response.TrySkipIisCustomErrors = true;
+            // The API answers 401 itself; forms authentication must not turn it into a redirect to the login page.
+            response.SuppressFormsAuthenticationRedirect = true;
             response.StatusCode = (int)nancyResponse.StatusCode;
             if (!string.IsNullOrEmpty(nancyResponse.ReasonPhrase))
             {

@@ -206,7 +206,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Discovery
             {
                 return null;
             }
-            return new IndexInfo("PK_" + tableName, true, DbRowsToStrings(rows, "column_name"));
+            // MySQL names every primary key PRIMARY; the engine's own name for it is used instead.
+            return new IndexInfo(TableInfo.DefaultPrimaryKeyName(tableName), true, DbRowsToStrings(rows, "column_name"));
         }
 
         public override IList<IndexInfo> GetIndices(string tableName)

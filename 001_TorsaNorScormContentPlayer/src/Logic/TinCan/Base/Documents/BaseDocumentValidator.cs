@@ -1,5 +1,4 @@
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Documents;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Documents;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10.Documents;

@@ -1,7 +1,5 @@
 using System;
 using TorsaNor.ScormContentPlayer.DataHelp;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.ActivityState;
-using TorsaNor.ScormContentPlayer.Logic.TinCan.Profile;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Base.Documents
 {

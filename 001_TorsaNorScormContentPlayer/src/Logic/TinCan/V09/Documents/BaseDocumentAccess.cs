@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Base.Documents;
 using TorsaNor.ScormContentPlayer.Util.Encryption;
-using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -121,7 +121,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation
             // Set up maps for storing results 
             IDictionary<string, TinCanActivity> newActivityMap = new Dictionary<string, TinCanActivity>();
             var activityObjectsToSave = new Dictionary<string, object>();
-            var statementActivityParams = new List<TinCanActivity>();
+            var statementActivityParams = new List<TinCan.TinCanActivity>();
 
             foreach (var activityId in activities.Keys)
             {

@@ -11,7 +11,6 @@ using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions;
-using TorsaNor.ScormContentPlayer.Util.Hashing;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 
 
@@ -390,7 +389,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation
                 if (rows.Length == 1)
                 {
                     var version = (TinCanVersion)rows[0].GetInt("version");
-                    if (version != TinCanVersion.V1_0_0)
+                    if (version != TinCanVersion.V0_9)
                     {
                         throw new NotFoundException("Statement with ID " + statementIds[0] + " was not found."
                                                     + "  However, a version " + version + " statement was found with"

@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using TorsaNor.ScormContentPlayer.Logic.Oauth;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using TorsaNor.ScormContentPlayer.Util.Logging;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V095.Implementation {
     public class V095_ControllerImplementation : ControllerImplementation {

@@ -10,7 +10,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.DeduplicateExternalKe
     /// What the deduplication phase knows of a table whose external key may hold duplicates: the external key
     /// columns (the configured key columns plus the flag column), the flag column that tells a package version or
     /// a registration instance apart (and marks rows the row copy leaves out), the dependent table that decides
-    /// which duplicate survives, and the configured SQL of the SQL mode.
+    /// which duplicate survives, and the configured SQL of the SQL mode (null when not configured).
     /// </summary>
     public class DeduplicationMetadata
     {
@@ -45,12 +45,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.DeduplicateExternalKe
             if (string.Equals(table, "ScormPackage", StringComparison.OrdinalIgnoreCase))
             {
                 return new DeduplicationMetadata("ScormPackage", "version_id", SkippedRows.DoNotCopyThisVersionId,
-                    "ScormRegistration", settings.ExternalPackageKeyColumns, settings.ScormPackageDeduplicationQuery);
+                    "ScormRegistration", settings.ExternalPackageKeyColumns,
+                    settings.IsSettingProvided(GeneratedUpgradeConfigurationSettings.ScormPackageDeduplicationQuerySettingId)
+                        ? settings.ScormPackageDeduplicationQuery : null);
             }
             if (string.Equals(table, "ScormRegistration", StringComparison.OrdinalIgnoreCase))
             {
                 return new DeduplicationMetadata("ScormRegistration", "instance_id", SkippedRows.DoNotCopyThisInstanceId,
-                    null, settings.ExternalRegistrationKeyColumns, settings.ScormRegistrationDeduplicationQuery);
+                    null, settings.ExternalRegistrationKeyColumns,
+                    settings.IsSettingProvided(GeneratedUpgradeConfigurationSettings.ScormRegistrationDeduplicationQuerySettingId)
+                        ? settings.ScormRegistrationDeduplicationQuery : null);
             }
             throw new ArgumentException("No external key deduplication is defined for table " + table, "table");
         }

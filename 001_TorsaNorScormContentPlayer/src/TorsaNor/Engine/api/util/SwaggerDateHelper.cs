@@ -6,7 +6,7 @@ using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 
 namespace TorsaNor.Engine.api.util {
-	public class SwaggerDateHelper {
+	public static class SwaggerDateHelper {
 
 		public static ZonedDateTime? GetApiDateTime( string src ) {
 			if( !string.IsNullOrEmpty( src ) && !ValidationHelper.IsIso8601WellFormed( src ) ){
@@ -37,7 +37,7 @@ namespace TorsaNor.Engine.api.util {
 			return new ZonedDateTime( LocalDateTime.FromDateTime( dateTime), DateTimeZone.Utc, Offset.Zero);
 		}
 
-		public static NullableDateTime GetNativeDateTimeUtc( ZonedDateTime? src ) {
+		public static NullableDateTime GetNativeDateTimeUtc( this ZonedDateTime? src ) {
             return !src.HasValue ? null : NullableDateTime.Build(src.Value.ToDateTimeUtc());
 		}
 

@@ -6,7 +6,6 @@ using com.torsanor.scormengine.dispatch.model;
 
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
-using TorsaNor.ScormContentPlayer.Util.ExceptionHandling;
 
 
 namespace com.torsanor.scormengine.dispatch

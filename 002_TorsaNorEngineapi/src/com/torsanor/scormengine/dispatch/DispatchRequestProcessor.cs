@@ -17,7 +17,6 @@ using TorsaNor.Engine.api.implementation.dispatch;
 using LaunchPageImplementation = TorsaNor.Engine.api.implementation.LaunchPageImplementation;
 using LaunchPageResponse = TorsaNor.Engine.api.implementation.LaunchPageResponse;
 using Integration = TorsaNor.ScormContentPlayer.Logic.Integration;
-using ScormEngineManagerImplementation = TorsaNor.ScormContentPlayer.Logic.ScormEngineManager.Implementation;
 using dispatchModel = com.torsanor.scormengine.dispatch.model;
 using System.Net;
 
@@ -25,6 +24,7 @@ namespace com.torsanor.scormengine.dispatch
 {
     public static class DispatchRequestProcessor
     {
+        private static IScormEngineManagerImplementation ScormEngineManagerImplementation => ScormEngineManager.Implementation;
         // token subject for launched dispatch
         private const string SubjectKey = "sub";
 
@@ -71,7 +71,7 @@ namespace com.torsanor.scormengine.dispatch
                     return;
                 }
 
-                DispatchRequestType dispatchRequestType = DispatchRequestType.INVALID;
+                DispatchRequestType dispatchRequestType = DispatchRequestType.Unknown;
                 try
                 {
                     dispatchRequestType = (DispatchRequestType)Enum.Parse(typeof(DispatchRequestType), methodName);
@@ -82,22 +82,22 @@ namespace com.torsanor.scormengine.dispatch
                 }
                 switch (dispatchRequestType)
                 {
-                    case DispatchRequestType.GetPreLaunch:
+                    case DispatchRequestType.PreLaunchConfiguration:
                         GetDispatchPreLaunchConfig(Request, Response);
                         break;
-                    case DispatchRequestType.GetLaunchPage:
+                    case DispatchRequestType.Launch:
                         GetDispatchLaunchPage(Request, Response);
                         break;
-                    case DispatchRequestType.GetRegistrationStatus:
+                    case DispatchRequestType.GetRegistration:
                         GetRegistrationResponse(Request, Response);
                         break;
-                    case DispatchRequestType.GetLtiOutcomes:
+                    case DispatchRequestType.LtiOutcome:
                         GetLtiOutcomeResponse(Request, Response);
                         break;
-                    case DispatchRequestType.GetAssignmentAndGradeServicesResponse:
+                    case DispatchRequestType.AssignmentandGradeServices:
                         GetAssignmentAndGradeServicesResponse(Request, Response);
                         break;
-                    case DispatchRequestType.INVALID:
+                    case DispatchRequestType.Unknown:
                     default:
                         throw new InvalidQueryStringParameterException(Request.Url.AbsoluteUri, "methodName", "Unsupported DispatchRequest method: " + dispatchRequestType);
                 }
@@ -213,7 +213,7 @@ namespace com.torsanor.scormengine.dispatch
                 tenantName = GetParamValueOrThrow(Request, "tenant");
             }
             
-            string dispatchType = string.IsNullOrEmpty(HttpUtil.GetParamValue(Request, "dispatchtype")) ? DispatchTypeValue.Content.ToString() : HttpUtil.GetParamValue(Request, "dispatchtype");
+            string dispatchType = string.IsNullOrEmpty(HttpUtil.GetParamValue(Request, "dispatchtype")) ? DispatchTypeValue.SCORM12.ToString() : HttpUtil.GetParamValue(Request, "dispatchtype");
             string learnerId = GetParamValueOrThrow(Request, "learnerid");
             string fname = GetParamValueOrThrow(Request, "fname");
             string lname = GetParamValueOrThrow(Request, "lname");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Immutable;
 using System.Text;
 using System.Web;
 using Org.BouncyCastle.Crypto;
@@ -8,16 +7,15 @@ using com.torsanor.scormengine.dispatch.db;
 using com.torsanor.scormengine.dispatch.model;
 using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.implementation.dispatch;
-using TorsaNor.Engine.api.infrastructure;
 using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
-using TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
+using static TorsaNor.ScormContentPlayer.Logic.Configuration.GeneratedConfigurationSettings;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Lti;
-using TorsaNor.ScormContentPlayer.Logic.Lti.AssignmentAndGradesCommon;
+using static TorsaNor.ScormContentPlayer.Logic.Lti.AssignmentAndGradesCommon;
 using TorsaNor.ScormContentPlayer.Logic.Utilities;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Encryption;
@@ -194,7 +192,7 @@ namespace com.torsanor.scormengine.dispatch
             openIdConnectAuthorizationUri += "?";
             openIdConnectAuthorizationUri +=
                 UrlUtilities.MakeQueryString(oidcAuthQueryStringParams,
-                    UrlUtilities.NullParamterHandling.OmitNullKeyAndValue);
+                    UrlUtilities.NullParamterHandling.Ignore);
 
 
             var currentHttpContext = HttpUtil.GetCurrentRequest();
@@ -222,7 +220,7 @@ namespace com.torsanor.scormengine.dispatch
                 if (toolSessionCookie.SameSite == Cookie.SameSiteValue.None)
                 {
                     //For what might be none-compliant browser support, drop to the default Lax
-                    toolSessionCookie.SameSite = Cookie.SameSiteValue.UnSet;
+                    toolSessionCookie.SameSite = Cookie.SameSiteValue.Unspecified;
                 }
             }
 
@@ -570,7 +568,7 @@ namespace com.torsanor.scormengine.dispatch
             jwtQueryParam.Add("jwt", GetSignedToken(targetLink, resourceLinkId, resourceLinkTitle, roles));
             // The target link is expected to already carry a query string, because the jwt
             // parameter is appended with "&".
-            string redirectionUrl = targetLink + "&" + UrlUtilities.MakeQueryString(jwtQueryParam, UrlUtilities.NullParamterHandling.OmitNullKey);
+            string redirectionUrl = targetLink + "&" + UrlUtilities.MakeQueryString(jwtQueryParam, UrlUtilities.NullParamterHandling.Ignore);
             HttpUtil.ResponseRedirect(HttpUtil.GetCurrentResponse(), redirectionUrl, true);
         }
 

@@ -134,7 +134,7 @@ namespace com.torsanor.scormengine.dispatch
             r.Parameters.Add("result_resultscore_textstring", score);
             r.Parameters.Add("result_resultvaluesourcedid", "decimal");
 
-            HttpResult response = OAuthUtil.MakeOAuthRequest(r, false);
+            HttpRequestBasicResponse response = OAuthUtil.MakeOAuthRequest(r, false);
             string responseString = response.BodyString;
             Logger.DebugFormat("Got result from 1.0 LTI: {0}", responseString);
 
@@ -166,7 +166,7 @@ namespace com.torsanor.scormengine.dispatch
             r.IncludeBodyHash = true;
             r.ContentTypeOverride = "application/xml";
 
-            HttpResult response = OAuthUtil.MakeOAuthRequest(r, true);
+            HttpRequestBasicResponse response = OAuthUtil.MakeOAuthRequest(r, true);
             string responseString = response.BodyString;
             Logger.DebugFormat("Got result from 1.1 LTI: {0}", responseString);
 
@@ -215,7 +215,7 @@ namespace com.torsanor.scormengine.dispatch
             IObjectStore s = ExpirableObjectStoreFactory.GetScormObjectStore(config);
             string key = ScormObjectKeyMapper.DispatchLtiOutcomeUrl(reporterId);
             JsonConverter converter = new JsonConverter();
-            LtiReporter loaded = (LtiReporter)converter.DeserializeJSON(s.get(key), typeof(LtiReporter));
+            LtiReporter loaded = (LtiReporter)converter.DeserializeJSON((string)s.get(key), typeof(LtiReporter));
             loaded.TenantName = config.InvariantEngineTenantName;
             return loaded;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DB = com.torsanor.scormengine.dispatch.db.DispatchDAO;
 using Dispatch = com.torsanor.scormengine.dispatch.model.Dispatch;
-using EngineTenant = com.torsanor.scormengine.model.EngineTenant;
 using Exceptions = TorsaNor.ScormContentPlayer.Util.Exceptions;
 using HttpRequest = System.Web.HttpRequest;
 using HttpResponse = System.Web.HttpResponse;
@@ -283,7 +282,7 @@ namespace com.torsanor.scormengine.dispatch
             ltiInfo.Save();
 
             IDictionary<string, string> queryParameters = new Dictionary<string, string>();
-            queryParameters.Add("methodName", CoreDispatchRequestType.SendIntegratedOutcomes.ToString());
+            queryParameters.Add("methodName", CoreDispatchRequestType.LtiOutcome.ToString());
             queryParameters.Add("tenant", TenantName);
             queryParameters.Add("ltiOutcomeInfo", ltiInfo.Id);
             // "_SCORE_" is a literal placeholder left in the URL as-is. The score is not known at
@@ -307,7 +306,7 @@ namespace com.torsanor.scormengine.dispatch
             queryParameters.Add("redirectOnExitUrl", GetRedirectUrl());
 
             // This may be null when no outcome service is usable.
-            // NullParamterHandling.SameAsEmptyParams below keeps such entries from breaking the
+            // NullParamterHandling.Empty below keeps such entries from breaking the
             // query string.
             queryParameters.Add("ltiOutcomeUrl", GetScoreReportingParameters());
 
@@ -317,7 +316,7 @@ namespace com.torsanor.scormengine.dispatch
             queryParameters.Add("config", serializedConfig);
 
             return "?" +
-                UrlUtilities.MakeQueryString(queryParameters, UrlUtilities.NullParamterHandling.SameAsEmptyParams);
+                UrlUtilities.MakeQueryString(queryParameters, UrlUtilities.NullParamterHandling.Empty);
         }
 
         public string GetLtiPlayerUrl()

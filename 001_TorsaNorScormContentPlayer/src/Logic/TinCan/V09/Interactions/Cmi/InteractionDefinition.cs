@@ -4,6 +4,7 @@ using TorsaNor.ScormContentPlayer.Logic.TinCan.V09;
 using TorsaNor.ScormContentPlayer.Util;
 using TorsaNor.ScormContentPlayer.Util.Collections;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
+using TorsaNor.ScormContentPlayer.Logic.TinCan.Interactions.Cmi;
 
 namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Interactions.Cmi
 {

@@ -19,7 +19,7 @@ namespace com.torsanor.scormengine.dispatch.db {
         }
 
         protected static bool ShouldUseJoinsOnDelete(IDataHelper dataHelper) {
-            return dataHelper.UnderlyingDbms.Equals(Dbms.MYSQL);
+            return dataHelper.UnderlyingDbms.Equals(Dbms.MySql);
         }
 
         protected ArrayList GetSPParamListForTenantId(int tenantId) {

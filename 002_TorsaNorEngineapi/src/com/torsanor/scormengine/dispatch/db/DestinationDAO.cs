@@ -92,7 +92,7 @@ namespace com.torsanor.scormengine.dispatch.db {
 
             if (!exists) {
                 IList<SPParam> insertParams = new List<SPParam>();
-                insertParams.Add(SPParam.CreateNameConflictSPParam("@name", destination.Name, SPParamType.NVarChar));
+                insertParams.Add(SPParam.CreateNameConflictSPParam("@name", destination.Name, SPParamType.NVARCHAR));
                 insertParams.Add(new EngineSPParam("@additional_info", Encrypt(destination.AdditionalInfo)));
                 insertParams.Add(new EngineSPParam("@engine_tenant_id", tenantId));
                 insertParams.Add(new EngineSPParam("@destination_api_id", destination.ApiId));
@@ -115,7 +115,7 @@ namespace com.torsanor.scormengine.dispatch.db {
                 // Null fields are left out of the update, so a partial save keeps stored values. A
                 // null cannot clear a field this way.
                 if (destination.Name != null) {
-                    updateParams.Add(SPParam.CreateNameConflictSPParam("@name", destination.Name, SPParamType.NVarChar));
+                    updateParams.Add(SPParam.CreateNameConflictSPParam("@name", destination.Name, SPParamType.NVARCHAR));
                 }
 
                 if (destination.AdditionalInfo != null) {

@@ -4,14 +4,12 @@ using System.Collections.Generic;
 
 using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.DataHelp.Upserts;
-using TorsaNor.ScormContentPlayer.DataHelp.Wheres;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy;
 using TorsaNor.ScormContentPlayer.Logic.Dispatch;
 using static TorsaNor.ScormContentPlayer.Logic.Integration;
-using TorsaNor.ScormContentPlayer.Logic.Integration.LicenseHelpers.Limits;
 using TorsaNor.ScormContentPlayer.Util.Exceptions;
 
 using TorsaNor.Engine.api.util;
@@ -20,8 +18,9 @@ using TorsaNor.Engine.api.model;
 using TorsaNor.Engine.api.v2.Models;
 
 using com.torsanor.scormengine.dispatch.model;
-using com.torsanor.scormengine.dispatch.model.extensions;
 
+using DispatchListSchema = TorsaNor.Engine.api.model.DispatchListSchema;
+using DispatchIdSchema = TorsaNor.Engine.api.model.DispatchIdSchema;
 namespace com.torsanor.scormengine.dispatch.db
 {
     public class DispatchDAO : ApiDataObject
@@ -500,7 +499,7 @@ namespace com.torsanor.scormengine.dispatch.db
                     expirationDate = expirationDate.ToUniversalTime();
                 }
 
-                parameters.Add(new NullableSPParam("@expiration_dt", expirationDate, SPParamType.DateTime));
+                parameters.Add(new NullableSPParam("@expiration_dt", expirationDate, SPParamType.DATETIME));
             }
             if (dispatch.ExternalConfig != null)
             {
@@ -508,7 +507,7 @@ namespace com.torsanor.scormengine.dispatch.db
                 // tenant back when it parses the config on read.
                 var configCopy = dispatch.ExternalConfig.CreateTenantlessCopy();
                 var serializedExternalConfig = configCopy.PersistToString(false);
-                parameters.Add(new NullableSPParam("@external_config", serializedExternalConfig, SPParamType.String));
+                parameters.Add(new NullableSPParam("@external_config", serializedExternalConfig, SPParamType.NVARCHAR));
             }
 
             parameters.Add(new EngineSPParam("@dispatch_api_id", dispatch.ApiId));
@@ -555,7 +554,7 @@ namespace com.torsanor.scormengine.dispatch.db
                 expirationDate = expirationDate.ToUniversalTime();
             }
 
-            upsertParams.Add(new NullableSPParam("@expiration_dt", expirationDate, SPParamType.DateTime));
+            upsertParams.Add(new NullableSPParam("@expiration_dt", expirationDate, SPParamType.DATETIME));
 
             string serializedExternalConfig = null;
             if (dispatch.ExternalConfig != null)
@@ -564,7 +563,7 @@ namespace com.torsanor.scormengine.dispatch.db
                 serializedExternalConfig = configCopy.PersistToString(false);
             }
 
-            upsertParams.Add(new NullableSPParam("@external_config", serializedExternalConfig, SPParamType.String));
+            upsertParams.Add(new NullableSPParam("@external_config", serializedExternalConfig, SPParamType.NVARCHAR));
 
             if (dispatch.LaunchSecret != null)
             {

@@ -7,6 +7,9 @@ using static TorsaNor.Engine.api.implementation.ExternalIdHelper;
 using static TorsaNor.Engine.api.util.SwaggerDateHelper;
 using static TorsaNor.ScormContentPlayer.Util.ParserUtil;
 
+using DispatchIdSchema = TorsaNor.Engine.api.model.DispatchIdSchema;
+using DispatchSchema = TorsaNor.Engine.api.model.DispatchSchema;
+using Mode = TorsaNor.Engine.api.implementation.ExternalIdHelper.Mode;
 namespace com.torsanor.scormengine.dispatch.model {
     /// <summary>
     /// Holds one course release to an outside destination, with its registration cap, reset date

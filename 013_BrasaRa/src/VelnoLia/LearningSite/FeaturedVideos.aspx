@@ -1,0 +1,14 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="BrasaRa.VelnoLia.LearningSite.FeaturedVideos" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <title>Featured Videos</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:Literal ID="litTransformedXml" runat="server" />
+        <asp:Button ID="lnkMoreButton" runat="server" Text="More" />
+        <asp:HiddenField ID="HdnNumItemsDesired" runat="server" />
+    </form>
+</body>
+</html>

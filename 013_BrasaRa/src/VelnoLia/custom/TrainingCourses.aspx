@@ -1,0 +1,20 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="BrasaRa.VelnoLia.custom.TrainingCourses" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <title>Training Courses</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:CheckBox ID="IncludeCourseDescriptions" runat="server" />
+        <asp:DropDownList ID="CourseTypes" runat="server" />
+        <asp:DropDownList ID="TagOperator" runat="server" />
+        <asp:CheckBoxList ID="cblTags" runat="server" OnDataBinding="cblTags_DataBinding" />
+        <asp:TextBox ID="TxtSearch" runat="server" />
+        <asp:Button ID="btnSubmit" runat="server" Text="Submit" />
+        <asp:Literal ID="litTransformedXml" runat="server" />
+        <asp:Button ID="lnkMoreButton" runat="server" Text="More" />
+        <asp:HiddenField ID="HdnNumItemsDesired" runat="server" />
+    </form>
+</body>
+</html>

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Web;
+using System.Xml;
+using TorsaNor.ScormContentPlayer.Logic;
+using TorsaNor.ScormContentPlayer.Logic.Api;
+using Xunit;
+
+namespace TorsaNor.Engine.Tests.Core
+{
+    /// <summary>
+    /// Packages made here go through the engine's import (ParseManifest, CreatePackage) into its database, get a
+    /// registration, and take runtime data.
+    /// </summary>
+    [Collection("Engine database")]
+    public class RegistrationTests
+    {
+        internal static ApiExternalPackageId ImportPackage(string manifestXml, ExternalConfiguration config)
+        {
+            string manifestPath = ImportTests.WritePackage(manifestXml);
+            Manifest manifest = Import.Implementation.ParseManifest(manifestPath, config);
+            var package = new ApiExternalPackageId { ApiCourseId = "h5-course-" + Guid.NewGuid().ToString("N") };
+            ImportResult result = ScormEngineManager.Implementation.CreatePackage(package, manifest, Path.GetDirectoryName(manifestPath), config);
+            Assert.True(result.WasSuccessful, result.Message);
+            return package;
+        }
+
+        internal static ApiExternalRegistrationId Register(ApiExternalPackageId package, ExternalConfiguration config)
+        {
+            var registration = new ApiExternalRegistrationId { ApiRegistrationId = "h5-reg-" + Guid.NewGuid().ToString("N") };
+            Integration.Implementation.SetLearnerInformation(new Learner("learner-1", "Ada", "Lovelace"), registration, config);
+            ScormEngineManager.Implementation.CreateRegistration(true, registration, package, config);
+            return registration;
+        }
+
+        [Fact]
+        public void ImportedPackagesAreRegistered()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            foreach (string manifest in new[] { ImportTests.Scorm12, ImportTests.Scorm2004("2004 4th Edition") })
+            {
+                ApiExternalRegistrationId registration = Register(ImportPackage(manifest, config), config);
+
+                RegistrationSummary summary = ScormEngineManager.Implementation.GetRegistrationSummary(registration, config);
+                Assert.Equal(Completion.UNKNOWN, summary.CompletionStatus);
+                Assert.False(summary.ScoreIsKnown);
+            }
+        }
+
+        [Fact]
+        public void RuntimeDataPostedLikeThePlayerIsSavedAndReadBack()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            ApiExternalRegistrationId registration = Register(ImportPackage(ImportTests.Scorm12, config), config);
+
+            // The player posts the registration's runtime document back with the learner's progress in it.
+            XmlDocument runtime = Delivery.Implementation.GetRegistration(registration, config).GetRuntimeXml();
+            foreach (XmlElement activity in runtime.SelectNodes("//Activity"))
+            {
+                activity.SetAttribute("AttemptProgressStatus", "1");
+                activity.SetAttribute("AttemptCompletionStatus", "1");
+            }
+            foreach (XmlElement objective in runtime.SelectNodes("//ActivityObjective"))
+            {
+                objective.SetAttribute("ProgressStatus", "1");
+                objective.SetAttribute("SatisfiedStatus", "1");
+                objective.SetAttribute("MeasureStatus", "1");
+                objective.SetAttribute("NormalizedMeasure", "0.85");
+            }
+            var answer = new StringWriter();
+            var request = new HttpRequest("RecordResults.aspx", "http://127.0.0.1/RusticiEngine/RecordResults.aspx", "");
+            using (var body = new MemoryStream(Encoding.UTF8.GetBytes(runtime.OuterXml)))
+            {
+                new ScormRuntimeUpdateRequest().Process(body, true, registration, config, 1, request, new HttpResponse(answer), false);
+            }
+            Assert.Contains("<error present=\"false\">", answer.ToString());
+
+            RegistrationSummary summary = ScormEngineManager.Implementation.GetRegistrationSummary(registration, config);
+            Assert.Equal(Completion.COMPLETE, summary.CompletionStatus);
+            Assert.True(summary.ScoreIsKnown);
+            Assert.Equal(85, summary.Score, 3);
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using Npgsql;
+using TorsaNor.ScormContentPlayer.Logic.Configuration;
+using TorsaNor.ScormContentPlayer.Logic.Upgrade;
+using Xunit;
+
+namespace TorsaNor.Engine.Tests.DataAccess
+{
+    /// <summary>
+    /// The installer on PostgreSQL: a fresh database gets the engine schema and the zero tenant; the upgrade run
+    /// after it finds nothing to change; a second install refuses a database that is not empty.
+    /// The server comes from BRASARA_TEST_PG; each test run creates its own database.
+    /// </summary>
+    public class InstallTests : IDisposable
+    {
+        private readonly string adminConnectionString;
+        private readonly string databaseName = "h4_install_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        private readonly string engineConnectionString;
+
+        public InstallTests()
+        {
+            string server = Environment.GetEnvironmentVariable("BRASARA_TEST_PG");
+            Assert.False(string.IsNullOrEmpty(server), "BRASARA_TEST_PG must name a PostgreSQL server");
+            adminConnectionString = new NpgsqlConnectionStringBuilder(server) { Database = "postgres" }.ConnectionString;
+            engineConnectionString = new NpgsqlConnectionStringBuilder(server) { Database = databaseName, Pooling = false }.ConnectionString;
+            Execute(adminConnectionString, "CREATE DATABASE " + databaseName);
+        }
+
+        public void Dispose()
+        {
+            NpgsqlConnection.ClearAllPools();
+            Execute(adminConnectionString, "DROP DATABASE IF EXISTS " + databaseName);
+        }
+
+        private static void Execute(string connectionString, string sql)
+        {
+            using (var connection = new NpgsqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                {
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        private object Scalar(string sql)
+        {
+            using (var connection = new NpgsqlConnection(engineConnectionString))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                {
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+
+        private UpgradeStatus Run(UpgradeFactory.UpgradeType type)
+        {
+            var store = new SimpleKeyValueStore("Base");
+            using (var manager = new EngineUpgradeManager(store))
+            {
+                manager.SafeConfigurationSet("DataPersistenceEngine", "postgresql");
+                manager.SafeConfigurationSet("SystemDatabaseConnectionString", engineConnectionString);
+                if (type != UpgradeFactory.UpgradeType.Install)
+                {
+                    // An upgrade is told which external keys the database uses; the install found that out itself.
+                    manager.SafeConfigurationSet("IncludeApiIntegration", "true");
+                }
+                return manager.RunUpgrade(type);
+            }
+        }
+
+        [Fact]
+        public void InstallCreatesSchemaAndZeroTenantAndUpgradeThenFindsItCurrent()
+        {
+            UpgradeStatus install = Run(UpgradeFactory.UpgradeType.Install);
+            Assert.False(install.HasErrors, string.Join("\n", install.Errors));
+
+            Assert.Equal("default", Convert.ToString(Scalar("SELECT tenant_name FROM enginetenant WHERE engine_tenant_id = 0")));
+            Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM scormenginedbupdates")));
+            Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM information_schema.tables WHERE table_name = 'scormregistration'")));
+
+            long columns = Convert.ToInt64(Scalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema = 'public'"));
+            UpgradeStatus upgrade = Run(UpgradeFactory.UpgradeType.FullUpgrade);
+            Assert.False(upgrade.HasErrors, string.Join("\n", upgrade.Errors));
+            Assert.Equal(columns, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema = 'public'")));
+            Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM enginetenant")));
+        }
+
+        [Fact]
+        public void InstallRefusesADatabaseThatAlreadyHasTheSchema()
+        {
+            Assert.False(Run(UpgradeFactory.UpgradeType.Install).HasErrors);
+
+            UpgradeStatus second = Run(UpgradeFactory.UpgradeType.Install);
+
+            Assert.True(second.HasErrors);
+            Assert.Contains(second.Errors, e => e.Contains("expects a clean database"));
+        }
+    }
+}
