@@ -374,12 +374,12 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.OnDemandRegistrationsXapi
                 {
 					// A name is preferred over a description; an activity with neither gives an
 					// empty title.
-					LangString title = activity.Definition.Name.GetBestLanguageMatch(null, true);
+					LangString title = activity.Definition.Name.GetBestLanguageMatch((string)null, true);
 					return title.Text;
                 }
 				else if(activity.Definition.Description != null)
                 {
-					return activity.Definition.Description.GetBestLanguageMatch(null, true).Text;
+					return activity.Definition.Description.GetBestLanguageMatch((string)null, true).Text;
                 }
             }
 

@@ -51,9 +51,8 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.YouTube
 
             IDictionary<string, string> qsParams = new Dictionary<string, string>();
 
-            // Only spaces are encoded here; other characters in the search string are passed as
-            // given.
-            qsParams.Add(SearchParameter, searchString.Replace(" ", "%20"));
+            // AddQSParameters URL-encodes the search string (spaces included).
+            qsParams.Add(SearchParameter, searchString);
             qsParams.Add("part", "snippet");
             qsParams.Add("type", "video");
             qsParams.Add("key", apiKey);

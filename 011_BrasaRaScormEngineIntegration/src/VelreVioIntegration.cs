@@ -77,9 +77,9 @@ namespace BrasaRa.ScormEngineIntegration
 					return GetWebConfigAppSettingOrDefault(settingName, "BrasaRa.ScormEngineIntegration.VelreVioIntegration");
 				case "EncryptionPassword":
 					return GetWebConfigAppSettingOrDefault(settingName, "ENCRYPTION_PASSWORD_PLACEHOLDER");
-				case "RusticiEngineUrl":
+				case "CyririoEngineUrl":
 					return GetWebConfigAppSettingOrDefault(settingName, GetVelreVioUrl() + "/RusticiEngine/");
-				case "RusticiEngineScriptsUrl":
+				case "CyririoEngineScriptsUrl":
 					return GetWebConfigAppSettingOrDefault(settingName, GetVelreVioUrl() + "/RusticiEngine/scripts");
 				case "UrlToLaunchHistoryControlResources":
 					return GetWebConfigAppSettingOrDefault(settingName, GetVelreVioUrl() + "/RusticiEngine/scripts/EngineUtils/LaunchHistoryControlResources");

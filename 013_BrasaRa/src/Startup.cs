@@ -311,6 +311,17 @@ namespace BrasaRa
       };
 
       formsAuthCookieName.SetValue(null, formsAuthenticationCookieValue);
+
+      // Mono's FormsAuthenticationModule reads the cookie under the name in the authentication section, not the field
+      // above: give the section the same name, or the ticket cookie issued at sign-in is never read back.
+      if (formsAuthCookieName.Name == "cookieName")
+      {
+        var forms = ((System.Web.Configuration.AuthenticationSection)System.Web.Configuration.WebConfigurationManager.GetSection("system.web/authentication")).Forms;
+        FieldInfo readOnly = typeof(ConfigurationElement).GetField("readOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+        readOnly.SetValue(forms, false);
+        forms.Name = formsAuthenticationCookieValue;
+        readOnly.SetValue(forms, true);
+      }
     }
   }
 }

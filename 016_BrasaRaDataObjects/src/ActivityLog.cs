@@ -17,6 +17,7 @@ namespace BrasaRa.DataObjects
             AssignedLearningPlan = 22,
             UserAssignedPlan = 23,
             UserAssignedFreePlan = 24,
+            ResourceView = 30,
             DroidKickstarter = 90
         }
 

@@ -58,6 +58,12 @@ namespace BrasaRa.DataObjects
             return date.HasValue ? date.Value.ToString("MMM d, yyyy h:mm tt", CultureInfo.CurrentCulture) : null;
         }
 
+        /// <summary>A local time as "Mar 2, 2026 9:00 AM EST".</summary>
+        public static string GetShortMonthDateTimeString(DateTime date, SSTimeZone timeZone)
+        {
+            return date.ToString("MMM d, yyyy h:mm tt", CultureInfo.CurrentCulture) + " " + TimeZoneUtils.GetAbbreviation(timeZone, TimeZoneUtils.ToUniversalTime(timeZone, date));
+        }
+
         public static string GetLongDateTimeString(DateTime date, SSTimeZone timeZone)
         {
             return date.ToString("dddd, MMMM d, yyyy h:mm tt", CultureInfo.CurrentCulture) + " " + TimeZoneUtils.GetAbbreviation(timeZone, TimeZoneUtils.ToUniversalTime(timeZone, date));

@@ -9,7 +9,7 @@ using BrasaRa.DataObjects.Entities;
 namespace BrasaRa.DataObjects
 {
     /// <summary>A course's files and the signed-in learner's attempts of its SCORM packages.</summary>
-    public class TrainingCourseFileAttachments
+    public partial class TrainingCourseFileAttachments
     {
         private readonly int _trainingCourseId;
 

@@ -239,6 +239,11 @@ namespace BrasaRa.DataObjects
         {
             return TimeZoneUtils.ToLocalTime(timeZone, utc);
         }
+
+        public static string GetLongDateTimeString(this DateTime local, SSTimeZone timeZone)
+        {
+            return DataUtils.GetLongDateTimeString(local, timeZone);
+        }
     }
 }
 

@@ -27,6 +27,7 @@ namespace BrasaRa.DataObjects
                 Apply("2026-12-13 User organisation columns", AddUserOrganisationColumns);
                 Apply("2026-12-13 Page roles of the web parts and admin pages", SeedSitePageRoles);
                 Apply("2026-12-13 Course external id", dc => dc.Db.Database.ExecuteSqlRaw("ALTER TABLE \"TrainingCourses\" ADD COLUMN IF NOT EXISTS \"ExternalID\" text"));
+                Apply("2026-12-13 Resource expiry and inline display", dc => dc.Db.Database.ExecuteSqlRaw("ALTER TABLE \"Resources\" ADD COLUMN IF NOT EXISTS \"ExpirationDate\" timestamp without time zone, ADD COLUMN IF NOT EXISTS \"IsInline\" boolean NOT NULL DEFAULT FALSE, ADD COLUMN IF NOT EXISTS \"InlineHeight\" integer NOT NULL DEFAULT 0"));
             }
         }
 

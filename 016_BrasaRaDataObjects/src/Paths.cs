@@ -7,7 +7,7 @@ using System.Web.Hosting;
 namespace BrasaRa.DataObjects
 {
     /// <summary>The site's folders and addresses.</summary>
-    public static class Paths
+    public static partial class Paths
     {
         // kept at start for the background jobs, which run without a request
         private static string _persistedRootUrl;

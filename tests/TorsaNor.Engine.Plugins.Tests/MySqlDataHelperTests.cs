@@ -11,6 +11,7 @@ namespace TorsaNor.Engine.Plugins.Tests
     /// The engine's MySQL data helper (part 004) against MariaDB. The server comes from the environment variable
     /// BRASARA_TEST_MYSQL (e.g. "Server=127.0.0.1;Port=3306;Uid=brasara;Pwd=brasara"); each run uses its own database.
     /// </summary>
+    [Collection("Engine database")]
     public class MySqlDataHelperTests : IDisposable
     {
         private readonly string server;
@@ -19,6 +20,8 @@ namespace TorsaNor.Engine.Plugins.Tests
 
         public MySqlDataHelperTests()
         {
+            // Parameter values are converted by the engine's settings (the persistence engine).
+            EngineDatabase.Use();
             server = Environment.GetEnvironmentVariable("BRASARA_TEST_MYSQL");
             if (string.IsNullOrEmpty(server))
             {

@@ -4,11 +4,13 @@ using Xunit;
 
 namespace TorsaNor.Engine.Plugins.Tests
 {
+    [Collection("Engine database")]
     public class PluginLoadingTests
     {
         [Fact]
         public void LoadsBuiltInConnectorsAndTheLti13ApiService()
         {
+            EngineDatabase.Use();
             EnginePluginManager.LoadPlugins();
 
             foreach (string name in new[] { "ContentConnector.YouTube", "ContentConnector.Lti11", "ContentConnector.Lti13", "ContentConnector.OnDemandRegistrationsXapi" })

@@ -32,7 +32,7 @@ namespace TorsaNor.Engine.Tests
                 {
                     string server = Environment.GetEnvironmentVariable("BRASARA_TEST_PG");
                     Assert.False(string.IsNullOrEmpty(server), "Set BRASARA_TEST_PG");
-                    string tag = Path.GetFileName(Path.GetDirectoryName(typeof(EngineDatabase).Assembly.Location));
+                    string tag = Path.GetFileName(Path.GetDirectoryName(new Uri(typeof(EngineDatabase).Assembly.CodeBase).LocalPath));
                     string databaseName = "engine_tests_" + Regex.Replace(tag.ToLowerInvariant(), "[^a-z0-9_]", "_");
                     using (var connection = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(server) { Database = "postgres" }.ConnectionString))
                     {
@@ -89,6 +89,8 @@ namespace TorsaNor.Engine.Tests
                 { "SystemDatabaseConnectionString", connectionString },
                 { "TenantDatabaseConnectionString", connectionString },
                 { "SystemHomepageUrl", "http://127.0.0.1/" },
+                // What the site's integration supplies: where a learner goes on exit.
+                { "RedirectOnExitUrl", "http://127.0.0.1/Utilities/CloseCurrentBrowserWindow.htm" },
             }, "Base");
         }
     }

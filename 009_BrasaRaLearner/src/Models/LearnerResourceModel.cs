@@ -37,6 +37,7 @@ namespace BrasaRa.Learner.Models
         public bool HasAttachment;
         public bool IsInline;
         public int InlineHeight;
+        public List<Reference> Courses;
 
         /// <summary>
         /// Each read of Tags, Audiences or Sponsors runs a fresh query; nothing is cached on the

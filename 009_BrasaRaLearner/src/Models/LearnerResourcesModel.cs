@@ -119,7 +119,7 @@ namespace BrasaRa.Learner.Models
         {
             var query = LearnerCoursesModel.GetCoursesBaseQueryable(dc);
 
-            return query.Where(tc => tc.OnDemandContentType != "None"
+            return query.Where(tc => tc.OnDemandContentType != (int)TrainingCourse.OnDemandContentTypes.None
                                      && tc.HasPublishedOnDemandContent
                                      && (tc.InstructorLed != true
                                          || (tc.ELearningContent && tc.InstructorLed == true)));

@@ -51,7 +51,7 @@ namespace BrasaRa.Learner.Models
                 .Select(o => o.SubscriptionId).ToList();
             foreach (var id in subId)
             {
-                new TrainingCourse().DeleteSubscription(id);
+                new DataObjects.TrainingCourse().DeleteSubscription(id);
             }
         }
         

@@ -309,7 +309,7 @@ namespace BrasaRa.spoc
             Stream responseStream = webRequest.GetResponse().GetResponseStream();
             if (responseStream != null)
             {
-                result = XmlReader.Create(responseStream);
+                result = XmlReader.Create(responseStream, new XmlReaderSettings { CloseInput = true }); // closing the reader closes the response, so its connection is freed
             }   // if responseStream <> null
             return result;
         }   // GetXslt

@@ -175,6 +175,18 @@ namespace BrasaRa.DataObjects.Entities
 
         private ResourceRow _resource;
         public ResourceRow Resource { get { return Parent(ref _resource); } set { _resource = value; } }
+
+        private TrainingCourse _trainingCourse;
+        public TrainingCourse TrainingCourse { get { return Parent(ref _trainingCourse); } set { _trainingCourse = value; } }
+    }
+
+    /// <summary>One view of a resource (by its GUID) by a user.</summary>
+    public class ResourceView
+    {
+        public int ID { get; set; }
+        public Guid ParentID { get; set; }
+        public int UserID { get; set; }
+        public DateTime Date { get; set; }
     }
 
     /// <summary>A sponsor of courses and resources (the Departments table).</summary>
@@ -206,6 +218,9 @@ namespace BrasaRa.DataObjects.Entities
         public DateTime DateUploaded { get; set; }
         public DateTime DateUpdated { get; set; }
         public DateTime DateEdited { get; set; }
+        public DateTime? ExpirationDate { get; set; }
+        public bool IsInline { get; set; }
+        public int InlineHeight { get; set; }
 
         private ICollection<ResourceAudience> _resourceAudiences;
         public ICollection<ResourceAudience> ResourceAudiences { get { return Children(ref _resourceAudiences); } set { _resourceAudiences = value; } }
@@ -224,11 +239,14 @@ namespace BrasaRa.DataObjects.Entities
         public int AudienceID { get; set; }
     }
 
-    public class ResourceDepartment
+    public class ResourceDepartment : EntityBase
     {
         public int ID { get; set; }
         public int ResourceRowID { get; set; }
         public int DepartmentID { get; set; }
+
+        private DepartmentRow _department;
+        public DepartmentRow Department { get { return Parent(ref _department); } set { _department = value; } }
     }
 
     public class ResourceTag
@@ -271,6 +289,10 @@ namespace BrasaRa.DataObjects.Entities
         public Table<ResourceRow> Resources { get { return GetTable<ResourceRow>(); } }
         public Table<AudienceRow> Audiences { get { return GetTable<AudienceRow>(); } }
         public Table<TagRow> Tags { get { return GetTable<TagRow>(); } }
+        public Table<ResourceView> ResourceViews { get { return GetTable<ResourceView>(); } }
+        public Table<ResourceAudience> ResourceAudiences { get { return GetTable<ResourceAudience>(); } }
+        public Table<ResourceDepartment> ResourceDepartments { get { return GetTable<ResourceDepartment>(); } }
+        public Table<ResourceTag> ResourceTags { get { return GetTable<ResourceTag>(); } }
     }
 
     internal partial class LmsDbContext
@@ -295,8 +317,10 @@ namespace BrasaRa.DataObjects.Entities
             modelBuilder.Entity<ResourceTag>().ToTable("ResourceTags");
             modelBuilder.Entity<AudienceRow>().ToTable("Audiences");
             modelBuilder.Entity<TagRow>().ToTable("Tags");
+            modelBuilder.Entity<ResourceView>().ToTable("ResourceViews");
             modelBuilder.Entity<TrainingCourseDepartment>().HasOne(d => d.Department).WithMany().HasForeignKey(d => d.DepartmentID);
             modelBuilder.Entity<TrainingCourseResource>().HasOne(d => d.Resource).WithMany().HasForeignKey(d => d.ResourceID);
+            modelBuilder.Entity<ResourceDepartment>().HasOne(d => d.Department).WithMany().HasForeignKey(d => d.DepartmentID);
             OnModelCreatingMore(modelBuilder);
         }
 

@@ -195,6 +195,10 @@ namespace BrasaRa.DataObjects.Entities
     {
         public int ID { get; set; }
         public string Name { get; set; }
+
+        /// <summary>The status's name, as the learner pages read it.</summary>
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public string Status { get { return Name; } }
     }
 
     public class TrainingCourseCompletionNotification

@@ -95,7 +95,11 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
             {
                 activity.Validate();
             }
-            apexActivity.StoreLaunchInfo(ctx, pkg);
+            // An ad-hoc package (made from statements) has no launch link, so there is no launch information to store.
+            if (apexActivity.LaunchLink != null)
+            {
+                apexActivity.StoreLaunchInfo(ctx, pkg);
+            }
             ctx.TinCanImplementation.StoreActivities(ctx, toStore.ToArray(), true);
         }
     }

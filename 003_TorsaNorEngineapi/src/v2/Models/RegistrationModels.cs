@@ -29,6 +29,12 @@ namespace TorsaNor.Engine.api.v2.Models
 
     public class SettingsIndividualSchema
     {
+        public SettingsIndividualSchema()
+        {
+            // A setting is not explicit unless the request says so.
+            Explicit = false;
+        }
+
         public string SettingId { get; set; }
 
         public string Value { get; set; }
@@ -43,6 +49,13 @@ namespace TorsaNor.Engine.api.v2.Models
 
     public class LaunchLinkRequestSchema
     {
+        public LaunchLinkRequestSchema()
+        {
+            // No expiry unless asked for (an expiry needs signed launch links), and tracking on.
+            Expiry = 0;
+            Tracking = true;
+        }
+
         public int? Expiry { get; set; }
 
         public string RedirectOnExitUrl { get; set; }

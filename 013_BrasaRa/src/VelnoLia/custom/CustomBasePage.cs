@@ -145,7 +145,7 @@ namespace BrasaRa.VelnoLia.custom
             Stream stream = response.GetResponseStream();
             if (stream != null)
             {
-                retVal = XmlReader.Create(stream);
+                retVal = XmlReader.Create(stream, new XmlReaderSettings { CloseInput = true }); // closing the reader closes the response, so its connection is freed
             }
 
             return retVal;

@@ -8,7 +8,7 @@
     <form id="form1" runat="server">
         <asp:CheckBox ID="chkIncludePictures" runat="server" />
         <asp:CheckBox ID="IncludeActivitiesForEveryone" runat="server" />
-        <asp:DropDownList ID="TagOperator" runat="server" />
+        <asp:DropDownList ID="TagOperator" runat="server"><asp:ListItem Value="OR" Text="Any tag" /><asp:ListItem Value="AND" Text="All tags" /></asp:DropDownList>
         <asp:CheckBoxList ID="cblTags" runat="server" OnDataBinding="cblTags_DataBinding" />
         <asp:CheckBoxList ID="cblActivityTypes" runat="server" OnDataBinding="cblActivityTypes_DataBinding" />
         <asp:Button ID="btnSubmit" runat="server" Text="Submit" />

@@ -11,7 +11,7 @@
         <asp:CheckBox ID="IncludeLinkResources" runat="server" />
         <asp:CheckBox ID="IncludeCourseTitles" runat="server" />
         <asp:CheckBox ID="IncludeCoursesWithoutResources" runat="server" />
-        <asp:DropDownList ID="TagOperator" runat="server" />
+        <asp:DropDownList ID="TagOperator" runat="server"><asp:ListItem Value="OR" Text="Any tag" /><asp:ListItem Value="AND" Text="All tags" /></asp:DropDownList>
         <asp:CheckBoxList ID="cblTags" runat="server" OnDataBinding="cblTags_DataBinding" />
         <asp:TextBox ID="TxtSearch" runat="server" />
         <asp:Button ID="btnSubmit" runat="server" Text="Submit" />

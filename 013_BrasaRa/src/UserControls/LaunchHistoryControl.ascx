@@ -1,2 +1,0 @@
-<%@ Control Language="C#" AutoEventWireup="true" Inherits="BrasaRa.UserControls.LaunchHistoryControl" %>
-

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BrasaRa.DataObjects;
+using BrasaRa.DataObjects.Entities;
+using BrasaRa.Learner.API;
+using BrasaRa.Learner.Models;
+using BrasaRa.WebComponents;
+using Xunit;
+
+namespace BrasaRa.Tests
+{
+    [Collection("database")]
+    public class LearnerTests
+    {
+        public LearnerTests()
+        {
+            TestDatabase.Use();
+        }
+
+        private static DataObjects.Entities.TrainingCourse NewCourse(string title, int audienceId, bool active = true)
+        {
+            using (var dc = Database.DataContext())
+            {
+                var course = new DataObjects.Entities.TrainingCourse
+                {
+                    Prefix = "T",
+                    Number = new Random().Next(100, 999),
+                    Title = title,
+                    IsActive = active,
+                    ELearningContent = true,
+                    DateCreated = DateTime.UtcNow,
+                    DateEdited = DateTime.UtcNow,
+                    TrainingCourseCommentatorID = new Random().Next(1000, 100000)
+                };
+                dc.TrainingCourses.InsertOnSubmit(course);
+                dc.SubmitChanges();
+                dc.TrainingCourseAudiences.InsertOnSubmit(new TrainingCourseAudience { TrainingCourseID = course.ID, AudienceID = audienceId });
+                dc.SubmitChanges();
+                return course;
+            }
+        }
+
+        [Fact]
+        public void SignInWithThePasswordStoredAndRefuseAWrongOne()
+        {
+            User user = Signed.NewUser("Sara");
+            Signed.Out();
+            // the forms ticket itself needs the ASP.NET host; the password check under it is the data layer's
+            User signedIn = User.Login(user.eMail.ToUpper(), "secret-Sara");
+            Assert.True(signedIn.Retrieved);
+            Assert.Equal(user.ID, signedIn.ID);
+            Assert.False(User.Login(user.eMail, "secret-sara").Retrieved);
+
+            Signed.Out();
+            var failed = Assert.Throws<Exception>(() => Authentication.SignIn(user.eMail, "wrong"));
+            Assert.Equal("LoginFailed", failed.Message);
+            user.Disabled = true;
+            user.Save();
+            var ex = Assert.Throws<Exception>(() => Authentication.SignIn(user.eMail, "secret-Sara"));
+            Assert.Contains("UserDisabled", ex.Message);
+        }
+
+        [Fact]
+        public void LearnerListsAndSearchesOnlyTheCoursesOfTheirAudiences()
+        {
+            User learner = Signed.NewUser("Lena");
+            int audienceId;
+            using (var dc = Database.DataContext())
+            {
+                var audience = new AudienceRow { Name = "Nurses" };
+                dc.Audiences.InsertOnSubmit(audience);
+                dc.SubmitChanges();
+                audienceId = audience.ID;
+                dc.UserAudiences.InsertOnSubmit(new UserAudience { UserID = learner.ID, AudienceID = audienceId });
+                dc.SubmitChanges();
+            }
+            var mine = NewCourse("Wound care basics", audienceId);
+            var everyone = NewCourse("Fire safety", -9999);
+            var others = NewCourse("Wound care for surgeons", audienceId + 1000);
+            var inactive = NewCourse("Wound care retired", audienceId, active: false);
+            Signed.In(learner);
+
+            var none = new List<int>();
+            LearnerCoursesModel all = new LearnerCoursesController().Get(none, none, none, none, none, "", "a", "asc", 40, 1);
+            var ids = all.Courses.Select(c => c.ID).ToList();
+            Assert.Contains(mine.ID, ids);
+            Assert.Contains(everyone.ID, ids);
+            Assert.DoesNotContain(others.ID, ids);
+            Assert.DoesNotContain(inactive.ID, ids);
+
+            LearnerCoursesModel found = new LearnerCoursesController().Get(none, none, none, none, none, "Wound care", "a", "asc", 40, 1);
+            Assert.Equal(new[] { mine.ID }, found.Courses.Select(c => c.ID).ToArray());
+            Assert.Contains(found.AudienceFilters, f => f.Id == audienceId && f.Text == "Nurses");
+        }
+
+        [Fact]
+        public void CommentWaitsForApprovalThenShowsInTheCourseFeed()
+        {
+            User learner = Signed.NewUser("Cora");
+            var course = NewCourse("Commented course", -9999);
+            Signed.In(learner);
+            var controller = new LearnerCourseCommentatorController();
+            controller.PostComment(new DataObjects.SharedModels.Model.ParamModel { ID = course.TrainingCourseCommentatorID.Value, Comment = "Very useful" });
+
+            int commentator = course.TrainingCourseCommentatorID.Value;
+            Assert.DoesNotContain(controller.GetPublicComments(commentator).Comments, c => c.CommentText.StartsWith("Very useful"));
+            var pending = controller.GetUnapprovedComments(commentator).Comments.Single(c => c.CommentText.StartsWith("Very useful"));
+
+            controller.ApproveComment(new DataObjects.SharedModels.Model.ParamModel { ID = pending.ID });
+            var published = controller.GetPublicComments(commentator).Comments.Single(c => c.ID == pending.ID);
+            Assert.True(published.IsMine);
+            Assert.Equal("Commented course", published.CourseTitle);
+
+            controller.PostReply(new DataObjects.SharedModels.Model.ParamModel { ID = pending.ID, CourseCommentatorId = commentator, Comment = "Agreed" });
+            Assert.Empty(controller.GetCommentReplies(pending.ID));
+        }
+    }
+}

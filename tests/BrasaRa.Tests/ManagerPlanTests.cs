@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using BrasaRa.DataObjects;
+using BrasaRa.Manager.API;
+using Xunit;
+
+namespace BrasaRa.Tests
+{
+    [Collection("database")]
+    public class ManagerPlanTests
+    {
+        public ManagerPlanTests()
+        {
+            TestDatabase.Use();
+        }
+
+        [Fact]
+        public void ManagerEditsTheCoursesOfAPersonalPlanOfTheirReportAndRemovesAGroupPlanEnrolment()
+        {
+            User manager = Signed.NewUser("Milo");
+            User report = Signed.NewUser("Rita", manager.ID);
+            var first = LearnerJobsTests.NewCourse("Onboarding 1");
+            var second = LearnerJobsTests.NewCourse("Onboarding 2");
+            // the manager builds a personal plan for the report
+            var plans = new TrainingLearningPlans();
+            int enrolmentId = plans.SaveNewPersonalLearningPlan("Rita's onboarding", DateTime.UtcNow.Date, null, first.ID, report.ID, 0, false);
+            int planId;
+            using (var dc = Database.DataContext())
+            {
+                planId = dc.LearningPlanEnrolledUsers.Single(e => e.ID == enrolmentId).LearningPlanID;
+                var row = dc.LearningPlans.Single(p => p.ID == planId);
+                row.UserIDCreatedBy = manager.ID;
+                row.CreatedByManager = true;
+                dc.SubmitChanges();
+            }
+            Signed.In(manager);
+            var controller = new ManagerPlanController();
+            var notInPlan = controller.GetCoursesNotInPlan(planId).Select(o => (int)o.GetType().GetProperty("id").GetValue(o)).ToList();
+            Assert.DoesNotContain(first.ID, notInPlan);
+            Assert.Contains(second.ID, notInPlan);
+            controller.AddCourse(planId, second.ID);
+            var model = controller.Get(planId);
+            Assert.True(model.CanEdit);
+            Assert.Equal(new[] { first.ID, second.ID }, model.RequiredCourses.Select(c => c.ID).ToArray());
+            Assert.Contains(model.LearnerStatusForPersonalPlan, l => l.LearnerID == report.ID && l.IsEnrolled && l.PercentComplete == 0);
+
+            controller.DropCourse(planId, first.ID);
+            Assert.Equal(new[] { second.ID }, controller.Get(planId).RequiredCourses.Select(c => c.ID).ToArray());
+
+            // someone who did not create the plan may not change it
+            Signed.In(Signed.NewUser("Other", null, "SS Administrator"));
+            Assert.Throws<System.Security.SecurityException>(() => new ManagerPlanController().AddCourse(planId, first.ID));
+
+            // a group plan: the manager removes the report's enrolment
+            var group = new TrainingLearningPlan { Name = "Safety", Public = true };
+            group.Save();
+            group.AddTrainingCourse(first.ID);
+            new TrainingLearningPlanEnrolledUser(group, report.ID) { CreatedByManager = true, UserIDCreatedBy = manager.ID }.Save();
+            Signed.In(manager);
+            controller.RemoveUser(new ManagerPlanController.RemoveUserParams { PlanID = group.ID, LearnerID = report.ID });
+            Assert.False(new TrainingLearningPlanEnrolledUser(group, report.ID).Retrieve());
+        }
+
+        [Fact]
+        public void ManagerRenamesAPersonalPlanChangesItsCoursesAndQueuesTheLearnersNotice()
+        {
+            User manager = Signed.NewUser("Nina");
+            User report = Signed.NewUser("Otto", manager.ID);
+            var first = LearnerJobsTests.NewCourse("Edit 1");
+            var second = LearnerJobsTests.NewCourse("Edit 2");
+            Signed.In(manager);
+            int enrolmentId = new TrainingLearningPlans().SaveNewPersonalLearningPlan("Q3 plan", DateTime.UtcNow.Date, null, new[] { first.ID }, report.ID, 0, false, true, manager.ID);
+            int planId;
+            using (var dc = Database.DataContext())
+            {
+                planId = dc.LearningPlanEnrolledUsers.Single(e => e.ID == enrolmentId).LearningPlanID;
+            }
+
+            var editor = new ManagerPlanEditController();
+            var review = editor.UpdatePlan(new Manager.Models.ManagerPlanEditModel.PlanToUpdate { LearnerID = report.ID, ID = planId, Name = "Q3 onboarding", Courses = new System.Collections.Generic.List<int> { second.ID } });
+            Assert.True(review.NameChanged);
+            Assert.True(review.CoursesChanged);
+            Assert.Equal("Q3 plan", review.ChangeSummary.PreviousName);
+
+            var plan = new TrainingLearningPlan();
+            plan.Retrieve(planId);
+            Assert.Equal("Q3 onboarding", plan.Name);
+            Assert.Equal(new[] { second.ID }, plan.RetrieveTrainingCourses().Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => r["TrainingCourseID"].ToInt()).ToArray());
+
+            var preview = editor.GetUpdateNotificationPreview(new Manager.Models.ManagerPlanEditModel.UpdateNotificationInfo { ManagerID = manager.ID, PlanID = planId, ChangeSummary = review.ChangeSummary });
+            var recipient = preview.Recipients.Single();
+            Assert.Equal(report.ID, recipient.UserID);
+            editor.SendNotifications(preview);
+            using (var dc = Database.DataContext())
+            {
+                Assert.True(dc.NotificationQueue.Any(n => n.RecipientUserID == report.ID && n.DateSent == null));
+            }
+        }
+    }
+}
