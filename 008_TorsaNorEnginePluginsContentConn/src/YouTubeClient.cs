@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using TorsaNor.ScormContentPlayer.Logic;
+using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Logging;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 using TorsaNor.ScormContentPlayer.Logic.Json;
@@ -22,11 +23,16 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.YouTube
         private static JsonConverter jsonConverter = new JsonConverter();
         private static string apiKey = "";
 
-        // The API root comes from the appSetting "YouTubeApiRoot" when it is set (a stand-in on
-        // this machine); otherwise it is Google's YouTube Data API v3.
+        // The API root comes from the engine's base setting "YouTubeApiRoot" when it is set (a
+        // stand-in on this machine); otherwise it is Google's YouTube Data API v3. The base
+        // settings store reads the appSettings unless the host swaps in another store.
         private static string apiRoot
         {
-            get { return System.Configuration.ConfigurationManager.AppSettings["YouTubeApiRoot"] ?? "https://www.googleapis.com/youtube/v3/"; }
+            get
+            {
+                SettingValueInfo setting = __BaseConfigurationManager.BaseSettingsStore["YouTubeApiRoot"];
+                return setting != null && setting.Value != null ? setting.Value : "https://www.googleapis.com/youtube/v3/";
+            }
         }
         #endregion Static Fields
 

@@ -79,6 +79,8 @@ namespace TorsaNor.Engine.Plugins.Tests
                 { "ApiTokenSecret", "h8-plugin-tests-token-secret" },
                 { "LtiPlatformIssuer", "https://127.0.0.1/" },
                 { "RemoteDeliverPageUrl", "http://127.0.0.1/defaultui/" },
+                // The local YouTube Data API stand-in YouTubeConnectorTests start.
+                { "YouTubeApiRoot", "http://127.0.0.1:18471/youtube/v3/" },
             }, "Base");
         }
     }

@@ -56,6 +56,8 @@ namespace TorsaNor.ScormContentPlayer.Util
                     // The original URL is stored because the rewrite below drops everything after
                     // the prefix.
                     application.Context.Items["RequestUrl"] = url;
+                    // The store answers 401 with its own challenge; a host's forms sign-in must not turn it into a redirect.
+                    application.Context.Response.SuppressFormsAuthenticationRedirect = true;
 
                     Logger.Debug("TCAPIPreProcessor: re-routing request for " + url);
                     // For example, "/app/xapi/statements?x=1" with prefix "/xapi/" becomes

@@ -20,7 +20,7 @@ namespace TorsaNor.Engine.Tests.Core
         {
             string link = new RegistrationServiceImplementation().BuildRegistrationLaunchLink(config, registration.IdAsStringForV2Api(),
                 new LaunchLinkRequestSchema { Expiry = 120, Tracking = true }).LaunchLink;
-            var uri = new Uri(new Uri("http://127.0.0.1/RusticiEngine/"), link);
+            var uri = new Uri(new Uri("http://127.0.0.1/Engine/"), link);
             context = new HttpContext(new HttpRequest("launch.aspx", uri.GetLeftPart(UriPartial.Path), uri.Query.TrimStart('?')), new HttpResponse(new StringWriter()));
             return LaunchRequest.Process(context.Request, context.Response);
         }

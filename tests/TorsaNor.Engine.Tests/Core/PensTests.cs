@@ -19,7 +19,7 @@ namespace TorsaNor.Engine.Tests.Core
                 { "pens-version", "1.0.0" },
                 { "package-type", "scorm-pif" }
             };
-            var request = new HttpRequest("Pens.aspx", "http://127.0.0.1/RusticiEngine/Pens.aspx", "command=collect&pens-version=1.0.0&package-type=scorm-pif");
+            var request = new HttpRequest("Pens.aspx", "http://127.0.0.1/Engine/Pens.aspx", "command=collect&pens-version=1.0.0&package-type=scorm-pif");
 
             PensResponse response = ScormEngineManager.Implementation.PensCollect(request, vars);
 

@@ -69,7 +69,7 @@ namespace TorsaNor.Engine.Tests.Core
                 objective.SetAttribute("NormalizedMeasure", "0.85");
             }
             var answer = new StringWriter();
-            var request = new HttpRequest("RecordResults.aspx", "http://127.0.0.1/RusticiEngine/RecordResults.aspx", "");
+            var request = new HttpRequest("RecordResults.aspx", "http://127.0.0.1/Engine/RecordResults.aspx", "");
             using (var body = new MemoryStream(Encoding.UTF8.GetBytes(runtime.OuterXml)))
             {
                 new ScormRuntimeUpdateRequest().Process(body, true, registration, config, 1, request, new HttpResponse(answer), false);

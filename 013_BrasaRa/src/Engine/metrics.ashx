@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="TorsaNor.ScormContentPlayer.Util.Metrics.MetricsReportHandler" %>

@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace TorsaNor.Engine.Api.Tests
+{
+    /// <summary>Courses through the v2 API (import jobs, course, versions, title, configuration, zip, preview) and v1.</summary>
+    public class CourseTests
+    {
+        internal static readonly string Auth = ApiHost.Basic(EngineDatabase.Key, EngineDatabase.Secret);
+
+        /// <summary>A one-SCO SCORM 1.2 package.</summary>
+        internal static byte[] CourseZip(string title)
+        {
+            var output = new MemoryStream();
+            using (var zip = new ZipArchive(output, ZipArchiveMode.Create, true))
+            {
+                Write(zip, "imsmanifest.xml",
+                    "<?xml version=\"1.0\"?><manifest identifier=\"m1\" version=\"1.0\" xmlns=\"http://www.imsproject.org/xsd/imscp_rootv1p1p2\" " +
+                    "xmlns:adlcp=\"http://www.adlnet.org/xsd/adlcp_rootv1p2\"><metadata><schema>ADL SCORM</schema><schemaversion>1.2</schemaversion></metadata>" +
+                    "<organizations default=\"o1\"><organization identifier=\"o1\"><title>" + title + "</title>" +
+                    "<item identifier=\"i1\" identifierref=\"r1\"><title>Lesson</title></item></organization></organizations>" +
+                    "<resources><resource identifier=\"r1\" type=\"webcontent\" adlcp:scormtype=\"sco\" href=\"index.html\"><file href=\"index.html\"/></resource></resources></manifest>");
+                Write(zip, "index.html", "<html><body>lesson</body></html>");
+            }
+            return output.ToArray();
+        }
+
+        private static void Write(ZipArchive zip, string name, string text)
+        {
+            using (var writer = new StreamWriter(zip.CreateEntry(name).Open()))
+            {
+                writer.Write(text);
+            }
+        }
+
+        /// <summary>Imports the package as courseId through POST /courses/importJobs/upload and waits for the job.</summary>
+        internal static JObject ImportUploaded(string courseId, string title)
+        {
+            const string boundary = "h7boundary";
+            var body = new MemoryStream();
+            var head = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"course.zip\"\r\n" +
+                                              "Content-Type: application/zip\r\n\r\n");
+            body.Write(head, 0, head.Length);
+            var zip = CourseZip(title);
+            body.Write(zip, 0, zip.Length);
+            var tail = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
+            body.Write(tail, 0, tail.Length);
+
+            var started = ApiHost.Send("POST", "/api/v2/courses/importJobs/upload?courseId=" + courseId, body.ToArray(),
+                "multipart/form-data; boundary=" + boundary, Auth);
+            Assert.True(started.Status == 200, started.Body);
+            return WaitForJob((string)JObject.Parse(started.Body)["result"]);
+        }
+
+        internal static JObject WaitForJob(string jobId)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                var status = ApiHost.Send("GET", "/api/v2/courses/importJobs/" + jobId, authorization: Auth);
+                Assert.True(status.Status == 200, status.Body);
+                var job = JObject.Parse(status.Body);
+                if ((string)job["status"] != "RUNNING")
+                {
+                    return job;
+                }
+                Thread.Sleep(500);
+            }
+            throw new TimeoutException("import job " + jobId + " still running");
+        }
+
+        [ApiFact]
+        public void UploadedCourseIsImportedListedRetitledConfiguredPreviewedZippedAndDeleted()
+        {
+            var job = ImportUploaded("h7upload", "Uploaded Course");
+            Assert.Equal("COMPLETE", (string)job["status"]);
+
+            Assert.Contains("h7upload", ApiHost.Send("GET", "/api/v2/courses", authorization: Auth).Body);
+            var course = JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h7upload", authorization: Auth).Body);
+            Assert.Equal("Uploaded Course", (string)course["title"]);
+            Assert.Contains("\"version\"", ApiHost.Send("GET", "/api/v2/courses/h7upload/versions", authorization: Auth).Body);
+            Assert.Equal(200, ApiHost.Send("GET", "/api/v2/courses/h7upload/versions/0", authorization: Auth).Status);
+
+            var retitled = ApiHost.Send("PUT", "/api/v2/courses/h7upload/title", "{\"title\":\"Renamed\"}", "application/json", Auth);
+            Assert.True(retitled.Status == 204, retitled.Body);
+            Assert.Equal("Renamed", (string)JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h7upload", authorization: Auth).Body)["title"]);
+
+            var configured = ApiHost.Send("POST", "/api/v2/courses/h7upload/configuration",
+                "{\"settings\":[{\"settingId\":\"PlayerLaunchType\",\"value\":\"NEW_WINDOW\"},{\"settingId\":\"PlayerIsAvailableOffline\",\"value\":\"true\"}]}", "application/json", Auth);
+            Assert.True(configured.Status == 204, configured.Body);
+            Assert.Contains("PlayerLaunchType", ApiHost.Send("GET", "/api/v2/courses/h7upload/configuration", authorization: Auth).Body);
+
+            var preview = ApiHost.Send("POST", "/api/v2/courses/h7upload/preview", "{\"redirectOnExitUrl\":\"http://127.0.0.1/done\"}", "application/json", Auth);
+            Assert.True(preview.Status == 200, preview.Body);
+            Assert.Contains("launchLink", preview.Body);
+
+            var zip = ApiHost.Send("GET", "/api/v2/courses/h7upload/zip?exportType=OFFLINE", authorization: Auth);
+            Assert.True(zip.Status == 200, zip.Body);
+
+            Assert.Equal(204, ApiHost.Send("DELETE", "/api/v2/courses/h7upload", authorization: Auth).Status);
+            Assert.Equal(404, ApiHost.Send("GET", "/api/v2/courses/h7upload", authorization: Auth).Status);
+        }
+
+        [ApiFact]
+        public void CourseIsImportedFromAUrl()
+        {
+            var zip = CourseZip("Fetched Course");
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:8097/");
+            listener.Start();
+            var server = new Thread(() =>
+            {
+                var context = listener.GetContext();
+                context.Response.ContentType = "application/zip";
+                context.Response.OutputStream.Write(zip, 0, zip.Length);
+                context.Response.Close();
+            });
+            server.Start();
+            try
+            {
+                var started = ApiHost.Send("POST", "/api/v2/courses/importJobs?courseId=h7fetch",
+                    "{\"url\":\"http://127.0.0.1:8097/course.zip\"}", "application/json", Auth);
+                Assert.True(started.Status == 200, started.Body);
+                var job = WaitForJob((string)JObject.Parse(started.Body)["result"]);
+                Assert.Equal("COMPLETE", (string)job["status"]);
+                Assert.Equal("Fetched Course", (string)JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h7fetch", authorization: Auth).Body)["title"]);
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+
+        [ApiFact]
+        public void UnknownCourseIsNotFoundAndABadDateIsABadRequest()
+        {
+            Assert.Equal(404, ApiHost.Send("GET", "/api/v2/courses/noSuchCourse", authorization: Auth).Status);
+            Assert.Equal(400, ApiHost.Send("GET", "/api/v2/courses?since=notADate", authorization: Auth).Status);
+        }
+    }
+}
