@@ -1,1 +1,0 @@
-<%@ WebHandler Language="C#" Class="TorsaNor.ScormContentPlayer.Util.Metrics.MetricsReportHandler" %>
