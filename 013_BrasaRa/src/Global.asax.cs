@@ -25,6 +25,9 @@ namespace BrasaRa
         {
             Logger.Debug("Application_Start: STARTED");
             Application["AppID"] = "BrasaRa/VelreVio";
+            // the mobile app's start screen (LearnerDroidController) reads the stored functions through these
+            Application["ObjectDataSource"] = new DataObjects.SchoolCenterPortalPrototypeObjectDataSource();
+            Application["EventsKickstarterData"] = DataObjects.Database.LinqDataContext();
             GlobalConfiguration.Configure(WebApiConfig.Register);
             RouteTable.Routes.EnableFriendlyUrls();
             Logger.Debug("Application_Start: FINISHED");
@@ -121,6 +124,8 @@ namespace BrasaRa
 
         protected void Application_EndRequest(object sender, EventArgs e)
         {
+            // Mono ends the request of an async Web API action on a thread that has no current context
+            if (HttpContext.Current == null) HttpContext.Current = Context;
             Logger.Debug("Application_EndRequest: STARTED for " + Request.Path);
 
             Helpers.PreserveHashOnFormsAuthenticationRedirect();

@@ -313,14 +313,20 @@ namespace BrasaRa
       formsAuthCookieName.SetValue(null, formsAuthenticationCookieValue);
 
       // Mono's FormsAuthenticationModule reads the cookie under the name in the authentication section, not the field
-      // above: give the section the same name, or the ticket cookie issued at sign-in is never read back.
+      // above: give the section the same name, or the ticket cookie issued at sign-in is never read back. Each pooled
+      // HttpApplication's module takes the section of its own first request's path, and a <location> path (Login, api...)
+      // has its own copy: name the application's section, which the other paths' sections are and later copies start from,
+      // and this request's, which may be a copy made already.
       if (formsAuthCookieName.Name == "cookieName")
       {
-        var forms = ((System.Web.Configuration.AuthenticationSection)System.Web.Configuration.WebConfigurationManager.GetSection("system.web/authentication")).Forms;
-        FieldInfo readOnly = typeof(ConfigurationElement).GetField("readOnly", BindingFlags.Instance | BindingFlags.NonPublic);
-        readOnly.SetValue(forms, false);
-        forms.Name = formsAuthenticationCookieValue;
-        readOnly.SetValue(forms, true);
+        foreach (object section in new[] { System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(HttpRuntime.AppDomainAppVirtualPath).GetSection("system.web/authentication"), System.Web.Configuration.WebConfigurationManager.GetSection("system.web/authentication") })
+        {
+          var forms = ((System.Web.Configuration.AuthenticationSection)section).Forms;
+          FieldInfo readOnly = typeof(ConfigurationElement).GetField("readOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+          readOnly.SetValue(forms, false);
+          forms.Name = formsAuthenticationCookieValue;
+          readOnly.SetValue(forms, true);
+        }
       }
     }
   }

@@ -419,7 +419,7 @@ namespace BrasaRa
                                     searchIDList = "-1";
                                 }
 
-                                filters[i] = control.IsChecked ? string.Format("AudienceID IN ({0}", searchIDList) : string.Format("NOT AudienceID IN ({0}", searchIDList);
+                                filters[i] = control.IsChecked ? string.Format("AudienceID IN ({0})", searchIDList) : string.Format("NOT AudienceID IN ({0})", searchIDList);
                                 break;
                             case "Roles.Name":
                                 if (control.IsChecked)
@@ -595,7 +595,7 @@ namespace BrasaRa
                             searchIDList = "-1";
                         }
 
-                        filters[i] = isChecked ? string.Format("AudienceID IN ({0}", searchIDList) : string.Format("NOT AudienceID IN ({0}", searchIDList);
+                        filters[i] = isChecked ? string.Format("AudienceID IN ({0})", searchIDList) : string.Format("NOT AudienceID IN ({0})", searchIDList);
                         break;
                     case "Roles.Name":
                         if (isChecked)

@@ -94,10 +94,13 @@ namespace BrasaRa.DataObjects
             public string CreditName;
             public int AgencyID;
             public string AgencyName;
+            public string CreditDescription;
+            public string AgencyDescription;
         }
 
         /// <summary>
-        /// The credits the courses the learner may see award (ID, CreditName, AgencyID, AgencyName), by name; or, asked for
+        /// The credits the courses the learner may see award (ID, CreditName, AgencyID, AgencyName, and for the search box CreditID,
+        /// Name, CreditDescription, AgencyDescription), by name; or, asked for
         /// agencies, those credits' agencies (ID, Name).
         /// </summary>
         public DataSet GetReferencedCreditsForLearner(int userId, bool includeInactiveCourses = false, bool agencies = false)
@@ -109,7 +112,7 @@ namespace BrasaRa.DataObjects
                 var credits = (from cr in dc.RegulatoryAgencyCredits
                                join a in dc.RegulatoryAgencies on cr.AgencyID equals a.ID
                                where ids.Contains(cr.ID)
-                               select new ReferencedCredit { ID = cr.ID, CreditName = cr.Name, AgencyID = a.ID, AgencyName = a.Name }).ToList();
+                               select new ReferencedCredit { ID = cr.ID, CreditName = cr.Name, AgencyID = a.ID, AgencyName = a.Name, CreditDescription = cr.Description, AgencyDescription = a.Description }).ToList();
                 var ds = new DataSet();
                 if (agencies)
                 {
@@ -121,7 +124,9 @@ namespace BrasaRa.DataObjects
                 {
                     ds.Tables.Add(DataTables.Make("Credits", credits.OrderBy(c => c.CreditName), DataTables.Col<ReferencedCredit>("ID", c => c.ID),
                         DataTables.Col<ReferencedCredit>("CreditName", c => c.CreditName), DataTables.Col<ReferencedCredit>("AgencyID", c => c.AgencyID),
-                        DataTables.Col<ReferencedCredit>("AgencyName", c => c.AgencyName)));
+                        DataTables.Col<ReferencedCredit>("AgencyName", c => c.AgencyName), DataTables.Col<ReferencedCredit>("CreditID", c => c.ID),
+                        DataTables.Col<ReferencedCredit>("Name", c => c.CreditName), DataTables.Col<ReferencedCredit>("CreditDescription", c => c.CreditDescription),
+                        DataTables.Col<ReferencedCredit>("AgencyDescription", c => c.AgencyDescription)));
                 }
                 return ds;
             }

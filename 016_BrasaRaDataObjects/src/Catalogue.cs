@@ -142,7 +142,7 @@ namespace BrasaRa.DataObjects
 
     public partial class DataFrameworkTraining
     {
-        public class CourseQueries
+        public partial class CourseQueries
         {
             /// <summary>True when the user's latest status of the course is completed or passed.</summary>
             public bool IsCourseCompletedSuccessfully(int trainingCourseId, int userId)

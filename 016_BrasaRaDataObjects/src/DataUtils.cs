@@ -7,36 +7,61 @@ using System.Web;
 namespace BrasaRa.DataObjects
 {
     /// <summary>Text and date helpers shared by the site.</summary>
-    public class DataUtils
+    public partial class DataUtils
     {
         /// <summary>A week of the calendar (imported by name in the plan editor; no member is called).</summary>
         public class Week
         {
         }
 
-        /// <summary>A localised string of the site's global resources (App_GlobalResources/GlobalResources), or the key when there is none.</summary>
+        private static System.Resources.ResourceManager _globalResources;
+
+        /// <summary>
+        /// The site's global resources, Resources.GlobalResources in the assembly App_GlobalResources (the store the class
+        /// Resources.GlobalResources reads); null when that assembly is not there.
+        /// </summary>
+        private static System.Resources.ResourceManager GlobalResources
+        {
+            get
+            {
+                if (_globalResources == null)
+                {
+                    try
+                    {
+                        _globalResources = new System.Resources.ResourceManager("Resources.GlobalResources", System.Reflection.Assembly.Load("App_GlobalResources"));
+                    }
+                    catch (Exception)
+                    {
+                        return null;
+                    }
+                }
+                return _globalResources;
+            }
+        }
+
+        /// <summary>A localised string of the site's global resources (GlobalResources, in the current UI culture), or the key when there is none.</summary>
         public static string GetGlobalResource(string key)
         {
-            try
-            {
-                object value = HttpContext.GetGlobalResourceObject("GlobalResources", key);
-                if (value != null)
-                {
-                    return value.ToString();
-                }
-            }
-            catch (Exception)
-            {
-            }
-            return key;
+            return GetGlobalResource(key, CultureInfo.CurrentUICulture);
         }
 
         /// <summary>A global resource in the given culture (the invariant one gives the site's neutral text).</summary>
         public static string GetGlobalResource(string key, CultureInfo culture)
         {
+            object value = null;
             try
             {
-                object value = HttpContext.GetGlobalResourceObject("GlobalResources", key, culture);
+                value = HttpContext.Current == null ? null : HttpContext.GetGlobalResourceObject("GlobalResources", key, culture);
+            }
+            catch (Exception)
+            {
+            }
+            try
+            {
+                if (value == null && GlobalResources != null)
+                {
+                    value = GlobalResources.GetString(key, culture);
+                }
                 if (value != null)
                 {
                     return value.ToString();

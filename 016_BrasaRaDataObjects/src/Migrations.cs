@@ -28,6 +28,16 @@ namespace BrasaRa.DataObjects
                 Apply("2026-12-13 Page roles of the web parts and admin pages", SeedSitePageRoles);
                 Apply("2026-12-13 Course external id", dc => dc.Db.Database.ExecuteSqlRaw("ALTER TABLE \"TrainingCourses\" ADD COLUMN IF NOT EXISTS \"ExternalID\" text"));
                 Apply("2026-12-13 Resource expiry and inline display", dc => dc.Db.Database.ExecuteSqlRaw("ALTER TABLE \"Resources\" ADD COLUMN IF NOT EXISTS \"ExpirationDate\" timestamp without time zone, ADD COLUMN IF NOT EXISTS \"IsInline\" boolean NOT NULL DEFAULT FALSE, ADD COLUMN IF NOT EXISTS \"InlineHeight\" integer NOT NULL DEFAULT 0"));
+                Apply("2026-12-13 Regulatory agency and credit IDs", RegulatoryAgencyCredit.ShareIdSequence);
+                Apply("2026-12-13 Functions of the mobile app start screen", SchoolCenterPortalPrototypeObjectDataSource.CreateFunctions);
+                Apply("2026-12-13 Learner home widgets", LearnerHomeLists.SeedHomeWidgets);
+                Apply("2026-12-13 User contact columns and managers view", ReportViewsUsers.Create);
+                Apply("2026-12-13 Report views", ReportViews.Create);
+                Apply("2026-12-13 Learner lookup of the content engine", ScormLearnerLookup.Create);
+                Apply("2026-12-13 LMS attempts keep their engine registration", ScormLearnerLookup.CreateRegistrationLink);
+                Apply("2026-12-13 Credit jurisdictions, page roles of the people chooser and attachment router", DBImport.DataImportMigrations.JurisdictionsAndPageRoles);
+                Apply("2026-12-13 Time zones, certificate identities and location time zones", CleMigrations.TimeZonesAndCertificateIdentities);
+                Apply("2026-12-13 Procedures of the engine integration", ScormProcedures.Create);
             }
         }
 

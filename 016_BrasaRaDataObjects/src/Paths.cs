@@ -75,10 +75,10 @@ namespace BrasaRa.DataObjects
             return Path.Combine(ApplicationFolder(), "shared", "templates", "SignInSheets");
         }
 
-        /// <summary>Uploaded sign-in sheet templates waiting to be installed (no closing separator).</summary>
+        /// <summary>Uploaded sign-in sheet templates waiting to be installed (no closing separator); made when missing, like ~/Data/Temp.</summary>
         public static string GetSignInSheetsTempTemplateFolder()
         {
-            return Path.Combine(ApplicationFolder(), "Data", "Temp", "SignInSheets");
+            return Directory.CreateDirectory(Path.Combine(ApplicationFolder(), "Data", "Temp", "SignInSheets")).FullName;
         }
 
         /// <summary>An app-relative URL ("~/...") as an absolute URL of this site.</summary>

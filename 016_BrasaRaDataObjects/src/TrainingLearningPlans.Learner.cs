@@ -66,7 +66,8 @@ namespace BrasaRa.DataObjects
 
         /// <summary>
         /// The learner's plans (ID, Name, isPersonal, IsEnrolled, SelfEnrolled, Category, PercentComplete, DepartmentList "id|color,...",
-        /// PeriodDeadlineDate, TimeZoneID), by status: 1 not started, 2 under way, 3 completed, other: all; by name.
+        /// PeriodDeadlineDate, TimeZoneID, DateCompleted, AllowCompletionAfterDeadline: no plan here takes completions after its
+        /// deadline), by status: 1 not started, 2 under way, 3 completed, other: all; by name.
         /// </summary>
         public DataView RetrieveFilteredForUser(int userId, List<int> sponsors, List<int> audiences, List<int> tags, string currentPeriodLabel, string searchText, int status)
         {
@@ -78,7 +79,7 @@ namespace BrasaRa.DataObjects
                 var planIds = plans.Select(p => p.ID).ToList();
                 var departments = (from d in dc.LearningPlanDepartments join x in dc.Departments on d.DepartmentID equals x.ID where planIds.Contains(d.LearningPlanID) select new { d.LearningPlanID, x.ID, x.ColorCode }).ToList();
                 var table = new DataTable("Plans");
-                foreach (string column in new[] { "ID", "Name", "isPersonal", "IsEnrolled", "SelfEnrolled", "Category", "PercentComplete", "DepartmentList", "PeriodDeadlineDate", "TimeZoneID" })
+                foreach (string column in new[] { "ID", "Name", "isPersonal", "IsEnrolled", "SelfEnrolled", "Category", "PercentComplete", "DepartmentList", "PeriodDeadlineDate", "TimeZoneID", "DateCompleted", "AllowCompletionAfterDeadline" })
                 {
                     table.Columns.Add(column, typeof(object));
                 }
@@ -94,7 +95,8 @@ namespace BrasaRa.DataObjects
                     var planDepartments = departments.Where(d => d.LearningPlanID == plan.ID).Select(d => d.ID + "|" + d.ColorCode).ToList();
                     table.Rows.Add(plan.ID, plan.Name, plan.IsPersonal, mine == null ? 0 : 1, enrolment != null && enrolment.SelfEnrolled, mine == null ? "" : currentPeriodLabel,
                         mine == null ? (object)DBNull.Value : mine.PercentComplete, planDepartments.Count == 0 ? (object)DBNull.Value : string.Join(",", planDepartments),
-                        mine == null || mine.Deadline == null ? (object)DBNull.Value : mine.Deadline.Value, plan.TimeZoneID);
+                        mine == null || mine.Deadline == null ? (object)DBNull.Value : mine.Deadline.Value, plan.TimeZoneID,
+                        mine == null || mine.DateCompleted == null ? (object)DBNull.Value : mine.DateCompleted.Value, false);
                 }
                 return table.DefaultView;
             }

@@ -1,4 +1,4 @@
-// Stand-in for outside servers (YouTube Data API v3, an xAPI id callback): a small HTTP host on this machine.
+// Stand-in for outside servers (YouTube Data API v3, an xAPI id callback, a remote xAPI store): a small HTTP host on this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +20,7 @@ namespace LocalServices
             Port = port;
             YouTube = new YouTubeDataApi();
             XapiIds = new XapiIdCallback();
+            Statements = new XapiStatementStore();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             thread = new Thread(Serve) { IsBackground = true, Name = "LocalServiceHost" };
@@ -35,6 +36,9 @@ namespace LocalServices
 
         /// <summary>Answers POST /xapi/ids.</summary>
         public XapiIdCallback XapiIds { get; private set; }
+
+        /// <summary>Answers POST and GET /xapi/statements.</summary>
+        public XapiStatementStore Statements { get; private set; }
 
         private void Serve()
         {
@@ -81,6 +85,15 @@ namespace LocalServices
                     }
                     answer = XapiIds.Answer(body, headers);
                 }
+                else if (path.Equals("/xapi/statements", StringComparison.OrdinalIgnoreCase) && (request.HttpMethod == "POST" || request.HttpMethod == "GET"))
+                {
+                    var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    foreach (string name in request.Headers.AllKeys)
+                    {
+                        headers[name] = request.Headers[name];
+                    }
+                    answer = Statements.Answer(request.HttpMethod, body, headers);
+                }
                 else
                 {
                     answer = StandInResponse.Error(404, "notFound", "No stand-in serves " + request.HttpMethod + " " + path);
@@ -107,7 +120,8 @@ namespace LocalServices
 
         /// <summary>
         /// Runs the stand-ins until the process is stopped:
-        /// LocalServices.exe [port] [youtube-key] [videos.json], where videos.json is an array of YouTubeDataApi.Video.
+        /// LocalServices.exe [port] [youtube-key] [videos.json] [statements-authorization], where videos.json is an array of
+        /// YouTubeDataApi.Video and statements-authorization the Authorization header the statement store asks for.
         /// </summary>
         public static void Main(string[] args)
         {
@@ -122,7 +136,11 @@ namespace LocalServices
                 {
                     host.YouTube.Videos.AddRange(JsonConvert.DeserializeObject<List<YouTubeDataApi.Video>>(File.ReadAllText(args[2])));
                 }
-                Console.WriteLine("Local stand-ins listening at " + host.BaseUrl + " (youtube/v3/, xapi/ids)");
+                if (args.Length > 3)
+                {
+                    host.Statements.RequiredAuthorization = args[3];
+                }
+                Console.WriteLine("Local stand-ins listening at " + host.BaseUrl + " (youtube/v3/, xapi/ids, xapi/statements)");
                 Thread.Sleep(Timeout.Infinite);
             }
         }

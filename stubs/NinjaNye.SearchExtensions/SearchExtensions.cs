@@ -32,14 +32,16 @@ namespace NinjaNye.SearchExtensions
             _property = property;
         }
 
-        /// <summary>The items whose string holds every one of the terms (empty terms are ignored).</summary>
+        /// <summary>The items whose string holds every one of the terms (empty terms are ignored), case ignored.</summary>
         public QueryableStringSearch<T> ContainingAll(params string[] terms)
         {
             IQueryable<T> result = _source;
             var contains = typeof(string).GetMethod("Contains", new[] { typeof(string) });
+            var toLower = typeof(string).GetMethod("ToLower", Type.EmptyTypes);
             foreach (string term in terms.Where(t => !string.IsNullOrEmpty(t)))
             {
-                Expression body = Expression.Call(_property.Body, contains, Expression.Constant(term));
+                // the query runs in the database, whose text comparison the program expects to ignore case
+                Expression body = Expression.Call(Expression.Call(_property.Body, toLower), contains, Expression.Constant(term.ToLower()));
                 var notNull = Expression.NotEqual(_property.Body, Expression.Constant(null, typeof(string)));
                 var predicate = Expression.Lambda<Func<T, bool>>(Expression.AndAlso(notNull, body), _property.Parameters);
                 result = result.Where(predicate);

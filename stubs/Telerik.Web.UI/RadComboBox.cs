@@ -155,6 +155,11 @@ namespace Telerik.Web.UI
             base.PerformDataBinding(data);
             if (data == null)
             {
+                // a load-on-demand combo box bound to nothing drops the items it had: they are requested again
+                if (EnableLoadOnDemand)
+                {
+                    items.Clear();
+                }
                 return;
             }
             items.Clear();
@@ -188,6 +193,8 @@ namespace Telerik.Web.UI
         {
             base.OnInit(e);
             Page.RegisterRequiresPostBack(this);
+            // the items declared in the markup get their ItemTemplate now, so the page can find its controls on load
+            EnsureChildControls();
         }
 
         protected override void LoadViewState(object savedState)

@@ -510,7 +510,15 @@ namespace Telerik.Web.UI
             if (source is DataSet) source = ((DataSet)source).Tables.Count > 0 ? ((DataSet)source).Tables[0] : null;
             if (source is DataTable) source = ((DataTable)source).DefaultView;
             var enumerable = source as IEnumerable;
-            return enumerable == null ? Enumerable.Empty<object>() : enumerable.Cast<object>();
+            if (enumerable == null) return Enumerable.Empty<object>();
+            var items = enumerable.Cast<object>().ToList();
+            // rows of a table (e.g. DataRow[]) are bound as the table's row views, like a DataTable's rows
+            if (items.Count > 0 && items.All(x => x is DataRow))
+            {
+                var chosen = new HashSet<DataRow>(items.Cast<DataRow>());
+                return ((DataRow)items[0]).Table.DefaultView.Cast<DataRowView>().Where(v => chosen.Contains(v.Row)).Cast<object>().ToList();
+            }
+            return items;
         }
 
         private IEnumerable<object> Sort(IEnumerable<object> rows)

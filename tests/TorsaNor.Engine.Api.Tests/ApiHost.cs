@@ -72,7 +72,7 @@ namespace TorsaNor.Engine.Api.Tests
             var context = nancy.HandleRequest(new Request(method, url, bytes, headers, "127.0.0.1"));
             var output = new MemoryStream();
             context.Response.Contents(output);
-            return new ApiReply((int)context.Response.StatusCode, context.Response.Headers, Encoding.UTF8.GetString(output.ToArray()));
+            return new ApiReply((int)context.Response.StatusCode, context.Response.Headers, output.ToArray());
         }
 
         internal static string Basic(string key, string secret)
@@ -86,12 +86,25 @@ namespace TorsaNor.Engine.Api.Tests
     {
         private readonly string _method;
         private readonly IDictionary<string, IEnumerable<string>> _headers;
+        private readonly byte[] _body;
 
-        public WorkerRequest(string method, Uri url, IDictionary<string, IEnumerable<string>> headers)
+        public WorkerRequest(string method, Uri url, IDictionary<string, IEnumerable<string>> headers, byte[] body = null)
             : base(url.AbsolutePath.TrimStart('/'), url.Query.TrimStart('?'), new StringWriter())
         {
             _method = method;
             _headers = headers;
+            _body = body;
+        }
+
+        /// <summary>A posted form, for the pages the site serves beside the API (as ASP.NET reads it).</summary>
+        public override byte[] GetPreloadedEntityBody()
+        {
+            return _body;
+        }
+
+        public override bool IsEntireEntityBodyIsPreloaded()
+        {
+            return _body != null;
         }
 
         public override string GetHttpVerbName()
@@ -114,11 +127,12 @@ namespace TorsaNor.Engine.Api.Tests
 
     internal class ApiReply
     {
-        public ApiReply(int status, IDictionary<string, string> headers, string body)
+        public ApiReply(int status, IDictionary<string, string> headers, byte[] bytes)
         {
             Status = status;
             Headers = headers;
-            Body = body;
+            Bytes = bytes;
+            Body = Encoding.UTF8.GetString(bytes);
         }
 
         public int Status { get; private set; }
@@ -126,6 +140,9 @@ namespace TorsaNor.Engine.Api.Tests
         public IDictionary<string, string> Headers { get; private set; }
 
         public string Body { get; private set; }
+
+        /// <summary>The body as sent (downloads).</summary>
+        public byte[] Bytes { get; private set; }
     }
 
     /// <summary>

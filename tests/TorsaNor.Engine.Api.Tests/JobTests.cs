@@ -1,3 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -77,8 +88,8 @@ namespace TorsaNor.Engine.Api.Tests
             Assert.Equal(204, ApiHost.Send("DELETE", "/api/v2/xapi/statementPipes/" + pipeId, authorization: Auth).Status);
         }
 
-        [ApiFact(Skip = "the dispatch packages' zip templates (assembly TorsaNor.Engine.Dispatch) are not in the tree yet")]
-        public void DestinationWithADispatchGivesADispatchZip()
+        [ApiFact]
+        public void DestinationWithADispatchGivesADispatchZipAndLaunches()
         {
             Assert.Equal("COMPLETE", (string)CourseTests.ImportUploaded("h7dispcourse", "Dispatched Course")["status"]);
             var destination = Json("POST", "/api/v1/default/destinations", "{\"destinations\":[{\"id\":\"h7dest\",\"data\":{\"name\":\"Partner LMS\"}}]}");
@@ -92,6 +103,112 @@ namespace TorsaNor.Engine.Api.Tests
             var zip = ApiHost.Send("GET", "/api/v1/default/dispatches/h7disp/zip?type=SCORM12", authorization: Auth);
             Assert.True(zip.Status == 200, zip.Body);
             Assert.Contains("attachment", zip.Headers["Content-Disposition"]);
+            // The package: the template's launch page, its manifest with the course's title, and the dispatch's launch address.
+            using (var package = new ZipArchive(new MemoryStream(zip.Bytes)))
+            {
+                Assert.NotNull(package.GetEntry("index.html"));
+                Assert.Contains("<title>Dispatched Course</title>", Entry(package, "imsmanifest.xml"));
+                Assert.Contains("methodName=Launch&tenant=default&dispatchid=h7disp", Entry(package, "configuration.js"));
+            }
+            var aicc = ApiHost.Send("GET", "/api/v1/default/dispatches/h7disp/zip?type=AICC", authorization: Auth);
+            using (var package = new ZipArchive(new MemoryStream(aicc.Bytes)))
+            {
+                Assert.Contains("Course_ID=h7disp", Entry(package, "dispatch.crs"));
+            }
+
+            // A dispatch made through v1 starts disabled; once enabled, a learner's launch gives the player's launch link.
+            Assert.Equal(204, ApiHost.Send("PUT", "/api/v1/default/dispatches/h7disp/enabled", "true", "application/json", Auth).Status);
+            var launch = ApiHost.Send("GET", "/api/v1/default/dispatches/h7disp/launchPage?dispatchtype=scorm12&learnerid=l1&fname=Ada&lname=Byron" +
+                "&pipeurl=http://127.0.0.1/pipe&redirecturl=http://127.0.0.1/done&regid=_none_", authorization: Auth);
+            Assert.True(launch.Status == 200, launch.Body);
+            Assert.Contains("defaultui/launch", launch.Body);
+
+            // The package's launch page opens its content address (with the learner filled in) on the engine's DispatchRequest
+            // page, which sends the learner on to the player.
+            string contentUrl;
+            using (var package = new ZipArchive(new MemoryStream(zip.Bytes)))
+            {
+                contentUrl = Regex.Match(Entry(package, "configuration.js"), "contentUrl: \"([^\"]*)\"").Groups[1].Value;
+            }
+            var url = new Uri(contentUrl.Replace("LEARNER_ID", "l1").Replace("LEARNER_FNAME", "Ada").Replace("LEARNER_LNAME", "Byron")
+                .Replace("PIPE_URL", "http%3A%2F%2F127.0.0.1%2Fpipe").Replace("REDIRECT_URL_REGISTRATION_ARGUMENT", "http%3A%2F%2F127.0.0.1%2Fdone")
+                + "&regid=_none_&dispatchtype=scorm12");
+            var context = new HttpContext(new WorkerRequest("GET", url, new Dictionary<string, IEnumerable<string>>()));
+            HttpContext.Current = context;
+            ApiHost.EngineType("com.torsanor.scormengine.dispatch.DispatchRequestProcessor").GetMethod("Process").Invoke(null, new object[] { context.Request, context.Response });
+            Assert.Equal(302, context.Response.StatusCode);
+            Assert.Contains("defaultui/launch", context.Response.RedirectLocation);
+        }
+
+        [ApiFact]
+        public void LtiToolConsumerLaunchesADispatchSignedWithItsLaunchSecret()
+        {
+            Assert.Equal("COMPLETE", (string)CourseTests.ImportUploaded("h7lticourse", "LTI Course")["status"]);
+            Assert.True(Json("POST", "/api/v1/default/destinations", "{\"destinations\":[{\"id\":\"h7ltidest\",\"data\":{\"name\":\"Tool Consumer\"}}]}").Status < 300);
+            Assert.True(Json("POST", "/api/v1/default/dispatches", "{\"dispatches\":[{\"id\":\"h7ltidisp\",\"data\":{\"destinationId\":\"h7ltidest\"," +
+                "\"courseId\":\"h7lticourse\",\"allowNewRegistrations\":true,\"instanced\":false,\"registrationCap\":0}}]}").Status < 300);
+            // The tool consumer is given the dispatch's LTI address, consumer key ("dispatchId#tenant") and launch secret.
+            var lti = JObject.Parse(ApiHost.Send("GET", "/api/v1/default/dispatches/h7ltidisp/lti", authorization: Auth).Body);
+            Assert.Equal("h7ltidisp#default", (string)lti["consumerKey"]);
+            Assert.EndsWith("/BltiRequest.aspx", (string)lti["url"]);
+
+            Assert.Contains("ltiDispatch.html", LtiLaunch((string)lti["consumerKey"], (string)lti["sharedSecret"]));
+            var refused = Assert.Throws<TargetInvocationException>(() => LtiLaunch((string)lti["consumerKey"], "not-the-secret"));
+            Assert.Equal("UnauthorizedException", refused.InnerException.GetType().Name);
+        }
+
+        /// <summary>Posts a signed LTI 1.1 launch to the dispatch's LTI request (as the site's BltiRequest.aspx does); gives where it sends the learner.</summary>
+        private static string LtiLaunch(string consumerKey, string secret)
+        {
+            var url = new Uri("http://127.0.0.1/engine/dispatch/BltiRequest.aspx");
+            var form = new SortedDictionary<string, string>(StringComparer.Ordinal)
+            {
+                { "lti_message_type", "basic-lti-launch-request" }, { "lti_version", "LTI-1p0" }, { "resource_link_id", "link1" },
+                { "user_id", "l1" }, { "lis_person_name_given", "Ada" }, { "lis_person_name_family", "Byron" },
+                { "oauth_consumer_key", consumerKey }, { "oauth_signature_method", "HMAC-SHA1" }, { "oauth_version", "1.0" },
+                { "oauth_timestamp", ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString() },
+                { "oauth_nonce", Guid.NewGuid().ToString("N") }
+            };
+            var headers = new Dictionary<string, IEnumerable<string>>
+            {
+                { "Content-Type", new[] { "application/x-www-form-urlencoded" } }
+            };
+            // The signature covers the address the request arrives at, as ASP.NET gives it.
+            string arrivesAt = new HttpContext(new WorkerRequest("POST", url, headers)).Request.Url.GetLeftPart(UriPartial.Path);
+            string baseString = "POST&" + Encode(arrivesAt) + "&" + Encode(string.Join("&", form.Select(p => Encode(p.Key) + "=" + Encode(p.Value))));
+            using (var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(Encode(secret) + "&")))
+            {
+                form["oauth_signature"] = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(baseString)));
+            }
+            byte[] body = Encoding.ASCII.GetBytes(string.Join("&", form.Select(p => Encode(p.Key) + "=" + Encode(p.Value))));
+            headers["Content-Length"] = new[] { body.Length.ToString() };
+            var context = new HttpContext(new WorkerRequest("POST", url, headers, body));
+            HttpContext.Current = context;
+            var request = Activator.CreateInstance(ApiHost.EngineType("com.torsanor.scormengine.dispatch.LtiRequest"), context.Request);
+            try
+            {
+                request.GetType().GetMethod("Respond").Invoke(request, new object[] { context.Response });
+            }
+            catch (TargetInvocationException e) when (e.InnerException is ThreadAbortException)
+            {
+                // Response.Redirect ends the response as ASP.NET does.
+                Thread.ResetAbort();
+            }
+            return context.Response.RedirectLocation;
+        }
+
+        /// <summary>OAuth 1.0 percent-encoding (RFC 3986 unreserved characters kept).</summary>
+        private static string Encode(string value)
+        {
+            return Uri.EscapeDataString(value);
+        }
+
+        private static string Entry(ZipArchive package, string name)
+        {
+            using (var reader = new StreamReader(package.GetEntry(name).Open()))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         [ApiFact]
@@ -119,6 +236,25 @@ namespace TorsaNor.Engine.Api.Tests
         {
             var connectors = ApiHost.Send("GET", "/api/v2/contentConnectors", authorization: Auth);
             Assert.True(connectors.Status == 200, connectors.Body);
+            // A connector's content refresh keeps its last refresh time in the connector's own object store.
+            var connector = Json("POST", "/api/v2/contentConnectors", "{\"contentConnectorType\":\"ContentConnector.Lti11\",\"configuration\":{\"key\":\"k\",\"sharedSecret\":\"s\"},\"enabled\":true}");
+            Assert.True(connector.Status == 200, connector.Body);
+            var refresh = Json("POST", "/api/v2/contentConnectors/availableContent/refreshJobs", "{}");
+            Assert.True(refresh.Status == 200, refresh.Body);
+            string refreshJobId = (string)JObject.Parse(refresh.Body)["result"];
+            string refreshStatus = null;
+            for (int i = 0; i < 60 && refreshStatus != "COMPLETE" && refreshStatus != "ERROR"; i++)
+            {
+                Thread.Sleep(500);
+                var job = ApiHost.Send("GET", "/api/v2/contentConnectors/availableContent/refreshJobs/" + refreshJobId, authorization: Auth);
+                var results = job.Status == 200 ? (JArray)JObject.Parse(job.Body)["results"] : null;
+                refreshStatus = results != null && results.Count > 0 ? (string)results[0]["refreshStatus"] : null;
+                if (refreshStatus == "ERROR")
+                {
+                    Assert.Fail(job.Body);
+                }
+            }
+            Assert.Equal("COMPLETE", refreshStatus);
             var player = ApiHost.Send("POST", "/api/v2/player/configuration", "{}", "application/json", Auth);
             Assert.True(player.Status < 500, player.Body);
         }

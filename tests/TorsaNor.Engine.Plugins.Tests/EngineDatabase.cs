@@ -79,6 +79,10 @@ namespace TorsaNor.Engine.Plugins.Tests
                 { "ApiTokenSecret", "h8-plugin-tests-token-secret" },
                 { "LtiPlatformIssuer", "https://127.0.0.1/" },
                 { "RemoteDeliverPageUrl", "http://127.0.0.1/defaultui/" },
+                // Imported LTI links (Lti13LaunchAndScoreTests) and the launch's return page.
+                { "WebPathToContentRoot", "http://127.0.0.1/courses" },
+                { "RedirectOnExitUrl", "http://127.0.0.1/exit.html" },
+                { "LtiConsumerIdentifier", "6f1d2a8e-h8-plugin-tests" },
                 // The local YouTube Data API stand-in YouTubeConnectorTests start.
                 { "YouTubeApiRoot", "http://127.0.0.1:18471/youtube/v3/" },
             }, "Base");

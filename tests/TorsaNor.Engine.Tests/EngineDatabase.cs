@@ -60,6 +60,8 @@ namespace TorsaNor.Engine.Tests
                     }
                     connectionString = engine;
                     SetSettings();
+                    // Another test class (InstallTests) may have left the engine's system repositories on its own database.
+                    SystemDataAccess.ClearAll();
                     try
                     {
                         // The engine loads its configured integration and its built-in plugins on first use; a
@@ -89,8 +91,18 @@ namespace TorsaNor.Engine.Tests
                 { "SystemDatabaseConnectionString", connectionString },
                 { "TenantDatabaseConnectionString", connectionString },
                 { "SystemHomepageUrl", "http://127.0.0.1/" },
+                // Where imported content is served (the site's integration supplies it); LTI links are imported without a path of their own.
+                { "WebPathToContentRoot", "http://127.0.0.1/courses" },
+                // What an LTI 1.1 launch tells the tool about this consumer (the site's Web.config sets them too).
+                { "LtiConsumerIdentifier", "brasara-lti-platform" },
+                { "LtiBaseUrl", "http://127.0.0.1/api/" },
                 // What the site's integration supplies: where a learner goes on exit.
                 { "RedirectOnExitUrl", "http://127.0.0.1/Utilities/CloseCurrentBrowserWindow.htm" },
+                // ... and which request types it allows: all of them, PENS collect too.
+                { "AllowedRequests", string.Join(",", Enum.GetNames(typeof(SecureMethod))) },
+                // Where zips are taken in (uploads, PENS downloads) and unpacked to, under this test run's own folder.
+                { "FilePathToUploadedZippedPackage", Path.Combine(Path.GetTempPath(), "engine-tests", "Uploads") },
+                { "FilePathToContentRoot", Path.Combine(Path.GetTempPath(), "engine-tests", "Courses") },
             }, "Base");
         }
     }

@@ -166,8 +166,10 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
             if (value == null) {
                 return null;
             }
+            // A binary column (a SHA-1 such as a document's content_hash) reads as its lowercase hex form, the form the
+            // callers compare with.
             if (value is byte[] bytes) {
-                return System.Text.Encoding.UTF8.GetString(bytes);
+                return Util.EncryptUtils.ConvertDataToHexString(bytes);
             }
             if (value is DateTime dt) {
                 return dt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);

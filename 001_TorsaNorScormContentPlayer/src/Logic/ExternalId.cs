@@ -336,6 +336,10 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                     obj = val;
                 }
             }
+            else if (fromDB && type == typeof(bool) && (val == "0" || val == "1")) {
+                // A bit column reads back as 0 or 1 where BIT maps to an integer column (PostgreSQL).
+                obj = val == "1";
+            }
             else {
 
                 // Non-string fields are set through the static Parse(string) of their type. A type

@@ -16,9 +16,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
         /// <summary>
         /// As ParseHeader(authHeader, allowBearer), with the user name of a key and secret pair
-        /// lowercased when lowerUsername is set.
+        /// lowercased when lowerUsername is set. Bearer tokens are allowed unless turned off: the
+        /// API's caller (ApiCallHooks) takes a single part as its token.
         /// </summary>
-        public static String[] ParseHeader( String authHeader, bool allowBearer = false, bool lowerUsername = false )
+        public static String[] ParseHeader( String authHeader, bool allowBearer = true, bool lowerUsername = false )
         {
             String[] parts = ParseHeader( authHeader, allowBearer );
             if (lowerUsername && parts.Length == 2 && parts[0] != null)

@@ -23,6 +23,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         private static readonly List<IBackgroundProcessor> BackgroundProcessors = new List<IBackgroundProcessor>();
         private static DefaultIntegration _implementation;
         private static bool pluginsLoaded;
+        private static bool pipesStarted;
 
         #endregion
 
@@ -83,6 +84,13 @@ namespace TorsaNor.ScormContentPlayer.Logic
                     pluginsLoaded = true;
                 }
                 implementation.AfterIntegrationLoaded();
+                // From the engine's start on, statement pipes forward stored statements and expired launch tokens are deleted in the background (xAPI on).
+                if (!pipesStarted && ConfigurationManager.GetSystemSettings().XapiEnabled)
+                {
+                    pipesStarted = true;
+                    StartBackgroundProcessor(TinCan.StatementPipe.StatementForwardAsyncProcessor.Instance);
+                    StartBackgroundProcessor(TinCan.TokenDeletionProcessor.Instance);
+                }
             }
         }
 

@@ -57,6 +57,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                 new EngineSPParam("@activity_exp_dur_reported", activity.ActivityExperiencedDurationReported.Value),
                 new EngineSPParam("@attempt_exp_dur_reported", activity.AttemptExperiencedDurationReported.Value),
                 new NullableSPParam("@aicc_session_id", activity.AiccSession == null ? null : activity.AiccSession.AiccSessionId, SPParamType.VARCHAR),
+                new EngineSPParam("@most_recent_lti13_timestamp", activity.MostRecentLti13Timestamp),
                 new EngineSPParam("@update_by", updateBy ),
                 new EngineSPParam("@update_dt", DateTime.Now )
             };

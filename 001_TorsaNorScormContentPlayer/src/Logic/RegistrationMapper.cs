@@ -169,6 +169,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 act.ActivityExperiencedDurationReported = new ScormTimeSpan(row.GetLong("activity_exp_dur_reported"));
                 act.AttemptExperiencedDurationReported = new ScormTimeSpan(row.GetLong("attempt_exp_dur_reported"));
                 act.AiccSessionId = row.GetNullableString("aicc_session_id");
+                // Rows written before the column existed read as -1, no score recorded.
+                long lti13Timestamp = row.GetNullableLong("most_recent_lti13_timestamp");
+                act.MostRecentLti13Timestamp = lti13Timestamp == NullConstants.NullLong ? -1 : lti13Timestamp;
 
                 activities.Add(act);
             }

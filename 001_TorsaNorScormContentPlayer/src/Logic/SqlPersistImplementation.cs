@@ -2345,6 +2345,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             long attemptExperiencedDurationTracked = XmlFunctions.GetLongAttribute(data, "AttemptExperiencedDurationTracked");
             long activityExperiencedDurationReported = XmlFunctions.GetLongAttribute(data, "ActivityExperiencedDurationReported");
             long attemptExperiencedDurationReported = XmlFunctions.GetLongAttribute(data, "AttemptExperiencedDurationReported");
+            long mostRecentLti13Timestamp = XmlFunctions.GetLongAttribute(data, "MostRecentLti13Timestamp");
 
             ArrayList paramList = new ArrayList();
 
@@ -2377,6 +2378,11 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 paramList.Add(new EngineSPParam("@attempt_exp_dur_tracked", attemptExperiencedDurationTracked));
                 paramList.Add(new EngineSPParam("@activity_exp_dur_reported", activityExperiencedDurationReported));
                 paramList.Add(new EngineSPParam("@attempt_exp_dur_reported", attemptExperiencedDurationReported));
+            }
+            // The attribute is written only once an LTI 1.3 score has been accepted; until then the column keeps -1.
+            if (mostRecentLti13Timestamp != long.MinValue)
+            {
+                paramList.Add(new EngineSPParam("@most_recent_lti13_timestamp", mostRecentLti13Timestamp));
             }
 
             paramList.Add(new EngineSPParam("@update_by", updateBy));

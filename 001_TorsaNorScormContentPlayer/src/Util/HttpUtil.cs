@@ -304,6 +304,15 @@ namespace TorsaNor.ScormContentPlayer.Util
                 request.Timeout = parameters.TimeoutMS;
             }
             request.AllowAutoRedirect = parameters.AutoFollowRedirects;
+            // The body's type and the accepted types the caller names (a header of the same name overrides them below).
+            if (parameters.ContentType != null)
+            {
+                request.ContentType = parameters.ContentType;
+            }
+            if (parameters.Accept != null)
+            {
+                request.Accept = parameters.Accept;
+            }
             if (parameters.Headers != null)
             {
                 foreach (KeyValuePair<string, string> header in parameters.Headers)
@@ -321,6 +330,11 @@ namespace TorsaNor.ScormContentPlayer.Util
                         request.Headers[header.Key] = header.Value;
                     }
                 }
+            }
+            // The caller's credentials (or those in the URL) are sent as Basic authentication.
+            if (!string.IsNullOrEmpty(parameters.Username))
+            {
+                request.Headers[HttpRequestHeader.Authorization] = "Basic " + Base64Encode(parameters.Username + ":" + parameters.Password);
             }
             if (parameters.Body != null)
             {

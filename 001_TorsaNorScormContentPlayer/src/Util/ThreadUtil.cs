@@ -20,7 +20,9 @@ namespace TorsaNor.ScormContentPlayer.Util
         /// </summary>
         public static Thread Create(AbstractRunnableBase runnable, int instance)
         {
-            Thread thread = Create(runnable);
+            // A thread's name can be set only once, so this one is named here and not by Create(runnable).
+            Thread thread = new Thread(runnable.Run);
+            thread.IsBackground = true;
             thread.Name = runnable.GetType().Name + "-" + instance;
             return thread;
         }

@@ -114,7 +114,7 @@ namespace BrasaRa.Learner.Models
                 case "event":
                     if (m.EventId > 0)
                     {
-                        var calendarEvent = new CalendarEvent();
+                        var calendarEvent = new DataObjects.Entities.CalendarEvent();
                         calendarEvent.Retrieve(m.EventId);
                         m.Topic = m.Topic + ": " + calendarEvent.Title;
                         dataID = m.EventId;

@@ -3,8 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Microsoft.SqlServer.Server;
 using BrasaRa.DataObjects;
-using BrasaRa.DataObjects.SharedModels.Reports;
-using BrasaRa.Distributor.Models;
 using BrasaRa.Instructor.Models;
 using BrasaRa.WebComponents;
 using System.IO;

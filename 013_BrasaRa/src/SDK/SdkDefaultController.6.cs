@@ -14,7 +14,6 @@ using System.IO.Compression;
 using System.ServiceModel;
 using System.Data;
 using System.Xml.Linq;
-using DataEntities = TorsaNor.Engine.SCORMEngineService.DataEntities;
 using BrasaRa.ScormEngineIntegration;
 
 namespace BrasaRa.SDK

@@ -3,18 +3,13 @@ using log4net;
 using Microsoft.Web.Http;
 using System;
 using System.Collections.Generic;
-using System.Data.Linq;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using WebApiThrottle;
-using static BrasaRa.DataObjects.Attributes.ApiReturnTypeAttribute;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.Entities;
 using BrasaRa.DataObjects.Extensions;
-using BrasaRa.DataObjects.Services;
-using BrasaRa.DataObjects.Orm.SqlSpExecutorGenerator;
-using BrasaRa.ConsoleApp.Jobs;
 
 namespace BrasaRa.SDK
 {

@@ -23,15 +23,15 @@ namespace BrasaRa.SDK
             // always false in the output. The filter and projection are translated to SQL by LINQ
             // to SQL, and ToList runs the query before the data context is left.
             return Database.DataContext().Users
-                .Where(u => u.ID > 1 && !u.IsDisabled)
+                .Where(u => u.ID > 1 && !u.Disabled)
                 .Select(u => new UserImportModelForSdk(
                     u.ActiveDirectoryObjectGuid,
                     u.NetworkAlias,
                     u.EMail,
                     u.FirstName,
                     u.LastName,
-                    u.Company.Name,
-                    u.CompanyLocation.Name,
+                    u.Company,
+                    u.Location,
                     u.Section,
                     u.Department,
                     u.JobTitle,
@@ -44,7 +44,7 @@ namespace BrasaRa.SDK
                     u.UserManagers.First().User.NetworkAlias,
                     u.ExternalID,
                     u.Notes,
-                    u.IsDisabled,
+                    u.Disabled,
                     u.ProfileImageUrl,
                     u.CustomFieldValue1,
                     u.CustomFieldValue2,

@@ -5,8 +5,6 @@ using System.Web.Http;
 using Profiscience.DataAccess;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.Entities;
-using BrasaRa.SdkAPI;
-using DatabaseConnection = Profiscience.DataAccess.DatabaseConnection;
 using BrasaRa.DataObjects.OAuth2;
 using Microsoft.Web.Http;
 

@@ -4,14 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using WebApiThrottle;
-using Profiscience.DataAccess;
 using BrasaRa.DataObjects.Attributes.FilterAttributes;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.Entities;
 using BrasaRa.DataObjects.Extensions;
 using BrasaRa.DataObjects.OAuth2;
-using BrasaRa.DataObjects.Repositories;
-using BrasaRa.WebApi;
 using System.Web;
 
 namespace BrasaRa.SDK

@@ -5,7 +5,7 @@ using Microsoft.EntityFrameworkCore;
 namespace BrasaRa.DataObjects.Entities
 {
     /// <summary>A certificate template (the Certificates table).</summary>
-    public class CertificateRow
+    public partial class CertificateRow
     {
         public int ID { get; set; }
         public string Name { get; set; }
@@ -78,7 +78,7 @@ namespace BrasaRa.DataObjects.Entities
     }
 
     /// <summary>An e-learning (SCORM) attempt of a learner (the Scorm_SS_Completions table).</summary>
-    public class Scorm_SS_Completion
+    public partial class Scorm_SS_Completion
     {
         public int ID { get; set; }
         public int user_id { get; set; }
@@ -185,7 +185,7 @@ namespace BrasaRa.DataObjects.Entities
         public CalendarEventContactType CalendarEventContactType { get { return Parent(ref _calendarEventContactType); } set { _calendarEventContactType = value; } }
     }
 
-    public class CompanyLocation
+    public partial class CompanyLocation
     {
         public int ID { get; set; }
         public string Name { get; set; }

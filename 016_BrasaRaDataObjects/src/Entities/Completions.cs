@@ -64,7 +64,7 @@ namespace BrasaRa.DataObjects.Entities
         public string Description { get; set; }
     }
 
-    public class RegulatoryAgencyCreditRow
+    public partial class RegulatoryAgencyCreditRow
     {
         public int ID { get; set; }
         public int AgencyID { get; set; }

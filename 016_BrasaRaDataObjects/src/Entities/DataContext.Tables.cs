@@ -59,7 +59,19 @@ namespace BrasaRa.DataObjects.Entities
             OnModelCreatingNotifications(modelBuilder);
             OnModelCreatingSite(modelBuilder);
             OnModelCreatingXApi(modelBuilder);
+            OnModelCreatingLearnerHome(modelBuilder);
+            OnModelCreatingDataImport(modelBuilder);
+            OnModelCreatingReports(modelBuilder);
+            OnModelCreatingCle(modelBuilder);
         }
+
+        partial void OnModelCreatingLearnerHome(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingDataImport(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingReports(ModelBuilder modelBuilder);
+
+        partial void OnModelCreatingCle(ModelBuilder modelBuilder);
 
         partial void OnModelCreatingNotifications(ModelBuilder modelBuilder);
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Storage;
 
 namespace BrasaRa.DataObjects.Entities
 {
@@ -82,6 +83,22 @@ namespace BrasaRa.DataObjects.Entities
         IEnumerator IEnumerable.GetEnumerator() { return _query.GetEnumerator(); }
     }
 
+    /// <summary>
+    /// Runs each command once (nothing is retried); as a strategy that could retry, it has EF read each result whole
+    /// before handing out its rows, so the next command can run while they are used.
+    /// </summary>
+    internal class BufferingExecutionStrategy : ExecutionStrategy
+    {
+        public BufferingExecutionStrategy(ExecutionStrategyDependencies dependencies) : base(dependencies, 1, TimeSpan.Zero)
+        {
+        }
+
+        protected override bool ShouldRetryOn(Exception exception)
+        {
+            return false;
+        }
+    }
+
     internal partial class LmsDbContext : DbContext
     {
         private readonly string _connectionString;
@@ -93,7 +110,9 @@ namespace BrasaRa.DataObjects.Entities
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
-            optionsBuilder.UseNpgsql(_connectionString);
+            // The callers read rows lazily (parents and children) while a query's rows are still being read, as SQL Server's
+            // multiple active result sets allowed; PostgreSQL has one command at a time, so every result is read whole first.
+            optionsBuilder.UseNpgsql(_connectionString, o => o.ExecutionStrategy(d => new BufferingExecutionStrategy(d)));
             optionsBuilder.ConfigureWarnings(w => w.Ignore(Microsoft.EntityFrameworkCore.Diagnostics.CoreEventId.DetachedLazyLoadingWarning, Microsoft.EntityFrameworkCore.Diagnostics.CoreEventId.LazyLoadOnDisposedContextWarning));
         }
     }

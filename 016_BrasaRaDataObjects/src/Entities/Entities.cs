@@ -83,7 +83,7 @@ namespace BrasaRa.DataObjects.Entities
     }
 
     /// <summary>A person of the LMS (the users table, filled by the HR data import and the admin pages).</summary>
-    public class DataImportUser
+    public partial class DataImportUser
     {
         public int ID { get; set; }
         public string FirstName { get; set; }
@@ -254,7 +254,7 @@ namespace BrasaRa.DataObjects.Entities
 namespace BrasaRa.DataObjects.Entities
 {
     /// <summary>Someone who may act for a user (the user's assistant).</summary>
-    public class UserAssistant
+    public partial class UserAssistant
     {
         public int ID { get; set; }
         public int UserID { get; set; }

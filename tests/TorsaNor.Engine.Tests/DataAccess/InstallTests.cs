@@ -29,6 +29,8 @@ namespace TorsaNor.Engine.Tests.DataAccess
         public void Dispose()
         {
             NpgsqlConnection.ClearAllPools();
+            // The engine's system repositories were made on this database: the other test classes make their own.
+            TorsaNor.ScormContentPlayer.Logic.SystemDataAccess.ClearAll();
             Execute(adminConnectionString, "DROP DATABASE IF EXISTS " + databaseName);
         }
 

@@ -57,7 +57,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
             SchemaPrefix = externalConfig.DataHelperFactory.SchemaPrefix;
             DataHelper = dataHelper;
             EngineTenantId = externalConfig.EngineTenant.Id;
-            QueryHelper = SimpleQueryHelper.GetTenantQueryHelper(SchemaPrefix, DataHelper, "ScormLaunchHistory", EngineTenantId);
+            // launch_history_id is a GUID string (varchar(36)), not a database-generated identity.
+            QueryHelper = SimpleQueryHelper.GetTenantQueryHelper(SchemaPrefix, DataHelper, "ScormLaunchHistory", EngineTenantId, true);
             Settings = externalConfig.Settings;
             // When set, history logs are passed through EncodeToLatinCharSet before being bound,
             // so the stored text matches a Latin-encoded persistence layer.

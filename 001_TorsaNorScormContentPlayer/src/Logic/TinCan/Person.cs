@@ -189,6 +189,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan {
         #region Properties
         public string ObjectType {
             get { return OBJECT_TYPE; }
+            // Read from JSON and discarded: the class decides the type (and the serializer writes only members it can set).
+            private set { }
         }
 
         public string[] Name {

@@ -83,7 +83,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13
 
         public static bool IsRegistrationForPackage(ExternalRegistrationId registration, ExternalPackageId package, ExternalConfiguration configuration)
         {
-            return registration.GetExternalPackageId(configuration) == package;
+            return registration.GetExternalPackageId(configuration).Equals(package);
         }
         
         /// <summary>

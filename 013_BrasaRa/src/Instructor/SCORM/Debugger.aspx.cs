@@ -47,7 +47,7 @@ namespace BrasaRa.Instructor.SCORM
             ExternalPackageId packageId = Implementation.GetExternalPackageIdFromExternalRegId(registrationId, externalConfiguration, true);
 
             Package package = ScormEngineManager.Implementation.GetPackage(packageId, externalConfiguration);
-            Learner learner = Implementation.GetLearnerInformation(registrationId, externalConfiguration);
+            TorsaNor.ScormContentPlayer.Logic.Learner learner = Implementation.GetLearnerInformation(registrationId, externalConfiguration);
 
             try
             {
@@ -62,7 +62,7 @@ namespace BrasaRa.Instructor.SCORM
             Registration registration = ScormEngineManager.Implementation.GetRegistration(registrationId, externalConfiguration);
 
             //get course name
-            TrainingCourse trainingCourse = new TrainingCourse();
+            DataObjects.TrainingCourse trainingCourse = new DataObjects.TrainingCourse();
             trainingCourse.Retrieve(registrationId.TrainingCourseId);
             CourseName = string.Format("{0}-{1} {2}", trainingCourse.Prefix, trainingCourse.Number, trainingCourse.Title);
 
@@ -90,7 +90,7 @@ namespace BrasaRa.Instructor.SCORM
             }
 
             TotalSecondsTracked = db.Scorm_SS_Completions
-                .First(r => r.Scorm_registration_id.ToString() == registration.Id).Total_seconds_tracked.ToInt(0);
+                .First(r => r.Scorm_registration_id.ToString() == registration.Id).total_seconds_tracked.ToInt(0);
         }
 
         private void ShowError(string message)

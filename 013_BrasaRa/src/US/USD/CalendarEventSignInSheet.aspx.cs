@@ -16,6 +16,10 @@ using BrasaRa.DataObjects.OpenXML.Transforms;
 using BrasaRa.Learner.Models;
 using BrasaRa.WebComponents;
 using Telerik.Web.UI;
+using Apps = BrasaRa.DataObjects.Apps;
+using CalendarEvent = BrasaRa.DataObjects.Entities.CalendarEvent;
+using CompanyLocation = BrasaRa.DataObjects.Entities.CompanyLocation;
+using Tag = DocumentFormat.OpenXml.Wordprocessing.Tag;
 namespace BrasaRa.US.USD {
   
   public partial class CalendarEventSignInSheet : SS_BasePage {

@@ -2,7 +2,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions
 {
     /// <summary>
     /// What a credential may do in the LRS: read and write statements and documents (nobody,
-    /// its own, its launch registration's, or all), and update canonical activity and actor
+    /// its own, its launch registration's, or all), and store or update activity and actor
     /// definitions. A new instance allows nothing. Stored as JSON per activity provider.
     /// </summary>
     public class TinCanPermissions
@@ -30,8 +30,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions
         }
 
         /// <summary>
-        /// An ordinary credential: reads and writes statements and documents, no canonical
-        /// definitions.
+        /// An ordinary credential: reads and writes statements and documents, and stores the
+        /// activities its statements name (statement storage saves every new activity).
         /// </summary>
         public static TinCanPermissions GetDefaultPermissions()
         {
@@ -39,7 +39,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions
                 StatementRead = StatementReadPermissions.ALL,
                 StatementWrite = StatementWritePermissions.ALL,
                 DocumentRead = DocumentReadPermissions.ALL,
-                DocumentWrite = DocumentWritePermissions.ALL
+                DocumentWrite = DocumentWritePermissions.ALL,
+                ActivityWrite = ActivityWritePermissions.ALL
             };
         }
 
@@ -52,7 +53,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions
                 StatementRead = StatementReadPermissions.REGISTRATION,
                 StatementWrite = StatementWritePermissions.REGISTRATION,
                 DocumentRead = DocumentReadPermissions.REGISTRATION,
-                DocumentWrite = DocumentWritePermissions.REGISTRATION
+                DocumentWrite = DocumentWritePermissions.REGISTRATION,
+                // Launched content sends statements about activities the LRS has not seen yet
+                // (its interactions, the cmi5 moveOn category).
+                ActivityWrite = ActivityWritePermissions.ALL
             };
         }
 
@@ -80,7 +84,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions
         {
             return new TinCanPermissions {
                 StatementWrite = StatementWritePermissions.ALL,
-                DocumentWrite = DocumentWritePermissions.ALL
+                DocumentWrite = DocumentWritePermissions.ALL,
+                ActivityWrite = ActivityWritePermissions.ALL
             };
         }
 

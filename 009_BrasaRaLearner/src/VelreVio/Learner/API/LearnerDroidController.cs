@@ -279,7 +279,9 @@ namespace VelreVio.Learner.API
 	}
 	}
 #else
-using VelreVio.DataObjects.Entities;
+using BrasaRa.DataObjects;
+using BrasaRa.DataObjects.Entities;
+using DataObjects = BrasaRa.DataObjects;
 using System.Data;
 using System.Data.Linq;
 using Newtonsoft.Json;
@@ -287,15 +289,15 @@ using System.Web;
 
 namespace VelreVio.Learner.API
 	{
-	public class LearnerDroidController : VelreVio.Learner.API._ApiControllerBase
+	public class LearnerDroidController : BrasaRa._ApiControllerBase
 		{
-		public static Model Get()
+		public Model Get()
 			{
-			int userID = VelreVio.DataObjects.User.CurrentUserID;
+			int userID = BrasaRa.DataObjects.User.CurrentUserID;
 			
 			DataObjects.ActivityLog a = new DataObjects.ActivityLog();
 			bool isActivePayingUser = DataObjects.Users.IsEmployeePayingUser(userID);
-			a.AddLogEntry(userID, userID, userID, DataObjects.ActivityLog.ActivityTypeID.DroidKickstarter, userID, string.Format("{0} Time From Touch: {1} Destination: {2}", ((VelreVio.DataObjects.User.IsEmployeeUser) ? "Employee" : ((DataObjects.Users.IsExternalUser) ? "External" : "")), DataObjects.APIActivityRequest.AMOUNT_OF_TIME_FOR_TRANSACTION + "ms", isActivePayingUser.ToString().ToUpper()));
+			a.AddLogEntry(userID, userID, userID, DataObjects.ActivityLog.ActivityTypeID.DroidKickstarter, userID, string.Format("{0} Time From Touch: {1} Destination: {2}", ((BrasaRa.DataObjects.User.IsEmployeeUser) ? "Employee" : ((DataObjects.Users.IsExternalUser) ? "External" : "")), DataObjects.APIActivityRequest.AMOUNT_OF_TIME_FOR_TRANSACTION + "ms", isActivePayingUser.ToString().ToUpper()));
 
 			Model r = new Model();
 			
@@ -304,7 +306,7 @@ namespace VelreVio.Learner.API
 
 
 
-			DataObjects.Entities.DataImportUserAnnouncedUpdate userannouncedupdate = dc.DataImportUserAnnouncedUpdates.SingleOrDefault(m => m.ID == VelreVio.DataObjects.User.CurrentUserID);
+			DataObjects.Entities.DataImportUserAnnouncedUpdate userannouncedupdate = dc.DataImportUserAnnouncedUpdates.SingleOrDefault(m => m.ID == BrasaRa.DataObjects.User.CurrentUserID);
 			if (userannouncedupdate != null)
 				{
 				DateTime announce = DateTime.Parse(userannouncedupdate.CurrentAnnouncedTime.ToString());
@@ -318,11 +320,11 @@ namespace VelreVio.Learner.API
 
 
 
-			var userInformationtemp = dc.DataImportUsers.Where(u => u.ID == VelreVio.DataObjects.User.CurrentUserID)
-							.Select(u1 => new { u1.FirstName, u1.LastName, u1.EmailAddress })
+			var userInformationtemp = dc.DataImportUsers.Where(u => u.ID == BrasaRa.DataObjects.User.CurrentUserID)
+							.Select(u1 => new { u1.FirstName, u1.LastName, EmailAddress = u1.EMail })
 									.FirstOrDefault();
 
-			var nextcontinuecourseCreditCourse = dc.CourseDatas.Where(tr => tr.UserID == VelreVio.DataObjects.User.CurrentUserID)
+			var nextcontinuecourseCreditCourse = dc.CourseDatas.Where(tr => tr.UserID == BrasaRa.DataObjects.User.CurrentUserID)
 			.Where(tr => tr.CreditCourseID > 0)
 			.Where(tr => tr.DateCompleted == null)
 			.Where(tr => tr.DateDropped == null)
@@ -332,7 +334,7 @@ namespace VelreVio.Learner.API
 			.FirstOrDefault();
 
 
-			var mostRecentCreditCourse = dc.CourseDatas.Where(tr => tr.UserID == VelreVio.DataObjects.User.CurrentUserID)
+			var mostRecentCreditCourse = dc.CourseDatas.Where(tr => tr.UserID == BrasaRa.DataObjects.User.CurrentUserID)
 						.Where(tr => tr.CreditCourseID > 0)
 						.Select(m => new { m.ID, m.CreditCourseID, m.LastEntered })
 						.OrderByDescending(m1 => m1.LastEntered)
@@ -349,8 +351,8 @@ namespace VelreVio.Learner.API
 
 			TrainingCourses tc = new TrainingCourses();
 
-			var nextcontinuecourseNum = ((nextcontinuecourse == null) ? "" : ((!String.IsNullOrEmpty(nextcontinuecourse.Number.Trim())) ? (Convert.ToInt32(nextcontinuecourse.Number) < 10 ? "0" + nextcontinuecourse.Number : nextcontinuecourse.Number) : ""));
-			var mostRecentCourseNum = ((mostRecentCourse == null) ? "" : ((!String.IsNullOrEmpty(mostRecentCourse.Number.Trim())) ? (Convert.ToInt32(mostRecentCourse.Number) < 10 ? "0" + mostRecentCourse.Number : mostRecentCourse.Number) : ""));
+			var nextcontinuecourseNum = ((nextcontinuecourse == null) ? "" : ((!String.IsNullOrEmpty(nextcontinuecourse.Number.ToString().Trim())) ? (Convert.ToInt32(nextcontinuecourse.Number) < 10 ? "0" + nextcontinuecourse.Number : nextcontinuecourse.Number.ToString()) : ""));
+			var mostRecentCourseNum = ((mostRecentCourse == null) ? "" : ((!String.IsNullOrEmpty(mostRecentCourse.Number.ToString().Trim())) ? (Convert.ToInt32(mostRecentCourse.Number) < 10 ? "0" + mostRecentCourse.Number : mostRecentCourse.Number.ToString()) : ""));
 
 			var externalUnpaidAssignmentPolicy = DataObjects.Users.HasExternalUnpaidAssignmentPolicy(userID);
 
@@ -364,20 +366,20 @@ namespace VelreVio.Learner.API
 			r.Continue_Course_Id = ((nextcontinuecourse == null) ? 0 : nextcontinuecourse.ID);
 			r.Continue_Course = ((nextcontinuecourse == null) ? "" : string.Format("{0}{1}: {2}", nextcontinuecourse.Prefix, nextcontinuecourseNum, nextcontinuecourse.Title));
 			r.Continue_Course_Latest_Format_ID = ((nextcontinuecourse == null) ? 0 : nextcontinuecourse.OnDemandLearningFormatID);
-			r.BaseImageUrl = VelreVio.DataObjects.Database.DataDirectory + @"/";
-			r.Image=VelreVio.DataObjects.Database.DataDirectory+@"/TrainingCourseImages/" + ((nextcontinuecourse==null) ? "default" : tc.CoursePicExists(nextcontinuecourse.ID)) + ".png";
+			r.BaseImageUrl = BrasaRa.DataObjects.Database.DataDirectory + @"/";
+			r.Image=BrasaRa.DataObjects.Database.DataDirectory+@"/TrainingCourseImages/" + ((nextcontinuecourse==null) ? "default" : tc.CoursePicExists(nextcontinuecourse.ID)) + ".png";
 			
-			var booleanmodel = dc.rp_User_checkUserBools(VelreVio.DataObjects.User.CurrentUserID).FirstOrDefault();
+			var booleanmodel = dc.rp_User_checkUserBools(BrasaRa.DataObjects.User.CurrentUserID).FirstOrDefault();
 			bool isUSAdmin = ((booleanmodel.IsUSAdmin.HasValue) ? booleanmodel.IsUSAdmin.Value : false);
-			r.Can_Edit_Groups_Alerts = isUSAdmin || booleanmodel.IsGroupResponsible || VelreVio.DataObjects.User.IsCourseDirector;
-			r.All_Count = (int)dc.TrainingCourses.GetAllCount(VelreVio.DataObjects.User.CurrentUserID, VelreVio.DataObjects.User.IsEmployeeUser);
+			r.Can_Edit_Groups_Alerts = isUSAdmin || booleanmodel.IsGroupResponsible || BrasaRa.DataObjects.User.IsCourseDirector;
+			r.All_Count = (int)dc.TrainingCourses.GetAllCount(BrasaRa.DataObjects.User.CurrentUserID, BrasaRa.DataObjects.User.IsEmployeeUser);
 
-			r.Courses_Count = (int)dc.TrainingCourses.RetrieveCatalogCount(VelreVio.DataObjects.User.CurrentUserID, "");
+			r.Courses_Count = (int)dc.TrainingCourses.RetrieveCatalogCount(BrasaRa.DataObjects.User.CurrentUserID, "");
 
 
-			r.Conversations_Count = TrainingWallConversations.select_count_totalNewPosts(VelreVio.DataObjects.User.CurrentUserID, 0);
+			r.Conversations_Count = TrainingWallConversations.select_count_totalNewPosts(BrasaRa.DataObjects.User.CurrentUserID, 0);
 			//Get unread private messages count and add it to the Conversations_Count
-			string sprocParams = "@UserID=" + VelreVio.DataObjects.User.CurrentUserID;
+			string sprocParams = "@UserID=" + BrasaRa.DataObjects.User.CurrentUserID;
 			SchoolCenterPortalPrototypeObjectDataSource privateMessages = (SchoolCenterPortalPrototypeObjectDataSource)HttpContext.Current.Application["ObjectDataSource"];
 			using (DataTable dt = privateMessages.GetObjectBySprocParams("[rp_User_get_attentionNeededPostsCount]", sprocParams))
 				{
@@ -385,32 +387,32 @@ namespace VelreVio.Learner.API
 				r.Conversations_Count += privateMessagesCount;
 			}
 
-			r.Library_In_Progress_Count = (int)dc.TrainingCourses.RetrieveCatalogCountByCheckInProgress(VelreVio.DataObjects.User.CurrentUserID, "");
-			r.Library_Not_Completed_Count = (int)dc.TrainingCourses.RetrieveCatalogCountByNotCheckedOff(VelreVio.DataObjects.User.CurrentUserID, "");
-			r.Library_Completed_Count = (int)dc.TrainingCourses.RetrieveCatalogCountByCheckedOff(VelreVio.DataObjects.User.CurrentUserID, "");
+			r.Library_In_Progress_Count = (int)dc.TrainingCourses.RetrieveCatalogCountByCheckInProgress(BrasaRa.DataObjects.User.CurrentUserID, "");
+			r.Library_Not_Completed_Count = (int)dc.TrainingCourses.RetrieveCatalogCountByNotCheckedOff(BrasaRa.DataObjects.User.CurrentUserID, "");
+			r.Library_Completed_Count = (int)dc.TrainingCourses.RetrieveCatalogCountByCheckedOff(BrasaRa.DataObjects.User.CurrentUserID, "");
 
-			r.Learning_Plans_Count = new TrainingLearningPlans().RetrieveByUser(VelreVio.DataObjects.User.CurrentUserID).Count();
+			r.Learning_Plans_Count = new TrainingLearningPlans().RetrieveByUser(BrasaRa.DataObjects.User.CurrentUserID).Count();
 
 			string CalendarEventsOptions="EventsKickstarterData";
 			System.Data.Linq.DataContext CalendarDC = (System.Data.Linq.DataContext)HttpContext.Current.Application[CalendarEventsOptions];
-			Table<SitePap_sp_CalendarEventRetrieveAllByUserIDResult> CalTables = CalendarDC.GetTable<SitePap_sp_CalendarEventRetrieveAllByUserIDResult>();
-			var calendareventsret = CalTables.FromSqlQuery("rp_Training_CalendarEvents_select_allByUserIDCount @userID={0}", VelreVio.DataObjects.User.CurrentUserID).FirstOrDefault().Conversations_Count; 
+			System.Data.Linq.Table<SitePap_sp_CalendarEventRetrieveAllByUserIDResult> CalTables = CalendarDC.GetTable<SitePap_sp_CalendarEventRetrieveAllByUserIDResult>();
+			var calendareventsret = CalTables.FromSqlQuery("rp_Training_CalendarEvents_select_allByUserIDCount @userID={0}", BrasaRa.DataObjects.User.CurrentUserID).FirstOrDefault().Conversations_Count; 
 			r.Events_Count = calendareventsret;
 
-			r.Library_Subscriptions_Count = TrainingSubscriptions.GetSubscriptionsCount(VelreVio.DataObjects.User.CurrentUserID);
-			r.Groups_Count = (VelreVio.DataObjects.User.IsEmployeeUser) ? TrainingWallGroups.select_totalGroupsWithAccess(VelreVio.DataObjects.User.CurrentUserID) : 0;
+			r.Library_Subscriptions_Count = TrainingSubscriptions.GetSubscriptionsCount(BrasaRa.DataObjects.User.CurrentUserID);
+			r.Groups_Count = (BrasaRa.DataObjects.User.IsEmployeeUser) ? TrainingWallGroups.select_totalGroupsWithAccess(BrasaRa.DataObjects.User.CurrentUserID) : 0;
 			r.Library_In_Progress_Indicator = (r.Library_In_Progress_Count > 0);
 			r.Library_Not_Completed_Indicator = (r.Library_Not_Completed_Count > 0);
 			r.Library_Completed_Indicator = (r.Library_Completed_Count > 0);
 			r.Is_Active_Paying_User = isActivePayingUser;
 			r.Plan_Code_Changed = false;
-			r.Reg_Code = VelreVio.DataObjects.User.CurrentUserGTS().RegistrationCode;
-			r.BaseUrl = VelreVio.DataObjects.Database.DataDirectory;
-			r.Is_Employee_User = VelreVio.DataObjects.User.IsEmployeeUser;
+			r.Reg_Code = BrasaRa.DataObjects.User.CurrentUserGTS().RegistrationCode;
+			r.BaseUrl = BrasaRa.DataObjects.Database.DataDirectory;
+			r.Is_Employee_User = BrasaRa.DataObjects.User.IsEmployeeUser;
 			r.Employee_Attestation_Agreement_Updated = false;
 			r.External_User_Unpaid_Assignment_Count = ((externalUnpaidAssignmentPolicy) ?
-				dc.rp_Training_Catalog_select_allUnpaidAssignmentCount(VelreVio.DataObjects.User.CurrentUserID).First().NumUnpaidAssignments.Value : 0);
-			r.User_Term_Agreement_Updated = (VelreVio.DataObjects.User.CurrentUserGTS().GetCurrentSchoolAgreement(VelreVio.DataObjects.User.CurrentUser.OrganizationalGroupID) == null) ? false : VelreVio.DataObjects.User.CurrentUserGTS().GetCurrentSchoolAgreement(VelreVio.DataObjects.User.CurrentUser.OrganizationalGroupID).ValidAgreement;
+				dc.rp_Training_Catalog_select_allUnpaidAssignmentCount(BrasaRa.DataObjects.User.CurrentUserID).First().NumUnpaidAssignments.Value : 0);
+			r.User_Term_Agreement_Updated = (BrasaRa.DataObjects.User.CurrentUserGTS().GetCurrentSchoolAgreement(BrasaRa.DataObjects.User.CurrentUser.OrganizationalGroupID) == null) ? false : BrasaRa.DataObjects.User.CurrentUserGTS().GetCurrentSchoolAgreement(BrasaRa.DataObjects.User.CurrentUser.OrganizationalGroupID).ValidAgreement;
 
 			return r;
 			}
