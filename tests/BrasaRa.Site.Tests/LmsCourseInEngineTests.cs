@@ -96,50 +96,62 @@ namespace BrasaRa.Site.Tests
             }
             // the engine's settings as on the site: asked of the integration
             __BaseConfigurationManager.BaseSettingsStore = new EnvironmentVariableKeyValueStore(new IntegrationKeyValueStore());
+            Integration.SetImplementation(site, true);
+            ExternalConfiguration config = Integration.Implementation.GetExternalConfigurationObject();
+
+            // The course's package 1 in the engine, and the learner's first attempt of it.
+            string dir = Path.Combine(content, "package");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "imsmanifest.xml"), Scorm12);
+            File.WriteAllText(Path.Combine(dir, "index.html"), "<html><body>SCO</body></html>");
+            var package = new VelreVioPackageId { TrainingCourseId = courseId, TrainingCoursePackageNumber = 1 };
+            ImportResult imported = ScormEngineManager.Implementation.CreatePackage(package, Import.Implementation.ParseManifest(Path.Combine(dir, "imsmanifest.xml"), config), dir, config);
+            Assert.True(imported.WasSuccessful, imported.Message);
+            var registration = new VelreVioRegistrationId { TrainingCourseId = courseId, TrainingCoursePackageNumber = 1, UserId = userId, AttemptId = 1 };
+            ScormEngineManager.Implementation.CreateRegistration(true, registration, package, config);
+            Assert.Equal("kofi", Integration.Implementation.GetLearnerInformation(registration, config).Id);
+
+            // The player posts the registration's runtime document back: the SCO passed with 85%, and the learner exits.
+            XmlDocument runtime = Delivery.Implementation.GetRegistration(registration, config).GetRuntimeXml();
+            foreach (XmlElement activity in runtime.SelectNodes("//Activity"))
             {
-                Integration.SetImplementation(site, true);
-                ExternalConfiguration config = Integration.Implementation.GetExternalConfigurationObject();
+                activity.SetAttribute("AttemptProgressStatus", "1");
+                activity.SetAttribute("AttemptCompletionStatus", "1");
+            }
+            foreach (XmlElement rt in runtime.SelectNodes("//ActivityRunTime"))
+            {
+                rt.SetAttribute("CompletionStatus", "2");
+                rt.SetAttribute("SuccessStatus", "2");
+                rt.SetAttribute("ScoreScaled", "0.85");
+                XmlElement interaction = runtime.CreateElement("ActivityRunTimeInteraction");
+                interaction.SetAttribute("ActivityId", rt.GetAttribute("ActivityId"));
+                interaction.SetAttribute("Index", "0");
+                interaction.SetAttribute("Id", "q1");
+                interaction.SetAttribute("Type", "1");
+                interaction.SetAttribute("Result", "1");
+                interaction.SetAttribute("TimestampUtc", "2026-12-13T15:00:00.0Z");
+                rt.AppendChild(interaction);
+            }
+            var answer = new StringWriter();
+            using (var body = new MemoryStream(Encoding.UTF8.GetBytes(runtime.OuterXml)))
+            {
+                var request = new HttpRequest("RecordResults.aspx", "http://127.0.0.1/Engine/RecordResults.aspx", "");
+                new ScormRuntimeUpdateRequest().Process(body, true, registration, config, 1, request, new HttpResponse(answer), false);
+            }
+            Assert.Contains("<error present=\"false\">", answer.ToString());
 
-                // The course's package 1 in the engine, and the learner's first attempt of it.
-                string dir = Path.Combine(content, "package");
-                Directory.CreateDirectory(dir);
-                File.WriteAllText(Path.Combine(dir, "imsmanifest.xml"), Scorm12);
-                File.WriteAllText(Path.Combine(dir, "index.html"), "<html><body>SCO</body></html>");
-                var package = new VelreVioPackageId { TrainingCourseId = courseId, TrainingCoursePackageNumber = 1 };
-                ImportResult imported = ScormEngineManager.Implementation.CreatePackage(package, Import.Implementation.ParseManifest(Path.Combine(dir, "imsmanifest.xml"), config), dir, config);
-                Assert.True(imported.WasSuccessful, imported.Message);
-                var registration = new VelreVioRegistrationId { TrainingCourseId = courseId, TrainingCoursePackageNumber = 1, UserId = userId, AttemptId = 1 };
-                ScormEngineManager.Implementation.CreateRegistration(true, registration, package, config);
-                Assert.Equal("kofi", Integration.Implementation.GetLearnerInformation(registration, config).Id);
-
-                // The player posts the registration's runtime document back: the SCO passed with 85%, and the learner exits.
-                XmlDocument runtime = Delivery.Implementation.GetRegistration(registration, config).GetRuntimeXml();
-                foreach (XmlElement activity in runtime.SelectNodes("//Activity"))
-                {
-                    activity.SetAttribute("AttemptProgressStatus", "1");
-                    activity.SetAttribute("AttemptCompletionStatus", "1");
-                }
-                foreach (XmlElement rt in runtime.SelectNodes("//ActivityRunTime"))
-                {
-                    rt.SetAttribute("CompletionStatus", "2");
-                    rt.SetAttribute("SuccessStatus", "2");
-                    rt.SetAttribute("ScoreScaled", "0.85");
-                }
-                var answer = new StringWriter();
-                using (var body = new MemoryStream(Encoding.UTF8.GetBytes(runtime.OuterXml)))
-                {
-                    var request = new HttpRequest("RecordResults.aspx", "http://127.0.0.1/Engine/RecordResults.aspx", "");
-                    new ScormRuntimeUpdateRequest().Process(body, true, registration, config, 1, request, new HttpResponse(answer), false);
-                }
-                Assert.Contains("<error present=\"false\">", answer.ToString());
-
-                using (var dc = Database.DataContext())
-                {
-                    var attempt = dc.Scorm_SS_Completions.Single(c => c.user_id == userId && c.training_course_id == courseId && c.attempt_id == 1);
-                    Assert.Equal(102, attempt.CompletionStatusID);
-                    Assert.Equal(85m, Math.Round(attempt.Score.Value, 2));
-                    Assert.Equal(102, dc.TrainingCourseCompletions.Single(c => c.UserID == userId && c.TrainingCourseID == courseId).TrainingCourseCompletionStatusID);
-                }
+            using (var dc = Database.DataContext())
+            {
+                var attempt = dc.Scorm_SS_Completions.Single(c => c.user_id == userId && c.training_course_id == courseId && c.attempt_id == 1);
+                Assert.Equal(102, attempt.CompletionStatusID);
+                Assert.Equal(85m, Math.Round(attempt.Score.Value, 2));
+                Assert.Equal(102, dc.TrainingCourseCompletions.Single(c => c.UserID == userId && c.TrainingCourseID == courseId).TrainingCourseCompletionStatusID);
+            }
+            // at the exit, the attempt's interactions
+            using (var connection = new NpgsqlConnection(connectionString))
+            {
+                connection.Open();
+                Assert.Equal("q1", new NpgsqlCommand("SELECT \"InteractionID\" FROM \"Scorm_SS_Interactions\"", connection).ExecuteScalar());
             }
         }
     }

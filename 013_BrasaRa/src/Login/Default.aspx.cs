@@ -24,6 +24,22 @@ namespace BrasaRa.Login
             // The base load runs first because it sets Version, which the pushed asset paths need.
             base.Page_Load(sender, e);
 
+            // The login form posts back here: sign in with the posted e-mail and password and go on to the page asked for; a
+            // failed sign-in shows the page again with the posted values.
+            if (Request.HttpMethod == "POST" && !string.IsNullOrEmpty(Request["txtEmail"]))
+            {
+                try
+                {
+                    Authentication.SignIn(Request["txtEmail"], Request["txtPassword"], Request["chkAutomaticLogin"] == "on");
+                    Response.Redirect(System.Web.Security.FormsAuthentication.GetRedirectUrl(Request["txtEmail"], false), false);
+                    return;
+                }
+                catch (Exception)
+                {
+                    // SignIn has logged the refusal
+                }
+            }
+
             // Property names are camel-cased so the login script can read the model in its own
             // naming style.
             Model = JsonConvert.SerializeObject(new Login.LoginModel(Request, Response), new JsonSerializerSettings { ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver() });

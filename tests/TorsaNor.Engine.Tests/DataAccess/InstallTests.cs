@@ -19,6 +19,9 @@ namespace TorsaNor.Engine.Tests.DataAccess
 
         public InstallTests()
         {
+            // The engine makes its system object store once per process: make it on the other tests' database, not on this one.
+            EngineDatabase.Use();
+            TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage.ExpirableObjectStoreFactory.GetSystemObjectStore();
             string server = Environment.GetEnvironmentVariable("BRASARA_TEST_PG");
             Assert.False(string.IsNullOrEmpty(server), "BRASARA_TEST_PG must name a PostgreSQL server");
             adminConnectionString = new NpgsqlConnectionStringBuilder(server) { Database = "postgres" }.ConnectionString;
