@@ -11,74 +11,21 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Discovery
     /// the connection's own database. Column types are mapped back to the engine's types the way
     /// MySqlDdlGenerator writes them, with the hint schemas breaking ties.
     /// </summary>
-    public class MySqlSchemaDiscovererImplementation : SchemaDiscovererImplementation
+    public class MySqlSchemaDiscovererImplementation : InformationSchemaDiscovererImplementation
     {
         private static readonly ILogger Logger = LoggingFacade.GetLogger(typeof(MySqlSchemaDiscovererImplementation));
 
         public MySqlSchemaDiscovererImplementation(DataHelperFactory factory)
             : base(factory) {}
 
-        private string SchemaExpression
+        protected override string SchemaExpression
         {
             get { return string.IsNullOrEmpty(Schema) ? "DATABASE()" : QuoteString(Schema); }
         }
 
-        private static SPParam NameParam(string name, string value)
+        protected override SPParamType NameType
         {
-            return new SPParam(name, value, SPParamType.VARCHAR);
-        }
-
-        private int Count(string sql, params SPParam[] parameters)
-        {
-            return DataHelperFactory.CreateDataHelper().ExecuteSQLReturnInt(sql, new ArrayList(parameters));
-        }
-
-        private DbRow[] Rows(string sql, params SPParam[] parameters)
-        {
-            return DataHelperFactory.CreateDataHelper().ExecuteSQLReturnDbRows(sql, new ArrayList(parameters));
-        }
-
-        public override bool DoesTableExist(string tableName)
-        {
-            if (String.IsNullOrEmpty(tableName)) {
-                throw new ArgumentNullException("tableName");
-            }
-            return Count(string.Format(@"
-                SELECT COUNT(*) FROM information_schema.tables
-                WHERE table_schema = {0} AND table_name = @table_name", SchemaExpression),
-                NameParam("table_name", tableName)) > 0;
-        }
-
-        public override bool DoesColumnExist(string tableName, string columnName)
-        {
-            if (String.IsNullOrEmpty(tableName)) {
-                throw new ArgumentNullException("tableName");
-            }
-            if (String.IsNullOrEmpty(columnName)) {
-                throw new ArgumentNullException("columnName");
-            }
-            return Count(string.Format(@"
-                SELECT COUNT(*) FROM information_schema.columns
-                WHERE table_schema = {0} AND table_name = @table_name AND column_name = @column_name", SchemaExpression),
-                NameParam("table_name", tableName), NameParam("column_name", columnName)) > 0;
-        }
-
-        public override bool DoesForeignKeyExist(string fkName)
-        {
-            if (String.IsNullOrEmpty(fkName)) {
-                throw new ArgumentNullException("fkName");
-            }
-            return Count(string.Format(@"
-                SELECT COUNT(*) FROM information_schema.table_constraints
-                WHERE constraint_schema = {0} AND constraint_type = 'FOREIGN KEY' AND constraint_name = @fk_name",
-                SchemaExpression), NameParam("fk_name", fkName)) > 0;
-        }
-
-        public override IList<string> GetTableNames()
-        {
-            return DbRowsToStrings(Rows(string.Format(@"
-                SELECT table_name AS table_name FROM information_schema.tables
-                WHERE table_schema = {0} AND table_type = 'BASE TABLE'", SchemaExpression)), "table_name");
+            get { return SPParamType.VARCHAR; }
         }
 
         public override IList<ColumnInfo> GetColumns(string tableName, HintSchemas hints)

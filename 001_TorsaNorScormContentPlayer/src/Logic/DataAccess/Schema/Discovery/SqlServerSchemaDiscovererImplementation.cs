@@ -12,74 +12,21 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Discovery
     /// way SqlServerDdlGenerator writes them, with the hint schemas breaking ties. (No SQL Server runs on this
     /// machine, so this has not been tried against one.)
     /// </summary>
-    public class SqlServerSchemaDiscovererImplementation : SchemaDiscovererImplementation
+    public class SqlServerSchemaDiscovererImplementation : InformationSchemaDiscovererImplementation
     {
         private static readonly ILogger Logger = LoggingFacade.GetLogger(typeof(SqlServerSchemaDiscovererImplementation));
 
         public SqlServerSchemaDiscovererImplementation(DataHelperFactory factory)
             : base(factory) {}
 
-        private string SchemaExpression
+        protected override string SchemaExpression
         {
             get { return string.IsNullOrEmpty(Schema) ? "SCHEMA_NAME()" : QuoteString(Schema); }
         }
 
-        private static SPParam NameParam(string name, string value)
+        protected override SPParamType NameType
         {
-            return new SPParam(name, value, SPParamType.NVARCHAR);
-        }
-
-        private int Count(string sql, params SPParam[] parameters)
-        {
-            return DataHelperFactory.CreateDataHelper().ExecuteSQLReturnInt(sql, new ArrayList(parameters));
-        }
-
-        private DbRow[] Rows(string sql, params SPParam[] parameters)
-        {
-            return DataHelperFactory.CreateDataHelper().ExecuteSQLReturnDbRows(sql, new ArrayList(parameters));
-        }
-
-        public override bool DoesTableExist(string tableName)
-        {
-            if (String.IsNullOrEmpty(tableName)) {
-                throw new ArgumentNullException("tableName");
-            }
-            return Count(string.Format(@"
-                SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES
-                WHERE TABLE_SCHEMA = {0} AND TABLE_NAME = @table_name", SchemaExpression),
-                NameParam("table_name", tableName)) > 0;
-        }
-
-        public override bool DoesColumnExist(string tableName, string columnName)
-        {
-            if (String.IsNullOrEmpty(tableName)) {
-                throw new ArgumentNullException("tableName");
-            }
-            if (String.IsNullOrEmpty(columnName)) {
-                throw new ArgumentNullException("columnName");
-            }
-            return Count(string.Format(@"
-                SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS
-                WHERE TABLE_SCHEMA = {0} AND TABLE_NAME = @table_name AND COLUMN_NAME = @column_name", SchemaExpression),
-                NameParam("table_name", tableName), NameParam("column_name", columnName)) > 0;
-        }
-
-        public override bool DoesForeignKeyExist(string fkName)
-        {
-            if (String.IsNullOrEmpty(fkName)) {
-                throw new ArgumentNullException("fkName");
-            }
-            return Count(string.Format(@"
-                SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS
-                WHERE CONSTRAINT_SCHEMA = {0} AND CONSTRAINT_TYPE = 'FOREIGN KEY' AND CONSTRAINT_NAME = @fk_name",
-                SchemaExpression), NameParam("fk_name", fkName)) > 0;
-        }
-
-        public override IList<string> GetTableNames()
-        {
-            return DbRowsToStrings(Rows(string.Format(@"
-                SELECT TABLE_NAME AS table_name FROM INFORMATION_SCHEMA.TABLES
-                WHERE TABLE_SCHEMA = {0} AND TABLE_TYPE = 'BASE TABLE'", SchemaExpression)), "table_name");
+            get { return SPParamType.NVARCHAR; }
         }
 
         public override IList<ColumnInfo> GetColumns(string tableName, HintSchemas hints)
