@@ -161,6 +161,9 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.OnDemandRegistrationsXapi
 				// Registration is checked first because PackageInfo and Learner dereference the
 				// relevant activity and actor, which only exist when a registration was produced.
 				disposition.MayUpdateRegistration = mapper.RollupStatement;
+				// The registration's learner is made from this statement's actor, not the actor the
+				// integration gives the registration, so the mapping stands for the actor check.
+				disposition.Statement.__OverrideActorMatchCheck = mapper.RollupStatement;
 				disposition.Registration = registrationId;
 				disposition.PackageInfo = mapper.PackageInfo;
 				disposition.Learner = mapper.Learner;
@@ -280,8 +283,8 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.OnDemandRegistrationsXapi
         }
 
 		/// <summary>
-		/// Not read by the mapper itself; RollupStatement is never set in the mapper, so
-		/// MayUpdateRegistration is always assigned false.
+		/// When set, statements mapped by this filter do not roll up into their registration
+		/// (the mapper's RollupStatement, assigned to MayUpdateRegistration).
 		/// </summary>
 		public bool NoRollup
         {

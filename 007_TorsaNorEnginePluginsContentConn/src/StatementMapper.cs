@@ -61,6 +61,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.OnDemandRegistrationsXapi
 			this.context = context;
 			this.filter = filter;
 			this.statement = statement.Statement;
+			this.RollupStatement = !filter.Activity.NoRollup;
 		}
 		
 		/// <summary>

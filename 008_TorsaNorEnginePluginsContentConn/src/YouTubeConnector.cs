@@ -107,6 +107,8 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.YouTube
                         // Only title and description are carried into the item metadata;
                         // thumbnails and channel data are dropped.
                         curContent.Item.Metadata = ParseMetaData(result.Snippet);
+                        // What the stored content list's search matches: the title and description.
+                        curContent.SearchText = result.Snippet.Title + " " + result.Snippet.Description;
 
                         content.Add(curContent);
                     }

@@ -29,6 +29,7 @@ namespace BrasaRa
             Application["ObjectDataSource"] = new DataObjects.SchoolCenterPortalPrototypeObjectDataSource();
             Application["EventsKickstarterData"] = DataObjects.Database.LinqDataContext();
             GlobalConfiguration.Configure(WebApiConfig.Register);
+            System.Web.Hosting.HostingEnvironment.RegisterVirtualPathProvider(new Helpers.PathAsOnDiskProvider());
             RouteTable.Routes.EnableFriendlyUrls();
             Logger.Debug("Application_Start: FINISHED");
         }
@@ -92,6 +93,7 @@ namespace BrasaRa
             {
                 Startup.Start();
             }
+            Helpers.ServePathAsOnDisk();
 
             if ((bool)Application["AlwaysUseSSL"]
                 && Request.Url.Scheme == Uri.UriSchemeHttp
@@ -174,6 +176,7 @@ namespace BrasaRa
                 Response.Clear();
                 Response.ClearContent();
                 Response.ClearHeaders();
+                Response.StatusCode = 200; // as ClearHeaders does on .NET; Mono's keeps the 404
                 Server.Transfer(getDefaultFile());
                 Response.End();
             }
@@ -244,6 +247,13 @@ namespace BrasaRa
             // Code that runs when an unhandled error occurs
             var exc = Server.GetLastError();
             ExceptionLogging.Log("Application_Error Unhandled error " + HttpContext.Current.Request.Path, exc);
+            // Mono's handlers throw a missing file's 404 where IIS answers it: answer it, so that Application_EndRequest sends the
+            // paths of the single-page sites (e.g. learner/home) to their default pages
+            if ((exc as HttpException)?.GetHttpCode() == 404)
+            {
+                Server.ClearError();
+                Response.StatusCode = 404;
+            }
         }
 
         protected void Session_End(object sender, EventArgs e)

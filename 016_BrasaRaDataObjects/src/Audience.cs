@@ -35,8 +35,8 @@ namespace BrasaRa.DataObjects.Legacy
     {
         public enum CourseTypeEnum
         {
-            Video = 1,
-            Course = 2
+            Video = (int)TrainingCourse.TrainingCourseType.ELearning,
+            Course = (int)TrainingCourse.TrainingCourseType.InstructorLed
         }
     }
 }

@@ -30,8 +30,9 @@ namespace BrasaRa.DataObjects
     {
         /// <summary>
         /// The future events of the courses the learner may see (the RSS feed), soonest first, at the given office location
-        /// (-1: all): CalendarEventID, Title, Description, OfficeLocation, LabelForEventCoordinator, StartTime, EndTime,
-        /// TimeZoneID, DateEdited (none kept: null).
+        /// (-1: all): CalendarEventID, Title, Description, OfficeLocation, LabelForEventCoordinator, StartTime, EndTime (both
+        /// in UTC, which the feed and the learner search turn into the reader's time zone), TimeZoneID, PhysicalMeetingEnabled,
+        /// VirtualMeetingEnabled, DateEdited (none kept: null).
         /// </summary>
         public DataSet RetrieveFutureDetailsForUser(int userID, int companyLocationID)
         {
@@ -47,7 +48,8 @@ namespace BrasaRa.DataObjects
                               orderby e.StartTimeUTC
                               select new
                               {
-                                  e.ID, e.Title, e.Description, e.StartTime, e.EndTime, e.TimeZoneID,
+                                  e.ID, e.Title, e.Description, StartTime = e.StartTimeUTC, EndTime = e.EndTimeUTC, e.TimeZoneID,
+                                  e.PhysicalMeetingEnabled, e.VirtualMeetingEnabled,
                                   OfficeLocation = e.TrainingRoom == null ? null : e.TrainingRoom.CompanyLocation.Name,
                                   Coordinator = e.User == null ? null : (e.User.FirstName ?? "") + " " + (e.User.LastName ?? "")
                               }).ToList();
@@ -57,6 +59,7 @@ namespace BrasaRa.DataObjects
                     DataTables.Col<dynamic>("Description", e => e.Description), DataTables.Col<dynamic>("OfficeLocation", e => e.OfficeLocation),
                     DataTables.Col<dynamic>("LabelForEventCoordinator", e => e.Coordinator), DataTables.Col<dynamic>("StartTime", e => e.StartTime),
                     DataTables.Col<dynamic>("EndTime", e => e.EndTime), DataTables.Col<dynamic>("TimeZoneID", e => e.TimeZoneID),
+                    DataTables.Col<dynamic>("PhysicalMeetingEnabled", e => e.PhysicalMeetingEnabled), DataTables.Col<dynamic>("VirtualMeetingEnabled", e => e.VirtualMeetingEnabled),
                     DataTables.Col<dynamic>("DateEdited", e => null)));
                 return ds;
             }

@@ -38,6 +38,7 @@ namespace BrasaRa.DataObjects
                 Apply("2026-12-13 Credit jurisdictions, page roles of the people chooser and attachment router", DBImport.DataImportMigrations.JurisdictionsAndPageRoles);
                 Apply("2026-12-13 Time zones, certificate identities and location time zones", CleMigrations.TimeZonesAndCertificateIdentities);
                 Apply("2026-12-13 Procedures of the engine integration", ScormProcedures.Create);
+                Apply("2026-12-13 Page role of the site's start page", SeedSitePageRoles);
             }
         }
 
@@ -146,11 +147,12 @@ namespace BrasaRa.DataObjects
             dc.Db.Database.ExecuteSqlRaw("ALTER TABLE \"DataImportUsers\" ADD COLUMN IF NOT EXISTS \"Company\" text, ADD COLUMN IF NOT EXISTS \"Section\" text, ADD COLUMN IF NOT EXISTS \"Department\" text");
         }
 
-        /// <summary>The role map rows of the SharePoint web parts (any user) and of the user manager and page-role pages (administrators).</summary>
+        /// <summary>The role map rows of the site's start page and the SharePoint web parts (any user) and of the user manager and page-role pages (administrators).</summary>
         private static void SeedSitePageRoles(DataContext dc)
         {
             string[] userPages =
             {
+                "~/default.aspx",
                 "~/sharepoint/learningsite/plansinprogress.aspx",
                 "~/velnolia/learningsite/bestratedvideos.aspx",
                 "~/velnolia/learningsite/currentevents.aspx",

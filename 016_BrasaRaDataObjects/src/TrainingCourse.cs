@@ -8,10 +8,11 @@ namespace BrasaRa.DataObjects
     /// <summary>A course of the catalogue, read and written as a whole (the row of the TrainingCourses table and its lists).</summary>
     public partial class TrainingCourse
     {
+        /// <summary>The catalogue's course types: e-learning is 1 and instructor-led 2, as the landing pages' lists ask for them (videos 1, courses 2).</summary>
         public enum TrainingCourseType
         {
-            InstructorLed = 1,
-            ELearning = 2,
+            ELearning = 1,
+            InstructorLed = 2,
             Both = 3,
             Assessment = 4
         }

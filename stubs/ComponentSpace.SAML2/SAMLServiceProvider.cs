@@ -132,6 +132,44 @@ namespace ComponentSpace.SAML2
             response.Redirect(RedirectUrl(partner.SingleLogoutServiceUrl, "SAMLRequest", request, relayState), false);
         }
 
+        /// <summary>
+        /// Reads the identity provider's LogoutRequest (isRequest) or its LogoutResponse to InitiateSLO (HTTP-Redirect binding):
+        /// the issuer (partnerIdP), the request's reason and the relay state. A response that reports no success throws.
+        /// </summary>
+        public static void ReceiveSLO(HttpRequest request, out bool isRequest, out string logoutReason, out string partnerIdP, out string relayState)
+        {
+            var config = RequireConfiguration();
+            isRequest = !string.IsNullOrEmpty(request.QueryString["SAMLRequest"]);
+            string encoded = request.QueryString[isRequest ? "SAMLRequest" : "SAMLResponse"];
+            if (string.IsNullOrEmpty(encoded))
+            {
+                throw new SAMLException("The request has no SAMLRequest or SAMLResponse.");
+            }
+
+            var doc = new XmlDocument { XmlResolver = null };
+            doc.LoadXml(StandInIdentityProvider.Inflate(encoded));
+            var ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("samlp", ProtocolNamespace);
+            ns.AddNamespace("saml", AssertionNamespace);
+            var root = doc.SelectSingleNode(isRequest ? "/samlp:LogoutRequest" : "/samlp:LogoutResponse", ns) as XmlElement;
+            if (root == null)
+            {
+                throw new SAMLException("The message is not a SAML 2.0 " + (isRequest ? "LogoutRequest." : "LogoutResponse."));
+            }
+
+            var issuer = root.SelectSingleNode("saml:Issuer", ns);
+            partnerIdP = issuer == null ? null : issuer.InnerText.Trim();
+            RequirePartner(config, partnerIdP);
+            var status = root.SelectSingleNode("samlp:Status/samlp:StatusCode/@Value", ns);
+            if (!isRequest && (status == null || status.Value != SuccessStatus))
+            {
+                throw new SAMLException("The identity provider reported an error: " + (status == null ? "no status" : status.Value));
+            }
+
+            logoutReason = root.HasAttribute("Reason") ? root.GetAttribute("Reason") : null;
+            relayState = request.QueryString["RelayState"];
+        }
+
         private static Configuration RequireConfiguration()
         {
             if (SAMLController.Configuration == null)
@@ -151,7 +189,7 @@ namespace ComponentSpace.SAML2
             return partner;
         }
 
-        private static string RedirectUrl(string endpoint, string parameter, string message, string relayState)
+        internal static string RedirectUrl(string endpoint, string parameter, string message, string relayState)
         {
             byte[] deflated;
             using (var buffer = new MemoryStream())

@@ -1,7 +1,9 @@
 // Stand-in for the SAML identity provider that the package ComponentSpace.SAML2 talks to (an outside sign-in service, not
 // here): a plain local identity provider on this machine. It answers an AuthnRequest (HTTP-Redirect binding) with a form
 // asking who signs in, then posts an unsigned SAML Response (HTTP-POST binding) with that NameID and an "email"
-// attribute to the request's assertion consumer service. A LogoutRequest sends the browser back to its RelayState.
+// attribute to the request's assertion consumer service. It keeps no session of its own: a LogoutRequest is answered at once
+// with a LogoutResponse (success) at the service provider's single logout service, the appSetting
+// SamlStandInServiceProviderLogoutUrl (HTTP-Redirect binding), with the RelayState.
 // Its entity ID (the Issuer of its responses) is the appSetting SamlStandInIdentityProviderName.
 using System;
 using System.Configuration;
@@ -35,9 +37,21 @@ namespace ComponentSpace.SAML2
             ns.AddNamespace("samlp", SAMLServiceProvider.ProtocolNamespace);
             string relayState = context.Request["RelayState"];
 
-            if (doc.SelectSingleNode("/samlp:LogoutRequest", ns) != null)
+            XmlElement logout = doc.SelectSingleNode("/samlp:LogoutRequest", ns) as XmlElement;
+            if (logout != null)
             {
-                context.Response.Redirect(string.IsNullOrEmpty(relayState) ? "~/" : relayState, false);
+                string logoutUrl = ConfigurationManager.AppSettings["SamlStandInServiceProviderLogoutUrl"];
+                if (string.IsNullOrEmpty(logoutUrl))
+                {
+                    throw new HttpException(500, "The appSetting SamlStandInServiceProviderLogoutUrl is not set.");
+                }
+                string answer = string.Format(
+                    "<samlp:LogoutResponse xmlns:samlp=\"{0}\" xmlns:saml=\"{1}\" ID=\"_{2}\" Version=\"2.0\" IssueInstant=\"{3}\" Destination=\"{4}\" InResponseTo=\"{5}\">"
+                    + "<saml:Issuer>{6}</saml:Issuer><samlp:Status><samlp:StatusCode Value=\"{7}\"/></samlp:Status></samlp:LogoutResponse>",
+                    SAMLServiceProvider.ProtocolNamespace, SAMLServiceProvider.AssertionNamespace, Guid.NewGuid().ToString("N"),
+                    XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc), Escape(logoutUrl), Escape(logout.GetAttribute("ID")),
+                    Escape(EntityId), SAMLServiceProvider.SuccessStatus);
+                context.Response.Redirect(SAMLServiceProvider.RedirectUrl(logoutUrl, "SAMLResponse", answer, relayState), false);
                 return;
             }
             XmlElement request = doc.SelectSingleNode("/samlp:AuthnRequest", ns) as XmlElement;
@@ -84,7 +98,7 @@ namespace ComponentSpace.SAML2
             return System.Security.SecurityElement.Escape(value ?? string.Empty);
         }
 
-        private static string Inflate(string encoded)
+        internal static string Inflate(string encoded)
         {
             using (var input = new MemoryStream(Convert.FromBase64String(encoded)))
             using (var deflate = new DeflateStream(input, CompressionMode.Decompress))

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
+using System.Reflection;
+using System.Security.Principal;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Security;
+using System.Web.SessionState;
+using BrasaRa.DataObjects;
 using ComponentSpace.SAML2;
 using Xunit;
 
@@ -11,7 +17,8 @@ namespace BrasaRa.Site.Tests
 {
     /// <summary>
     /// SAML sign-in (SAML/Login.aspx → identity provider → SAML/AssertionConsumerService.aspx): the service provider's
-    /// request reaches the stand-in identity provider, which answers with the person who signs in.
+    /// request reaches the stand-in identity provider, which answers with the person who signs in; and SAML sign-out
+    /// (Logout.aspx → identity provider → SAML/SLOService.aspx).
     /// </summary>
     public class SamlStandInTests
     {
@@ -96,6 +103,55 @@ namespace BrasaRa.Site.Tests
             Assert.Equal("mara@example.test", userName);
             Assert.Equal("mara@example.test", attributes["email"]);
             Assert.Equal("/learner/", relayState);
+            HttpContext.Current = null;
+        }
+
+        [Fact]
+        public void SamlSignOutGoesThroughTheIdentityProviderAndEndsSignedOutOnTheLoginPage()
+        {
+            SiteDataTests.UseDatabase();
+            if (AppDomain.CurrentDomain.GetData(".appPath") == null)
+            {
+                AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            }
+            SAMLController.Configuration = new Configuration { ServiceProviderName = "http://127.0.0.1/", AssertionConsumerServiceUrl = "http://127.0.0.1/SAML/AssertionConsumerService.aspx" };
+            SAMLController.Configuration.PartnerIdentityProviders["StandInIdentityProvider"] = new PartnerIdentityProvider { Name = "StandInIdentityProvider", SingleSignOnServiceUrl = "http://127.0.0.1/saml-idp/sso", SingleLogoutServiceUrl = "http://127.0.0.1/saml-idp/slo" };
+
+            // a learner signed in through SAML, with the session the site keeps for them
+            var user = new User { FirstName = "Sam", LastName = "Tester", eMail = "sam" + Guid.NewGuid().ToString("N") + "@example.test" };
+            user.Save();
+            var session = new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            // a request of the learner's browser
+            Func<string, HttpContext> signedIn = url =>
+            {
+                HttpContext.Current = new HttpContext(new Request("GET", url, null));
+                // the site's settings (Web.config): its identity provider, and where that one answers a LogoutRequest
+                NameValueCollection settings = System.Configuration.ConfigurationManager.AppSettings;
+                typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
+                settings["SamlIdProvider"] = "StandInIdentityProvider";
+                settings["SamlStandInServiceProviderLogoutUrl"] = "http://127.0.0.1/SAML/SLOService.aspx";
+                HttpContext.Current.User = new GenericPrincipal(new GenericIdentity(user.ID.ToString(), "Forms"), new[] { "User" });
+                SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
+                return HttpContext.Current;
+            };
+
+            // sign-out hands over to the identity provider, which answers at the site's single logout service
+            HttpContext logout = signedIn("http://127.0.0.1/Logout.aspx");
+            logout.Session["CurrentUser_UserID"] = user.ID;
+            logout.Session["CurrentUser_Preferences_SamlAuthenticated"] = true;
+            new Logout().ProcessRequest(logout);
+            Assert.StartsWith("http://127.0.0.1/saml-idp/slo?SAMLRequest=", logout.Response.RedirectLocation);
+            HttpContext idp = signedIn(logout.Response.RedirectLocation);
+            new StandInIdentityProvider().ProcessRequest(idp);
+            Assert.StartsWith("http://127.0.0.1/SAML/SLOService.aspx?SAMLResponse=", idp.Response.RedirectLocation);
+
+            // its answer signs the learner out here too, on the login page
+            HttpContext slo = signedIn(idp.Response.RedirectLocation);
+            new SAML.SLOService().ProcessRequest(slo);
+            Assert.EndsWith("/login/?logout", slo.Response.RedirectLocation);
+            Assert.True(slo.Response.Cookies[FormsAuthentication.FormsCookieName].Expires < DateTime.Now);
+            Assert.Equal("False", new User().Preferences(user.ID, "CurrentUser_Preferences_SamlAuthenticated"));
             HttpContext.Current = null;
         }
     }

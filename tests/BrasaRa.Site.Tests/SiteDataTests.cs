@@ -17,7 +17,7 @@ namespace BrasaRa.Site.Tests
     /// </summary>
     public class SiteDataTests
     {
-        private static void UseDatabase()
+        internal static void UseDatabase()
         {
             string server = Environment.GetEnvironmentVariable("BRASARA_TEST_PG");
             if (string.IsNullOrEmpty(server))

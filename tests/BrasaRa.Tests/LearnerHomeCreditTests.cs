@@ -81,6 +81,8 @@ namespace BrasaRa.Tests
                 dc.SubmitChanges();
                 agencyId = agency.ID;
                 creditId = credit.ID;
+                // the credit page's Courses are its instructor-led courses
+                dc.TrainingCourses.Single(c => c.ID == course.ID).InstructorLed = true;
                 dc.TrainingCourseCredits.InsertOnSubmit(new TrainingCourseCredit { TrainingCourseID = course.ID, CreditID = creditId, CreditsAwarded = 2 });
                 dc.SubmitChanges();
             }

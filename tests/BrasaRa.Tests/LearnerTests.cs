@@ -95,6 +95,31 @@ namespace BrasaRa.Tests
         }
 
         [Fact]
+        public void MarkedCompletedAndSelfAttestedCoursesAnswerAsCompletedForTheLearner()
+        {
+            User learner = Signed.NewUser("Mira");
+            int audienceId;
+            using (var dc = Database.DataContext())
+            {
+                var audience = new AudienceRow { Name = "Midwives" };
+                dc.Audiences.InsertOnSubmit(audience);
+                dc.SubmitChanges();
+                audienceId = audience.ID;
+                dc.UserAudiences.InsertOnSubmit(new UserAudience { UserID = learner.ID, AudienceID = audienceId });
+                dc.SubmitChanges();
+            }
+            var marked = NewCourse("Safe lifting", audienceId);
+            var attested = NewCourse("Hand hygiene", audienceId);
+            Signed.In(learner);
+
+            // both actions await the completion notices before they answer with the learner's course
+            LearnerCourseModel completed = new LearnerCourseController().SetCourseAsCompleted(marked.ID).GetAwaiter().GetResult();
+            Assert.True(completed.IsCourseCompletedSuccessfully);
+            LearnerCourseModel selfAttested = new LearnerCourseController().SelfAttestCompletion(attested.ID).GetAwaiter().GetResult();
+            Assert.True(selfAttested.IsCourseCompletedSuccessfully);
+        }
+
+        [Fact]
         public void CommentWaitsForApprovalThenShowsInTheCourseFeed()
         {
             User learner = Signed.NewUser("Cora");

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
+using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using Xunit;
 
 namespace TorsaNor.Engine.Api.Tests
@@ -77,10 +80,12 @@ namespace TorsaNor.Engine.Api.Tests
         [ApiFact]
         public void UploadedCourseIsImportedListedRetitledConfiguredPreviewedZippedAndDeleted()
         {
+            string since = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
             var job = ImportUploaded("h7upload", "Uploaded Course");
             Assert.Equal("COMPLETE", (string)job["status"]);
 
-            Assert.Contains("h7upload", ApiHost.Send("GET", "/api/v2/courses", authorization: Auth).Body);
+            // Other tests' courses fill the list's first page without since: list those updated since this test began.
+            Assert.Contains("h7upload", ApiHost.Send("GET", "/api/v2/courses?since=" + Uri.EscapeDataString(since), authorization: Auth).Body);
             var course = JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h7upload", authorization: Auth).Body);
             Assert.Equal("Uploaded Course", (string)course["title"]);
             Assert.Contains("\"version\"", ApiHost.Send("GET", "/api/v2/courses/h7upload/versions", authorization: Auth).Body);
@@ -133,6 +138,43 @@ namespace TorsaNor.Engine.Api.Tests
             finally
             {
                 listener.Close();
+            }
+        }
+
+        [ApiFact]
+        public void PagingTheCourseListListsEachCourseOnce()
+        {
+            foreach (string id in new[] { "h14page1", "h14page2", "h14page3" })
+            {
+                Assert.Equal("COMPLETE", (string)ImportUploaded(id, "Paged " + id)["status"]);
+            }
+            // A page of two courses (the list's page size without since).
+            var writer = new ConfigurationWriter(new SystemConfigurationScope());
+            writer.WriteSettings(ConfigurationWriter.SettingAsCollection("ApiResultLimitSinceNotSpecified", "2"));
+            try
+            {
+                var listed = new List<string>();
+                int pages = 0;
+                string more = null;
+                do
+                {
+                    var page = ApiHost.Send("GET", "/api/v2/courses" + (more == null ? "" : "?more=" + Uri.EscapeDataString(more)), authorization: Auth);
+                    Assert.True(page.Status == 200, page.Body);
+                    var body = JObject.Parse(page.Body);
+                    var ids = body["courses"].Select(c => (string)c["id"]).ToList();
+                    Assert.InRange(ids.Count, 1, 2);
+                    listed.AddRange(ids);
+                    pages++;
+                    more = (string)body["more"];
+                } while (more != null);
+
+                Assert.True(pages >= 2, "one page of " + listed.Count);
+                Assert.Equal(listed.Distinct(), listed);
+                Assert.Subset(new HashSet<string>(listed), new HashSet<string> { "h14page1", "h14page2", "h14page3" });
+            }
+            finally
+            {
+                writer.DeleteSetting("ApiResultLimitSinceNotSpecified");
             }
         }
 

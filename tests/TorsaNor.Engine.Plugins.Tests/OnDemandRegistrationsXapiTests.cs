@@ -1,9 +1,13 @@
 using System;
 using System.Collections;
+using TorsaNor.Engine.api.implementation;
+using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.ScormContentPlayer.Logic;
+using TorsaNor.ScormContentPlayer.Logic.Api;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
+using TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Json;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.V10;
 using Xunit;
@@ -13,21 +17,31 @@ namespace TorsaNor.Engine.Plugins.Tests
     [Collection("Engine database")]
     public class OnDemandRegistrationsXapiTests
     {
-        [Fact]
-        public void StatementsFromAnUnknownActivityCreateARegistration()
+        /// <summary>A stored on-demand connector for the activities whose id matches the pattern.</summary>
+        private static ExternalConfiguration Configure(string activityPattern)
         {
             ExternalConfiguration config = EngineDatabase.Use();
             string id = "ondemand-" + Guid.NewGuid().ToString("N").Substring(0, 10);
             new PluginConfigurationRepository(config).CreatePluginConfiguration(new PluginConfiguration(id, "ContentConnector.OnDemandRegistrationsXapi",
-                "{\"xapiFilters\":[{\"activity\":{\"activityId\":{\"pattern\":\"^http://courses\\\\.example/\"}}}]}", null, config, true));
+                "{\"xapiFilters\":[{\"activity\":{\"activityId\":{\"pattern\":\"" + activityPattern + "\"}}}]}", null, config, true));
             XapiPluginHelper.ClearCache();
+            return config;
+        }
 
-            string activity = "http://courses.example/" + Guid.NewGuid().ToString("N");
-            var statement = (V10_Statement)TinCanJsonConverter.Instance.DeserializeJSON(
+        private static V10_Statement NewStatement(string activity, string verb, string result)
+        {
+            return (V10_Statement)TinCanJsonConverter.Instance.DeserializeJSON(
                 "{\"id\":\"" + Guid.NewGuid() + "\",\"actor\":{\"mbox\":\"mailto:ada@example.com\",\"name\":\"Ada\"}," +
-                "\"verb\":{\"id\":\"http://adlnet.gov/expapi/verbs/completed\"}," +
-                "\"object\":{\"id\":\"" + activity + "\",\"definition\":{\"name\":{\"en-US\":\"Forklift basics\"}}}," +
+                "\"verb\":{\"id\":\"http://adlnet.gov/expapi/verbs/" + verb + "\"}," +
+                "\"object\":{\"id\":\"" + activity + "\",\"definition\":{\"name\":{\"en-US\":\"Forklift basics\"}}}," + result +
                 "\"context\":{\"registration\":\"" + Guid.NewGuid() + "\"}}", typeof(V10_Statement));
+        }
+
+        [Fact]
+        public void StatementsFromAnUnknownActivityCreateARegistration()
+        {
+            ExternalConfiguration config = Configure("^http://courses\\\\.example/");
+            var statement = NewStatement("http://courses.example/" + Guid.NewGuid().ToString("N"), "completed", "");
             TCAPIContext context = Integration.Implementation.TinCanBuildContextForRegistrationStatementStorage(
                 Integration.Implementation.TinCanBuildContext(config, true), false);
 
@@ -36,6 +50,26 @@ namespace TorsaNor.Engine.Plugins.Tests
             StatementDispositionsForReg forReg = Assert.Single(batch.Values);
             Assert.True(forReg.RegistrationToBeCreated);
             Assert.True(Delivery.Implementation.DoesRegistrationExist(forReg.Registration, config));
+        }
+
+        [Fact]
+        public void PassedStatementRollsUpIntoTheRegistrationItCreates()
+        {
+            // The whole activity id makes the course and registration ids: each run's activity is a new course.
+            ExternalConfiguration config = Configure("^http://passed\\\\.example/.*");
+            var statement = NewStatement("http://passed.example/" + Guid.NewGuid().ToString("N"), "passed",
+                "\"result\":{\"success\":true,\"completion\":true},");
+            TCAPIContext context = Integration.Implementation.TinCanBuildContext(config, true);
+
+            // What the statement store does once the statement is stored.
+            ControllerImplementation.PostStoreStatements(context, new Statement[] { statement });
+
+            // The registration made for the statement's xAPI registration.
+            var created = (ApiExternalRegistrationId)Retrieve.Implementation.GetExtRegistrationIdFromTinCanRegId(statement.GetXapiRegistrationId(), config);
+            RegistrationSchema registration = new RegistrationServiceImplementation().GetRegistrationProgress(config,
+                created.ApiRegistrationId, false, false, false, false);
+            Assert.Equal(RegistrationCompletionEnum.COMPLETED, registration.RegistrationCompletion);
+            Assert.Equal(RegistrationSuccessEnum.PASSED, registration.RegistrationSuccess);
         }
 
         private static IStatementFilter Create(string userConfig)

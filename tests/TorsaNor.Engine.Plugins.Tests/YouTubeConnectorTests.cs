@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using LocalServices;
+using TorsaNor.Engine.api.implementation;
 using TorsaNor.Engine.api.v2.Models;
+using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Plugins;
+using TorsaNor.ScormContentPlayer.Util.Exceptions;
 using Xunit;
 
 namespace TorsaNor.Engine.Plugins.Tests
@@ -97,6 +102,40 @@ namespace TorsaNor.Engine.Plugins.Tests
             FindContentResponse found = Connector().FindContent(Search("safety part 7"));
 
             Assert.Equal(new[] { "vid7" }, found.Items.Select(i => i.Item.Id).ToArray());
+        }
+
+        [Fact]
+        public void RefreshJobCompletesAndItsVideosAreFoundByTheContentListSearch()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            var service = new ContentConnectorsServiceImplementation();
+            string connectorId = service.CreateConnector(new CreateConnectorSchema
+            {
+                ContentConnectorType = "ContentConnector.YouTube",
+                Configuration = new Dictionary<string, string> { { "Key", Key } }
+            }, config).Result;
+
+            string jobId = service.RefreshConnectorContentListJob(config, connectorId).Result;
+            RefreshConnectorResultSchema result = null;
+            for (int i = 0; i < 60 && (result == null || result.RefreshStatus == RefreshStatusEnum.SUBMITTED || result.RefreshStatus == RefreshStatusEnum.RUNNING); i++)
+            {
+                Thread.Sleep(500);
+                try
+                {
+                    result = service.GetRefreshJobStatus(jobId, config).Results.Single();
+                }
+                catch (NotFoundException)
+                {
+                    // The job has not stored its first status yet.
+                }
+            }
+
+            Assert.NotNull(result);
+            Assert.True(result.RefreshStatus == RefreshStatusEnum.COMPLETE, result.RefreshStatus + ": " + result.Message);
+            Assert.Equal(8, result.UpdatedItems);
+            // The stored list is searched by title and description, whatever their case.
+            ConnectorContentListSchema found = service.GetConnectorContentList(config, connectorId, null, null, false, "PASTA", false);
+            Assert.Equal(new[] { "other" }, found.ContentEntries.Select(e => e.Details.Id).ToArray());
         }
 
         [Fact]

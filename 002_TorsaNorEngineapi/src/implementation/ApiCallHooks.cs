@@ -211,8 +211,9 @@ namespace TorsaNor.Engine.api.implementation
 					Logger.Debug("Fallback authentication successful for: " + username);
 					return Credential.BuildRootCredential(username);
 				}
-				// now check db
-				var dbCreds = CredentialRepository.GetCredential(username, config);
+				// now check db, by the id as sent: stored credential ids keep their case, and PostgreSQL
+				// compares them by case (the lowercased name above serves the configured accounts)
+				var dbCreds = CredentialRepository.GetCredential(HeaderAuthentication.ParseHeader(authHeader, true)[0], config);
 				if (dbCreds != null && PasswordHashing.Verify(map, dbCreds.HashedSecret))
 				{
 					return dbCreds;

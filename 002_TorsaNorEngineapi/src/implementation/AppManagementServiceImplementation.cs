@@ -322,10 +322,11 @@ namespace TorsaNor.Engine.api.implementation {
                                       newCredential.RegistrationId,
                                       false);
 
-            IList<String> newScopes = newCredential.GetScopes();
+            // No scope list (a request that names no scopes) counts as an empty one.
+            IList<String> newScopes = newCredential.GetScopes() ?? new List<String>();
             // A credential with no scopes is unrestricted, so it may only be created by a
             // credential that is itself unrestricted.
-            if (newScopes.Count == 0 && authenticatingCredential.GetScopes().Count > 0)
+            if (newScopes.Count == 0 && (authenticatingCredential.GetScopes() ?? new List<String>()).Count > 0)
             {
                 throw new ForbiddenException("Credential to create has no scope limitations, but the credential creating it does.");
             }

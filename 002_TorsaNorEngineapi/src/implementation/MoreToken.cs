@@ -13,7 +13,7 @@ namespace TorsaNor.Engine.api.implementation
 	public class MoreToken
 	{
 		/// <summary>
-		/// Token layout: 8 bytes of Unix-epoch milliseconds, then a 4-byte int id or a 16-byte
+		/// Token layout: 8 bytes of the time's ticks (as precise as stored), then a 4-byte int id or a 16-byte
 		/// uuid, for 12 or 24 bytes in total.
 		/// </summary>
 		private const int TimeStampByteLength = 8;
@@ -49,7 +49,7 @@ namespace TorsaNor.Engine.api.implementation
 				if (idBytesCount != expectedIdBytes)
 					throw new ArgumentException(String.Format("Expected token to contain {0} id bytes, but it contained {1}", expectedIdBytes, idBytesCount), "token");
 
-				TimeStampUTC = DateUtil.FromUnixEpochMS(BitConverter.ToInt64(bytes, 0));
+				TimeStampUTC = new DateTime(BitConverter.ToInt64(bytes, 0), DateTimeKind.Utc);
 				// we know we know we use either uuids our ints to refer to our objects...
 				// we need to convert the uuid bytes to server thinks of as uuid strings
 				if (ConfigurationManager.GetBaseSettings().UseGuidAsObjectId)
@@ -73,7 +73,7 @@ namespace TorsaNor.Engine.api.implementation
 		public string Serialize()
 		{
 			var bytes = new byte[TimeStampByteLength + expectedIdBytes];
-			var timeBytes = BitConverter.GetBytes(DateUtil.GetUnixEpochMS(TimeStampUTC));
+			var timeBytes = BitConverter.GetBytes(TimeStampUTC.Ticks);
 			byte[] keyBytes;
 			// again we might need to complicate this if at some point we move away from using ints everywhere...
 			if (ConfigurationManager.GetBaseSettings().UseGuidAsObjectId)

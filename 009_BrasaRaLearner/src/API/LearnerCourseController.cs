@@ -229,7 +229,10 @@ namespace BrasaRa.Learner.API
 			DateTime completionTime = DateTime.UtcNow;
             DataObjects.ObjectDataSource.TrainingCourseCompletionOverridesODS.Insert(id, TrainingCourseCompletionStatuses.Completed, 100, completionTime, currentUser.ID, currentUser.TimeZoneID, courseFormatId, false, false);
 
+			// Mono has no ASP.NET synchronization context: the request's context (and its signed-in user) is made current again after the await
+			var request = System.Web.HttpContext.Current;
 			await TrainingCourses.SendCompletionNotifications(id, currentUser.ID, completionTime, null);
+			System.Web.HttpContext.Current = request;
 
             new TrainingCourse().DeleteSubscriptions(currentUser.ID, id);
 			
@@ -271,7 +274,9 @@ namespace BrasaRa.Learner.API
 		[HttpGet]
 		public async Task<LearnerCourseModel> SelfAttestCompletion(int courseID)
 			{
+			var request = System.Web.HttpContext.Current; // made current again after the await, as in SetCourseAsCompleted
 			await LearnerCourseModel.SelfAttestCompletion(courseID);
+			System.Web.HttpContext.Current = request;
 			return Get(courseID);
 			}
 

@@ -31,7 +31,7 @@ namespace BrasaRa.Learner.Models
             if (!audience.Retrieve(id))
                 throw new System.Exception("The specified audience does not exist");
 
-            id = audience.ID;
+            ID = audience.ID;
 
             Name = audience.Name;
             Description = audience.Description;

@@ -148,7 +148,7 @@ namespace BrasaRa.DataObjects.DBImport
         }
     }
 
-    /// <summary>Who attended an event (the event's registrants).</summary>
+    /// <summary>Who attended an event (the event's registrants: a new row is registered, status 2, as the roster reads it).</summary>
     public class CourseAttendanceImport : DataImportBase
     {
         public CourseAttendanceImport(int userId) : base(userId, DataImportType.DataImportTypes.CourseAttendance, "TrainingCourseScheduleRegistrants")
@@ -164,6 +164,7 @@ namespace BrasaRa.DataObjects.DBImport
             if (insert)
             {
                 values["DateRegistered"] = DateTime.UtcNow;
+                values["CourseCompletionStatusID"] = 2;
             }
         }
     }

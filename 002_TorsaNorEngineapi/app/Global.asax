@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="TorsaNor.Engine.api.util.EngineApplication" %>

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web;
+using com.torsanor.scormengine.dispatch;
+using Newtonsoft.Json.Linq;
+using TorsaNor.Engine.api.implementation;
+using TorsaNor.ScormContentPlayer.Logic;
+using TorsaNor.ScormContentPlayer.Logic.Api;
+using Xunit;
+
+namespace TorsaNor.Engine.Api.Tests
+{
+    /// <summary>Jobs of the engine's own application, with the integration its start creates (ApiIntegration).</summary>
+    public class EngineAppTests
+    {
+        private static readonly string Auth = CourseTests.Auth;
+
+        private static ApiReply Json(string method, string path, string body)
+        {
+            return ApiHost.Send(method, path, body, "application/json", Auth);
+        }
+
+        private static JToken[] Registrations(string courseId)
+        {
+            return JObject.Parse(ApiHost.Send("GET", "/api/v2/registrations?courseId=" + courseId, authorization: Auth).Body)["registrations"].ToArray();
+        }
+
+        /// <summary>Runs a page of the engine's (launch.aspx, DispatchRequest.aspx) for the address; gives where it sends the learner.</summary>
+        private static string Page(string url, Action<HttpRequest, HttpResponse> page)
+        {
+            var context = new HttpContext(new WorkerRequest("GET", new Uri(url), new Dictionary<string, IEnumerable<string>>()));
+            HttpContext.Current = context;
+            try
+            {
+                page(context.Request, context.Response);
+            }
+            catch (ThreadAbortException)
+            {
+                Thread.ResetAbort();
+            }
+            return context.Response.RedirectLocation;
+        }
+
+        [ApiFact]
+        public void TwoLearnersRegistrationsLaunchIntoTheCourseContent()
+        {
+            ApiHost.Send("GET", "/api/v2/ping", authorization: Auth);
+            Assert.IsType<ApiIntegration>(Integration.Implementation);
+            Assert.Equal("COMPLETE", (string)CourseTests.ImportUploaded("h14launch", "Launched Course")["status"]);
+            foreach (var learner in new[] { "h14l1\",\"firstName\":\"Ada\",\"lastName\":\"Lovelace", "h14l2\",\"firstName\":\"Grace\",\"lastName\":\"Hopper" })
+            {
+                var created = Json("POST", "/api/v2/registrations",
+                    "{\"courseId\":\"h14launch\",\"registrationId\":\"reg-" + learner.Substring(0, 5) + "\",\"learner\":{\"id\":\"" + learner + "\"}}");
+                Assert.True(created.Status == 204, created.Body);
+            }
+            // Each learner keeps its own id and name.
+            var learners = Registrations("h14launch").ToDictionary(r => (string)r["id"], r => r["learner"]);
+            Assert.Equal("Lovelace", (string)learners["reg-h14l1"]["lastName"]);
+            Assert.Equal("h14l2", (string)learners["reg-h14l2"]["id"]);
+            Assert.Equal("Grace", (string)learners["reg-h14l2"]["firstName"]);
+
+            string link = (string)JObject.Parse(Json("POST", "/api/v2/registrations/reg-h14l1/launchLink", "{\"redirectOnExitUrl\":\"http://127.0.0.1/done\"}").Body)["launchLink"];
+            // The launch page sends the learner to the player (a redirect, or a page that opens it, as the launch type says).
+            string page = null;
+            string redirect = Page(link, (request, response) => page = LaunchRequest.Process(request, response).RenderedLaunchResponse);
+            string player = Regex.Match(redirect ?? page, "[^'\"]*player/modern\\.html[^'\"]*").Value;
+            Assert.Contains("reg-h14l1", player);
+
+            // The player plays the launched registration's course from where the import unpacked it.
+            var registration = Integration.Implementation.GetExternalRegistrationIdObject();
+            registration.ParseFromString(HttpUtility.ParseQueryString(new Uri(player).Query)["registration"]);
+            var config = new ApiExternalConfiguration { EngineTenantName = "default" };
+            string webPath = (string)JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h14launch", authorization: Auth).Body)["webPath"];
+            Assert.Equal(webPath, Delivery.Implementation.GetAttemptInfo(registration, config).PathToCourse);
+            Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "torsanor-api-tests", "content", "h14launch", "0", "index.html")));
+        }
+
+        [ApiFact]
+        public void DispatchLaunchWithANewRegistrationRegistersTheLearner()
+        {
+            Assert.Equal("COMPLETE", (string)CourseTests.ImportUploaded("h14dispcourse", "Dispatched Course")["status"]);
+            Assert.True(Json("POST", "/api/v1/default/destinations", "{\"destinations\":[{\"id\":\"h14dest\",\"data\":{\"name\":\"Partner LMS\"}}]}").Status < 300);
+            Assert.True(Json("POST", "/api/v1/default/dispatches", "{\"dispatches\":[{\"id\":\"h14disp\",\"data\":{\"destinationId\":\"h14dest\"," +
+                "\"courseId\":\"h14dispcourse\",\"allowNewRegistrations\":true,\"instanced\":false,\"registrationCap\":0}}]}").Status < 300);
+            Assert.Equal(204, ApiHost.Send("PUT", "/api/v1/default/dispatches/h14disp/enabled", "true", "application/json", Auth).Status);
+            var zip = ApiHost.Send("GET", "/api/v1/default/dispatches/h14disp/zip?type=SCORM12", authorization: Auth);
+            string contentUrl;
+            using (var package = new ZipArchive(new MemoryStream(zip.Bytes)))
+            using (var reader = new StreamReader(package.GetEntry("configuration.js").Open()))
+            {
+                contentUrl = Regex.Match(reader.ReadToEnd(), "contentUrl: \"([^\"]*)\"").Groups[1].Value;
+            }
+
+            string launch = Page(contentUrl.Replace("LEARNER_ID", "l9").Replace("LEARNER_FNAME", "Ada").Replace("LEARNER_LNAME", "Byron")
+                .Replace("PIPE_URL", "http%3A%2F%2F127.0.0.1%2Fpipe").Replace("REDIRECT_URL_REGISTRATION_ARGUMENT", "http%3A%2F%2F127.0.0.1%2Fdone") + "&regid=_new_&dispatchtype=scorm12",
+                DispatchRequestProcessor.Process);
+            Assert.Contains("defaultui/launch", launch);
+            var registration = Assert.Single(Registrations("h14dispcourse"));
+            Assert.Contains((string)registration["id"], launch);
+            Assert.Equal("h14dest_l9", (string)registration["learner"]["id"]);
+            Assert.Equal("Byron", (string)registration["learner"]["lastName"]);
+        }
+    }
+}
