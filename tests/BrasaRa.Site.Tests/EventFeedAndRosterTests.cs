@@ -109,7 +109,7 @@ namespace BrasaRa.Site.Tests
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/manager/", ""), new HttpResponse(new StringWriter()));
             HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(manager.ToString(), "Forms"), new string[0]);
             string name = new Manager.API.ManagerPlanCreateController().Get(-1, -1).ProposedNameForNewLearningPlan;
-            // "For 2026" (a deadline of 31 December), else "For 2025 minus 2026"
+            // "<base name> For 2026" (a deadline of 31 December), else "<base name> For 2025-2026"
             Assert.EndsWith(" " + new SystemConfiguration().LearningPlansDefaultDeadlineDate.Year, name);
             Assert.Contains("For ", name);
         }

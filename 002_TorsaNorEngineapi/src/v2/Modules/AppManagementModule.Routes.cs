@@ -199,25 +199,12 @@ namespace TorsaNor.Engine.api.v2.Modules
         /// </summary>
         private OperationMetaData Operation(object parameters, string operation, string path, string method, params string[] scopes)
         {
-            var apicall = new OperationMetaData(operation, path, method);
-            apicall.AuthMethods.Add(AuthType.UNAUTHENTICATED, new OperationAuthMetadata(new string[0]));
-            apicall.AuthMethods.Add(AuthType.OAUTH, new OperationAuthMetadata(scopes));
-
-            var engineTenantName = ExternalIdHelper.GetConfigForTenantName(
-                Parameters.ValueOf<string>(parameters, Context.Request, "engineTenantName", ParameterType.Header));
-            if (engineTenantName != null)
-            {
-                apicall.AddParameter("engineTenantName", engineTenantName);
-            }
-            return apicall;
+            return ModuleOperations.Operation(this, parameters, operation, path, method, scopes, false);
         }
 
         private string PathValue(object parameters, OperationMetaData apicall, string name, string operation)
         {
-            string value = Parameters.ValueOf<string>(parameters, Context.Request, name, ParameterType.Path);
-            Preconditions.IsNotNull(value, "Required parameter: '" + name + "' is missing at '" + operation + "'");
-            apicall.AddParameter(name, value);
-            return value;
+            return ModuleOperations.PathValue<string>(this, parameters, apicall, name, operation);
         }
 
         private T Query<T>(object parameters, string name)
@@ -225,27 +212,19 @@ namespace TorsaNor.Engine.api.v2.Modules
             return Parameters.ValueOf<T>(parameters, Context.Request, name, ParameterType.Query);
         }
 
-        /// <summary>A flag from the query; false when the query does not name it.</summary>
         private bool? Flag(object parameters, string name)
         {
-            return RequestHelper.ApplyDefault(Query<bool?>(parameters, name), false);
+            return ModuleOperations.Flag(this, parameters, name);
         }
 
         private Response Run<T>(object parameters, OperationMetaData apicall, System.Func<T> operation)
         {
-            ApiCallHooks.Before(apicall, Parameters.ValueOf<string>(parameters, Context.Request, "authorization", ParameterType.Header));
-            Response response = Response.AsJson(operation());
-            ApiCallHooks.After(apicall);
-            return response;
+            return ModuleOperations.Run(this, parameters, apicall, operation);
         }
 
         private Response Run(object parameters, OperationMetaData apicall, System.Action operation)
         {
-            ApiCallHooks.Before(apicall, Parameters.ValueOf<string>(parameters, Context.Request, "authorization", ParameterType.Header));
-            operation();
-            var response = new Response() { ContentType = "application/json", StatusCode = HttpStatusCode.NoContent };
-            ApiCallHooks.After(apicall);
-            return response;
+            return ModuleOperations.Run(this, parameters, apicall, operation);
         }
     }
 }
