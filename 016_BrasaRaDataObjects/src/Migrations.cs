@@ -39,6 +39,8 @@ namespace BrasaRa.DataObjects
                 Apply("2026-12-13 Time zones, certificate identities and location time zones", CleMigrations.TimeZonesAndCertificateIdentities);
                 Apply("2026-12-13 Procedures of the engine integration", ScormProcedures.Create);
                 Apply("2026-12-13 Page role of the site's start page", SeedSitePageRoles);
+                Apply("2026-12-13 The everyone audience", SeedEveryoneAudience);
+                Apply("2026-12-13 Rollup records a pass as completed successfully", ScormProcedures.Create);
             }
         }
 
@@ -118,6 +120,15 @@ namespace BrasaRa.DataObjects
                 {
                     dc.TrainingCourseCompletionStatuses.InsertOnSubmit(new TrainingCourseCompletionStatus { ID = status.ID, Name = status.Name });
                 }
+            }
+        }
+
+        /// <summary>The audience of every user (-9999, which the learner and manager code names), so a course can be given to everyone.</summary>
+        private static void SeedEveryoneAudience(DataContext dc)
+        {
+            if (!dc.Audiences.Any(a => a.ID == -9999))
+            {
+                dc.Audiences.InsertOnSubmit(new AudienceRow { ID = -9999, Name = "Everyone" });
             }
         }
 

@@ -1,12 +1,15 @@
 using System;
 using System.Data;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.DBImport;
 using BrasaRa.DataObjects.Entities;
+using BrasaRa.ScormEngineIntegration;
 using Npgsql;
+using TorsaNor.ScormContentPlayer.Logic;
 using Xunit;
 
 namespace BrasaRa.Site.Tests
@@ -105,6 +108,88 @@ namespace BrasaRa.Site.Tests
             import.ImportData();
             Assert.Null(User.Get(ola, true).JobTitle);
             Assert.Equal("1 rows added, 1 rows updated, 1 rows not imported.", import.GetImportCountHtml());
+        }
+
+        private const string Scorm2004 =
+            "<?xml version='1.0'?><manifest identifier='lms2004' version='1' xmlns='http://www.imsglobal.org/xsd/imscp_v1p1' xmlns:adlcp='http://www.adlnet.org/xsd/adlcp_v1p3'>" +
+            "<metadata><schema>ADL SCORM</schema><schemaversion>2004 4th Edition</schemaversion></metadata>" +
+            "<organizations default='o1'><organization identifier='o1'><title>First aid</title>" +
+            "<item identifier='i1' identifierref='r1'><title>Lesson</title></item></organization></organizations>" +
+            "<resources><resource identifier='r1' type='webcontent' adlcp:scormType='sco' href='content/start.html'><file href='content/start.html'/></resource></resources></manifest>";
+
+        /// <summary>A zip of the files given as name, text, name, text…</summary>
+        private static void Zip(string path, params string[] namesAndTexts)
+        {
+            using (var zip = new ZipArchive(File.Create(path), ZipArchiveMode.Create))
+            {
+                for (int i = 0; i < namesAndTexts.Length; i += 2)
+                {
+                    using (var writer = new StreamWriter(zip.CreateEntry(namesAndTexts[i]).Open()))
+                    {
+                        writer.Write(namesAndTexts[i + 1]);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void AdminGivesTwoCoursesTheirScormPackagesAndALearnersLaunchOfEachFindsItsContent()
+        {
+            string content = Path.Combine(Path.GetTempPath(), "brasara-site-tests-" + Guid.NewGuid().ToString("N"));
+            LmsCourseInEngineTests.UseSite("brasara_site_tests_course_content", content);
+            int admin = AddUser("Ada", "Admin", "admin@example.test");
+            int learner = AddUser("Kofi", "Mensah", "kofi@example.test");
+            var courses = new[] { new DataObjects.Entities.TrainingCourse { Title = "Fire safety", IsActive = true }, new DataObjects.Entities.TrainingCourse { Title = "First aid", IsActive = true } };
+            using (var dc = Database.DataContext())
+            {
+                dc.TrainingCourses.InsertAllOnSubmit(courses);
+                dc.SubmitChanges();
+            }
+            Directory.CreateDirectory(content);
+            Zip(Path.Combine(content, "fire12.zip"), "imsmanifest.xml", LmsCourseInEngineTests.Scorm12, "index.html", "<html>SCORM 1.2</html>");
+            Zip(Path.Combine(content, "aid2004.zip"), "imsmanifest.xml", Scorm2004, "content/start.html", "<html>SCORM 2004</html>");
+
+            var import = new CourseContentImport(admin) { ImportFilesTempPath = content };
+            import.LoadData(Csv("CourseID,PackageNumber,FileName,IsScormPackage\r\n" + courses[0].ID + ",1,fire12.zip,true\r\n" + courses[1].ID + ",1,aid2004.zip,yes\r\n"));
+            import.ValidateData();
+            import.ImportData();
+            Assert.Equal("2 rows added, 0 rows updated, 0 rows not imported.", import.GetImportCountHtml());
+
+            // each course's launch as Learner/Player.aspx makes it (the learner's registration of the package the engine has under
+            // the LMS's ids): the engine's content path for it holds the SCO's file
+            foreach (var sco in new[] { Tuple.Create(courses[0].ID, "index.html"), Tuple.Create(courses[1].ID, "content/start.html") })
+            {
+                var config = new VelreVioConfiguration { VirtualPathToTrainingCourseFileAttachments = "/" + Paths.GetCourseAttachmentFileFolderRelativePath(sco.Item1) };
+                var package = new VelreVioPackageId { TrainingCourseId = sco.Item1, TrainingCoursePackageNumber = 1 };
+                ScormEngineManager.Implementation.CreateRegistration(true, new VelreVioRegistrationId { TrainingCourseId = sco.Item1, TrainingCoursePackageNumber = 1, UserId = learner, AttemptId = 1 }, package, config);
+                string path = ScormEngineManager.Implementation.GetWebPathToPackageContent(package, config);
+                Assert.True(File.Exists(Path.Combine(Paths.ApplicationFolder(), path.TrimStart('/'), sco.Item2)), path);
+            }
+        }
+
+        [Fact]
+        public void APackageThatIsNoZipOrHasNoManifestIsRefusedWithItsMessage()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "brasara-site-tests-" + Guid.NewGuid().ToString("N"));
+            LmsCourseInEngineTests.UseSite("brasara_site_tests_course_content", folder);
+            int admin = AddUser("Ada", "Admin", "admin@example.test");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "notazip.zip"), "not a zip");
+            Zip(Path.Combine(folder, "nomanifest.zip"), "readme.txt", "no manifest");
+            int course;
+            using (var dc = Database.DataContext())
+            {
+                var row = new DataObjects.Entities.TrainingCourse { Title = "Fire safety", IsActive = true };
+                dc.TrainingCourses.InsertOnSubmit(row);
+                dc.SubmitChanges();
+                course = row.ID;
+            }
+
+            var import = new CourseContentImport(admin) { ImportFilesTempPath = folder };
+            import.LoadData(Csv("CourseID,PackageNumber,FileName,IsScormPackage\r\n" + course + ",1,notazip.zip,true\r\n" + course + ",2,nomanifest.zip,true\r\n"));
+            import.ValidateData();
+            Assert.Equal(new[] { "2 FileName Error opening zip file: Central Directory corrupt.", "3 FileName Specified zip does not contain a manifest." },
+                DataImportBase.GetErrors(import.StagingData).Select(e => e.RowNumber + " " + e.ColumnName + " " + e.Message).ToArray());
         }
 
         [Fact]

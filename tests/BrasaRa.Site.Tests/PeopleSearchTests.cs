@@ -48,7 +48,7 @@ namespace BrasaRa.Site.Tests
             {
                 dc.Audiences.InsertOnSubmit(new AudienceRow { Name = "Litigation" });
                 dc.SubmitChanges();
-                int audience = dc.Audiences.Single().ID;
+                int audience = dc.Audiences.Single(a => a.Name == "Litigation").ID;
                 dc.UserAudiences.InsertOnSubmit(new UserAudience { UserID = kari, AudienceID = audience });
                 dc.UserRoleMemberships.InsertOnSubmit(new UserRoleMembership { UserID = ola, RoleName = "US Scheduler" });
                 dc.SubmitChanges();

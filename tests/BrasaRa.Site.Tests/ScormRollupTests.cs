@@ -89,7 +89,7 @@ namespace BrasaRa.Site.Tests
             Assert.False(lms.ScormRollUp(userId, courseId, 1, 2, 60));
 
             DataRow attempt = lms.ScormCompletionRetrieveByAttempt(userId, courseId, 1, 1).Tables[0].Rows.Cast<DataRow>().Single();
-            Assert.Equal(102, Convert.ToInt32(attempt["CompletionStatusID"]));
+            Assert.Equal(101, Convert.ToInt32(attempt["CompletionStatusID"]));
             Assert.Equal(new DateTime(2026, 3, 2, 15, 0, 0), Convert.ToDateTime(attempt["completion_date"]));
             Assert.Equal(0, lms.ScormCompletionRetrieveByAttempt(userId, courseId, 1, 2).Tables[0].Rows.Count);
             Assert.True(lms.ScormInteractionAdd(Convert.ToInt32(attempt["ID"]), "q1", "choice", "Pick one", "a", "a", "correct", 30, DateTime.UtcNow, 1, 0) > 0);
@@ -100,7 +100,7 @@ namespace BrasaRa.Site.Tests
                 Assert.Equal(900, row.total_seconds_tracked);
                 Assert.Equal(85m, Math.Round(row.Score.Value, 2));
                 var completion = dc.TrainingCourseCompletions.Single(c => c.UserID == userId && c.TrainingCourseID == courseId);
-                Assert.Equal(102, completion.TrainingCourseCompletionStatusID);
+                Assert.Equal(101, completion.TrainingCourseCompletionStatusID);
             }
             Assert.Equal("mlind", lms.UserRetrieve(userId).Tables[0].Rows[0]["networkalias"]);
         }

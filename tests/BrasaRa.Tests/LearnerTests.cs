@@ -95,6 +95,32 @@ namespace BrasaRa.Tests
         }
 
         [Fact]
+        public void ACourseGivenToEveryoneByTheImportIsTheLearnersAndACourseWithNoAudienceIsNobodys()
+        {
+            User admin = Signed.NewUser("Ines", null, "US Administrator");
+            User learner = Signed.NewUser("Tove");
+            var everyone = NewCourse("Evacuation drill", 0);
+            var none = NewCourse("Unassigned", 0);
+            using (var dc = Database.DataContext())
+            {
+                dc.TrainingCourseAudiences.DeleteAllOnSubmit(dc.TrainingCourseAudiences.Where(a => a.TrainingCourseID == everyone.ID || a.TrainingCourseID == none.ID));
+                dc.SubmitChanges();
+            }
+
+            // the admin's data import gives the course to the audience named Everyone
+            var import = new DataObjects.DBImport.CourseAudienceImport(admin.ID);
+            import.LoadData(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes("CourseID,Audience\r\n" + everyone.ID + ",Everyone\r\n")));
+            import.ValidateData();
+            Assert.False(import.HasErrors);
+            import.ImportData();
+
+            Signed.In(learner);
+            Assert.Equal("Evacuation drill", new LearnerCourseController().Get(everyone.ID).Title);
+            var refused = Assert.Throws<Exception>(() => new LearnerCourseController().Get(none.ID));
+            Assert.Equal("Access denied to course due to assigned audiences", refused.Message);
+        }
+
+        [Fact]
         public void MarkedCompletedAndSelfAttestedCoursesAnswerAsCompletedForTheLearner()
         {
             User learner = Signed.NewUser("Mira");

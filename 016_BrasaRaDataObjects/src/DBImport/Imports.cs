@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using Engine = TorsaNor.ScormContentPlayer.Logic;
 
 namespace BrasaRa.DataObjects.DBImport
 {
@@ -244,19 +245,76 @@ namespace BrasaRa.DataObjects.DBImport
             {
                 SetError(row, "FileName", "The file is not in " + ImportFilesTempPath + ".");
             }
+            else if (fileName.Length > 0 && IsScormPackage(row))
+            {
+                string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                try
+                {
+                    Engine.Import.Implementation.ParseManifest(Unzip(Path.Combine(ImportFilesTempPath, fileName), folder), Engine.Integration.Implementation.GetExternalConfigurationObject());
+                }
+                catch (Exception e)
+                {
+                    SetError(row, "FileName", e.Message);
+                }
+                finally
+                {
+                    if (Directory.Exists(folder)) Directory.Delete(folder, true);
+                }
+            }
         }
 
-        /// <summary>Copies the file into the course's attachment folder (Data/TrainingCourses/course/Attachments/package/).</summary>
+        /// <summary>
+        /// Copies the file into the course's attachment folder (Data/TrainingCourses/course/Attachments/package/); a SCORM package
+        /// is also unpacked there, where the engine integration's GetPathToPackage points, and imported into the engine under
+        /// the course's id and package number.
+        /// </summary>
         protected override void SetValues(DataRow row, Dictionary<string, object> values, bool insert)
         {
             string fileName = Text(row, "FileName");
-            string folder = Path.Combine(Paths.ApplicationFolder(), Paths.GetCourseAttachmentFileFolderRelativePath((int)values["TrainingCourseID"]), Text(row, "PackageNumber"));
+            string path = Paths.GetCourseAttachmentFileFolderRelativePath((int)values["TrainingCourseID"]) + "/" + Text(row, "PackageNumber");
+            string folder = Path.Combine(Paths.ApplicationFolder(), path);
             Directory.CreateDirectory(folder);
             File.Copy(Path.Combine(ImportFilesTempPath, fileName), Path.Combine(folder, Path.GetFileName(fileName)), true);
             if (insert && !values.ContainsKey("VersionNumber"))
             {
                 values["VersionNumber"] = 1;
             }
+            if (IsScormPackage(row))
+            {
+                Engine.ExternalConfiguration config = Engine.Integration.Implementation.GetExternalConfigurationObject();
+                Engine.ExternalPackageId package = Engine.Integration.Implementation.GetExternalPackageIdObject();
+                package.ParseFromDictionary(new Dictionary<string, object> { { "TrainingCourseId", values["TrainingCourseID"] }, { "TrainingCoursePackageNumber", values["PackageNumber"] } });
+                Engine.ImportResult result = Engine.ScormEngineManager.Implementation.CreatePackage(package, Engine.Import.Implementation.ParseManifest(Unzip(Path.Combine(ImportFilesTempPath, fileName), folder), config), "/" + path, config);
+                if (!result.WasSuccessful)
+                {
+                    throw new InvalidDataException(result.Message);
+                }
+            }
+        }
+
+        private static bool IsScormPackage(DataRow row)
+        {
+            object value;
+            return TryParse(typeof(bool), Text(row, "IsScormPackage"), out value) && (bool)value;
+        }
+
+        /// <summary>Unpacks a package as the engine's import does; the path of the manifest that the engine imports.</summary>
+        private static string Unzip(string zipFile, string folder)
+        {
+            try
+            {
+                Engine.Import.Implementation.ExtractZipFile(zipFile, folder);
+            }
+            catch (Exception e)
+            {
+                throw new InvalidDataException("Error opening zip file: " + e.Message);
+            }
+            List<Engine.Helpers.ManifestPath> manifests = Engine.Import.Implementation.GetAllManifestFilePaths(folder);
+            if (manifests.Count == 0)
+            {
+                throw new InvalidDataException("Specified zip does not contain a manifest.");
+            }
+            return Engine.Import.Implementation.DetermineManifestPathForImport(manifests).Path;
         }
     }
 

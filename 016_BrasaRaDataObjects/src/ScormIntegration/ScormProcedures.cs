@@ -29,9 +29,9 @@ namespace BrasaRa.DataObjects
 
             // The engine keeps the LMS's registration keys (user_id, training_course_id, training_course_package_number,
             // attempt_id: the fields of VelreVioRegistrationId) as columns of its registration table. The attempt is
-            // completed when the engine completed the registration or a SCO reported completed, passed when a SCO passed
-            // and none failed; it is 100 (started) until then, 103 (incomplete) when failed. A completion also goes into
-            // the course's completions once. 1 when the engine has the registration, 0 when not.
+            // completed successfully (101, the integration's CompletedSuccessfully) when the engine completed the registration
+            // or a SCO reported completed or passed and none failed; it is 100 (started) until then, 103 (incomplete) when
+            // failed. A completion also goes into the course's completions once. 1 when the engine has the registration, 0 when not.
             db.ExecuteSqlRaw(@"CREATE OR REPLACE FUNCTION ""usp_scorm_SS_RollUp""(user_id integer, training_course_id integer, training_course_package_number integer, attempt_id integer, total_seconds_tracked bigint)
 RETURNS integer AS $$
 DECLARE
@@ -47,8 +47,7 @@ BEGIN
     FROM scormactivity a JOIN scormactivityrt rt ON rt.scorm_activity_id = a.scorm_activity_id WHERE a.scorm_registration_id = reg;
   completed := coalesce(completed, false) OR done IS NOT NULL;
   IF coalesce(failed, false) THEN status := 103;
-  ELSIF coalesce(passed, false) THEN status := 102;
-  ELSIF completed THEN status := 101;
+  ELSIF coalesce(passed, false) OR completed THEN status := 101;
   ELSE status := 100;
   END IF;
   IF status IN (101, 102) AND done IS NULL THEN done := now() AT TIME ZONE 'UTC'; END IF;
