@@ -30,7 +30,7 @@ namespace BrasaRa.DataObjects
     {
         /// <summary>
         /// The future events of the courses the learner may see (the RSS feed), soonest first, at the given office location
-        /// (-1: all): CalendarEventID, Title, Description, OfficeLocation, LabelForEventCoordinator, StartTime, EndTime (both
+        /// (0 or less, as a learner's -9999 for none chosen: all): CalendarEventID, Title, Description, OfficeLocation, LabelForEventCoordinator, StartTime, EndTime (both
         /// in UTC, which the feed and the learner search turn into the reader's time zone), TimeZoneID, PhysicalMeetingEnabled,
         /// VirtualMeetingEnabled, DateEdited (none kept: null).
         /// </summary>
@@ -44,7 +44,7 @@ namespace BrasaRa.DataObjects
                 var events = (from e in dc.CalendarEvents
                               where !e.Cancelled && e.ParentID == null && e.StartTimeUTC >= now
                                     && e.TrainingCourseID != null && courseIds.Contains(e.TrainingCourseID.Value)
-                                    && (companyLocationID == -1 || (e.TrainingRoom != null && e.TrainingRoom.CompanyLocationID == companyLocationID))
+                                    && (companyLocationID <= 0 || (e.TrainingRoom != null && e.TrainingRoom.CompanyLocationID == companyLocationID))
                               orderby e.StartTimeUTC
                               select new
                               {

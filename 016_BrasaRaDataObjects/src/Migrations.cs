@@ -41,6 +41,7 @@ namespace BrasaRa.DataObjects
                 Apply("2026-12-13 Page role of the site's start page", SeedSitePageRoles);
                 Apply("2026-12-13 The everyone audience", SeedEveryoneAudience);
                 Apply("2026-12-13 Rollup records a pass as completed successfully", ScormProcedures.Create);
+                Apply("2026-12-13 Default name of the plans managers create", SeedManagerCreatedLearningPlanDefaultName);
             }
         }
 
@@ -129,6 +130,15 @@ namespace BrasaRa.DataObjects
             if (!dc.Audiences.Any(a => a.ID == -9999))
             {
                 dc.Audiences.InsertOnSubmit(new AudienceRow { ID = -9999, Name = "Everyone" });
+            }
+        }
+
+        /// <summary>The base name that the manager's new plan proposes ("… For 2026"): the global resource GroupLearningPlan's text.</summary>
+        private static void SeedManagerCreatedLearningPlanDefaultName(DataContext dc)
+        {
+            if (!dc.SystemConfigurations.Any(s => s.Name == "ManagerCreatedLearningPlanDefaultName"))
+            {
+                dc.SystemConfigurations.InsertOnSubmit(new SystemConfigurationSetting { Name = "ManagerCreatedLearningPlanDefaultName", Value = "Team Learning Plan" });
             }
         }
 

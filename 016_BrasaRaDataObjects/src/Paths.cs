@@ -19,8 +19,8 @@ namespace BrasaRa.DataObjects
             return _persistedFolder ?? HostingEnvironment.ApplicationPhysicalPath ?? AppDomain.CurrentDomain.BaseDirectory;
         }
 
-        /// <summary>The site's address with its virtual folder, e.g. "http://127.0.0.1:8080/" (with a closing slash when asked).</summary>
-        public static string ApplicationRootUrl(bool withTrailingSlash = false)
+        /// <summary>The site's address with its virtual folder and a closing slash, e.g. "http://127.0.0.1:8080/" (callers append "Learner/...").</summary>
+        public static string ApplicationRootUrl(bool withTrailingSlash = true)
         {
             string url = ApplicationUrl();
             return withTrailingSlash ? url + "/" : url;

@@ -147,7 +147,7 @@ namespace BrasaRa.DataObjects
     {
         /// <summary>
         /// A personal plan holding the courses for the learner, made by a manager or by the learner, enrolled; gives back the
-        /// enrolment's id.
+        /// plan's id.
         /// </summary>
         public int SaveNewPersonalLearningPlan(string name, DateTime? startDate, DateTime? deadlineDate, int[] trainingCourseIds, int userId, int timeZoneId, bool selfEnrolled, bool createdByManager, int createdByUserId)
         {
@@ -172,8 +172,8 @@ namespace BrasaRa.DataObjects
                 {
                     tlp.AddTrainingCourse(courseId);
                 }
+                return plan.ID;
             }
-            return enrolmentId;
         }
 
         /// <summary>

@@ -59,7 +59,10 @@ namespace BrasaRa.DataObjects
             return result.OrderBy(r => r.Learner.FullName).ThenByDescending(r => r.Period == null ? r.Enrolment.DateCreated : r.Period.StartDate).ToList();
         }
 
-        /// <summary>The plan statuses of the manager's people, one row per enrolment (its latest period), by learner.</summary>
+        /// <summary>
+        /// The plan statuses of the manager's people, one row per enrolment (its latest period), by learner: the plans started by
+        /// now, as the manager's plans page groups them by the year they started in.
+        /// </summary>
         public DataView GetFilteredStatusesForManager(int managerId, bool directReportsOnly, int locationId, int audienceId, string learnerDepartment, string tags, string searchText)
         {
             var tagIds = (tags ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim().ToInt(-1)).Where(t => t > 0).ToList();
@@ -71,7 +74,8 @@ namespace BrasaRa.DataObjects
             }
             using (DataContext dc = Database.DataContext())
             {
-                foreach (ManagerEnrolment r in ManagerEnrolments(dc, managerId, directReportsOnly, locationId, audienceId, learnerDepartment, tagIds, searchText))
+                foreach (ManagerEnrolment r in ManagerEnrolments(dc, managerId, directReportsOnly, locationId, audienceId, learnerDepartment, tagIds, searchText)
+                    .Where(r => (r.Period == null ? r.Enrolment.DateCreated : r.Period.StartDate) <= DateTime.UtcNow))
                 {
                     int percent = new TrainingLearningPlanEnrolledUser(r.Plan.ID, r.Learner.UserID).PercentComplete(DateTime.UtcNow);
                     var managerOfLearner = dc.Users.Where(u => u.ID == r.Learner.UserID).Select(u => u.DirectManagerID).FirstOrDefault();
@@ -97,6 +101,12 @@ namespace BrasaRa.DataObjects
                 "LearningPlanID", "TrainingCourseID", "LearnerID", "TimeZoneID" })
             {
                 table.Columns.Add(column, typeof(object));
+            }
+            // the period's start and deadline are the plan's own (local) times: the workbook shows them as they are
+            foreach (string column in new[] { "Period Start Date", "Period Deadline" })
+            {
+                table.Columns[column].DataType = typeof(DateTime);
+                table.Columns[column].DateTimeMode = DataSetDateTime.Unspecified;
             }
             using (DataContext dc = Database.DataContext())
             {

@@ -3,7 +3,10 @@ using System.Data;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Security.Principal;
 using System.Text;
+using System.Web;
+using System.Web.Hosting;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.DBImport;
 using BrasaRa.DataObjects.Entities;
@@ -146,8 +149,11 @@ namespace BrasaRa.Site.Tests
                 dc.SubmitChanges();
             }
             Directory.CreateDirectory(content);
+            // the courses' folders of an earlier run (the new database numbers its courses from 1 again)
+            if (Directory.Exists(Path.Combine(Paths.ApplicationFolder(), "Data", "TrainingCourses"))) Directory.Delete(Path.Combine(Paths.ApplicationFolder(), "Data", "TrainingCourses"), true);
             Zip(Path.Combine(content, "fire12.zip"), "imsmanifest.xml", LmsCourseInEngineTests.Scorm12, "index.html", "<html>SCORM 1.2</html>");
-            Zip(Path.Combine(content, "aid2004.zip"), "imsmanifest.xml", Scorm2004, "content/start.html", "<html>SCORM 2004</html>");
+            // a zip of the course's folder: its files sit in that folder inside the zip
+            Zip(Path.Combine(content, "aid2004.zip"), "aid2004/imsmanifest.xml", Scorm2004, "aid2004/content/start.html", "<html>SCORM 2004</html>");
 
             var import = new CourseContentImport(admin) { ImportFilesTempPath = content };
             import.LoadData(Csv("CourseID,PackageNumber,FileName,IsScormPackage\r\n" + courses[0].ID + ",1,fire12.zip,true\r\n" + courses[1].ID + ",1,aid2004.zip,yes\r\n"));
@@ -155,16 +161,52 @@ namespace BrasaRa.Site.Tests
             import.ImportData();
             Assert.Equal("2 rows added, 0 rows updated, 0 rows not imported.", import.GetImportCountHtml());
 
-            // each course's launch as Learner/Player.aspx makes it (the learner's registration of the package the engine has under
-            // the LMS's ids): the engine's content path for it holds the SCO's file
+            // each course's launch link as the learner's course page makes it, opened by the learner (Learner/Player.aspx): the
+            // engine's content path of the configuration it hands the engine, resolved from the player's page as a browser does,
+            // holds the SCO's file
+            if (AppDomain.CurrentDomain.GetData(".appPath") == null)
+            {
+                AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            }
             foreach (var sco in new[] { Tuple.Create(courses[0].ID, "index.html"), Tuple.Create(courses[1].ID, "content/start.html") })
             {
-                var config = new VelreVioConfiguration { VirtualPathToTrainingCourseFileAttachments = "/" + Paths.GetCourseAttachmentFileFolderRelativePath(sco.Item1) };
+                string launch = new ScormUtils().GetScormPackageUrLs(sco.Item1, 1, 1, Paths.GetCourseAttachmentFileFolderRelativePath(sco.Item1), learner, true, "");
+                var context = new HttpContext(new SimpleWorkerRequest("Learner/Player.aspx", new Uri(launch).Query.TrimStart('?'), TextWriter.Null));
+                context.User = new GenericPrincipal(new GenericIdentity(learner.ToString(), "Forms"), new string[0]);
+                context.ApplicationInstance = new HttpApplication();
+                HttpContext.Current = context;
+                new Learner.Player().ProcessRequest(context);
+                HttpContext.Current = null;
+                var config = new VelreVioConfiguration();
+                config.ParseFromString(HttpUtility.ParseQueryString(new Uri(context.Response.RedirectLocation).Query)["configuration"]);
+
                 var package = new VelreVioPackageId { TrainingCourseId = sco.Item1, TrainingCoursePackageNumber = 1 };
                 ScormEngineManager.Implementation.CreateRegistration(true, new VelreVioRegistrationId { TrainingCourseId = sco.Item1, TrainingCoursePackageNumber = 1, UserId = learner, AttemptId = 1 }, package, config);
                 string path = ScormEngineManager.Implementation.GetWebPathToPackageContent(package, config);
-                Assert.True(File.Exists(Path.Combine(Paths.ApplicationFolder(), path.TrimStart('/'), sco.Item2)), path);
+                var player = new Uri(Integration.Implementation.GetConfigurationSetting("CyririoEngineUrl") + "defaultui/player/modern.html");
+                Assert.True(File.Exists(Paths.ApplicationFolder() + new Uri(player, path + "/" + sco.Item2).AbsolutePath), path);
             }
+        }
+
+        [Fact]
+        public void AnImportedFileResourcesAddressFindsItsFile()
+        {
+            UseDatabase();
+            int admin = AddUser("Ada", "Admin", "admin@example.test");
+            string folder = Path.Combine(Path.GetTempPath(), "brasara-site-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "gloves.txt"), "Wear gloves.");
+
+            var import = new ResourceImport(admin) { ImportFilesTempPath = folder };
+            import.LoadData(Csv("DisplayName,FileName\r\nGloves,gloves.txt\r\n"));
+            import.ValidateData();
+            import.ImportData();
+            Assert.Equal("1 rows added, 0 rows updated, 0 rows not imported.", import.GetImportCountHtml());
+
+            var resource = new DataObjects.Resource();
+            Assert.True(resource.Retrieve(int.Parse(import.StagingData.Rows[0][DataImportBase.IDColumnName].ToString())));
+            Assert.Equal("Wear gloves.", File.ReadAllText(Paths.ApplicationFolder() + Uri.UnescapeDataString(new Uri(resource.ViewUrl).AbsolutePath)));
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using System.IO;
+using System.Text;
 using BrasaRa.DataObjects;
+using BrasaRa.DataObjects.DBImport;
 using BrasaRa.DataObjects.Entities;
 using BrasaRa.Learner.API;
 using Xunit;
@@ -62,6 +65,55 @@ namespace BrasaRa.Tests
             var searched = new LearnerEventsController().Get(searchText: "nothing like this").Days.SelectMany(d => d.Events);
             Assert.Empty(searched);
             Assert.Contains(LearnerJobsTestsHelper.ToDoEvents(), e => e.CalendarEventId == eventId);
+        }
+        /// <summary>An event of the data-import wizard: no room, contact type, description or coordinator.</summary>
+        private static int ImportedEvent(int courseId, string title)
+        {
+            var import = new CalendarEventImport(Signed.NewUser("Ines").ID);
+            DateTime start = DateTime.UtcNow.AddHours(2);
+            import.LoadData(new MemoryStream(Encoding.UTF8.GetBytes("CourseID,Title,StartTime,EndTime\r\n"
+                + courseId + "," + title + "," + start.ToString("yyyy-MM-dd HH:mm") + "," + start.AddHours(1).ToString("yyyy-MM-dd HH:mm") + "\r\n")));
+            import.ValidateData();
+            import.ImportData();
+            using (var dc = Database.DataContext())
+            {
+                return dc.CalendarEvents.Single(e => e.TrainingCourseID == courseId).ID;
+            }
+        }
+
+        [Fact]
+        public void AnImportedEventIsOnTheLearnersEventsAudienceSponsorAndTagPages()
+        {
+            User learner = Signed.NewUser("Ivar");
+            var course = LearnerJobsTests.NewCourse("Imported workshop");
+            int eventId = ImportedEvent(course.ID, "Imported day");
+            var sponsor = new DepartmentRow { Name = "Imports", ColorCode = "#0000ff" };
+            var tag = new TagRow { Name = "Imported" };
+            using (var dc = Database.DataContext())
+            {
+                dc.Departments.InsertOnSubmit(sponsor);
+                dc.Tags.InsertOnSubmit(tag);
+                dc.SubmitChanges();
+                dc.CalendarEventDepartments.InsertOnSubmit(new CalendarEventDepartment { CalendarEventID = eventId, DepartmentID = sponsor.ID });
+                dc.TrainingCourseTags.InsertOnSubmit(new TrainingCourseTag { TrainingCourseID = course.ID, TagID = tag.ID });
+                dc.SubmitChanges();
+            }
+            Signed.In(learner);
+            var imported = new LearnerEventsController().Get().Days.SelectMany(d => d.Events).Single(e => e.ID == eventId);
+            Assert.Null(imported.Description);
+            Assert.Null(imported.CompanyLocationName);
+            Assert.Contains(new LearnerAudienceController().Get(-9999).EventsForPreview, e => e.ID == eventId);
+            Assert.Contains(new LearnerSponsorController().Get(sponsor.ID).EventsForPreview, e => e.ID == eventId);
+            Assert.Contains(new LearnerTagController().Get(tag.ID).EventsForPreview, e => e.ID == eventId);
+        }
+
+        [Fact]
+        public void LearnerSearchListsTheEventsForALearnerWhoNeverChoseAnOffice()
+        {
+            User learner = Signed.NewUser("Olav");
+            int eventId = ImportedEvent(LearnerJobsTests.NewCourse("Searched workshop").ID, "Searched day");
+            Signed.In(learner);
+            Assert.Contains(new LearnerSearchController().Events(), e => e.eventId == eventId);
         }
     }
 

@@ -190,12 +190,7 @@ namespace BrasaRa.Tests
                 dc.TrainingCourseSubscriptions.InsertOnSubmit(new TrainingCourseSubscription { TrainingCourseID = course.ID, UserID = learner.ID, DateCreated = DateTime.UtcNow });
                 dc.SubmitChanges();
             }
-            int enrolmentId = new TrainingLearningPlans().SaveNewPersonalLearningPlan("My welding plan", null, null, new[] { course.ID }, learner.ID, 1, true, false, learner.ID);
-            int planId;
-            using (var dc = Database.DataContext())
-            {
-                planId = dc.LearningPlanEnrolledUsers.First(e => e.ID == enrolmentId).LearningPlanID;
-            }
+            int planId = new TrainingLearningPlans().SaveNewPersonalLearningPlan("My welding plan", null, null, new[] { course.ID }, learner.ID, 1, true, false, learner.ID);
 
             var model = new LearnerSubscriptionsModel();
             Assert.Equal("Welding", model.CourseSubscriptions.Single().Title);
@@ -224,11 +219,7 @@ namespace BrasaRa.Tests
                 dc.TrainingCourseAudiences.InsertOnSubmit(new TrainingCourseAudience { TrainingCourseID = closed.ID, AudienceID = 626262 });
                 dc.SubmitChanges();
             }
-            int enrolmentId = new TrainingLearningPlans().SaveNewPersonalLearningPlan("Crane plan", null, null, new[] { open.ID }, learner.ID, 1, true, false, learner.ID);
-            using (var dc = Database.DataContext())
-            {
-                planId = dc.LearningPlanEnrolledUsers.First(e => e.ID == enrolmentId).LearningPlanID;
-            }
+            planId = new TrainingLearningPlans().SaveNewPersonalLearningPlan("Crane plan", null, null, new[] { open.ID }, learner.ID, 1, true, false, learner.ID);
             int video = NewResource("Hand signals video", -9999);
             using (var dc = Database.DataContext())
             {

@@ -95,6 +95,33 @@ namespace BrasaRa.Tests
         }
 
         [Fact]
+        public void ACoursesResourceLinkIsTheWholeAddressOfTheResourceViewer()
+        {
+            User learner = Signed.NewUser("Rosa");
+            string title = "Glove sizes " + Guid.NewGuid().ToString("N");
+            var course = NewCourse(title, -9999);
+            int resourceId;
+            using (var dc = Database.DataContext())
+            {
+                var resource = new ResourceRow
+                {
+                    GUID = Guid.NewGuid(), DisplayName = "Glove chart", Description = "", FileName = "", IsExternalLink = true, ExternalContentUrl = "https://example.test/gloves",
+                    IsActive = true, IsVisibleInLearningSite = true, DateCreated = DateTime.UtcNow, DateUploaded = DateTime.UtcNow, DateUpdated = DateTime.UtcNow, DateEdited = DateTime.UtcNow
+                };
+                dc.Resources.InsertOnSubmit(resource);
+                dc.SubmitChanges();
+                dc.TrainingCourseResources.InsertOnSubmit(new TrainingCourseResource { TrainingCourseID = course.ID, ResourceID = resource.ID });
+                dc.SubmitChanges();
+                resourceId = resource.ID;
+            }
+            Signed.In(learner);
+
+            var none = new List<int>();
+            var listed = new LearnerCoursesController().Get(none, none, none, none, none, title, "a", "asc", 40, 1).Courses.Single();
+            Assert.Equal("http://127.0.0.1/Learner/ResourceViewer.aspx?rid=" + resourceId + "&cid=" + course.ID, listed.Resources.Single().Url);
+        }
+
+        [Fact]
         public void ACourseGivenToEveryoneByTheImportIsTheLearnersAndACourseWithNoAudienceIsNobodys()
         {
             User admin = Signed.NewUser("Ines", null, "US Administrator");

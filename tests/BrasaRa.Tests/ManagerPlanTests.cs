@@ -69,12 +69,7 @@ namespace BrasaRa.Tests
             var first = LearnerJobsTests.NewCourse("Edit 1");
             var second = LearnerJobsTests.NewCourse("Edit 2");
             Signed.In(manager);
-            int enrolmentId = new TrainingLearningPlans().SaveNewPersonalLearningPlan("Q3 plan", DateTime.UtcNow.Date, null, new[] { first.ID }, report.ID, 0, false, true, manager.ID);
-            int planId;
-            using (var dc = Database.DataContext())
-            {
-                planId = dc.LearningPlanEnrolledUsers.Single(e => e.ID == enrolmentId).LearningPlanID;
-            }
+            int planId = new TrainingLearningPlans().SaveNewPersonalLearningPlan("Q3 plan", DateTime.UtcNow.Date, null, new[] { first.ID }, report.ID, 0, false, true, manager.ID);
 
             var editor = new ManagerPlanEditController();
             var review = editor.UpdatePlan(new Manager.Models.ManagerPlanEditModel.PlanToUpdate { LearnerID = report.ID, ID = planId, Name = "Q3 onboarding", Courses = new System.Collections.Generic.List<int> { second.ID } });
@@ -95,6 +90,79 @@ namespace BrasaRa.Tests
             {
                 Assert.True(dc.NotificationQueue.Any(n => n.RecipientUserID == report.ID && n.DateSent == null));
             }
+        }
+
+        [Fact]
+        public void ManagerPlansListThePlansStartedWhenAReportHasAPlanStartingNextYear()
+        {
+            User manager = Signed.NewUser("Vera");
+            User report = Signed.NewUser("Walt", manager.ID);
+            var course = LearnerJobsTests.NewCourse("Forklift");
+            var plans = new TrainingLearningPlans();
+            plans.SaveNewPersonalLearningPlan("Walt's current plan", DateTime.UtcNow.Date, null, new[] { course.ID }, report.ID, 0, false, true, manager.ID);
+            plans.SaveNewPersonalLearningPlan("Walt's next plan", new DateTime(DateTime.UtcNow.Year + 1, 1, 5), null, new[] { course.ID }, report.ID, 0, false, true, manager.ID);
+            Signed.In(manager);
+
+            var model = new ManagerPlansController().Get();
+            Assert.Equal(new[] { "Walt's current plan" }, model.StatusesForYear.SelectMany(y => y.PlanStatuses).Select(p => p.LearningPlanName).ToArray());
+        }
+
+        [Fact]
+        public void PlansWorkbookShowsThePlansOwnStartAndDeadline()
+        {
+            User manager = Signed.NewUser("Xena");
+            manager.TimeZoneID = 1;
+            manager.Save();
+            User report = Signed.NewUser("Yuri", manager.ID);
+            var course = LearnerJobsTests.NewCourse("Rigging");
+            new TrainingLearningPlans().SaveNewPersonalLearningPlan("Yuri's plan", new DateTime(2026, 1, 5), new DateTime(2026, 3, 31, 23, 59, 59), new[] { course.ID }, report.ID, 1, false, true, manager.ID);
+            Signed.In(manager);
+
+            var export = new ManagerPlansController().Download();
+            using (var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(export.Content.ReadAsByteArrayAsync().Result)))
+            using (var reader = new System.IO.StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+            {
+                string sheet = reader.ReadToEnd();
+                Assert.Contains("<t>2026-01-05 00:00</t>", sheet);
+                Assert.Contains("<t>2026-03-31 23:59</t>", sheet);
+            }
+        }
+
+        [Fact]
+        public void NewManagerPlanProposesTheBaseNameForTheYear()
+        {
+            User manager = Signed.NewUser("Zack");
+            Signed.NewUser("Abel", manager.ID);
+            Signed.In(manager);
+
+            // the site's global resources give the rest ("For 2026"); these tests have the resource keys
+            Assert.StartsWith("Team Learning Plan For", new ManagerPlanCreateController().Get(-1, -1).ProposedNameForNewLearningPlan);
+        }
+
+        [Fact]
+        public void NewManagerPlansPreviewNamesTheNewPlanAfterAGroupPlan()
+        {
+            User manager = Signed.NewUser("Bea");
+            User report = Signed.NewUser("Cal", manager.ID);
+            var course = LearnerJobsTests.NewCourse("Ladders");
+            new TrainingLearningPlan { Name = "Everyone's safety", Public = true }.Save();
+            Signed.In(manager);
+
+            var preview = new ManagerPlanCreateController().CreateNewPlan(new Manager.Models.ManagerPlanEditorModel.PlanToSave
+            {
+                Name = "Cal's ladder plan",
+                SelectedCourses = new System.Collections.Generic.List<Manager.Models.ManagerPlanEditorModel.Course> { new Manager.Models.ManagerPlanEditorModel.Course { ID = course.ID } },
+                SelectedEmployees = new System.Collections.Generic.List<Manager.Models.ManagerPlanEditorModel.Employee> { new Manager.Models.ManagerPlanEditorModel.Employee { ID = report.ID } }
+            });
+            int planId;
+            using (var dc = Database.DataContext())
+            {
+                planId = dc.LearningPlans.Single(p => p.Name == "Cal's ladder plan").ID;
+            }
+            var recipient = preview.Recipients.Single();
+            Assert.Equal(planId, recipient.PlanID);
+            Assert.Equal(report.ID, recipient.UserID);
+            Assert.Contains("Cal's ladder plan", System.Web.HttpUtility.HtmlDecode(recipient.Subject + recipient.MessageBody));
         }
     }
 }

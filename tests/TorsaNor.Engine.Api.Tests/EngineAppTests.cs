@@ -71,6 +71,14 @@ namespace TorsaNor.Engine.Api.Tests
             string player = Regex.Match(redirect ?? page, "[^'\"]*player/modern\\.html[^'\"]*").Value;
             Assert.Contains("reg-h14l1", player);
 
+            // The player asks for its configuration with its launch's parameters: it gets the exit address the launch link
+            // was given, and the settings' one (about:blank) for a launch that gave none.
+            var configuration = Json("POST", "/api/v2/player/configuration" + new Uri(player).Query, "{\"registrationId\":\"reg-h14l1\"}");
+            Assert.True(configuration.Status == 200, configuration.Body);
+            Assert.Contains("redirectOnExitUrl: 'http://127.0.0.1/done'", (string)JObject.Parse(configuration.Body)["legacyData"]);
+            configuration = Json("POST", "/api/v2/player/configuration", "{\"registrationId\":\"reg-h14l2\"}");
+            Assert.Contains("redirectOnExitUrl: 'about:blank'", (string)JObject.Parse(configuration.Body)["legacyData"]);
+
             // The player plays the launched registration's course from where the import unpacked it.
             var registration = Integration.Implementation.GetExternalRegistrationIdObject();
             registration.ParseFromString(HttpUtility.ParseQueryString(new Uri(player).Query)["registration"]);
@@ -80,30 +88,51 @@ namespace TorsaNor.Engine.Api.Tests
             Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "torsanor-api-tests", "content", "h14launch", "0", "index.html")));
         }
 
-        [ApiFact]
-        public void DispatchLaunchWithANewRegistrationRegistersTheLearner()
+        /// <summary>The content address of the SCORM 1.2 zip of a new, enabled dispatch of a new course (cap 0: none).</summary>
+        private static string DispatchedContentUrl(string prefix, int registrationCap)
         {
-            Assert.Equal("COMPLETE", (string)CourseTests.ImportUploaded("h14dispcourse", "Dispatched Course")["status"]);
-            Assert.True(Json("POST", "/api/v1/default/destinations", "{\"destinations\":[{\"id\":\"h14dest\",\"data\":{\"name\":\"Partner LMS\"}}]}").Status < 300);
-            Assert.True(Json("POST", "/api/v1/default/dispatches", "{\"dispatches\":[{\"id\":\"h14disp\",\"data\":{\"destinationId\":\"h14dest\"," +
-                "\"courseId\":\"h14dispcourse\",\"allowNewRegistrations\":true,\"instanced\":false,\"registrationCap\":0}}]}").Status < 300);
-            Assert.Equal(204, ApiHost.Send("PUT", "/api/v1/default/dispatches/h14disp/enabled", "true", "application/json", Auth).Status);
-            var zip = ApiHost.Send("GET", "/api/v1/default/dispatches/h14disp/zip?type=SCORM12", authorization: Auth);
-            string contentUrl;
+            Assert.Equal("COMPLETE", (string)CourseTests.ImportUploaded(prefix + "course", "Dispatched Course")["status"]);
+            Assert.True(Json("POST", "/api/v1/default/destinations", "{\"destinations\":[{\"id\":\"" + prefix + "dest\",\"data\":{\"name\":\"Partner LMS\"}}]}").Status < 300);
+            Assert.True(Json("POST", "/api/v1/default/dispatches", "{\"dispatches\":[{\"id\":\"" + prefix + "disp\",\"data\":{\"destinationId\":\"" + prefix + "dest\"," +
+                "\"courseId\":\"" + prefix + "course\",\"allowNewRegistrations\":true,\"instanced\":false,\"registrationCap\":" + registrationCap + "}}]}").Status < 300);
+            Assert.Equal(204, ApiHost.Send("PUT", "/api/v1/default/dispatches/" + prefix + "disp/enabled", "true", "application/json", Auth).Status);
+            var zip = ApiHost.Send("GET", "/api/v1/default/dispatches/" + prefix + "disp/zip?type=SCORM12", authorization: Auth);
             using (var package = new ZipArchive(new MemoryStream(zip.Bytes)))
             using (var reader = new StreamReader(package.GetEntry("configuration.js").Open()))
             {
-                contentUrl = Regex.Match(reader.ReadToEnd(), "contentUrl: \"([^\"]*)\"").Groups[1].Value;
+                return Regex.Match(reader.ReadToEnd(), "contentUrl: \"([^\"]*)\"").Groups[1].Value;
             }
+        }
 
-            string launch = Page(contentUrl.Replace("LEARNER_ID", "l9").Replace("LEARNER_FNAME", "Ada").Replace("LEARNER_LNAME", "Byron")
+        /// <summary>The dispatch zip's launch of a new registration for the learner, as the other LMS fills it in.</summary>
+        private static string LaunchDispatch(string contentUrl, string learner)
+        {
+            return Page(contentUrl.Replace("LEARNER_ID", learner).Replace("LEARNER_FNAME", "Ada").Replace("LEARNER_LNAME", "Byron")
                 .Replace("PIPE_URL", "http%3A%2F%2F127.0.0.1%2Fpipe").Replace("REDIRECT_URL_REGISTRATION_ARGUMENT", "http%3A%2F%2F127.0.0.1%2Fdone") + "&regid=_new_&dispatchtype=scorm12",
                 DispatchRequestProcessor.Process);
+        }
+
+        [ApiFact]
+        public void DispatchLaunchWithANewRegistrationRegistersTheLearner()
+        {
+            string launch = LaunchDispatch(DispatchedContentUrl("h14disp", 0), "l9");
             Assert.Contains("defaultui/launch", launch);
             var registration = Assert.Single(Registrations("h14dispcourse"));
             Assert.Contains((string)registration["id"], launch);
-            Assert.Equal("h14dest_l9", (string)registration["learner"]["id"]);
+            Assert.Equal("h14dispdest_l9", (string)registration["learner"]["id"]);
             Assert.Equal("Byron", (string)registration["learner"]["lastName"]);
+        }
+
+        [ApiFact]
+        public void DispatchCappedAtTwoRegistersTwoLearnersAndRefusesAThird()
+        {
+            string contentUrl = DispatchedContentUrl("h21cap", 2);
+            Assert.Contains("defaultui/launch", LaunchDispatch(contentUrl, "c1"));
+            Assert.Contains("defaultui/launch", LaunchDispatch(contentUrl, "c2"));
+            Assert.Equal(2, (int)JObject.Parse(ApiHost.Send("GET", "/api/v1/default/dispatches/h21capdisp", authorization: Auth).Body)["registrationCount"]);
+            // The cap is reached: a third learner is refused and not registered.
+            Assert.Null(LaunchDispatch(contentUrl, "c3"));
+            Assert.Equal(2, Registrations("h21capcourse").Length);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using TorsaNor.Engine.api.v2.Models;
+using TorsaNor.ScormContentPlayer.Util;
 
 namespace TorsaNor.ScormContentPlayer.Logic
 {
@@ -38,6 +39,12 @@ namespace TorsaNor.ScormContentPlayer.Logic
             else
             {
                 Attempt = Delivery.Implementation.GetAttemptInfoForPreview(externalPackage, externalConfig);
+            }
+            // A player that passes its launch's parameters (its configuration, or their token) gets the exit address its launch
+            // was given (RedirectOnExitUrl), else the integration's; without them the integration's answer stands.
+            if (HttpUtil.GetParamValue(request, "configuration") != null || HttpUtil.GetParamValue(request, "jwt") != null)
+            {
+                Attempt.RedirectOnExitUrl = Delivery.Implementation.GetRedirectOnExitUrl(request, externalRegistration, externalConfig);
             }
             CultureCode = Attempt.CultureCode;
             if (externalPackage != null)

@@ -100,6 +100,11 @@ namespace BrasaRa.DataObjects.DBImport
         {
         }
 
+        /// <summary>What a written row keeps beside its table row (e.g. its file), once its id is known.</summary>
+        protected virtual void RowWritten(Dictionary<string, object> values, int id)
+        {
+        }
+
         public void LoadData(Stream csv)
         {
             LoadData(CsvReader.Read(csv));
@@ -254,6 +259,7 @@ namespace BrasaRa.DataObjects.DBImport
                             Update(connection, int.Parse(Text(row, IDColumnName), CultureInfo.InvariantCulture), values);
                             UpdateRows++;
                         }
+                        RowWritten(values, int.Parse(Text(row, IDColumnName), CultureInfo.InvariantCulture));
                     }
                     catch (Exception e) when (e is PostgresException || e is InvalidDataException || e is FormatException)
                     {

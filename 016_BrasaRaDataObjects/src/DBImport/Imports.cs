@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using Engine = TorsaNor.ScormContentPlayer.Logic;
 
@@ -298,23 +299,37 @@ namespace BrasaRa.DataObjects.DBImport
             return TryParse(typeof(bool), Text(row, "IsScormPackage"), out value) && (bool)value;
         }
 
-        /// <summary>Unpacks a package as the engine's import does; the path of the manifest that the engine imports.</summary>
+        /// <summary>
+        /// Unpacks a package as the engine's import does (ImportHelper): the files of the manifest's folder go into the folder
+        /// given, so a zip of a course's folder plays from there too; the path of the manifest that the engine imports.
+        /// </summary>
         private static string Unzip(string zipFile, string folder)
         {
+            var store = new Engine.DataAccess.FileStorage.LocalStreamingFileStore(folder);
+            string unpacked = Guid.NewGuid().ToString("N");
             try
             {
-                Engine.Import.Implementation.ExtractZipFile(zipFile, folder);
+                try
+                {
+                    Engine.Import.Implementation.ExtractZipFile(zipFile, store.GetUnderlyingFilePath(unpacked));
+                }
+                catch (Exception e)
+                {
+                    throw new InvalidDataException("Error opening zip file: " + e.Message);
+                }
+                List<Engine.Helpers.ManifestPath> manifests = Engine.Import.Implementation.GetAllManifestFilePaths(store.GetUnderlyingFilePath(unpacked));
+                if (manifests.Count == 0)
+                {
+                    throw new InvalidDataException("Specified zip does not contain a manifest.");
+                }
+                string manifest = Engine.Import.Implementation.DetermineManifestPathForImport(manifests).Path;
+                store.Copy(Path.GetDirectoryName(manifest).Substring(store.RootPath.Length), string.Empty);
+                return store.GetUnderlyingFilePath(Path.GetFileName(manifest));
             }
-            catch (Exception e)
+            finally
             {
-                throw new InvalidDataException("Error opening zip file: " + e.Message);
+                store.Delete(unpacked, true);
             }
-            List<Engine.Helpers.ManifestPath> manifests = Engine.Import.Implementation.GetAllManifestFilePaths(folder);
-            if (manifests.Count == 0)
-            {
-                throw new InvalidDataException("Specified zip does not contain a manifest.");
-            }
-            return Engine.Import.Implementation.DetermineManifestPathForImport(manifests).Path;
         }
     }
 
@@ -379,9 +394,6 @@ namespace BrasaRa.DataObjects.DBImport
             }
             if (values.ContainsKey("FileName"))
             {
-                string folder = Path.Combine(Database.DataDirectory, "Resources");
-                Directory.CreateDirectory(folder);
-                File.Copy(Path.Combine(ImportFilesTempPath, (string)values["FileName"]), Path.Combine(folder, Path.GetFileName((string)values["FileName"])), true);
                 values["IsExternalLink"] = false;
                 values["DateUploaded"] = DateTime.UtcNow;
             }
@@ -390,6 +402,17 @@ namespace BrasaRa.DataObjects.DBImport
                 values["GUID"] = Guid.NewGuid();
                 values["IsActive"] = true;
                 values["DateCreated"] = DateTime.UtcNow;
+            }
+        }
+
+        /// <summary>The file goes where the resource's address points (Paths.GetResourceUrl): Data/Resources/&lt;id&gt;/&lt;file&gt;.</summary>
+        protected override void RowWritten(Dictionary<string, object> values, int id)
+        {
+            if (values.ContainsKey("FileName"))
+            {
+                string folder = Path.Combine(Database.DataDirectory, "Resources", id.ToString(CultureInfo.InvariantCulture));
+                Directory.CreateDirectory(folder);
+                File.Copy(Path.Combine(ImportFilesTempPath, (string)values["FileName"]), Path.Combine(folder, Path.GetFileName((string)values["FileName"])), true);
             }
         }
     }

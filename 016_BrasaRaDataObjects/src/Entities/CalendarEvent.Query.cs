@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 
 namespace BrasaRa.DataObjects.Entities
 {
@@ -81,14 +83,69 @@ namespace BrasaRa.DataObjects.Entities
             return result;
         }
 
-        /// <summary>The events with the later sessions of the multi-session ones that fall in the period, read into memory.</summary>
+        /// <summary>
+        /// The events with the later sessions of the multi-session ones that fall in the period, read into memory, and
+        /// queried further as SQL runs a query (a missing row's columns read as null).
+        /// </summary>
         public static IQueryable<CalendarEvent> PopulateChildEvents(this IQueryable<CalendarEvent> events, DataContext dc, CalendarEvent.Query query)
         {
             List<CalendarEvent> list = events.OrderBy(e => e.StartTime).ToList();
             List<int> parentIds = list.Select(e => e.ID).ToList();
             list.AddRange(dc.CalendarEvents.Where(e => e.ParentID != null && parentIds.Contains(e.ParentID.Value) && !e.Cancelled
                 && e.StartTime >= query.StartDate && e.StartTime <= query.EndDate).ToList());
-            return list.OrderBy(e => e.StartTime).AsQueryable();
+            return new SqlLikeQuery<CalendarEvent>(list.OrderBy(e => e.StartTime).AsQueryable().Expression);
+        }
+    }
+
+    /// <summary>
+    /// Rows in memory, queried as LINQ to SQL runs a query: a member of a missing (null) row reads as null (or its type's
+    /// default), as in a left join, where in memory it would throw.
+    /// </summary>
+    internal class SqlLikeQuery<T> : ExpressionVisitor, IOrderedQueryable<T>, IQueryProvider
+    {
+        public SqlLikeQuery(Expression expression)
+        {
+            Expression = expression;
+        }
+
+        public Expression Expression { get; }
+        public Type ElementType { get { return typeof(T); } }
+        public IQueryProvider Provider { get { return this; } }
+        public IEnumerator<T> GetEnumerator() { return Execute<IEnumerable<T>>(Expression).GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+
+        public IQueryable<TElement> CreateQuery<TElement>(Expression expression) { return new SqlLikeQuery<TElement>(expression); }
+
+        public IQueryable CreateQuery(Expression expression)
+        {
+            Type element = expression.Type.GetInterfaces().Concat(new[] { expression.Type }).First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)).GetGenericArguments()[0];
+            return (IQueryable)Activator.CreateInstance(typeof(SqlLikeQuery<>).MakeGenericType(element), expression);
+        }
+
+        public TResult Execute<TResult>(Expression expression) { return ((IQueryProvider)new EnumerableQuery<T>(new T[0])).Execute<TResult>(Visit(expression)); }
+        public object Execute(Expression expression) { return ((IQueryProvider)new EnumerableQuery<T>(new T[0])).Execute(Visit(expression)); }
+
+        /// <summary>The queries of the data context inside (not over these rows) run on the database, as they are.</summary>
+        protected override Expression VisitMethodCall(MethodCallExpression node)
+        {
+            Expression source = node;
+            while (source is MethodCallExpression call && call.Method.DeclaringType == typeof(Queryable))
+            {
+                source = call.Arguments[0];
+            }
+            return source != node && !(source is ConstantExpression rows && rows.Value is EnumerableQuery) ? node : base.VisitMethodCall(node);
+        }
+
+        protected override Expression VisitMember(MemberExpression node)
+        {
+            Expression row = Visit(node.Expression);
+            if (row == null || row.Type.IsValueType)
+            {
+                return node.Update(row);
+            }
+            ParameterExpression value = Expression.Variable(row.Type);
+            return Expression.Block(new[] { value }, Expression.Assign(value, row),
+                Expression.Condition(Expression.ReferenceEqual(value, Expression.Constant(null)), Expression.Default(node.Type), node.Update(value)));
         }
     }
 }

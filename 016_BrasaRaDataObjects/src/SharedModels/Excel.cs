@@ -30,7 +30,10 @@ namespace BrasaRa.DataObjects.SharedModels
             public string[] ColumnOrder;
             public string[] ColumnsToHide;
             public RowCollapseCriteria[] RowsToCollapse;
-            /// <summary>Date columns are shown in the signed-in user's time zone (they are stored in UTC).</summary>
+            /// <summary>
+            /// Date columns are shown in the signed-in user's time zone (they are stored in UTC); a date column whose DateTimeMode is
+            /// Unspecified holds local times of its own (e.g. a plan's) and is shown as it is.
+            /// </summary>
             public bool LocalizeDateTimes = true;
         }
 
@@ -116,7 +119,7 @@ namespace BrasaRa.DataObjects.SharedModels
                 for (int c = 0; c < columns.Count; c++)
                 {
                     object value = row[columns[c]];
-                    if (value is DateTime && timeZone != null)
+                    if (value is DateTime && timeZone != null && table.Columns[columns[c]].DateTimeMode != DataSetDateTime.Unspecified)
                     {
                         value = TimeZoneUtils.ToLocalTime(timeZone, (DateTime)value);
                     }

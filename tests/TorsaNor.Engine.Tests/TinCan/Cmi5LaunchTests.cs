@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Web;
+using TorsaNor.Engine.api.implementation;
+using TorsaNor.Engine.api.v2.Models;
 using TorsaNor.Engine.Tests.Core;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.Api;
@@ -75,6 +77,31 @@ namespace TorsaNor.Engine.Tests.TinCan
                 exchange.Status = context.Response.StatusCode;
             }
             return exchange;
+        }
+
+        [Fact]
+        public void AnAuRegistrationsPlayerConfigurationGivesItsAusLaunchMethods()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            Package package;
+            ApiExternalRegistrationId registration = RegisterCmi5Course(config, out package);
+            // ASP.NET's configuration system reads the application's paths from the AppDomain, as a host sets them.
+            if (AppDomain.CurrentDomain.GetData(".appPath") == null)
+            {
+                AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            }
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/api/v2/player/configuration", ""), new HttpResponse(new StringWriter()));
+            try
+            {
+                var player = new PlayerServiceImplementation().BuildPlayerConfiguration(config,
+                    new PlayerConfigurationSchema { RegistrationId = registration.IdAsStringForV2Api() });
+                Assert.Contains("AnyWindow", player.LegacyData);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
         }
 
         [Fact]
