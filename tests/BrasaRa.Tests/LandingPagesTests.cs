@@ -69,7 +69,7 @@ namespace BrasaRa.Tests
             }
             finally
             {
-                config.isEnabledLearningSiteResources = true;
+                config.isEnabledLearningSiteResources = false;
             }
         }
 

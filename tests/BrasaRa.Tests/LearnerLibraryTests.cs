@@ -15,6 +15,8 @@ namespace BrasaRa.Tests
         public LearnerLibraryTests()
         {
             TestDatabase.Use();
+            // the learning site's resource library is off by default: an admin turns it on
+            new SystemConfiguration().isEnabledLearningSiteResources = true;
         }
 
         [Fact]
