@@ -46,17 +46,19 @@ namespace BrasaRa.DataObjects
                     entries = entries.Where(a => userIds.Contains(a.UserID));
                 }
                 List<ActivityLogEntry> page = entries.OrderByDescending(a => a.DateCreated).Skip(Math.Max(skip, 0)).Take(Math.Max(pageSize, 0)).ToList();
-                List<int> posters = page.Select(a => a.UserID).Distinct().ToList();
+                // the person an entry tells of: the one it targets (the employee assigned a plan), else the one who did it
+                Func<ActivityLogEntry, int> person = a => a.TargetUserID ?? a.UserID;
+                List<int> posters = page.Select(person).Distinct().ToList();
                 Dictionary<int, bool> anonymous = dc.DataImportUsers.Where(u => posters.Contains(u.ID)).ToList()
                     .ToDictionary(u => u.ID, u => !string.IsNullOrEmpty(u.Settings) && u.Settings.Contains("\"Social_IsAnonymous\":true"));
                 var ds = new DataSet();
                 ds.Tables.Add(DataTables.Make("Activities", page,
                     DataTables.Col<ActivityLogEntry>("ActivityType", a => a.ActivityTypeID),
                     DataTables.Col<ActivityLogEntry>("ObjectID", a => a.ObjectID),
-                    DataTables.Col<ActivityLogEntry>("UserID", a => a.UserID),
+                    DataTables.Col<ActivityLogEntry>("UserID", a => person(a)),
                     DataTables.Col<ActivityLogEntry>("ActivityTime", a => a.DateCreated),
-                    DataTables.Col<ActivityLogEntry>("Social_IsAnonymous", a => anonymous.ContainsKey(a.UserID) && anonymous[a.UserID]),
-                    DataTables.Col<ActivityLogEntry>("FormatValues", a => JsonConvert.SerializeObject(new[] { a.Description ?? "" }))));
+                    DataTables.Col<ActivityLogEntry>("Social_IsAnonymous", a => anonymous.ContainsKey(person(a)) && anonymous[person(a)]),
+                    DataTables.Col<ActivityLogEntry>("FormatValues", a => JsonConvert.SerializeObject(new[] { a.Description ?? "", person(a).ToString() }))));
                 return ds;
             }
         }
@@ -77,7 +79,8 @@ namespace BrasaRa.DataObjects
 
         /// <summary>
         /// The message of one entry as HTML (the person links to their profile unless anonymous) and as plain text.
-        /// formatValues is the JSON array the page of entries gave (the entry's description first).
+        /// formatValues is the JSON array the page of entries gave (the entry's description, then the id of the person it tells
+        /// of, who is named in place of userID, the reader's id that the feeds give).
         /// </summary>
         public string GetFormattedMessage(out int? visibleToLocationID, out string privilegeTokenSchedule, out string plainText, int activityType, int userID, int objectID,
             string formatValues = null, bool isAnonymous = false, string returnUserInfo = null, SSTimeZone timeZone = null)
@@ -89,6 +92,10 @@ namespace BrasaRa.DataObjects
             if (!Verbs.TryGetValue(activityType, out verb))
             {
                 verb = "did";
+            }
+            if (values.Length > 1)
+            {
+                userID = values[1].ToInt(userID);
             }
             string who = isAnonymous ? "Someone" : User.Get(userID, false).FullName;
             string what = values.Length > 0 && !string.IsNullOrEmpty(values[0]) ? values[0] : "#" + objectID;

@@ -51,19 +51,29 @@ namespace BrasaRa.DataObjects
             public bool Selected { get; set; }
         }
 
-        /// <summary>Queues one e-mail per recipient; the background job sends them. Pending enrolment notices are cleared once queued.</summary>
+        /// <summary>
+        /// Queues one e-mail per recipient, addressed to them; the background job sends them. A recipient without a message (the
+        /// preview gives one per plan) gets their plan's. Pending enrolment notices are cleared once queued.
+        /// </summary>
         public static void QueueNotificationsToBeSent(DataContext dc, string senderName, int senderUserId, List<Recipient> recipients, LearningPlanChangeSummary changeSummary)
         {
             foreach (Recipient recipient in recipients.Where(r => !string.IsNullOrWhiteSpace(r.Email)))
             {
+                string subject = recipient.Subject, body = recipient.MessageBody;
+                if (string.IsNullOrEmpty(subject) && string.IsNullOrEmpty(body))
+                {
+                    var plan = new TrainingLearningPlan();
+                    plan.Retrieve(recipient.PlanID);
+                    LearningPlanUtils.GetNotificationMessageTemplates(recipient.NotificationType, recipient.UserID, plan, changeSummary, senderUserId, true, out subject, out body);
+                }
                 dc.NotificationQueue.InsertOnSubmit(new NotificationQueueItem
                 {
                     SenderName = senderName,
                     SenderUserID = senderUserId,
                     RecipientUserID = recipient.UserID,
                     Email = recipient.Email,
-                    Subject = recipient.Subject,
-                    Body = recipient.MessageBody,
+                    Subject = subject?.Replace("{Name}", recipient.Name),
+                    Body = body?.Replace("{Name}", System.Web.HttpUtility.HtmlEncode(recipient.Name)),
                     DateQueued = DateTime.UtcNow
                 });
                 if (recipient.NotificationType == NotificationTypes.PendingEnrollment)

@@ -104,9 +104,10 @@ namespace BrasaRa.DataObjects
             return Path.Combine(ApplicationFolder(), "Data", "Default");
         }
 
+        /// <summary>The learning site's logos (no closing separator); made when missing, like ~/Data/Temp.</summary>
         public static string DataDefaultLogosFolder()
         {
-            return Path.Combine(DataDefaultFolder(), "Logos");
+            return Directory.CreateDirectory(Path.Combine(DataDefaultFolder(), "Logos")).FullName;
         }
 
         public static string DataDefaultLogosUrl()

@@ -148,7 +148,7 @@ namespace BrasaRa.DataObjects
             }
         }
 
-        /// <summary>Inserts or updates the enrolment; a new one opens its first period (start to deadline).</summary>
+        /// <summary>Inserts or updates the enrolment; a new one opens its first period (start to deadline), an update moves its current period's.</summary>
         public void Save()
         {
             using (DataContext dc = Database.DataContext())
@@ -168,14 +168,21 @@ namespace BrasaRa.DataObjects
                 else
                 {
                     dc.Db.Update(row);
+                    var period = dc.LearningPlanEnrolledUserPeriods.Where(p => p.LearningPlanEnrolledUserID == row.ID).OrderByDescending(p => p.StartDate).FirstOrDefault();
+                    if (period != null)
+                    {
+                        period.StartDate = row.InitialStartDate ?? period.StartDate;
+                        period.DeadlineDate = row.InitialDeadlineDate;
+                    }
                 }
                 dc.SubmitChanges();
             }
         }
 
+        /// <summary>Starts a new enrolment, saved by Save().</summary>
         public void AddNew()
         {
-            Save();
+            Row();
         }
 
         public void Delete()
@@ -233,9 +240,13 @@ namespace BrasaRa.DataObjects
             plan.AddTrainingCourse(trainingCourseId);
         }
 
-        /// <summary>Creates a personal plan holding the course, enrols its creator, and gives back the enrolment's id.</summary>
+        /// <summary>
+        /// Creates a personal plan holding the course, enrols its creator, and gives back the enrolment's id. The deadline is the end
+        /// of its day (the learner gives the day).
+        /// </summary>
         public int SaveNewPersonalLearningPlan(string name, DateTime? startDate, DateTime? deadlineDate, int trainingCourseId, int userId, int timeZoneId, bool selfEnrolled)
         {
+            deadlineDate = deadlineDate?.Date.AddDays(1).AddSeconds(-1);
             var plan = new TrainingLearningPlan
             {
                 Name = name,

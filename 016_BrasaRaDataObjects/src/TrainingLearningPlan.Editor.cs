@@ -338,18 +338,20 @@ namespace BrasaRa.DataObjects
 
     public static partial class LearningPlanUtils
     {
-        /// <summary>The e-mail to a plan's learner of the kind asked for, filled in from the plan's templates.</summary>
+        /// <summary>
+        /// The plan's e-mail of the kind asked for, filled in from the plan's templates; the learner's name stays "{Name}", filled in
+        /// for each recipient when the mail is queued.
+        /// </summary>
         public static void GetNotificationMessageTemplates(TrainingLearningPlans.NotificationTypes type, int userId, TrainingLearningPlan plan, LearningPlanChangeSummary changeSummary,
             int managerId, bool html, out string subject, out string body)
         {
-            User learner = User.Get(userId, true);
             User manager = User.Get(managerId, true);
             string changes = "";
             if (changeSummary != null && !string.IsNullOrEmpty(changeSummary.PreviousName))
             {
                 changes = "<p>" + System.Web.HttpUtility.HtmlEncode(changeSummary.PreviousName) + " &rarr; " + System.Web.HttpUtility.HtmlEncode(plan.Name) + "</p>";
             }
-            Func<string, string> fill = text => text.Replace("{Name}", System.Web.HttpUtility.HtmlEncode(learner.FullName)).Replace("{Plan}", System.Web.HttpUtility.HtmlEncode(plan.Name))
+            Func<string, string> fill = text => text.Replace("{Plan}", System.Web.HttpUtility.HtmlEncode(plan.Name))
                 .Replace("{Manager}", System.Web.HttpUtility.HtmlEncode(manager.FullName)).Replace("{Url}", Paths.ApplicationRootUrl(true) + "learner/plans/" + plan.ID).Replace("{Changes}", changes);
             bool updated = type == TrainingLearningPlans.NotificationTypes.Completion && changeSummary != null;
             subject = fill(PlanNotificationTemplates.Subject(type, updated)).Replace("&amp;", "&");

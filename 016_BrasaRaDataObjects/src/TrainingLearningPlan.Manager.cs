@@ -159,19 +159,65 @@ namespace BrasaRa.DataObjects
 
     public partial class TrainingLearningPlans
     {
-        /// <summary>The plan's progress of each of the manager's people, for the export.</summary>
+        /// <summary>
+        /// The plan's export of the manager's people as the plan page lists them: a "Plan" row per learner with the progress, then,
+        /// for an enrolled learner, a "Course" row per course of the plan with the learner's status of it.
+        /// </summary>
         public DataSet GetLearningPlanManagerDetailForExport(int planId, int managerId, bool directReportsOnly, int locationId, int audienceId, int statusId, string searchText)
         {
             var plan = new TrainingLearningPlan();
             plan.Retrieve(planId);
             DataSet statuses = plan.IsPersonal ? plan.RetrievePersonalPlanEmployeeStatuses() : plan.RetrieveManagerEmployeesStatuses(managerId, directReportsOnly, locationId, audienceId, statusId, searchText);
-            DataTable table = statuses.Tables[0];
-            table.Columns.Add("Plan", typeof(object)).SetOrdinal(0);
-            foreach (DataRow row in table.Rows)
+            var table = new DataTable("Plan Users");
+            foreach (string column in new[] { "Record Type", "Plan Name", "Learner Name", "Learner Email", "Learner Job Title", "Learner Office", "Status", "Date Enrolled",
+                "Plan % Complete", "Deadline", "Start Date", "Plan Completion Date", "Course Title", "Course Completion Status", "Course Completion Date", "Course Score" })
             {
-                row["Plan"] = plan.Name;
+                table.Columns.Add(column, typeof(object));
             }
-            return statuses;
+            // the start and deadline are the plan's own (local) times: the workbook shows them as they are
+            foreach (string column in new[] { "Start Date", "Deadline" })
+            {
+                table.Columns[column].DataType = typeof(DateTime);
+                table.Columns[column].DateTimeMode = DataSetDateTime.Unspecified;
+            }
+            using (DataContext dc = Database.DataContext())
+            {
+                var completionStatuses = dc.TrainingCourseCompletionStatuses.ToList();
+                var courses = (from c in dc.LearningPlanCourses
+                               join tc in dc.TrainingCourses on c.TrainingCourseID equals tc.ID
+                               where c.LearningPlanID == planId
+                               orderby c.SortOrder
+                               select tc).ToList();
+                foreach (DataRow status in statuses.Tables[0].Rows)
+                {
+                    int userId = status["LearnerID"].ToInt();
+                    var learner = dc.DataImportUsers.Single(u => u.ID == userId);
+                    var enrolment = dc.LearningPlanEnrolledUsers.FirstOrDefault(e => e.LearningPlanID == planId && e.UserID == userId && e.Subscribed);
+                    int percent = status["PercentComplete"].ToInt();
+                    table.Rows.Add("Plan", plan.Name, status["LearnerName"], learner.EMail, learner.JobTitle,
+                        dc.CompanyLocations.Where(l => l.ID == learner.LocationID).Select(l => l.Name).FirstOrDefault() ?? learner.Location,
+                        enrolment == null ? "Not Enrolled" : (percent == 100 ? "Completed" : (percent > 0 ? "In Progress" : "Not Started")),
+                        (object)enrolment?.DateCreated ?? DBNull.Value, percent, status["DeadlineDate"], status["StartDate"], status["DateCompleted"],
+                        DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value);
+                    if (enrolment == null)
+                    {
+                        continue;
+                    }
+                    foreach (var course in courses)
+                    {
+                        int courseId = course.ID;
+                        var completion = dc.TrainingCourseCompletions.Where(c => c.TrainingCourseID == courseId && c.UserID == userId)
+                            .OrderByDescending(c => c.DateCompleted).FirstOrDefault();
+                        table.Rows.Add("Course", plan.Name, status["LearnerName"], DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
+                            DBNull.Value, DBNull.Value, DBNull.Value, course.Title,
+                            completion == null ? "Not Started" : completionStatuses.Where(s => s.ID == completion.TrainingCourseCompletionStatusID).Select(s => s.Name).FirstOrDefault(),
+                            (object)completion?.DateCompleted ?? DBNull.Value, (object)completion?.Score ?? DBNull.Value);
+                    }
+                }
+            }
+            var ds = new DataSet();
+            ds.Tables.Add(table);
+            return ds;
         }
     }
 

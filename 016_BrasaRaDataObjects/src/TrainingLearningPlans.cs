@@ -52,6 +52,9 @@ namespace BrasaRa.DataObjects
             {
                 table.Columns.Add(column, typeof(object));
             }
+            // the deadline is the plan's own (local) time: the workbook shows it as it is
+            table.Columns["LP Deadline"].DataType = typeof(DateTime);
+            table.Columns["LP Deadline"].DateTimeMode = DataSetDateTime.Unspecified;
             var plans = PlanUsers.Get(new PlanUsers.Query
             {
                 UserId = learnerID ?? -1,

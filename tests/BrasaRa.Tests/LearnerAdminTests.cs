@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BrasaRa.DataObjects;
 using BrasaRa.DataObjects.Entities;
@@ -53,6 +54,27 @@ namespace BrasaRa.Tests
 
             Signed.In(Signed.NewUser("Bert"));
             Assert.Throws<System.Exception>(() => new LearnerAdminController().Save(save));
+        }
+
+        [Fact]
+        public void AdminRestoresTheDefaultLogos()
+        {
+            Signed.In(Signed.NewUser("Lola", null, "US Administrator"));
+            // the tests' folder stands for the site's: it gets the site's own images
+            var site = new DirectoryInfo(Paths.ApplicationFolder());
+            while (!Directory.Exists(Path.Combine(site.FullName, "013_BrasaRa")))
+            {
+                site = site.Parent;
+            }
+            string images = Directory.CreateDirectory(Path.Combine(Paths.ApplicationFolder(), "shared", "images")).FullName;
+            foreach (int id in new[] { 1, 2 })
+            {
+                string name = "DefaultLogo" + id + ".png";
+                File.Copy(Path.Combine(site.FullName, "013_BrasaRa", "src", "shared", "images", name), Path.Combine(images, name), true);
+                Assert.EndsWith("/Data/Default/Logos/" + name, new LearnerAdminController().RestoreDefaultLogo(id));
+                Assert.True(File.Exists(Path.Combine(Paths.DataDefaultLogosFolder(), name)));
+            }
+            Assert.Equal("DefaultLogo2.png", new SystemConfiguration().LearningCenterLogo2);
         }
     }
 }

@@ -66,6 +66,33 @@ namespace BrasaRa.Tests
             Assert.Empty(searched);
             Assert.Contains(LearnerJobsTestsHelper.ToDoEvents(), e => e.CalendarEventId == eventId);
         }
+
+        [Fact]
+        public void APacificLearnerSeesANineOClockNewYorkEventAtSixInTheMorning()
+        {
+            User learner = Signed.NewUser("Pablo");
+            int newYork;
+            using (var dc = Database.DataContext())
+            {
+                newYork = dc.TimeZones.First(z => z.Name == "America/New_York").ID;
+                learner.TimeZoneID = dc.TimeZones.First(z => z.Name == "America/Los_Angeles").ID;
+            }
+            learner.Save();
+            var course = LearnerJobsTests.NewCourse("Coast to coast");
+            // the wizard takes the event's time in the event's own zone
+            DateTime month = TimeZoneUtils.ToLocalTime(learner.ssTimeZone, DateTime.UtcNow).AddMonths(1);
+            DateTime nine = new DateTime(month.Year, month.Month, 15, 9, 0, 0);
+            var import = new CalendarEventImport(learner.ID);
+            import.LoadData(new MemoryStream(Encoding.UTF8.GetBytes("CourseID,Title,StartTime,EndTime,TimeZoneID\r\n"
+                + course.ID + ",Coast day," + nine.ToString("yyyy-MM-dd HH:mm") + "," + nine.AddHours(1).ToString("yyyy-MM-dd HH:mm") + "," + newYork + "\r\n")));
+            import.ValidateData();
+            import.ImportData();
+            Signed.In(learner);
+            var coast = new LearnerEventsController().Get(monthsFromToday: 1).Days.SelectMany(d => d.Events).Single(e => e.Title == "Coast day");
+            Assert.Equal(TimeZoneUtils.ToUniversalTime(SSTimeZone.Get(newYork), nine), coast.StartDateUTC);
+            Assert.Equal(nine.AddHours(-3).ToShortTimeString().Replace(":00 ", "").Replace(" ", "").ToLower(), coast.TimeLocalizedShort);
+        }
+
         /// <summary>An event of the data-import wizard: no room, contact type, description or coordinator.</summary>
         private static int ImportedEvent(int courseId, string title)
         {

@@ -66,6 +66,25 @@ namespace BrasaRa.Tests
         }
 
         [Fact]
+        public void DefaultLayoutAndARestoredPageListTheStandardWidgets()
+        {
+            Signed.In(Signed.NewUser("Stella", null, "US Administrator"));
+            var standard = new[] { "best-rated-on-demand", "plans-in-progress", "featured-plans", "learning-activity", "featured-events", "new-on-demand", "current-events", "trending-on-demand", "new-courses" };
+            var home = new LearnerHomeController();
+            Assert.Equal(standard, home.DefaultPageLayout().PageConfig.Widgets.Select(w => w.Type));
+            int pageId;
+            using (var dc = Database.DataContext())
+            {
+                var page = new LearningSitePage { Title = "Blank page", Description = "", DateModified = DateTime.UtcNow };
+                dc.LearningSitePages.InsertOnSubmit(page);
+                dc.SubmitChanges();
+                pageId = page.ID;
+            }
+            home.RestoreDefaultWidgets(pageId);
+            Assert.Equal(standard, LearnerHomeModel.GetWidgets(pageId: pageId).Select(w => w.Type));
+        }
+
+        [Fact]
         public void CreditPageShowsTheCreditsAgencyAndCoursesAndTheRegulatorPageItsCredits()
         {
             User learner = Signed.NewUser("Cleo");

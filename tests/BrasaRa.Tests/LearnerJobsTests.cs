@@ -203,7 +203,8 @@ namespace BrasaRa.Tests
             using (var dc = Database.DataContext())
             {
                 Assert.Equal(1, dc.LearningSitePageContents.Count(c => c.PageID == newPage && c.Type == "hero"));
-                Assert.Equal(1, dc.LearningSitePageStyles.Count(s => s.PageID == newPage));
+                // the default's styles (the site's own default page, once a home page has been shown, holds more than one)
+                Assert.Equal(dc.LearningSitePageStyles.Count(s => s.PageID == defaultPageId), dc.LearningSitePageStyles.Count(s => s.PageID == newPage));
             }
             controller.SetActivePage(newPage);
             using (var dc = Database.DataContext())

@@ -47,6 +47,24 @@ namespace BrasaRa.Tests
         }
 
         [Fact]
+        public void AchievementsWorkbookShowsThePlansOwnDeadline()
+        {
+            User learner = Signed.NewUser("Uma");
+            learner.TimeZoneID = 1;
+            learner.Save();
+            var course = LearnerJobsTests.NewCourse("Plan course three");
+            new TrainingLearningPlans().SaveNewPersonalLearningPlan("Uma's plan", new DateTime(2026, 1, 5), new DateTime(2027, 12, 31, 23, 59, 59), new[] { course.ID }, learner.ID, 1, false, true, learner.ID);
+            Signed.In(learner);
+
+            var export = new LearnerAchievementsController().Download();
+            using (var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(export.Content.ReadAsByteArrayAsync().Result)))
+            using (var reader = new System.IO.StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+            {
+                Assert.Contains("<t>2027-12-31 23:59</t>", reader.ReadToEnd());
+            }
+        }
+
+        [Fact]
         public void LearnerSavesSettingsAndAssistants()
         {
             User learner = Signed.NewUser("Saul");

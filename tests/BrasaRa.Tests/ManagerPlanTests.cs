@@ -129,6 +129,45 @@ namespace BrasaRa.Tests
         }
 
         [Fact]
+        public void PlanUsersWorkbookShowsAPlanRowWithThePlansOwnTimesAndACourseRowPerCourse()
+        {
+            User manager = Signed.NewUser("Dora");
+            manager.TimeZoneID = 1;
+            manager.Save();
+            User report = Signed.NewUser("Egon", manager.ID);
+            var first = LearnerJobsTests.NewCourse("Hoists");
+            var second = LearnerJobsTests.NewCourse("Cranes");
+            Signed.In(manager);
+            new ManagerPlanCreateController().CreateNewPlan(new Manager.Models.ManagerPlanEditorModel.PlanToSave
+            {
+                Name = "Lifting plan",
+                SelectedCourses = new[] { first.ID, second.ID }.Select(id => new Manager.Models.ManagerPlanEditorModel.Course { ID = id }).ToList(),
+                SelectedEmployees = new System.Collections.Generic.List<Manager.Models.ManagerPlanEditorModel.Employee> { new Manager.Models.ManagerPlanEditorModel.Employee { ID = report.ID, StartDateStringLocalizedToPlan = "Jan 5, 2026", DeadlineDateStringLocalizedToPlan = "Dec 31, 2027" } }
+            });
+            int planId;
+            using (var dc = Database.DataContext())
+            {
+                planId = dc.LearningPlanEnrolledUsers.Single(e => e.UserID == report.ID).LearningPlanID;
+            }
+            Signed.In(report);
+            new Learner.API.LearnerCourseController().SetCourseAsCompleted(first.ID).Wait();
+            Signed.In(manager);
+
+            var export = new ManagerPlanController().Download(planId, -1, -1);
+            using (var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(export.Content.ReadAsByteArrayAsync().Result)))
+            using (var reader = new System.IO.StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+            {
+                var rows = System.Xml.Linq.XDocument.Parse(reader.ReadToEnd()).Descendants().Where(e => e.Name.LocalName == "row")
+                    .Select(r => string.Join("|", r.Elements().Select(c => c.Value))).ToList();
+                Assert.StartsWith("Record Type|Plan Name|Learner Name|Learner Email|Learner Job Title|Learner Office|Status|Date Enrolled|Plan % Complete|Deadline|Start Date|Plan Completion Date|Course Title|Course Completion Status|Course Completion Date|Course Score", rows[0]);
+                Assert.StartsWith("Plan|Lifting plan|Egon Tester|" + report.eMail + "|", rows[1]);
+                Assert.Contains("|2027-12-31 23:59|2026-01-05 00:00|", rows[1]);
+                Assert.StartsWith("Course|Lifting plan|Egon Tester" + new string('|', 10) + "Hoists|Completed|", rows[2]);
+                Assert.StartsWith("Course|Lifting plan|Egon Tester" + new string('|', 10) + "Cranes|Not Started|", rows[3]);
+            }
+        }
+
+        [Fact]
         public void NewManagerPlanProposesTheBaseNameForTheYear()
         {
             User manager = Signed.NewUser("Zack");

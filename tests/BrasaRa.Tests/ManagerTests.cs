@@ -94,8 +94,45 @@ namespace BrasaRa.Tests
 
             var schedule = new ManagerHomeController().Schedules(0, 1, "", 1, 20, false, "");
             Assert.Contains(schedule.Registrations, r => r.LearnerName.StartsWith("Dora") && r.EventTitle == "Compliance live");
-            var activities = new ManagerHomeController().Activities(DateTime.UtcNow.AddDays(-1), DateTime.UtcNow, 0, 1).ToList();
+            var activities = new ManagerHomeController().Activities(DateTime.UtcNow.AddDays(-1), DateTime.UtcNow, 0, 0).ToList();
             Assert.Equal(2, activities.Count(a => a.CourseID == course.ID));
+        }
+
+        /// <summary>A direct report who completed a course and their own report who has it incomplete.</summary>
+        private static DataObjects.Entities.TrainingCourse TwoLevelsOfReports(out User manager, out User direct, out User indirect)
+        {
+            manager = Signed.NewUser("Nora");
+            direct = Signed.NewUser("Dana", manager.ID);
+            indirect = Signed.NewUser("Ivan", direct.ID);
+            var course = LearnerJobsTests.NewCourse("Safety");
+            using (var dc = Database.DataContext())
+            {
+                dc.TrainingCourseCompletions.InsertOnSubmit(new TrainingCourseCompletion { TrainingCourseID = course.ID, UserID = direct.ID, TrainingCourseCompletionStatusID = 101, DateCompleted = DateTime.UtcNow.AddHours(-2) });
+                dc.TrainingCourseCompletions.InsertOnSubmit(new TrainingCourseCompletion { TrainingCourseID = course.ID, UserID = indirect.ID, TrainingCourseCompletionStatusID = 100, DateCompleted = DateTime.UtcNow.AddHours(-1) });
+                dc.SubmitChanges();
+            }
+            Signed.In(manager);
+            return course;
+        }
+
+        [Fact]
+        public void OnlyMyDirectReportsListsNoIndirectReportsActivity()
+        {
+            User manager, direct, indirect;
+            var course = TwoLevelsOfReports(out manager, out direct, out indirect);
+            // depth 1: "Only My Direct Reports"
+            var activities = new ManagerHomeController().Activities(DateTime.UtcNow.AddDays(-1), DateTime.UtcNow, 0, 1).Where(a => a.CourseID == course.ID);
+            Assert.Equal(new[] { direct.ID }, activities.Select(a => a.UserID));
+        }
+
+        [Fact]
+        public void IncompleteLearnerShowsNoCompletionDate()
+        {
+            User manager, direct, indirect;
+            var course = TwoLevelsOfReports(out manager, out direct, out indirect);
+            var learners = new ManagerCourseController().Get(course.ID).Learners;
+            Assert.NotEqual("", learners.Single(l => l.ID == direct.ID).DateCompletedLocalized);
+            Assert.Equal("", learners.Single(l => l.ID == indirect.ID).DateCompletedLocalized);
         }
     }
 }

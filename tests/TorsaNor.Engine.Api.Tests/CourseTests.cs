@@ -6,13 +6,14 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Web;
 using Newtonsoft.Json.Linq;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using Xunit;
 
 namespace TorsaNor.Engine.Api.Tests
 {
-    /// <summary>Courses through the v2 API (import jobs, course, versions, title, configuration, zip, preview) and v1.</summary>
+    /// <summary>Courses through the v2 API (import jobs, course, versions, title, configuration, zip, preview, assets, xAPI statements) and v1.</summary>
     public class CourseTests
     {
         internal static readonly string Auth = ApiHost.Basic(EngineDatabase.Key, EngineDatabase.Secret);
@@ -176,6 +177,115 @@ namespace TorsaNor.Engine.Api.Tests
             {
                 writer.DeleteSetting("ApiResultLimitSinceNotSpecified");
             }
+        }
+
+        /// <summary>Posts a statement to the engine's xAPI store as a caller does (TCAPIHandler at its lrs/ address).</summary>
+        private static int PostStatement(string authorization, string statement)
+        {
+            var url = new Uri("http://127.0.0.1/Engine/lrs/statements");
+            var body = Encoding.UTF8.GetBytes(statement);
+            var headers = new Dictionary<string, IEnumerable<string>>
+            {
+                { "X-Experience-API-Version", new[] { "1.0.3" } }, { "Authorization", new[] { authorization } },
+                { "Content-Type", new[] { "application/json" } }, { "Content-Length", new[] { body.Length.ToString() } }
+            };
+            var context = new HttpContext(new WorkerRequest("POST", url, headers, body));
+            HttpContext.Current = context;
+            context.Items["RequestUrl"] = url.AbsolutePath;
+            new TorsaNor.ScormContentPlayer.Util.TCAPIHandler().ProcessRequest(context);
+            return context.Response.StatusCode;
+        }
+
+        [ApiFact]
+        public void StatementsAboutTheCourseAreListedForItAndThoseInARegistrationForTheRegistration()
+        {
+            Assert.Equal("COMPLETE", (string)ImportUploaded("h27stmt", "Statements Course")["status"]);
+            string activity = (string)JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h27stmt", authorization: Auth).Body)["xapiActivityId"];
+            Assert.Equal(204, ApiHost.Send("POST", "/api/v2/registrations", "{\"courseId\":\"h27stmt\",\"registrationId\":\"h27stmtreg\",\"learner\":{\"id\":\"h27learner\",\"firstName\":\"Ada\",\"lastName\":\"Lovelace\"}}", "application/json", Auth).Status);
+            string registration = (string)JObject.Parse(ApiHost.Send("GET", "/api/v2/registrations/h27stmtreg/progress?createXapiRegistrationIdIfAbsent=true", authorization: Auth).Body)["xapiRegistrationId"];
+            string credential = (string)JObject.Parse(ApiHost.Send("POST", "/api/v2/xapi/credentials", "{\"name\":\"h27lrs\",\"secret\":\"h27secret\",\"isEnabled\":true," +
+                "\"auth\":{\"xapiCredentialAuthType\":\"BASICAUTH\"},\"permissionsLevel\":{\"xapiCredentialPermissionsLevel\":\"ROOT\"}}", "application/json", Auth).Body)["result"];
+            foreach (var name in new[] { "h27ann", "h27bob" })
+            {
+                string statement = "{\"actor\":{\"mbox\":\"mailto:" + name + "@example.com\"},\"verb\":{\"id\":\"http://adlnet.gov/expapi/verbs/experienced\"}," +
+                    "\"object\":{\"id\":\"" + activity + "\"}" + (name == "h27bob" ? ",\"context\":{\"registration\":\"" + registration + "\"}" : "") + "}";
+                Assert.Equal(200, PostStatement(ApiHost.Basic(credential, "h27secret"), statement));
+            }
+
+            foreach (var path in new[] { "/api/v2/courses/h27stmt/xAPIStatements", "/api/v2/courses/h27stmt/versions/0/xAPIStatements" })
+            {
+                var listed = ApiHost.Send("GET", path, authorization: Auth);
+                Assert.True(listed.Status == 200, listed.Body);
+                Assert.Contains("mailto:h27ann@example.com", listed.Body);
+                Assert.Contains("mailto:h27bob@example.com", listed.Body);
+            }
+            foreach (var path in new[] { "/api/v2/registrations/h27stmtreg/xAPIStatements", "/api/v2/registrations/h27stmtreg/instances/0/xAPIStatements" })
+            {
+                var listed = ApiHost.Send("GET", path, authorization: Auth);
+                Assert.True(listed.Status == 200, listed.Body);
+                Assert.Equal(new[] { "mailto:h27bob@example.com" }, JObject.Parse(listed.Body)["statements"].Select(st => (string)st["actor"]["mbox"]));
+            }
+        }
+
+        [ApiFact]
+        public void AssetPostedOrUploadedWithoutAPolicyIsWritten()
+        {
+            Assert.Equal("COMPLETE", (string)ImportUploaded("h27asset", "Asset Course")["status"]);
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:8096/");
+            listener.Start();
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    var context = listener.GetContext();
+                    context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("fetched"), 0, 7);
+                    context.Response.Close();
+                }
+                catch (HttpListenerException)
+                {
+                    // Closed unasked: the route fetched nothing.
+                }
+            });
+            server.Start();
+            try
+            {
+                var posted = ApiHost.Send("POST", "/api/v2/courses/h27asset/asset", "{\"fetchUrl\":\"http://127.0.0.1:8096/a.txt\",\"destination\":\"assets/fetched.txt\"}", "application/json", Auth);
+                Assert.True(posted.Status == 200, posted.Body);
+            }
+            finally
+            {
+                listener.Close();
+            }
+            string multipart = "--h27\r\nContent-Disposition: form-data; name=\"destination\"\r\n\r\nassets/uploaded.txt\r\n" +
+                "--h27\r\nContent-Disposition: form-data; name=\"file\"; filename=\"a.txt\"\r\nContent-Type: text/plain\r\n\r\nuploaded\r\n--h27--\r\n";
+            var uploaded = ApiHost.Send("POST", "/api/v2/courses/h27asset/asset/upload", multipart, "multipart/form-data; boundary=h27", Auth);
+            Assert.True(uploaded.Status == 200, uploaded.Body);
+
+            string assets = Path.Combine(Path.GetTempPath(), "torsanor-api-tests", "content", "h27asset", "0", "assets");
+            Assert.Equal("fetched", File.ReadAllText(Path.Combine(assets, "fetched.txt")));
+            Assert.Equal("uploaded", File.ReadAllText(Path.Combine(assets, "uploaded.txt")));
+        }
+
+        [ApiFact]
+        public void CourseConfigurationReplacesTokensUnlessAskedNotTo()
+        {
+            Assert.Equal("COMPLETE", (string)ImportUploaded("h27config", "Configured Course")["status"]);
+            var configured = ApiHost.Send("POST", "/api/v2/courses/h27config/configuration",
+                "{\"settings\":[{\"settingId\":\"RedirectOnExitUrl\",\"value\":\"http://127.0.0.1/done?course=${CourseId}\"}]}", "application/json", Auth);
+            Assert.True(configured.Status == 204, configured.Body);
+            Func<string, string> redirect = query => (string)JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h27config/configuration" + query, authorization: Auth).Body)
+                ["settingItems"].Single(setting => (string)setting["id"] == "RedirectOnExitUrl")["effectiveValue"];
+            Assert.Equal("http://127.0.0.1/done?course=h27config", redirect(""));
+            Assert.Equal("http://127.0.0.1/done?course=${CourseId}", redirect("?processReplacementTokens=false"));
+        }
+
+        [ApiFact]
+        public void ImportWithoutABodyIsRefusedAsAMissingParameter()
+        {
+            var refused = ApiHost.Send("POST", "/api/v2/courses?courseId=h27nobody", authorization: Auth);
+            Assert.Equal(400, refused.Status);
+            Assert.Contains("Required parameter: 'importRequest' is missing", (string)JObject.Parse(refused.Body)["message"]);
         }
 
         [ApiFact]

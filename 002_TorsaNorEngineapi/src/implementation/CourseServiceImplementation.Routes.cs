@@ -51,6 +51,13 @@ namespace TorsaNor.Engine.api.implementation
             return parsed;
         }
 
+        /// <summary>Refuses a required parameter that the request does not give, before the call hooks run.</summary>
+        private static T Required<T>(T value, string name, string operation)
+        {
+            Preconditions.IsNotNull(value, "Required parameter: '" + name + "' is missing at '" + operation + "'");
+            return value;
+        }
+
         private static ZonedDateTime? QueryDate(string name)
         {
             var value = Query(name);
@@ -87,6 +94,7 @@ namespace TorsaNor.Engine.api.implementation
             metadata.AuthMethods.Add(AuthType.None, new OperationAuthMetadata(new string[0]));
             metadata.AuthMethods.Add(AuthType.OAuth2, new OperationAuthMetadata(scopes));
             var configuration = ExternalIdHelper.GetConfigForTenantName(Current.Headers["engineTenantName"]);
+            Preconditions.IsNotNull(configuration, "Required parameter: 'engineTenantName' is missing at '" + operation + "'");
             metadata.AddParameter("engineTenantName", configuration);
             if (courseId != null)
             {
@@ -116,16 +124,18 @@ namespace TorsaNor.Engine.api.implementation
         public object GetLaunchLinkForCourseAndCourseId(dynamic x, string body)
         {
             string courseId = PathValue(x, "courseId");
+            var launchLinkRequest = Required(LaunchLinkRequest(body), "launchLinkRequest", "BuildCoursePreviewLaunchLink");
             return Operation("BuildCoursePreviewLaunchLink", "/courses/{courseId}/preview", "Post", ReadScopes, courseId,
-                c => BuildCoursePreviewLaunchLink(c, courseId, LaunchLinkRequest(body)));
+                c => BuildCoursePreviewLaunchLink(c, courseId, launchLinkRequest));
         }
 
         public object GetLaunchLinkForCourseAndCourseIdAndVersionId(dynamic x, string body)
         {
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
+            var launchLinkRequest = Required(LaunchLinkRequest(body), "launchLinkRequest", "BuildCoursePreviewLaunchLinkWithVersion");
             return Operation("BuildCoursePreviewLaunchLinkWithVersion", "/courses/{courseId}/versions/{versionId}/preview", "Post", ReadScopes, courseId,
-                c => BuildCoursePreviewLaunchLinkWithVersion(c, courseId, versionId, LaunchLinkRequest(body)));
+                c => BuildCoursePreviewLaunchLinkWithVersion(c, courseId, versionId, launchLinkRequest));
         }
 
         /// <summary>POST /courses imports from a reference or URL now; POST /courses/importJobs starts a fetch-and-import job.</summary>
@@ -134,17 +144,21 @@ namespace TorsaNor.Engine.api.implementation
             var courseId = Query("courseId");
             if (Current.Path.TrimEnd('/').EndsWith("/importJobs", StringComparison.OrdinalIgnoreCase))
             {
+                Required(courseId, "courseId", "CreateFetchAndImportCourseJob");
+                var fetchRequest = Required(Json<ImportFetchRequestSchema>(request.Body), "importRequest", "CreateFetchAndImportCourseJob");
                 return Operation("CreateFetchAndImportCourseJob", "/courses/importJobs", "Post", WriteScopes, courseId,
-                    c => CreateFetchAndImportCourseJob(c, courseId, Json<ImportFetchRequestSchema>(request.Body), QueryBool("mayCreateNewVersion", false)));
+                    c => CreateFetchAndImportCourseJob(c, courseId, fetchRequest, QueryBool("mayCreateNewVersion", false)));
             }
+            Required(courseId, "courseId", "ImportCourseWithoutUpload");
+            var importRequest = Required(Json<ImportRequestSchema>(request.Body), "importRequest", "ImportCourseWithoutUpload");
             return Operation("ImportCourseWithoutUpload", "/courses", "Post", WriteScopes, courseId,
-                c => ImportCourseWithoutUpload(c, courseId, Json<ImportRequestSchema>(request.Body), QueryBool("mayCreateNewVersion", false), QueryBool("dryRun", false)));
+                c => ImportCourseWithoutUpload(c, courseId, importRequest, QueryBool("mayCreateNewVersion", false), QueryBool("dryRun", false)));
         }
 
         /// <summary>POST /courses/importJobs/upload: the uploaded package is imported by a job.</summary>
         public object ImportCourse(CourseImportCourseUploadRequest request)
         {
-            var courseId = Query("courseId");
+            var courseId = Required(Query("courseId"), "courseId", "CreateUploadAndImportCourseJob");
             return Operation("CreateUploadAndImportCourseJob", "/courses/importJobs/upload", "Post", WriteScopes, courseId,
                 c => CreateUploadAndImportCourseJob(c, courseId, QueryBool("mayCreateNewVersion", false), request.File, request.FileDetail,
                     request.FormValue("contentMetadata"), UploadedContentType));
@@ -153,7 +167,7 @@ namespace TorsaNor.Engine.api.implementation
         /// <summary>POST /courses/upload: the uploaded package is imported now.</summary>
         public object ImportCourseRaw(CourseImportCourseUploadRequest request)
         {
-            var courseId = Query("courseId");
+            var courseId = Required(Query("courseId"), "courseId", "UploadAndImportCourse");
             return Operation("UploadAndImportCourse", "/courses/upload", "Post", WriteScopes, courseId,
                 c => UploadAndImportCourse(c, courseId, QueryBool("mayCreateNewVersion", false), QueryBool("dryRun", false), request.File, request.FileDetail,
                     request.FormValue("contentMetadata"), UploadedContentType));
@@ -194,16 +208,18 @@ namespace TorsaNor.Engine.api.implementation
         public object DeleteCourseZip(dynamic x)
         {
             string courseId = PathValue(x, "courseId");
+            var exportType = Required(Query("exportType"), "exportType", "DeleteCourseZip");
             return Operation("DeleteCourseZip", "/courses/{courseId}/zip", "Delete", DeleteScopes, courseId,
-                c => { DeleteCourseZip(c, courseId, Query("exportType")); return null; });
+                c => { DeleteCourseZip(c, courseId, exportType); return null; });
         }
 
         public object DeleteCourseZipWithVersionIdCourseId(dynamic x)
         {
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
+            var exportType = Required(Query("exportType"), "exportType", "DeleteVersionedCourseZip");
             return Operation("DeleteVersionedCourseZip", "/courses/{courseId}/versions/{versionId}/zip", "Delete", DeleteScopes, courseId,
-                c => { DeleteVersionedCourseZip(c, courseId, versionId, Query("exportType")); return null; });
+                c => { DeleteVersionedCourseZip(c, courseId, versionId, exportType); return null; });
         }
 
         public object GetCourseMetadata(dynamic x)
@@ -218,7 +234,7 @@ namespace TorsaNor.Engine.api.implementation
             string courseId = PathValue(x, "courseId");
             return Operation("GetCourseConfiguration", "/courses/{courseId}/configuration", "Get", ReadScopes, courseId,
                 c => GetCourseConfiguration(c, courseId, QueryBool("includeMetadata", false), QueryBool("includeHiddenSettings", false),
-                    QueryBool("includeSecretSettings", false), QueryBool("processReplacementTokens", false)));
+                    QueryBool("includeSecretSettings", false), QueryBool("processReplacementTokens", true)));
         }
 
         public object GetCourseConfigurationSettingsWithCourseIdAndVersionId(dynamic x)
@@ -227,7 +243,7 @@ namespace TorsaNor.Engine.api.implementation
             int? versionId = VersionId(x);
             return Operation("GetCourseVersionConfiguration", "/courses/{courseId}/versions/{versionId}/configuration", "Get", ReadScopes, courseId,
                 c => GetCourseVersionConfiguration(c, courseId, versionId, QueryBool("includeMetadata", false), QueryBool("includeHiddenSettings", false),
-                    QueryBool("includeSecretSettings", false), QueryBool("processReplacementTokens", false)));
+                    QueryBool("includeSecretSettings", false), QueryBool("processReplacementTokens", true)));
         }
 
         public object GetCourseConformanceData(dynamic x)
@@ -263,16 +279,18 @@ namespace TorsaNor.Engine.api.implementation
         public object GetCourseZip(dynamic x)
         {
             string courseId = PathValue(x, "courseId");
+            var exportType = Required(Query("exportType"), "exportType", "GetCourseZip");
             return Operation("GetCourseZip", "/courses/{courseId}/zip", "Get", ReadScopes, courseId,
-                c => Download(GetCourseZip(c, courseId, Query("exportType"))));
+                c => Download(GetCourseZip(c, courseId, exportType)));
         }
 
         public object GetCourseZipWithVersionIdCourseId(dynamic x)
         {
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
+            var exportType = Required(Query("exportType"), "exportType", "GetVersionedCourseZip");
             return Operation("GetVersionedCourseZip", "/courses/{courseId}/versions/{versionId}/zip", "Get", ReadScopes, courseId,
-                c => Download(GetVersionedCourseZip(c, courseId, versionId, Query("exportType"))));
+                c => Download(GetVersionedCourseZip(c, courseId, versionId, exportType)));
         }
 
         public object GetCourses(Request request)
@@ -292,21 +310,24 @@ namespace TorsaNor.Engine.api.implementation
         public object ImportCourseWithCourseIdAndVersionId(dynamic x, CourseImportCourseMultipartRequest request)
         {
             string courseId = PathValue(x, "courseId");
+            var assetSchema = Required((ImportAssetRequestSchema)RequestBodyExtensions.ReadJson(request.Body, typeof(ImportAssetRequestSchema)), "assetSchema", "ImportCourseAssetFile");
             return Operation("ImportCourseAssetFile", "/courses/{courseId}/asset", "Post", WriteScopes, courseId,
-                c => ImportCourseAssetFile(c, courseId, (ImportAssetRequestSchema)RequestBodyExtensions.ReadJson(request.Body, typeof(ImportAssetRequestSchema)), Query("updateAssetPolicy")));
+                c => ImportCourseAssetFile(c, courseId, assetSchema, Query("updateAssetPolicy") ?? "lax"));
         }
 
         public object ImportCourseWithVersionIdCourseId(dynamic x, CourseImportCourseMultipartRequest request)
         {
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
+            var assetSchema = Required((ImportAssetRequestSchema)RequestBodyExtensions.ReadJson(request.Body, typeof(ImportAssetRequestSchema)), "assetSchema", "ImportCourseVersionAssetFile");
             return Operation("ImportCourseVersionAssetFile", "/courses/{courseId}/versions/{versionId}/asset", "Post", WriteScopes, courseId,
-                c => ImportCourseVersionAssetFile(c, courseId, versionId, (ImportAssetRequestSchema)RequestBodyExtensions.ReadJson(request.Body, typeof(ImportAssetRequestSchema)), Query("updateAssetPolicy")));
+                c => ImportCourseVersionAssetFile(c, courseId, versionId, assetSchema, Query("updateAssetPolicy") ?? "lax"));
         }
 
         public object CreateOrUpdateCourseConfigurationSettings(dynamic x, CourseConfigurationSettings request)
         {
             string courseId = PathValue(x, "courseId");
+            Required(request.Body, "configurationSettings", "SetCourseConfiguration");
             return Operation("SetCourseConfiguration", "/courses/{courseId}/configuration", "Post", WriteScopes, courseId,
                 c => { SetCourseConfiguration(c, courseId, request.Body); return null; });
         }
@@ -315,6 +336,7 @@ namespace TorsaNor.Engine.api.implementation
         {
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
+            Required(request.Body, "configurationSettings", "SetCourseVersionConfiguration");
             return Operation("SetCourseVersionConfiguration", "/courses/{courseId}/versions/{versionId}/configuration", "Post", WriteScopes, courseId,
                 c => { SetCourseVersionConfiguration(c, courseId, versionId, request.Body); return null; });
         }
@@ -322,6 +344,7 @@ namespace TorsaNor.Engine.api.implementation
         public object UpdateCourseTitleWithCourseId(dynamic x, CourseCourseTitleUpdateRequest request)
         {
             string courseId = PathValue(x, "courseId");
+            Required(request.Body, "title", "SetCourseTitle");
             return Operation("SetCourseTitle", "/courses/{courseId}/title", "Put", WriteScopes, courseId,
                 c => { SetCourseTitle(c, courseId, request.Body); return null; });
         }
@@ -329,16 +352,18 @@ namespace TorsaNor.Engine.api.implementation
         public object ImportCourseRawWithCourseId(dynamic x, CourseImportCourseRawMultipartRequest request)
         {
             string courseId = PathValue(x, "courseId");
+            var destination = Required(request.FormValue("destination"), "destination", "UploadCourseAssetFile");
             return Operation("UploadCourseAssetFile", "/courses/{courseId}/asset/upload", "Post", WriteScopes, courseId,
-                c => UploadCourseAssetFile(c, courseId, request.FormValue("destination"), request.File, request.FileDetail, Query("updateAssetPolicy")));
+                c => UploadCourseAssetFile(c, courseId, destination, request.File, request.FileDetail, Query("updateAssetPolicy") ?? "lax"));
         }
 
         public object ImportCourseRawWithVersionIdCourseId(dynamic x, CourseImportCourseRawWithVersionIdCourseIdMultipartRequest request)
         {
             string courseId = PathValue(x, "courseId");
             int? versionId = VersionId(x);
+            var destination = Required(request.FormValue("destination"), "destination", "UploadCourseVersionAssetFile");
             return Operation("UploadCourseVersionAssetFile", "/courses/{courseId}/versions/{versionId}/asset/upload", "Post", WriteScopes, courseId,
-                c => UploadCourseVersionAssetFile(c, courseId, versionId, request.FormValue("destination"), request.File, request.FileDetail, Query("updateAssetPolicy")));
+                c => UploadCourseVersionAssetFile(c, courseId, versionId, destination, request.File, request.FileDetail, Query("updateAssetPolicy") ?? "lax"));
         }
     }
 }

@@ -52,7 +52,7 @@ namespace BrasaRa.Manager.Models
                     PictureUrl = DataObjects.Legacy.LegacyManagerAppModel.GetPictureUrl(r.UserID),
                     Status = r.Status,
                     Completed = ManagerCoursesModel.IsCompleted(r.StatusID),
-                    DateCompletedLocalized = r.DateCompleted.HasValue ? DataUtils.GetShortMonthDateString(TimeZoneUtils.ToLocalTime(user.ssTimeZone, r.DateCompleted.Value)) : ""
+                    DateCompletedLocalized = r.DateCompleted.HasValue && ManagerCoursesModel.IsCompleted(r.StatusID) ? DataUtils.GetShortMonthDateString(TimeZoneUtils.ToLocalTime(user.ssTimeZone, r.DateCompleted.Value)) : ""
                 })
                 .ToList();
         }

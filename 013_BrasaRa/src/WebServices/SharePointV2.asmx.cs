@@ -16,7 +16,7 @@ namespace BrasaRa.WebServices
     /// The data of the SharePoint web parts, as XML that the web parts' XSLT stylesheets turn into HTML.
     /// Every call names its user by the network alias encrypted with the site's SharePoint access ID; a value that does
     /// not decrypt to a known user answers "1ERROR: cannot authenticate". Lists carry their total count (NumCourses,
-    /// NumEvents, ...) so the web parts can show a "more" button.
+    /// NumEvents, ...) so the web parts can show a "more" button; times are in the user's time zone, as the web parts print them.
     /// The spoc pages call this class in process; the VelnoLia pages call it through the SOAP proxy VelreVioWS.SharePointV2.
     /// </summary>
     [WebService(Namespace = "http://university.example/webservices/")]
@@ -186,7 +186,7 @@ namespace BrasaRa.WebServices
                     .OrderBy(p => p.DeadlineDate)
                     .Select(p => new { p.LearningPlanEnrolledUser.LearningPlanID, p.LearningPlanEnrolledUser.LearningPlan.Name, p.DeadlineDate });
                 int total = periods.Count();
-                return new XElement("ImportantDeadlines", new XElement("NumDeadlines", total),
+                return new XElement("ImportantDeadlines", new XElement("NumPlans", total),
                     periods.Take(numItems).ToList().Select(p => new XElement("Deadline",
                         new XElement("ID", p.LearningPlanID), new XElement("Title", p.Name ?? ""),
                         new XElement("DeadlineDate", p.DeadlineDate.Value.ToString("s")),
@@ -198,23 +198,23 @@ namespace BrasaRa.WebServices
 
         #region Events
 
-        private static XElement EventElement(CalendarEvent e, bool includeDescription)
+        private static XElement EventElement(CalendarEvent e, bool includeDescription, SSTimeZone timeZone)
         {
             return new XElement("Event",
                 new XElement("ID", e.ID),
                 new XElement("Title", e.Title ?? ""),
                 includeDescription ? new XElement("Description", e.Description ?? "") : null,
-                new XElement("StartTime", e.StartTime.ToString("s")),
-                new XElement("EndTime", e.EndTime.ToString("s")),
+                new XElement("StartTime", TimeZoneUtils.ToLocalTime(timeZone, e.StartTime).ToString("s")),
+                new XElement("EndTime", TimeZoneUtils.ToLocalTime(timeZone, e.EndTime).ToString("s")),
                 new XElement("Online", e.VirtualMeetingEnabled),
                 new XElement("SeatsAvailable", e.PhysicalSeatsAvailable + e.VirtualSeatsAvailable),
                 new XElement("Url", Paths.VelreVioUrl() + "/learner/#/event/" + e.ID));
         }
 
-        private static string EventList(string root, string countTag, IQueryable<CalendarEvent> events, int numItems, bool includeDescriptions)
+        private static string EventList(string root, string countTag, IQueryable<CalendarEvent> events, int numItems, bool includeDescriptions, User user)
         {
             int total = events.Count();
-            return new XElement(root, new XElement(countTag, total), events.Take(Math.Max(numItems, 0)).ToList().Select(e => EventElement(e, includeDescriptions))).ToString();
+            return new XElement(root, new XElement(countTag, total), events.Take(Math.Max(numItems, 0)).ToList().Select(e => EventElement(e, includeDescriptions, user.ssTimeZone))).ToString();
         }
 
         [WebMethod]
@@ -222,8 +222,8 @@ namespace BrasaRa.WebServices
         {
             return WithUser(encryptedNetworkAlias, (user, dc) =>
             {
-                DateTime now = DateTime.Now;
-                return EventList("FeaturedEvents", "NumEvents", dc.CalendarEvents.Where(e => e.IsFeatured && !e.Cancelled && e.ParentID == null && e.EndTime >= now).OrderBy(e => e.StartTime), numItems, true);
+                DateTime now = DateTime.UtcNow;
+                return EventList("FeaturedEvents", "NumEvents", dc.CalendarEvents.Where(e => e.IsFeatured && !e.Cancelled && e.ParentID == null && e.EndTimeUTC >= now).OrderBy(e => e.StartTimeUTC), numItems, true, user);
             });
         }
 
@@ -232,8 +232,8 @@ namespace BrasaRa.WebServices
         {
             return WithUser(encryptedNetworkAlias, (user, dc) =>
             {
-                DateTime now = DateTime.Now;
-                return EventList("CurrentEvents", "NumEvents", dc.CalendarEvents.Where(e => !e.Cancelled && e.ParentID == null && e.EndTime >= now).OrderBy(e => e.StartTime), numItems, true);
+                DateTime now = DateTime.UtcNow;
+                return EventList("CurrentEvents", "NumEvents", dc.CalendarEvents.Where(e => !e.Cancelled && e.ParentID == null && e.EndTimeUTC >= now).OrderBy(e => e.StartTimeUTC), numItems, true, user);
             });
         }
 
@@ -243,9 +243,9 @@ namespace BrasaRa.WebServices
         {
             return WithUser(encryptedNetworkAlias, (user, dc) =>
             {
-                DateTime now = DateTime.Now;
+                DateTime now = DateTime.UtcNow;
                 DateTime until = now.AddDays(numberOfDays);
-                IQueryable<CalendarEvent> events = dc.CalendarEvents.Where(e => !e.Cancelled && e.ParentID == null && e.StartTime >= now && e.StartTime <= until);
+                IQueryable<CalendarEvent> events = dc.CalendarEvents.Where(e => !e.Cancelled && e.ParentID == null && e.StartTimeUTC >= now && e.StartTimeUTC <= until);
                 List<int> tags = AnyTagsFilter(tagIDs, false);
                 if (tags.Count > 0)
                 {
@@ -271,7 +271,7 @@ namespace BrasaRa.WebServices
                 {
                     events = events.Where(e => e.TrainingRoomID != null && e.TrainingRoom.CompanyLocationID != null && locations.Contains(e.TrainingRoom.CompanyLocationID.Value));
                 }
-                return EventList("TrainingEvents", "NumTrainingEvents", events.OrderBy(e => e.StartTime), numItems, includeEventDescriptions);
+                return EventList("TrainingEvents", "NumTrainingEvents", events.OrderBy(e => e.StartTimeUTC), numItems, includeEventDescriptions, user);
             });
         }
 
@@ -439,7 +439,7 @@ namespace BrasaRa.WebServices
 
         #region Activity
 
-        private static string ActivityList(string root, IQueryable<ActivityLogEntry> activities, int numItems, bool includePictures, DataContext dc)
+        private static string ActivityList(string root, IQueryable<ActivityLogEntry> activities, int numItems, bool includePictures, DataContext dc, User user)
         {
             int total = activities.Count();
             var list = activities.OrderByDescending(a => a.DateCreated).Take(Math.Max(numItems, 0)).ToList();
@@ -454,7 +454,7 @@ namespace BrasaRa.WebServices
                     new XElement("User", names.ContainsKey(a.UserID) ? names[a.UserID] : ""),
                     includePictures ? new XElement("Picture", Paths.VelreVioUrl() + "/Data/Pictures/" + a.UserID + ".jpg") : null,
                     new XElement("Description", a.Description ?? ""),
-                    new XElement("Date", a.DateCreated.ToString("s"))))).ToString();
+                    new XElement("Date", TimeZoneUtils.ToLocalTime(user.ssTimeZone, a.DateCreated).ToString("s"))))).ToString();
         }
 
         private static readonly List<int> LearningActivityTypeIDs = LearningActivityTypes.Keys.ToList();
@@ -469,7 +469,7 @@ namespace BrasaRa.WebServices
         public string GetLearningActivityFeed(int numItems, string includePictures, string encryptedNetworkAlias)
         {
             return WithUser(encryptedNetworkAlias, (user, dc) =>
-                ActivityList("LearningActivityFeed", dc.ActivityLogs.Where(a => LearningActivityTypeIDs.Contains(a.ActivityTypeID)), numItems, includePictures.ToBool(false), dc));
+                ActivityList("LearningActivityFeed", dc.ActivityLogs.Where(a => LearningActivityTypeIDs.Contains(a.ActivityTypeID)), numItems, includePictures.ToBool(false), dc, user));
         }
 
         /// <summary>The learning opportunities: courses and events recently added to the catalogue, newest first.</summary>
@@ -478,14 +478,14 @@ namespace BrasaRa.WebServices
         {
             return WithUser(encryptedNetworkAlias, (user, dc) =>
             {
-                DateTime now = DateTime.Now;
+                DateTime now = DateTime.UtcNow;
                 var courses = ActiveCourses(dc).OrderByDescending(c => c.DateCreated).Take(Math.Max(numItems, 0)).ToList()
                     .Select(c => new { Date = c.DateCreated, Element = new XElement("Activity", new XElement("ID", c.ID), new XElement("ActivityType", "New course"),
-                        new XElement("Description", c.Title ?? ""), new XElement("Date", c.DateCreated.ToString("s")), new XElement("Url", Paths.VelreVioUrl() + "/learner/#/course/" + c.ID)) });
-                var events = dc.CalendarEvents.Where(e => !e.Cancelled && e.ParentID == null && e.StartTime >= now).OrderBy(e => e.StartTime).Take(Math.Max(numItems, 0)).ToList()
+                        new XElement("Description", c.Title ?? ""), new XElement("Date", TimeZoneUtils.ToLocalTime(user.ssTimeZone, c.DateCreated).ToString("s")), new XElement("Url", Paths.VelreVioUrl() + "/learner/#/course/" + c.ID)) });
+                var events = dc.CalendarEvents.Where(e => !e.Cancelled && e.ParentID == null && e.StartTimeUTC >= now).OrderBy(e => e.StartTimeUTC).Take(Math.Max(numItems, 0)).ToList()
                     .Select(e => new { Date = e.StartTime, Element = new XElement("Activity", new XElement("ID", e.ID), new XElement("ActivityType", "Upcoming event"),
-                        new XElement("Description", e.Title ?? ""), new XElement("Date", e.StartTime.ToString("s")), new XElement("Url", Paths.VelreVioUrl() + "/learner/#/event/" + e.ID)) });
-                int total = ActiveCourses(dc).Count() + dc.CalendarEvents.Count(e => !e.Cancelled && e.ParentID == null && e.StartTime >= now);
+                        new XElement("Description", e.Title ?? ""), new XElement("Date", TimeZoneUtils.ToLocalTime(user.ssTimeZone, e.StartTime).ToString("s")), new XElement("Url", Paths.VelreVioUrl() + "/learner/#/event/" + e.ID)) });
+                int total = ActiveCourses(dc).Count() + dc.CalendarEvents.Count(e => !e.Cancelled && e.ParentID == null && e.StartTimeUTC >= now);
                 return new XElement("LearningOpportunityFeed", new XElement("numActivities", total),
                     courses.Concat(events).OrderByDescending(o => o.Date).Take(Math.Max(numItems, 0)).Select(o => o.Element)).ToString();
             });
@@ -510,7 +510,7 @@ namespace BrasaRa.WebServices
                 {
                     activities = activities.Where(a => types.Contains(a.ActivityTypeID));
                 }
-                return ActivityList("LearningActivity", activities, numItems, includePictures.ToBool(false), dc);
+                return ActivityList("LearningActivity", activities, numItems, includePictures.ToBool(false), dc, user);
             });
         }
 
@@ -525,13 +525,13 @@ namespace BrasaRa.WebServices
                     return CannotAuthenticate;
                 }
                 int userID = user.ID;
-                IQueryable<ActivityLogEntry> activities = dc.ActivityLogs.Where(a => a.UserID == userID);
+                IQueryable<ActivityLogEntry> activities = dc.ActivityLogs.Where(a => a.UserID == userID && LearningActivityTypeIDs.Contains(a.ActivityTypeID));
                 List<int> types = IDs(activityTypeIDs);
                 if (types.Count > 0 && !types.Contains(-1))
                 {
                     activities = activities.Where(a => types.Contains(a.ActivityTypeID));
                 }
-                return ActivityList("RecentActivity", activities, numItems, includePictures.ToBool(false), dc);
+                return ActivityList("RecentActivity", activities, numItems, includePictures.ToBool(false), dc, user);
             });
         }
 

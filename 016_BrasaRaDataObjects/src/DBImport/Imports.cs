@@ -453,6 +453,8 @@ namespace BrasaRa.DataObjects.DBImport
                     values["Approved"] = true;
                 }
             }
+            // the award date as the learner's day, kept in UTC
+            values["DateAwarded"] = TimeZoneUtils.ToUniversalTime(User.Get(Convert.ToInt32(values["UserID"]), true).ssTimeZone, (DateTime)values["DateAwarded"]);
         }
     }
 

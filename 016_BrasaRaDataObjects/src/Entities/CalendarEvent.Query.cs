@@ -41,7 +41,7 @@ namespace BrasaRa.DataObjects.Entities
         public static IQueryable<CalendarEvent> Query(this Table<CalendarEvent> events, DataContext dc, CalendarEvent.Query query)
         {
             List<int> courseIds = TrainingCourses.VisibleToLearner(dc, query.Learner.ID).Select(c => c.ID).ToList();
-            IQueryable<CalendarEvent> result = events.Where(e => !e.Cancelled && e.ParentID == null && e.StartTime >= query.StartDate && e.StartTime <= query.EndDate
+            IQueryable<CalendarEvent> result = events.Where(e => !e.Cancelled && e.ParentID == null && e.StartTimeUTC >= query.StartDate && e.StartTimeUTC <= query.EndDate
                 && e.TrainingCourseID != null && courseIds.Contains(e.TrainingCourseID.Value));
             if (query.LocationID > 0)
             {
@@ -89,10 +89,10 @@ namespace BrasaRa.DataObjects.Entities
         /// </summary>
         public static IQueryable<CalendarEvent> PopulateChildEvents(this IQueryable<CalendarEvent> events, DataContext dc, CalendarEvent.Query query)
         {
-            List<CalendarEvent> list = events.OrderBy(e => e.StartTime).ToList();
+            List<CalendarEvent> list = events.OrderBy(e => e.StartTimeUTC).ToList();
             List<int> parentIds = list.Select(e => e.ID).ToList();
             list.AddRange(dc.CalendarEvents.Where(e => e.ParentID != null && parentIds.Contains(e.ParentID.Value) && !e.Cancelled
-                && e.StartTime >= query.StartDate && e.StartTime <= query.EndDate).ToList());
+                && e.StartTimeUTC >= query.StartDate && e.StartTimeUTC <= query.EndDate).ToList());
             return new SqlLikeQuery<CalendarEvent>(list.OrderBy(e => e.StartTime).AsQueryable().Expression);
         }
     }

@@ -112,10 +112,18 @@ namespace BrasaRa.DataObjects.Entities
         public int? TrainingCourseID { get; set; }
         public string Title { get; set; }
         public string Description { get; set; }
-        public DateTime StartTime { get; set; }
-        public DateTime EndTime { get; set; }
+        /// <summary>The start and end in UTC (the StartTimeUTC and EndTimeUTC columns).</summary>
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public DateTime StartTime { get { return StartTimeUTC; } set { StartTimeUTC = value; } }
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public DateTime EndTime { get { return EndTimeUTC; } set { EndTimeUTC = value; } }
         public DateTime StartTimeUTC { get; set; }
         public DateTime EndTimeUTC { get; set; }
+        /// <summary>The start and end in the event's own time zone (TimeZoneID), the StartTime and EndTime columns.</summary>
+        [System.ComponentModel.DataAnnotations.Schema.Column("StartTime")]
+        public DateTime LocalStartTime { get; set; }
+        [System.ComponentModel.DataAnnotations.Schema.Column("EndTime")]
+        public DateTime LocalEndTime { get; set; }
         public int TimeZoneID { get; set; }
         public int? TrainingRoomID { get; set; }
         public string RoomNumber { get; set; }

@@ -1,5 +1,8 @@
 using System;
-using System.Web;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Web.Http;
 using Newtonsoft.Json;
 
 namespace BrasaRa.DataObjects.Json
@@ -7,12 +10,12 @@ namespace BrasaRa.DataObjects.Json
     public static class ApiUploadHelpers
     {
         /// <summary>
-        /// Runs the save of a multipart upload and writes its answer as JSON ({"OK": result} or {"Error": message});
-        /// browsers that post uploads through a frame get it as text/html.
+        /// Runs the save of a multipart upload and answers it as JSON ({"OK": result} or {"Error": message} with status 500);
+        /// browsers that post uploads through a frame get it as text/html. The answer ends the (void) Web API action.
         /// </summary>
         public static void UploadResponseMessage<T>(Func<T> save, bool asHtml)
         {
-            HttpResponse response = HttpContext.Current.Response;
+            HttpStatusCode status = HttpStatusCode.OK;
             string json;
             try
             {
@@ -20,11 +23,10 @@ namespace BrasaRa.DataObjects.Json
             }
             catch (Exception ex)
             {
-                response.StatusCode = 500;
+                status = HttpStatusCode.InternalServerError;
                 json = JsonConvert.SerializeObject(new { Error = ex.Message });
             }
-            response.ContentType = asHtml ? "text/html" : "application/json";
-            response.Write(json);
+            throw new HttpResponseException(new HttpResponseMessage(status) { Content = new StringContent(json, Encoding.UTF8, asHtml ? "text/html" : "application/json") });
         }
     }
 }

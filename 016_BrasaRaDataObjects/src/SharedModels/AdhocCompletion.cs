@@ -55,7 +55,7 @@ namespace BrasaRa.DataObjects.SharedModels
                     UserIdCreatedBy = null,
                     LearnerFirstName = user.FirstName,
                     LearnerLastName = user.LastName,
-                    DateAwarded = DateTime.UtcNow.Date,
+                    DateAwarded = TimeZoneUtils.ToLocalTime(user.ssTimeZone, DateTime.UtcNow).Date,
                     LearningPlanId = planId > 0 ? planId : (int?)null,
                     LearningPlanName = planId > 0 ? dc.LearningPlans.Where(p => p.ID == planId).Select(p => p.Name).FirstOrDefault() : null,
                     ApprovalRequest = approvalRequest,
@@ -90,7 +90,7 @@ namespace BrasaRa.DataObjects.SharedModels
                 Title = row.Title,
                 Description = row.Description,
                 Provider = row.Provider,
-                DateAwarded = row.DateAwarded,
+                DateAwarded = TimeZoneUtils.ToLocalTime(user.ssTimeZone, row.DateAwarded),
                 LearningPlanId = row.LearningPlanID,
                 LearningPlanName = row.LearningPlanID.HasValue ? dc.LearningPlans.Where(p => p.ID == row.LearningPlanID.Value).Select(p => p.Name).FirstOrDefault() : null,
                 Approved = row.Approved,
@@ -116,7 +116,10 @@ namespace BrasaRa.DataObjects.SharedModels
             }).ToList();
         }
 
-        /// <summary>Inserts or updates the activity and replaces its credits. A new one is marked as created by its learner.</summary>
+        /// <summary>
+        /// Inserts or updates the activity and replaces its credits. A new one is marked as created by its learner. The award
+        /// date comes in the learner's time zone (as the model gives it) and is kept in UTC, as the credit pages read it.
+        /// </summary>
         public static void Save(Model m)
         {
             using (DataContext dc = Database.DataContext())
@@ -136,7 +139,7 @@ namespace BrasaRa.DataObjects.SharedModels
                 row.Title = m.Title;
                 row.Description = m.Description;
                 row.Provider = m.Provider;
-                row.DateAwarded = m.DateAwarded == default(DateTime) ? DateTime.UtcNow.Date : m.DateAwarded;
+                row.DateAwarded = m.DateAwarded == default(DateTime) ? DateTime.UtcNow : TimeZoneUtils.ToUniversalTime(User.Get(row.UserID, true).ssTimeZone, m.DateAwarded);
                 row.LearningPlanID = m.LearningPlanId;
                 row.ApprovalRequested = m.ApprovalRequest;
                 dc.SubmitChanges();

@@ -7,7 +7,7 @@ namespace TorsaNor.Engine.api.v2.Models
     /// </summary>
     public class XapiAgentGroup
     {
-        public string ObjectType { get; set; }
+        public ObjectTypeEnum? ObjectType { get; set; }
 
         public string Name { get; set; }
 

@@ -59,15 +59,15 @@ namespace BrasaRa.Manager.Models
 
         /// <summary>
         /// The course activity (started, completed...) of the signed-in manager's people between the dates, newest first:
-        /// the members of an audience among them (MyEmployees with an audience), those at a location (Location), or all
-        /// of them; searched by learner or course.
+        /// the members of an audience among them (MyEmployees with an audience), those at a location (Location), the direct
+        /// reports (Team), or all of them; searched by learner or course.
         /// </summary>
         public static IEnumerable<ActivityRecord> GetActivityQuery(Query query)
         {
             int managerId = User.CurrentUserID;
             int audienceId = query.Depth == Depth.MyEmployees ? query.AudienceId : -1;
             int locationId = query.Depth == Depth.Location ? query.LocationId : -1;
-            var learners = UserManagers.RetrieveLearners(managerId, false, null, locationId, audienceId, 1, int.MaxValue);
+            var learners = UserManagers.RetrieveLearners(managerId, query.Depth == Depth.Team, null, locationId, audienceId, 1, int.MaxValue);
             var learnerIds = learners.Select(l => l.UserID).ToList();
             using (DataContext dc = Database.DataContext())
             {

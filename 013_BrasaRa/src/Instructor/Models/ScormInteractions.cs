@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using BrasaRa.DataObjects;
 using Npgsql;
@@ -25,7 +26,7 @@ namespace BrasaRa.Instructor.Models
             var rows = new List<Tuple<int, int, ScormInteractions>>();
             using (var connection = new NpgsqlConnection(Database.GetVelreVioConnectionString()))
             using (var command = new NpgsqlCommand(
-                "SELECT r.training_course_id, r.user_id, i.interaction_id, i.description, i.type, l.learner_response, i.result, i.timestamp_utc " +
+                "SELECT r.training_course_id, r.user_id, i.interaction_id, i.description, i.type, l.learner_response, i.result, i.timestamp_utc, i.result_numeric " +
                 "FROM scormactivityrtinteraction i " +
                 "JOIN scormactivity a ON a.scorm_activity_id = i.scorm_activity_id AND a.engine_tenant_id = i.engine_tenant_id " +
                 "JOIN scormregistration r ON r.scorm_registration_id = a.scorm_registration_id AND r.engine_tenant_id = a.engine_tenant_id " +
@@ -47,7 +48,8 @@ namespace BrasaRa.Instructor.Models
                             Interaction = string.IsNullOrEmpty(description) ? id : id + " " + description,
                             Type = reader.IsDBNull(4) ? "" : ((TorsaNor.ScormContentPlayer.Logic.InteractionTypeValue)reader.GetInt32(4)).ToString(),
                             Response = reader.IsDBNull(5) ? null : reader.GetString(5),
-                            Result = reader.IsDBNull(6) ? null : reader.GetString(6),
+                            // the engine keeps the number of its result (a numeric result's value in result_numeric), as its registrations read it
+                            Result = reader.IsDBNull(6) ? null : new TorsaNor.ScormContentPlayer.Logic.InteractionResult(Convert.ToInt32(reader.GetString(6), CultureInfo.InvariantCulture), reader.IsDBNull(8) ? (double?)null : Convert.ToDouble(reader.GetDecimal(8))).ToString(),
                             Timestamp = reader.IsDBNull(7) ? (DateTime?)null : reader.GetDateTime(7)
                         }));
                     }
