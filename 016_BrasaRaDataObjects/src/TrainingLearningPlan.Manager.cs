@@ -168,18 +168,8 @@ namespace BrasaRa.DataObjects
             var plan = new TrainingLearningPlan();
             plan.Retrieve(planId);
             DataSet statuses = plan.IsPersonal ? plan.RetrievePersonalPlanEmployeeStatuses() : plan.RetrieveManagerEmployeesStatuses(managerId, directReportsOnly, locationId, audienceId, statusId, searchText);
-            var table = new DataTable("Plan Users");
-            foreach (string column in new[] { "Record Type", "Plan Name", "Learner Name", "Learner Email", "Learner Job Title", "Learner Office", "Status", "Date Enrolled",
-                "Plan % Complete", "Deadline", "Start Date", "Plan Completion Date", "Course Title", "Course Completion Status", "Course Completion Date", "Course Score" })
-            {
-                table.Columns.Add(column, typeof(object));
-            }
-            // the start and deadline are the plan's own (local) times: the workbook shows them as they are
-            foreach (string column in new[] { "Start Date", "Deadline" })
-            {
-                table.Columns[column].DataType = typeof(DateTime);
-                table.Columns[column].DateTimeMode = DataSetDateTime.Unspecified;
-            }
+            DataTable table = ExportTable("Plan Users", new[] { "Record Type", "Plan Name", "Learner Name", "Learner Email", "Learner Job Title", "Learner Office", "Status", "Date Enrolled",
+                "Plan % Complete", "Deadline", "Start Date", "Plan Completion Date", "Course Title", "Course Completion Status", "Course Completion Date", "Course Score" }, "Start Date", "Deadline");
             using (DataContext dc = Database.DataContext())
             {
                 var completionStatuses = dc.TrainingCourseCompletionStatuses.ToList();

@@ -95,19 +95,9 @@ namespace BrasaRa.DataObjects
         /// </summary>
         public DataSet GetLearningPlansManagerDetailForExport(int managerId, bool directReportsOnly, int locationId, int audienceId, string learnerDepartment, int tagId, string searchText)
         {
-            var table = new DataTable("Plans");
-            foreach (string column in new[] { "Record Type", "Learner Name", "LP Name", "LP Status", "LP % Complete", "Period Start Date", "Period Deadline", "LP Date Enrolled",
+            DataTable table = ExportTable("Plans", new[] { "Record Type", "Learner Name", "LP Name", "LP Status", "LP % Complete", "Period Start Date", "Period Deadline", "LP Date Enrolled",
                 "LP Completion Date", "Course Title", "Course Completion Status", "Course Score", "Course Prefix", "Course Number", "Course Completion Date",
-                "LearningPlanID", "TrainingCourseID", "LearnerID", "TimeZoneID" })
-            {
-                table.Columns.Add(column, typeof(object));
-            }
-            // the period's start and deadline are the plan's own (local) times: the workbook shows them as they are
-            foreach (string column in new[] { "Period Start Date", "Period Deadline" })
-            {
-                table.Columns[column].DataType = typeof(DateTime);
-                table.Columns[column].DateTimeMode = DataSetDateTime.Unspecified;
-            }
+                "LearningPlanID", "TrainingCourseID", "LearnerID", "TimeZoneID" }, "Period Start Date", "Period Deadline");
             using (DataContext dc = Database.DataContext())
             {
                 var statuses = dc.TrainingCourseCompletionStatuses.ToList();

@@ -38,6 +38,24 @@ namespace BrasaRa.DataObjects
         }
 
         /// <summary>
+        /// An export's table of the columns; the plan-time columns hold a plan's own (local) times, which the workbook shows as they are.
+        /// </summary>
+        internal static DataTable ExportTable(string name, string[] columns, params string[] planTimeColumns)
+        {
+            var table = new DataTable(name);
+            foreach (string column in columns)
+            {
+                table.Columns.Add(column, typeof(object));
+            }
+            foreach (string column in planTimeColumns)
+            {
+                table.Columns[column].DataType = typeof(DateTime);
+                table.Columns[column].DateTimeMode = DataSetDateTime.Unspecified;
+            }
+            return table;
+        }
+
+        /// <summary>
         /// The learner's plans for the export: a "Plan" row per enrolment with its progress, then a "Course" row per course of
         /// the plan with the learner's status. Filters the learner's report does not set (company, location, manager) are not applied.
         /// </summary>
@@ -46,15 +64,8 @@ namespace BrasaRa.DataObjects
             bool UserCanAdministerLearningPlans, SSTimeZone TimeZoneID, int LoggedInUserID, LearningPlanActivityDeadlineTypes DeadlineType,
             LearningPlanActivityStatusTypes LearningPlanStatusType, LearningPlanActivityCreatedByTypes CreatedByType, TrainingLearningPlan.VisibilityType Visibility, string location)
         {
-            var table = new DataTable("Plans");
-            foreach (string column in new[] { "Record Type", "Learner Name", "LP Name", "LP % Complete", "LP Date Enrolled", "LP Deadline", "LP Completion Date",
-                "Course Title", "Course Completion Status", "Credit Name", "Credits Awarded", "Credits Remaining", "LearningPlanID", "TrainingCourseID", "LearnerID" })
-            {
-                table.Columns.Add(column, typeof(object));
-            }
-            // the deadline is the plan's own (local) time: the workbook shows it as it is
-            table.Columns["LP Deadline"].DataType = typeof(DateTime);
-            table.Columns["LP Deadline"].DateTimeMode = DataSetDateTime.Unspecified;
+            DataTable table = ExportTable("Plans", new[] { "Record Type", "Learner Name", "LP Name", "LP % Complete", "LP Date Enrolled", "LP Deadline", "LP Completion Date",
+                "Course Title", "Course Completion Status", "Credit Name", "Credits Awarded", "Credits Remaining", "LearningPlanID", "TrainingCourseID", "LearnerID" }, "LP Deadline");
             var plans = PlanUsers.Get(new PlanUsers.Query
             {
                 UserId = learnerID ?? -1,
