@@ -195,13 +195,9 @@ namespace BrasaRa.DataObjects
                     }
                     foreach (var course in courses)
                     {
-                        int courseId = course.ID;
-                        var completion = dc.TrainingCourseCompletions.Where(c => c.TrainingCourseID == courseId && c.UserID == userId)
-                            .OrderByDescending(c => c.DateCompleted).FirstOrDefault();
+                        var completion = LatestCompletion(dc, course.ID, userId, completionStatuses, out string courseStatus);
                         table.Rows.Add("Course", plan.Name, status["LearnerName"], DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
-                            DBNull.Value, DBNull.Value, DBNull.Value, course.Title,
-                            completion == null ? "Not Started" : completionStatuses.Where(s => s.ID == completion.TrainingCourseCompletionStatusID).Select(s => s.Name).FirstOrDefault(),
-                            (object)completion?.DateCompleted ?? DBNull.Value, (object)completion?.Score ?? DBNull.Value);
+                            DBNull.Value, DBNull.Value, DBNull.Value, course.Title, courseStatus, (object)completion?.DateCompleted ?? DBNull.Value, (object)completion?.Score ?? DBNull.Value);
                     }
                 }
             }

@@ -118,11 +118,9 @@ namespace BrasaRa.DataObjects
                                    select tc).ToList();
                     foreach (var course in courses)
                     {
-                        int courseId = course.ID;
-                        var completion = dc.TrainingCourseCompletions.Where(c => c.TrainingCourseID == courseId && c.UserID == userId)
-                            .OrderByDescending(c => c.DateCompleted).FirstOrDefault();
+                        var completion = LatestCompletion(dc, course.ID, userId, statuses, out string courseStatus);
                         table.Rows.Add("Course", r.Learner.FullName, r.Plan.Name, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
-                            course.Title, completion == null ? "Not Started" : statuses.Where(s => s.ID == completion.TrainingCourseCompletionStatusID).Select(s => s.Name).FirstOrDefault(),
+                            course.Title, courseStatus,
                             DBNull.Value, course.Prefix, course.Number, (object)completion?.DateCompleted ?? DBNull.Value,
                             r.Plan.ID, course.ID, userId, r.Plan.TimeZoneID);
                     }

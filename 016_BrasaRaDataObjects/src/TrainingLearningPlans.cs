@@ -55,6 +55,14 @@ namespace BrasaRa.DataObjects
             return table;
         }
 
+        /// <summary>The learner's latest completion of the course (null when none) and the name of its status ("Not Started" when none).</summary>
+        internal static TrainingCourseCompletion LatestCompletion(DataContext dc, int courseId, int userId, List<TrainingCourseCompletionStatus> statuses, out string statusName)
+        {
+            var completion = dc.TrainingCourseCompletions.Where(c => c.TrainingCourseID == courseId && c.UserID == userId).OrderByDescending(c => c.DateCompleted).FirstOrDefault();
+            statusName = completion == null ? "Not Started" : statuses.Where(s => s.ID == completion.TrainingCourseCompletionStatusID).Select(s => s.Name).FirstOrDefault();
+            return completion;
+        }
+
         /// <summary>
         /// The learner's plans for the export: a "Plan" row per enrolment with its progress, then a "Course" row per course of
         /// the plan with the learner's status. Filters the learner's report does not set (company, location, manager) are not applied.
