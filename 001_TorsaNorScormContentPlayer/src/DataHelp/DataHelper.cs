@@ -156,7 +156,19 @@ namespace TorsaNor.ScormContentPlayer.DataHelp {
                 // this copy the connection could not be closed afterwards.
                 IDbConnection transactionConnection = transaction.Connection;
 
-                transactionCloser(transaction);
+                try {
+                    transactionCloser(transaction);
+                }
+                catch {
+                    try {
+                        transaction.Dispose();
+                    }
+                    finally {
+                        transactionConnection.Close();
+                        transactionConnection.Dispose();
+                    }
+                    throw;
+                }
 
                 transaction.Dispose();
                 transaction = null;
