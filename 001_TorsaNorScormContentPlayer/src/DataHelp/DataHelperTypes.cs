@@ -27,10 +27,12 @@ namespace TorsaNor.ScormContentPlayer.DataHelp
 			// share one entry.
 			persistenceEngine = persistenceEngine.ToLowerInvariant();
 
-			// This lookup runs without the lock, so it can overlap an Add made under the lock by
-			// another thread.
-			if (CachedTypes.TryGetValue(persistenceEngine, out type)) {
-				return type;
+			// This lookup takes the same lock as the Add made by another thread, so the two never
+			// overlap.
+			lock (CachedTypes) {
+				if (CachedTypes.TryGetValue(persistenceEngine, out type)) {
+					return type;
+				}
 			}
 
 			lock (CachedTypes) {
