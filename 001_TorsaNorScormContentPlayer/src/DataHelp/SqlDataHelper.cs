@@ -17,8 +17,9 @@ namespace TorsaNor.ScormContentPlayer.DataHelp
         /// <summary>
         /// Matches SELECT at the very start, optionally after the LOCK_TIMEOUT prefix that
         /// PreprocessSql adds. Group 1 captures that prefix so paging can keep it in front.
+        /// Group 2 captures an optional DISTINCT so TOP can follow it.
         /// </summary>
-        private static readonly Regex StartingSelectRegex = new Regex (@"^(SET LOCK_TIMEOUT [0-9]*;\s*)?SELECT", RegexOptions.IgnoreCase);
+        private static readonly Regex StartingSelectRegex = new Regex (@"^(SET LOCK_TIMEOUT [0-9]*;\s*)?SELECT(\s+DISTINCT\b)?", RegexOptions.IgnoreCase);
 
 
         protected override IDbConnection CreateConnection(string connectionString)
@@ -97,7 +98,7 @@ namespace TorsaNor.ScormContentPlayer.DataHelp
             }
 
                                                         // Putting SET LOCK_TIMEOUT at the front shouldn't matter, but let's handle it appropriately.
-            return StartingSelectRegex.Replace(trimmedSql, "$1SELECT TOP " + pageSize, 1);
+            return StartingSelectRegex.Replace(trimmedSql, "$1SELECT$2 TOP " + pageSize, 1);
         }
 
         private bool WillSqlAlterData (string sql)
