@@ -525,7 +525,7 @@ FROM(SELECT UUID() UID) AS ALIAS";
                     whereList.Append("(ctx_registration = @ctx_registration" +
                                      " OR statement_id IN " +
                                      "(SELECT statement_id " +
-                                     "FROM ScormRegistrationStatementMap " +
+                                     "FROM " + SchemaPrefix + "ScormRegistrationStatementMap " +
                                      "WHERE engine_tenant_id = @engine_tenant_id " +
                                      "AND scorm_registration_id = @scorm_registration_id))");
                 }
@@ -1003,7 +1003,9 @@ FROM(SELECT UUID() UID) AS ALIAS";
             // When querying for targeting statements, the where clause restricts the statements
             // to those whose ids appear as targeting_id in TinCanTargetStatement for statements
             // matching the filter; restrictions on stored and voided apply to the outer query.
-            query.Append(BuildJoinClause(dataHelper, spParams));
+            if (!targetStatementJoin) {
+                query.Append(BuildJoinClause(dataHelper, spParams));
+            }
             // The original table name is passed so that the targeting virtual table turns into the
             // subquery on statement ids. The SELECT itself reads the statements table.
             query.Append(GetWhereClause(dataHelper, tablename, spParams));
@@ -1118,12 +1120,12 @@ FROM(SELECT UUID() UID) AS ALIAS";
                             relatedParams.Add(new EngineSPParam("engine_tenant_id", _tenantId));
                             for (var i = 0; i < relationalInfo.PrimaryColumn.Length; i++) {
                                 relatedParams.Add(new SPParam(relationalInfo.JoinColumn[i],
-                                    primaryData.GetString(relationalInfo.JoinColumn[i])));
+                                    primaryData.GetString(relationalInfo.PrimaryColumn[i])));
                             }
 
                             //Query it and remove from table
                             var sql = "DELETE FROM " + SchemaPrefix + relationalTableName +
-                                      GetWhereClause(dataHelper, tableName, relatedParams);
+                                      GetWhereClause(dataHelper, relationalTableName, relatedParams);
                             dataHelper.ExecuteSQLNonQuery(sql, GetFilteredWhereParams(relatedParams));
                         }
                     }
