@@ -39,7 +39,7 @@ namespace TorsaNor.ScormContentPlayer.DataHelp.Upserts
                     // evaluated instead. Whether that raises an error depends on the server's SQL
                     // mode.
                     sb.Append(dh.QuoteColumn(keyParam.ParamBaseName) + " = IF(");
-                    sb.Append(dh.QuoteColumn(keyParam.ParamBaseName) + " = ");
+                    sb.Append(dh.QuoteColumn(keyParam.ParamBaseName) + " IS NULL OR " + dh.QuoteColumn(keyParam.ParamBaseName) + " = ");
                     sb.Append("VALUES(" + dh.QuoteColumn(keyParam.ParamBaseName) + "),");
                     sb.Append("VALUES(" + dh.QuoteColumn(keyParam.ParamBaseName) + "),1/0),");
                 }
