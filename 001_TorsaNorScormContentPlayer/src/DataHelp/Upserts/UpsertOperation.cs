@@ -103,7 +103,7 @@ namespace TorsaNor.ScormContentPlayer.DataHelp.Upserts
 
             foreach (SPParam param in spParams)
             {
-                if (keyColumns.Contains(param.ParamBaseName) == keys)
+                if (new HashSet<string>(keyColumns, StringComparer.OrdinalIgnoreCase).Contains(param.ParamBaseName) == keys)
                 {
                     keyParams.Add(param);
                 }
@@ -193,7 +193,7 @@ namespace TorsaNor.ScormContentPlayer.DataHelp.Upserts
 
         private bool ParametersCoverIndex(IndexInfo index)
         {
-            ICollection<string> parameters = ParameterNames;
+            ICollection<string> parameters = new HashSet<string>(ParameterNames, StringComparer.OrdinalIgnoreCase);
             foreach (string columnName in index.Columns)
             {
                 if (! parameters.Contains(columnName))
