@@ -328,7 +328,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 					{
 						Logger.Debug("Invalid ItemIdentifier: " + ItemIdentifier, e);
 					}
-					ScormObjectId = ScormObject.DatabaseIdentifier;
+					ScormObjectId = (ScormObject != null) ? ScormObject.DatabaseIdentifier : null;
 				}
 				// The registration id is never restored from XML. It is always null after loading.
 				ScormRegistrationId = null;
@@ -552,7 +552,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			el.SetAttribute("IsLatestAttempt", (IsLatestAttempt) ? "1" : "0");
 			el.SetAttribute("AttemptProgressStatus", (AttemptProgressStatus) ? "1" : "0");
 			el.SetAttribute("AttemptCompletionAmountStatus", (AttemptCompletionAmountStatus) ? "1" : "0");
-			el.SetAttribute("AttemptCompletionAmount", AttemptCompletionAmount.ToString());
+			el.SetAttribute("AttemptCompletionAmount", AttemptCompletionAmount.ToString(CultureInfo.InvariantCulture));
 			el.SetAttribute("AttemptCompletionStatus", (AttemptCompletionStatus) ? "1" : "0");
 			el.SetAttribute("Active", (Active) ? "1" : "0");
 			el.SetAttribute("Suspended", (Suspended) ? "1" : "0");
@@ -839,15 +839,18 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			a.AttemptExperiencedDurationReported = new ScormTimeSpan(0);
 			a.AttemptExperiencedDurationTracked = new ScormTimeSpan(0);
 			a.AttemptProgressStatus = false;
-			a.RunTime.Entry = new Entry(EntryTypeValue.AbInitio);
-			a.RunTime.CompletionStatus = new CompletionStatus(CompletionStatusValue.Unknown);
-			// double.MinValue marks these values as unset, matching the checks in
-			// TransferRteDataToActivity.
-			a.RunTime.ProgressMeasure = double.MinValue;
-			a.RunTime.ScoreRaw = double.MinValue;
-			a.RunTime.ScoreScaled = double.MinValue;
-			a.RunTime.SuccessStatus = new SuccessStatus(SuccessStatusValue.Unknown);
-			a.RunTime.SuspendData = null;
+			if (a.RunTime != null)
+			{
+				a.RunTime.Entry = new Entry(EntryTypeValue.AbInitio);
+				a.RunTime.CompletionStatus = new CompletionStatus(CompletionStatusValue.Unknown);
+				// double.MinValue marks these values as unset, matching the checks in
+				// TransferRteDataToActivity.
+				a.RunTime.ProgressMeasure = double.MinValue;
+				a.RunTime.ScoreRaw = double.MinValue;
+				a.RunTime.ScoreScaled = double.MinValue;
+				a.RunTime.SuccessStatus = new SuccessStatus(SuccessStatusValue.Unknown);
+				a.RunTime.SuspendData = null;
+			}
 
 			return a;
 
