@@ -133,9 +133,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
 		/// </summary>
 		public string ActivityExperiencedDuration 
 		{
-			// This reads the tracked duration, so it returns exactly the same value as
+			// This reads the total experienced duration, which may differ from
 			// ActivityExperiencedDurationTracked.
-			get { return a.ActivityExperiencedDurationTracked.ToCmiString(); }
+			get { return a.ActivityExperiencedDurationReported.ToCmiString(); }
 		}
 
 		/// <summary>
