@@ -391,19 +391,19 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 			activityRT.SetAttribute("Mode", ((int)Mode.Value).ToString());
 
 			if (ProgressMeasure != double.MinValue) {
-				activityRT.SetAttribute("ProgressMeasure", ProgressMeasure.ToString());
+				activityRT.SetAttribute("ProgressMeasure", ProgressMeasure.ToString(CultureInfo.InvariantCulture));
 			}
 			if (ScoreRaw != double.MinValue) {
-				activityRT.SetAttribute("ScoreRaw", ScoreRaw.ToString());
+				activityRT.SetAttribute("ScoreRaw", ScoreRaw.ToString(CultureInfo.InvariantCulture));
 			}
 			if (ScoreMin != double.MinValue) {
-				activityRT.SetAttribute("ScoreMin", ScoreMin.ToString());
+				activityRT.SetAttribute("ScoreMin", ScoreMin.ToString(CultureInfo.InvariantCulture));
 			}
 			if (ScoreMax != double.MinValue) {
-				activityRT.SetAttribute("ScoreMax", ScoreMax.ToString());
+				activityRT.SetAttribute("ScoreMax", ScoreMax.ToString(CultureInfo.InvariantCulture));
 			}
 			if (ScoreScaled != double.MinValue) {
-				activityRT.SetAttribute("ScoreScaled", ScoreScaled.ToString());
+				activityRT.SetAttribute("ScoreScaled", ScoreScaled.ToString(CultureInfo.InvariantCulture));
 			}
 
 			activityRT.SetAttribute("SuccessStatus", ((int)SuccessStatus.Value).ToString());
@@ -414,9 +414,9 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 			
 			activityRT.SetAttribute("TotalTime", TotalTime.Value.ToString());
 			activityRT.SetAttribute("TotalTimeTracked", TotalTimeTracked.Value.ToString());
-			activityRT.SetAttribute("AudioLevel", AudioLevel.ToString());
+			activityRT.SetAttribute("AudioLevel", AudioLevel.ToString(CultureInfo.InvariantCulture));
 			activityRT.SetAttribute("LanguagePreference", LanguagePreference);
-			activityRT.SetAttribute("DeliverySpeed", DeliverySpeed.ToString());
+			activityRT.SetAttribute("DeliverySpeed", DeliverySpeed.ToString(CultureInfo.InvariantCulture));
 			activityRT.SetAttribute("AudioCaptioning", AudioCaptioning.ToString());
 
 			// A single counter runs through both comment loops, so LMS comments get indices after
@@ -564,6 +564,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 			AudioCaptioning = XmlFunctions.GetIntAttribute(xmlRuntime, "AudioCaptioning");
 
 			Comments = new ActivityRunTimeComment[] { };
+			CommentsFromLMS = new ActivityRunTimeComment[] { };
 			// Comments are re-added through AddComment, which sorts each into the learner or LMS
 			// array by its FromLms flag.
 			foreach (XmlElement e in xmlRuntime.SelectNodes("ActivityRunTimeComment")) {
