@@ -427,7 +427,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			}
 			if (Weighting != Double.MinValue)
 			{
-				elInt.SetAttribute("Weighting", Weighting.ToString());
+				elInt.SetAttribute("Weighting", Weighting.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			// This writes Result again under the same name, overwriting the value set above. A
 			// result with a negative code is left out.
@@ -435,9 +435,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
 				elInt.SetAttribute("Result", ((int)Result).ToString());
 			}
 			if (Result.NumericValue != Double.MinValue) {
-				// This uses culture-dependent ToString, while the reader parses with invariant
-				// symbols. A comma decimal separator would not read back the same.
-				elInt.SetAttribute("ResultNumeric", Result.NumericValue.ToString());
+				// This uses invariant symbols, matching the reader, so the value reads back the
+				// same whatever the thread culture is.
+				elInt.SetAttribute("ResultNumeric", Result.NumericValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 
 			int i = 0;
