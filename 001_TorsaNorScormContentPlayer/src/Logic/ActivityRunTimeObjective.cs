@@ -202,25 +202,25 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			elObj.SetAttribute("CompletionStatus", ((int)CompletionStatus.Value).ToString());
 			if (ScoreScaled != Double.MinValue)
 			{
-				// Culture-dependent ToString may write a comma decimal that the invariant parser
-				// reads differently, for example "0,5".
-				elObj.SetAttribute("ScoreScaled", ScoreScaled.ToString());
+				// Invariant ToString writes a period decimal, matching the invariant parser, for
+				// example "0.5".
+				elObj.SetAttribute("ScoreScaled", ScoreScaled.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			if (ScoreRaw != Double.MinValue)
 			{
-				elObj.SetAttribute("ScoreRaw", ScoreRaw.ToString());
+				elObj.SetAttribute("ScoreRaw", ScoreRaw.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			if (ScoreMax != Double.MinValue)
 			{
-				elObj.SetAttribute("ScoreMax", ScoreMax.ToString());
+				elObj.SetAttribute("ScoreMax", ScoreMax.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			if (ScoreMin != Double.MinValue)
 			{
-				elObj.SetAttribute("ScoreMin", ScoreMin.ToString());
+				elObj.SetAttribute("ScoreMin", ScoreMin.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			if (ProgressMeasure != Double.MinValue)
 			{
-				elObj.SetAttribute("ProgressMeasure", ProgressMeasure.ToString());
+				elObj.SetAttribute("ProgressMeasure", ProgressMeasure.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			// Unlike Comment and Interaction, an empty description is left out, so
 			// BinaryString.NULL doesn't produce an empty attribute.
