@@ -66,6 +66,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
 					if (temp.Length == 2 && temp[1].IndexOf(',') > -1) 
 					{
 						remainingLine = temp[1].Substring(temp[1].IndexOf(',')+1).TrimStart();
+						if (remainingLine.Length == 0) 
+						{
+							ret.Add(string.Empty);
+						}
 					} 
 					else 
 					{
@@ -79,6 +83,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
 					if (temp.Length == 2) 
 					{
 						remainingLine = temp[1].TrimStart();
+						if (remainingLine.Length == 0) 
+						{
+							ret.Add(string.Empty);
+						}
 					}
 					else 
 					{
