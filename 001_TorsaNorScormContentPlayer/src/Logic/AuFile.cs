@@ -76,6 +76,14 @@ namespace TorsaNor.ScormContentPlayer.Logic
 								"AU",
 								e.Message
 							) );
+					} catch( ArgumentException e ) {
+
+						AddParserWarning(
+							Integration.Implementation.GetString(
+								ImportHelper.GetError( ErrorCodes.Cmi5BadLineError ),
+								"AU",
+								e.Message
+							) );
 					}
 
 					line = t.ReadLine();
