@@ -214,7 +214,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Cmi5
                     // paths that match it are rewritten to the public package path.
                     if (!String.IsNullOrEmpty(contentPathPattern.ToString()) && contentPathPattern.IsMatch(launchParametersObject["contentPath"].ToString()))
                     {
-                        string publicPath = Integration.Implementation.GetPathToPackage(extReg, extCfg);
+                        string publicPath = Integration.Implementation.GetPathToPackage(extReg, extCfg) ?? pkg.WebPath;
 
                         string massagedContentPath = contentPathPattern.Replace(launchParametersObject["contentPath"].ToString(), publicPath);
 
