@@ -74,21 +74,16 @@ namespace TorsaNor.ScormContentPlayer.Logic.Cmi5
             }
             catch (InvalidOperationException e)
             {
-                // Only a plain InvalidOperationException is rethrown; subclasses fall through to a
-                // null document.
-                if (e.GetType() == typeof(InvalidOperationException))
+                // InvalidOperationException and its subclasses are rethrown.
+                if (e is InvalidOperationException)
                 {
                     throw;
                 }
             }
             catch (Exception)
             {
-                // Other load errors are swallowed for remote manifests, which leaves no document
-                // to parse. For local manifests they are rethrown.
-                if (local)
-                {
-                    throw;
-                }
+                // Other load errors are rethrown for both local and remote manifests.
+                throw;
             }
 
             if (doc != null)
