@@ -66,9 +66,9 @@ namespace TorsaNor.ScormContentPlayer.Logic.Cmi5.StatementTypes
                 }
 
                 // A fail must be below mastery: with mastery 0.7, a scaled score of 0.7 or more is
-                // refused. Scaled is read without a null check, so a score with no scaled value
-                // throws.
-                if (statement.Result.Score.Scaled.Value >= session.RegistrationToAu.MasteryScore)
+                // refused. A score with no scaled value is not compared.
+                if (statement.Result.Score.Scaled != null &&
+                    statement.Result.Score.Scaled.Value >= session.RegistrationToAu.MasteryScore)
                 {
                     throw new Util.Exceptions.ForbiddenException(
                         "Forbidden cmi5 defined statement: scaled score greater than or equal to masteryScore");
