@@ -66,7 +66,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.Cmi5.StatementTypes
 
                 // A pass must reach mastery: with mastery 0.7, a scaled score of 0.69 is refused
                 // and 0.7 is accepted.
-                if (statement.Result.Score.Scaled.Value < session.RegistrationToAu.MasteryScore)
+                if (statement.Result.Score.Scaled != null &&
+                    statement.Result.Score.Scaled.Value < session.RegistrationToAu.MasteryScore)
                 {
                     throw new Util.Exceptions.ForbiddenException(
                         "Forbidden cmi5 defined statement: scaled score less than masteryScore");
