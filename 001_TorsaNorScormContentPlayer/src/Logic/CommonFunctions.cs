@@ -434,9 +434,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
         {
             if (qs.IndexOf("=") > -1)
             {
-                // Only the text between the first and second "=" is kept as the value, so "a=b=c"
-                // stores value "b" and drops "=c".
-                string[] b = qs.Split('=');
+                // Only the first "=" separates the name from the value, so "a=b=c" stores value
+                // "b=c".
+                string[] b = qs.Split(new char[] { '=' }, 2);
                 names.Add(b[0]);
                 values.Add(b[1]);
             }
