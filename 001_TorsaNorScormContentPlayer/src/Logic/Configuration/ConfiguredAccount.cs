@@ -123,7 +123,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
         /// <inheritdoc/>
         public override string ToString()
         {
-            return User + " : " + passwordOrHash + " : " + Role;
+            return User + " : " + (IsPasswordHashed ? passwordOrHash : "********") + " : " + Role;
         }
 
         /// <summary>
