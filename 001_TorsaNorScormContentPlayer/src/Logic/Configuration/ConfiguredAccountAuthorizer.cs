@@ -10,7 +10,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
     public class ConfiguredAccountAuthorizer
     {
         private readonly IDictionary<string, ConfiguredAccount> _configuredAccounts 
-            = new Dictionary<string, ConfiguredAccount>();
+            = new Dictionary<string, ConfiguredAccount>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// User IDs are tracked ignoring case, so "Bob" and "bob" count as duplicates.
