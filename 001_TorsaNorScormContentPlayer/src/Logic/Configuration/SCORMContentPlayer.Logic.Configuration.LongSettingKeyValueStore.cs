@@ -29,9 +29,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
 
                 if (itemFromBaseDictionary != null && SqlConfigurationRepository.IsLongSetting(key))
                 {
-                    if (longSettings.ContainsKey(key))
+                    lock(longSettings)
                     {
-                        return longSettings[key];
+                        if (longSettings.ContainsKey(key))
+                        {
+                            return longSettings[key];
+                        }
                     }
 
                     lock(longSettings)
