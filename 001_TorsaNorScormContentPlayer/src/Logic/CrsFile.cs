@@ -250,7 +250,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
         /// <summary>
         /// Copies the known keys into fields; a missing key yields "". The lookup for maxFieldsOrt
-        /// uses the key "Max_Fields_OST".
+        /// uses the key "Max_Fields_ORT".
         /// </summary>
         private void CollectValuesFromNVPairs()
         {
@@ -262,7 +262,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             courseSystem = nameValuePairs.ContainsKey("Course_System".ToLowerInvariant()) ? nameValuePairs["Course_System".ToLowerInvariant()].ToString() : "";
             level = nameValuePairs.ContainsKey("Level".ToLowerInvariant()) ? nameValuePairs["Level".ToLowerInvariant()].ToString() : "";
             maxFieldsCst = nameValuePairs.ContainsKey("Max_Fields_CST".ToLowerInvariant()) ? nameValuePairs["Max_Fields_CST".ToLowerInvariant()].ToString() : "";
-            maxFieldsOrt = nameValuePairs.ContainsKey("Max_Fields_OST".ToLowerInvariant()) ? nameValuePairs["Max_Fields_OST".ToLowerInvariant()].ToString() : "";
+            maxFieldsOrt = nameValuePairs.ContainsKey("Max_Fields_ORT".ToLowerInvariant()) ? nameValuePairs["Max_Fields_ORT".ToLowerInvariant()].ToString() : "";
             totalAus = nameValuePairs.ContainsKey("Total_AUs".ToLowerInvariant()) ? nameValuePairs["Total_AUs".ToLowerInvariant()].ToString() : "";
             total_Bocks = nameValuePairs.ContainsKey("Total_Blocks".ToLowerInvariant()) ? nameValuePairs["Total_Blocks".ToLowerInvariant()].ToString() : "";
             totalObjectives = nameValuePairs.ContainsKey("Total_Objectives".ToLowerInvariant()) ? nameValuePairs["Total_Objectives".ToLowerInvariant()].ToString() : "";
