@@ -15,7 +15,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
     {
         /// <summary>
         /// Keyed by the parent, so two rows with the same parent make Add throw ArgumentException,
-        /// which the ManifestFormatException catch does not handle.
+        /// which is reported as a parser warning.
         /// </summary>
         SortedList cstLines = new SortedList();
 
@@ -64,6 +64,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             cstLines.Add(cl.Parent, cl);
                         }
                         catch (ManifestFormatException e)
+                        {
+                            AddParserWarning(Integration.Implementation.GetString(Helpers.ImportHelper.GetError(ErrorCodes.Cmi5BadLineError), "CST", e.Message));
+                        }
+                        catch (ArgumentException e)
                         {
                             AddParserWarning(Integration.Implementation.GetString(Helpers.ImportHelper.GetError(ErrorCodes.Cmi5BadLineError), "CST", e.Message));
                         }
