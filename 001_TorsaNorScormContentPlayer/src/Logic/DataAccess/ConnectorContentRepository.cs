@@ -217,6 +217,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
             IList<SPParam> queryParameters = new List<SPParam>();
             queryParameters.Add(new EngineSPParam(ConnectorIdColumn, connectorId));
             queryParameters.Add(new EngineSPParam(ContentIdColumn, connectorContentId));
+            AddTenant(queryParameters);
 
             string[] SELECT = new string[] {ContentInfoColumn};
             DbRow[] contentInfoRow = GetQueryHelper(ConnectorContentTableName).Query(queryParameters, SELECT);
