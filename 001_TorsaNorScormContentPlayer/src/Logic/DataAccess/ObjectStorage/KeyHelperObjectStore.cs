@@ -92,12 +92,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage
             WrappedObjectStore.set(KeyHelper.InvariantKey(key), val);
         }
         /// <summary>
-        /// This overload lowercases the key instead of using KeyHelper.InvariantKey, unlike the
+        /// This overload uses KeyHelper.InvariantKey, like the
         /// other setters.
         /// </summary>
         public void set(string key, object val, string updateBy)
         {
-            WrappedObjectStore.set(key.ToLowerInvariant(), val, updateBy);
+            WrappedObjectStore.set(KeyHelper.InvariantKey(key), val, updateBy);
         }
 
         /// <summary>
