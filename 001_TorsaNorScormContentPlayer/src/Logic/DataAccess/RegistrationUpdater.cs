@@ -92,8 +92,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
                     update_by = @update_by,
                     update_dt = @update_dt,
                     first_completion_timestamp_utc = COALESCE(first_completion_timestamp_utc, @first_completion_timestamp_utc),
-                    activity_start_timestamp_utc = COALESCE(activity_start_timestamp_utc, @update_dt),
-                    attempt_start_timestamp_utc = COALESCE(attempt_start_timestamp_utc, @update_dt),
+                    activity_start_timestamp_utc = COALESCE(activity_start_timestamp_utc, @first_completion_timestamp_utc),
+                    attempt_start_timestamp_utc = COALESCE(attempt_start_timestamp_utc, @first_completion_timestamp_utc),
                     activity_exp_dur_tracked = @activity_exp_dur_tracked
                 WHERE
                     engine_tenant_id = @engine_tenant_id AND
@@ -166,7 +166,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
             parameters.Add(new EngineSPParam("@engine_tenant_id", cfg.EngineTenant.Id));
             parameters.Add(new EngineSPParam("@update_by", updateBy));
             // Local time is used here, while the first completion timestamp above is UTC, and the
-            // activity and attempt start columns are filled from this value.
+            // activity and attempt start columns are filled from that UTC value.
             parameters.Add(new EngineSPParam("@update_dt", DateTime.Now));
             // The filter parameter is shared by every update, so it must match what
             // GetFilterClause references: an activity id when not cascading, a registration id
