@@ -268,7 +268,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Discovery
                 // Group 2 is the sequence name with any owner prefix and quotes removed. For
                 // example, "SELECT APP.\"SEQ_X\".NEXTVAL" gives SEQ_X. When the pattern does not
                 // match, the sequence name is an empty string.
-                toReturn.SequenceName = new Regex("SELECT\\s+(\\w+.)?\"?(\\w+)\"?\\.NEXTVAL").Match(triggerText).Groups[2].Value;
+                toReturn.SequenceName = new Regex("SELECT\\s+(\\w+.)?\"?(\\w+)\"?\\.NEXTVAL", RegexOptions.IgnoreCase).Match(triggerText).Groups[2].Value;
             }
             return toReturn;
         }
