@@ -72,13 +72,13 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Discovery
         public bool IsEngineTenantDb
         {
             // Existence of this table is taken as the marker of a tenant database.
-            get { return Implementation.DoesTableExist("ScormRegistration"); }
+            get { return DoesTableExist("ScormRegistration"); }
         }
 
         // This is not 100% indicative, but is likely to be accurate in the majority of cases
         public bool IsEngineApiTenantDb
         {
-            get { return Implementation.DoesColumnExist("ScormRegistration", "api_registration_id");  }
+            get { return DoesColumnExist("ScormRegistration", "api_registration_id");  }
         }
 
         /// <summary>
