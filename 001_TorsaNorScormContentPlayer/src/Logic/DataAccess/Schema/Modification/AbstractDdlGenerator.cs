@@ -918,11 +918,11 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Modification
                     UPDATE
                         {0}{1}
                     SET
-                        {2} = @{2}
+                        {3} = @{2}
                     WHERE
-                        {2} IS NULL
+                        {3} IS NULL
                 ",
-                        SchemaPrefix, tableName, tmpCol.Name);
+                        SchemaPrefix, QuoteIdentifier(tableName), tmpCol.Name, QuoteIdentifier(tmpCol.Name));
 
                 ret.Add(updateStr,
                     new SPParam(tmpCol.Name, tmpCol.DefaultValueAsObject, tmpCol.ParamType));
