@@ -239,7 +239,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema.Modification {
             // Normally, MySQL would just truncate binary data that is too long, which is not acceptable for us.
             // Instead, we declare a function which both checks to see if it is actually "safe" to truncate the binary data and
             // then does the truncation if so.
-            if(type1.ParamType != SPParamType.BINARY && type2.ParamType != SPParamType.BINARY) return base.GetValueForSingleColumnCopy(columnName, type1, type2);
+            if(!WouldRequireBinaryColumnTruncation(type1, type2)) return base.GetValueForSingleColumnCopy(columnName, type1, type2);
             // The function is named after the column. This call must use the same name that
             // AddBinaryTrimFunction used when it created the function.
             return String.Format("{0}{1}({2})", SchemaPrefix, TruncateBinaryFunctionName(columnName), QuoteIdentifier(columnName));
