@@ -493,6 +493,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Schema
             if (!Equals(PrimaryKey, other.PrimaryKey))
             {
                 Logger.DebugFormat("TableInfo.ContentsEqual: PKs differed - {0} != {1}", PrimaryKey, other.PrimaryKey);
+                return false;
             }
             Logger.Debug("TableInfo.ContentsEqual: returned true");
             return true;
