@@ -95,8 +95,17 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
                 String entryId = dbRow.GetString("entry_id");
                 String queueJson = dbRow.GetString("queue_entry");
 
-                MessageQueueEntry entry = (MessageQueueEntry)_jsonConverter.DeserializeJSON(queueJson, _queueType.EntryType);
-                entry.EntryId = entryId;
+                MessageQueueEntry entry = null;
+                try
+                {
+                    entry = (MessageQueueEntry)_jsonConverter.DeserializeJSON(queueJson, _queueType.EntryType);
+                    entry.EntryId = entryId;
+                }
+                catch (Exception e)
+                {
+                    entry = null;
+                    Logger.WarningFormat("{0} queue item {1} could not be read: {2}", _queueType.QueueId, entryId, e.Message);
+                }
 
                 int tries = dbRow.GetInt("tries");
                 // Delay doubles per try. With an initial delay of 5 seconds: tries 0 gives 5000
@@ -132,7 +141,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
                         //
                         // do NOT delete it until the consumer has acked that it has completed
                         // successfully
-                        consumedEntries.Add(entryId, entry);
+                        if (entry != null)
+                        {
+                            consumedEntries.Add(entryId, entry);
+                        }
                     }
                     else
                     {
