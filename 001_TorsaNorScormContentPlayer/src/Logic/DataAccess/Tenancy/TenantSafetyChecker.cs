@@ -163,13 +163,14 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess.Tenancy
             
             // Only SQL that passed validation is cached; a failing query throws before the add, so
             // it is rechecked every time.
-            if(_querySafetyCache.ContainsKey(sql))
+            string cacheKey = (selectExtraTenantId ? "1:" : "0:") + sql;
+            if(_querySafetyCache.ContainsKey(cacheKey))
             {
                 return;
             }
 
             PerformSqlValidation(sql, selectExtraTenantId);
-            _querySafetyCache.TryAdd(sql, string.Empty);
+            _querySafetyCache.TryAdd(cacheKey, string.Empty);
             if (Logger.IsDebugEnabled)
             {
                 Logger.Debug("Added SQL to tenant safety cache. Current cache size is " + _querySafetyCache.Count + " entries.");
