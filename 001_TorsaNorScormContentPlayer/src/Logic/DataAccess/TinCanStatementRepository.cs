@@ -104,6 +104,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess {
         /// <exception cref="MiscUtils.EngineDataException">If there are any problem with the engine datasource.</exception>
         public Statement[] GetStatementsToReindex(List<String> statementIds)
         {
+            if (statementIds.Count < 1)
+                return new Statement[0];
             // Collects the neighbours of the given statements in the target table, excluding the
             // statements themselves, since those are about to be removed.
             List<String> reindexingIds = new List<String>();
@@ -111,8 +113,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess {
             ArrayList parameters = new ArrayList();
             StringBuilder idList = new StringBuilder();
             // Builds one named parameter per id, e.g. "@id_0,@id_1,@id_2" for three ids. The same
-            // list fills both IN clauses through {0}. An empty input yields "IN ()", which is not
-            // valid SQL.
+            // list fills both IN clauses through {0}. An empty input has already returned above.
             for (int i = 0; i < statementIds.Count; ++i)
             {
                 String idParam = "@id_" + i;
