@@ -18,7 +18,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
     public class XApiDeleter
     {
         private static readonly ILogger logger = LoggingFacade.GetLogger(typeof(XApiDeleter));
-        private static IExpirableObjectStore objStore;
+        private IExpirableObjectStore objStore;
 
         private int tenant;
         private ExternalConfiguration extCfg;
