@@ -339,7 +339,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             var destCourseStore = offlinePackageDestinationDirPath.CreateSubPathFileStore(course);
             // Course content goes under "course/", while customization files sit at the root of
             // the package directory.
-            CopyDirectory(pathToContent, destCourseStore, externalConfig.Settings);
+            CopyDirectory(pathToContent, destCourseStore, GetTenantSettings(externalConfig));
 
             string courseLogo = GetCustomizationAtLevel(CustomizationType.LOGO, CustomizationConfigLevel.COURSE, player, regSettings);
             if (courseLogo != null) {
