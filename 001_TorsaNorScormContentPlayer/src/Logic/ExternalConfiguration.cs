@@ -383,10 +383,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 return true;
             }
 
-            // With no exclusions every field but the tenant name is dropped; callers reach this
-            // path only when exclusions exist.
+            // With no exclusions every field is kept.
             if (exclusions.Count == 0) {
-                return false;
+                return true;
             }
             return !exclusions.Contains(parameterName.ToLowerInvariant());
         }
