@@ -20,9 +20,11 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 
         /// <summary>
         /// Field metadata is built once per concrete type and shared by all instances. Adds take
-        /// the lock, but reads do not.
+        /// the lock and publish a new copy of the map, so reads do not need the lock.
         /// </summary>
-        private readonly static IDictionary<Type, ExternalIdFieldsInfo> FieldInfo = new Dictionary<Type, ExternalIdFieldsInfo>();
+        private static volatile IDictionary<Type, ExternalIdFieldsInfo> FieldInfo = new Dictionary<Type, ExternalIdFieldsInfo>();
+
+        private static readonly object FieldInfoLock = new object();
 
         /// <summary>
         /// Marks a dictionary produced by string parsing, so its values are not decoded as database values
@@ -112,11 +114,13 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             }
             // Checks again under the lock, since another thread may have added the type after the
             // unlocked check.
-            lock (FieldInfo) {
+            lock (FieldInfoLock) {
                 if (FieldInfo.ContainsKey(thisType)) {
                     return;
                 }
-                FieldInfo.Add(thisType, new ExternalIdFieldsInfo(this));
+                IDictionary<Type, ExternalIdFieldsInfo> copy = new Dictionary<Type, ExternalIdFieldsInfo>(FieldInfo);
+                copy.Add(thisType, new ExternalIdFieldsInfo(this));
+                FieldInfo = copy;
             }
         }
 
