@@ -378,11 +378,12 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
             IDataHelper helper = externalConfig.CreateDataHelper();
 
-            // Table names here carry no schema prefix, unlike the other queries in this class.
+            // Table names here carry the schema prefix, like the other queries in this class.
+            string schemaPrefix = ConfigurationManager.GetBaseSettings().SchemaPrefix;
             string GET_PACK_LEARNING_STANDARD =
                 @" SELECT learning_standard_id
-                            FROM ScormRegistration sr
-                                INNER JOIN ScormPackage sp ON sr.engine_tenant_id = sp.engine_tenant_id AND sr.scorm_package_id = sp.scorm_package_id
+                            FROM " + schemaPrefix + @"ScormRegistration sr
+                                INNER JOIN " + schemaPrefix + @"ScormPackage sp ON sr.engine_tenant_id = sp.engine_tenant_id AND sr.scorm_package_id = sp.scorm_package_id
                             WHERE sr.engine_tenant_id = @engine_tenant_id AND " +
                 extregid.BuildWhereClause("sr");
 
