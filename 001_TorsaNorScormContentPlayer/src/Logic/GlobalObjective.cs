@@ -145,28 +145,27 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			elGlobObjective.SetAttribute("ProgressStatus", this.ProgressStatus ? "1" : "0");
 			elGlobObjective.SetAttribute("SatisfiedStatus", this.SatisfiedStatus ? "1" : "0");
 			elGlobObjective.SetAttribute("MeasureStatus", this.MeasureStatus ? "1" : "0");
-			// Only this value is written with the invariant culture. The score and progress values
-			// use the current culture, while the XML constructor parses with "." as the decimal
-			// point.
+			// Numeric values are written with the invariant culture, matching the XML constructor,
+			// which parses with "." as the decimal point.
 			elGlobObjective.SetAttribute("NormalizedMeasure", this.NormalizedMeasure.ToString(CultureInfo.InvariantCulture));
 			if (this.ScoreRaw != double.MinValue) 
 			{
-				elGlobObjective.SetAttribute("ScoreRaw", this.ScoreRaw.ToString());
+				elGlobObjective.SetAttribute("ScoreRaw", this.ScoreRaw.ToString(CultureInfo.InvariantCulture));
 			}
 			if (this.ScoreMin != double.MinValue) 
 			{
-				elGlobObjective.SetAttribute("ScoreMin", this.ScoreMin.ToString());
+				elGlobObjective.SetAttribute("ScoreMin", this.ScoreMin.ToString(CultureInfo.InvariantCulture));
 			}
 			if (this.ScoreMax != double.MinValue) 
 			{
-				elGlobObjective.SetAttribute("ScoreMax", this.ScoreMax.ToString());
+				elGlobObjective.SetAttribute("ScoreMax", this.ScoreMax.ToString(CultureInfo.InvariantCulture));
 			}
 			elGlobObjective.SetAttribute("CompletionStatus", this.CompletionStatus ? "1" : "0");
 			elGlobObjective.SetAttribute("CompletionStatusValue", this.CompletionStatusValue ? "1" : "0");
 			elGlobObjective.SetAttribute("ProgressMeasureStatus", this.ProgressMeasureStatus ? "1" : "0");
 			if (this.ProgressMeasure != double.MinValue) 
 			{
-				elGlobObjective.SetAttribute("ProgressMeasure", this.ProgressMeasure.ToString());
+				elGlobObjective.SetAttribute("ProgressMeasure", this.ProgressMeasure.ToString(CultureInfo.InvariantCulture));
 			}
 			return elGlobObjective;
 		}
@@ -186,9 +185,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			this.ScoreMax = XmlFunctions.GetDoubleAttribute(xmlGlobObj, "ScoreMax");
 			this.CompletionStatus = CommonFunctions.ConvertStringToBoolean(XmlFunctions.GetStringAttribute(xmlGlobObj, "CompletionStatus"));
 			this.CompletionStatusValue = CommonFunctions.ConvertStringToBoolean(XmlFunctions.GetStringAttribute(xmlGlobObj, "CompletionStatusValue"));
-			// The attribute name read here, ProgressStatusStatus, differs from the
-			// ProgressMeasureStatus name that ToXmlElement writes.
-			this.ProgressMeasureStatus = CommonFunctions.ConvertStringToBoolean(XmlFunctions.GetStringAttribute(xmlGlobObj, "ProgressStatusStatus"));
+			// The attribute name read here matches the ProgressMeasureStatus name that
+			// ToXmlElement writes.
+			this.ProgressMeasureStatus = CommonFunctions.ConvertStringToBoolean(XmlFunctions.GetStringAttribute(xmlGlobObj, "ProgressMeasureStatus"));
 			this.ProgressMeasure = XmlFunctions.GetDoubleAttribute(xmlGlobObj, "ProgressMeasure");
 		}
 
