@@ -56,9 +56,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 String[] credentials = new String[0];
                 try
                 {
-                    // A colon inside the password yields more than two parts and is rejected by
-                    // the length check below.
-                    credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authString)).Split(new char[]{':'});
+                    // Only the first colon separates user from password; any later colon stays
+                    // part of the password.
+                    credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authString)).Split(new char[]{':'}, 2);
                 }
                 catch ( Exception e )
                 {
