@@ -13,6 +13,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 		public HttpRequestParameters() {
 			// Error status codes raise exceptions unless the caller turns this off.
 			RaiseExceptionOnErrorStatusCode = true;
+			Headers = new Dictionary<string, string>();
 		}
 
 		public HttpRequestParameters(Uri url)
@@ -31,10 +32,10 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 			AutoFollowRedirects = true;
 			
 			if (parseCredentialsFromUrl && !string.IsNullOrEmpty(url.UserInfo)) {
-					// A user info with no colon makes the Password index throw.
+					// A user info with no colon leaves the Password empty.
 					string[] userInfo = url.UserInfo.Split(new[] {':'});
 					Username = userInfo[0];
-					Password = userInfo[1];
+					Password = userInfo.Length > 1 ? userInfo[1] : string.Empty;
 				}
 			
 		}
