@@ -87,6 +87,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                                                                                            "is not in the correct format"));
                 // Validation runs first, so parsing only sees text the helper accepts.
                 this.Value = ParseIso8601TimeSpan(timeSpanValue);
+                Description = new LangString();
             }
             else
             {
