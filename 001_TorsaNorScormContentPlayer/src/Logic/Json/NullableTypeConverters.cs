@@ -120,7 +120,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Json
             {
                 // Always written as UTC with millisecond precision, for example
                 // 2020-01-02T03:04:05.000Z; any finer precision is lost.
-                return ((NullableDateTime)dateTime).Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                return ((NullableDateTime)dateTime).Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
             };
 
         public static IJsonTypeConverter CreateNullableDateTimeConverter(bool strict)
