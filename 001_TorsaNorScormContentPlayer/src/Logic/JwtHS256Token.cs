@@ -92,14 +92,16 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 {
                     throw new ArgumentException("Invalid Signature", "token");
                 }
-                // The comparison stops at the first differing byte, so the time taken depends on
-                // how many leading bytes match.
+                // Every byte is compared, so the time taken does not depend on how many leading
+                // bytes match.
+                int diff = 0;
                 for (int i = 0; i < signature.Length; i++)
                 {
-                    if (signature[i] != sig[i])
-                    {
-                        throw new ArgumentException("Invalid Signature", "token");
-                    }
+                    diff |= signature[i] ^ sig[i];
+                }
+                if (diff != 0)
+                {
+                    throw new ArgumentException("Invalid Signature", "token");
                 }
             }
 
@@ -122,9 +124,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
                         }
                         else
                         {
-                            // The value is turned back into text and deserialized again as the
-                            // requested type, so it must round-trip through ToString.
-                            value = jsonConverter.DeserializeJSON(value.ToString(), types[keyString]);
+                            // The value is serialized back to JSON text and deserialized again as
+                            // the requested type.
+                            value = jsonConverter.DeserializeJSON(jsonConverter.SerializeToJSON(value), types[keyString]);
                         }
 
                     }
