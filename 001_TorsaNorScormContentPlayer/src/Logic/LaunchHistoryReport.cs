@@ -131,11 +131,10 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             bool isHistroyLogEncodedInLatinCharSet = Integration.Implementation.IsPersistenceEncodedInLatinCharSet(externalConfig);
             string decodedHistoryLog = isHistroyLogEncodedInLatinCharSet ? CommonFunctions.DecodeFromLatinCharSet(rows[0].GetNullableString("history_log")) : rows[0].GetNullableString("history_log");
 
-            // Only the decoded value is tested for emptiness; the XML is loaded from the raw
-            // column value.
+            // The decoded value is tested for emptiness and the XML is loaded from it.
             if(!string.IsNullOrEmpty(decodedHistoryLog)) {
                 //get the history log and add to report
-                XmlDocument entry_history_log_doc = XmlSafety.LoadUntrustedXmlFromString(rows[0].GetNullableString("history_log"));
+                XmlDocument entry_history_log_doc = XmlSafety.LoadUntrustedXmlFromString(decodedHistoryLog);
                 // The history log element is imported so it belongs to combo_doc and can be
                 // appended there.
                 launch_info_root.AppendChild(combo_doc.ImportNode(entry_history_log_doc.DocumentElement, true));
