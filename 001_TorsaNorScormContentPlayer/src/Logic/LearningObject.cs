@@ -548,9 +548,8 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             elLearningObject.SetAttribute( "parameters", Parameters );
             elLearningObject.SetAttribute( "dataFromLms", DataFromLms );
             if ( MasteryScore != Double.MinValue ) {
-                // ToString uses the current culture, while the constructor parses with invariant
-                // formatting.
-                elLearningObject.SetAttribute( "masteryScore", MasteryScore.ToString() );
+                // Written with invariant formatting, matching how the constructor parses it.
+                elLearningObject.SetAttribute( "masteryScore", MasteryScore.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
             }
             elLearningObject.SetAttribute( "maxTimeAllowed", MaxTimeAllowed.ToIso8601String() );
             elLearningObject.SetAttribute( "timeLimitAction", TimeLimitAction.Value.ToString( "D" ) );
@@ -559,9 +558,9 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             elLearningObject.SetAttribute( "visible", Visible ? "1" : "0" );
             elLearningObject.SetAttribute( "completedByMeasure", CompletedByMeasure ? "1" : "0" );
             if ( CompletionThreshold != Double.MinValue ) {
-                elLearningObject.SetAttribute( "completionThreshold", CompletionThreshold.ToString() );
+                elLearningObject.SetAttribute( "completionThreshold", CompletionThreshold.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
             }
-            elLearningObject.SetAttribute( "completionProgressWeight", CompletionProgressWeight.ToString() );
+            elLearningObject.SetAttribute( "completionProgressWeight", CompletionProgressWeight.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
             elLearningObject.SetAttribute( "persistState", PersistState ? "1" : "0" );
             elLearningObject.SetAttribute( "itemIdentifier", ItemIdentifier );
             elLearningObject.SetAttribute( "resourceIdentifier", ResourceIdentifier );
@@ -813,7 +812,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             // Child lines are joined with CRLF. Children with no children of their own return an
             // empty string and add no blank line.
             foreach ( LearningObject childLo in Children ) {
-                string childCstLines = childLo.ToAiccCstLines( numFieldsToShow );
+                string childCstLines = childLo.ToAiccCstLines( maxCstFields );
                 if ( childCstLines.Length > 0 ) {
                     cstLines += "\r\n";
                     cstLines += childCstLines;
@@ -1024,7 +1023,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                 // threshold writes no completionThreshold element.
                 if (CompletionThreshold >= -10000 && CompletionThreshold <= 10000) {
                     XmlElement elCompletionThreshold = doc.CreateElement("completionThreshold");
-                    elCompletionThreshold.AppendChild(doc.CreateTextNode(CompletionThreshold.ToString()));
+                    elCompletionThreshold.AppendChild(doc.CreateTextNode(CompletionThreshold.ToString(System.Globalization.CultureInfo.InvariantCulture)));
                     elItem.AppendChild(elCompletionThreshold);
                     elCompletionThreshold.ParentNode.InnerXml =
                         elCompletionThreshold.ParentNode.InnerXml.Replace(
@@ -1113,10 +1112,10 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                                                     ToString().ToLowerInvariant() );
                 }
                 // An objective measure weight of exactly 1.0 is treated as the default and left
-                // out. Any other value is written with the current culture's ToString.
+                // out. Any other value is written with invariant formatting.
                 if ( 1.0 != SequencingData.RollupObjectiveMeasureWeight ) {
                     elRollupRules.SetAttribute( "objectiveMeasureWeight",
-                                                SequencingData.RollupObjectiveMeasureWeight.ToString() );
+                                                SequencingData.RollupObjectiveMeasureWeight.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
                 }
                 foreach ( SequencingRollupRule rollupRule in SequencingData.RollupRules ) {
                     XmlElement rollupRuleElement =
@@ -1135,7 +1134,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                     }
                     if ( ( (double) rollupRule.MinimumPercent ) != 0 ) {
                         rollupRuleElement.SetAttribute( "minimumPercent",
-                                                        ( (double) rollupRule.MinimumPercent ).ToString() );
+                                                        ( (double) rollupRule.MinimumPercent ).ToString( System.Globalization.CultureInfo.InvariantCulture ) );
                     }
 
                     XmlElement rollupConditionsElement = doc.CreateElement( "rollupConditions", "imsss" );
@@ -1318,7 +1317,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                         }
                         // measureThreshold is always written, even when it holds its default.
                         ruleConditionElement.SetAttribute( "measureThreshold",
-                                                           preConditionRuleCondition.MeasureThreshold.ToString() );
+                                                           preConditionRuleCondition.MeasureThreshold.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
                         if ( preConditionRuleCondition.RuleOperator.Value != RuleOperatorValue.NO_OP ) {
                             ruleConditionElement.SetAttribute( "operator",
                                                                prettyTrim(
@@ -1364,7 +1363,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                                                                postConditionRuleCondition.ReferencedObjective );
                         }
                         ruleConditionElement.SetAttribute( "measureThreshold",
-                                                           postConditionRuleCondition.MeasureThreshold.ToString() );
+                                                           postConditionRuleCondition.MeasureThreshold.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
                         if ( postConditionRuleCondition.RuleOperator.Value != RuleOperatorValue.NO_OP ) {
                             ruleConditionElement.SetAttribute( "operator",
                                                                prettyTrim(
