@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Web;
 using System.Xml;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
@@ -228,9 +229,9 @@ namespace TorsaNor.ScormContentPlayer.Logic.Lti
                 {
                     // Stored scores are on a 0 to 100 scale; 85 becomes 0.85.
                     double ltiOutcomeScore = summary.Score / 100d;
-                    // Formatted with the current culture, so the decimal separator follows the
-                    // server's culture.
-                    score = ltiOutcomeScore.ToString();
+                    // Formatted with the invariant culture, so the decimal separator is always a
+                    // dot.
+                    score = ltiOutcomeScore.ToString(CultureInfo.InvariantCulture);
                 }
                 textStringElement = string.Format(textStringTemplate, score);
             }
@@ -257,11 +258,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.Lti
         private string GetReplaceResultResponse()
         {
             string resultMessage;
+            bool isSuccess = true;
 
             if (ScoreToSet != null)
             {
                 double scoreValueParsed;
-                if (!Double.TryParse(ScoreToSet, out scoreValueParsed))
+                if (!Double.TryParse(ScoreToSet, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out scoreValueParsed))
                 {
                     return ConstructReplaceResultResponse(false, "Score must be numeric");
                 }
@@ -280,7 +282,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Lti
                 var reg = ScormEngineManager.Implementation.GetRegistration(ExternalRegistrationId, ExternalConfiguration);
                 // Parsing again is safe here because TryParse above already accepted the same
                 // text.
-                PersistScoreToRegistration(reg, Double.Parse(ScoreToSet));
+                PersistScoreToRegistration(reg, Double.Parse(ScoreToSet, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture));
                 // Rollup must run after the score is written so the root activity reflects the new
                 // measure before update data is built.
                 var activitiesTouched = reg.RollupActivityState(reg.GetRootActivity(), true);
@@ -293,10 +295,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.Lti
             {
                 Logger.Warning("Could not update score", ex);
                 resultMessage = $"Could not update score for sourcedId {SourcedId}";
+                isSuccess = false;
             }
-            // Success is reported even when the update threw; only the description tells the two
-            // apart.
-            return ConstructReplaceResultResponse(true, resultMessage);
+            // Failure is reported when the update threw.
+            return ConstructReplaceResultResponse(isSuccess, resultMessage);
         }
 
         /// <summary>
@@ -353,9 +355,9 @@ namespace TorsaNor.ScormContentPlayer.Logic.Lti
 
             foreach (var param in authHeaderParams)
             {
-                // Splits on every '=', so only the text before the second '=' is kept as the
-                // value.
-                var pieces = param.Split('=');
+                // Only the first '=' separates the name from the value, so a value holding '='
+                // is kept whole.
+                var pieces = param.Split(new[] { '=' }, 2);
                 var key = pieces[0].Trim(' ');
                 var value = pieces[1].Trim(' ');
 
