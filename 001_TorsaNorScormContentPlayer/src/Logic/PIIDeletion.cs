@@ -16,10 +16,10 @@ namespace TorsaNor.ScormContentPlayer.Logic {
         private static ILogger logger = LoggingFacade.GetLogger(typeof(PIIDeletion));
         private static JsonConverter jsonConverter = new JsonConverter();
         /// <summary>
-        /// This store is static and is replaced on every new job, so CheckResult reads from the
-        /// store set up by the most recently constructed PIIDeletion.
+        /// Each job holds the store for its own configuration; CheckResult looks up the store
+        /// for the configuration it is given.
         /// </summary>
-        private static IExpirableObjectStore objStore;
+        private IExpirableObjectStore objStore;
         
         private bool isApiConfiguration;
         private string objKey;
@@ -197,11 +197,11 @@ namespace TorsaNor.ScormContentPlayer.Logic {
         }
 
         /// <summary>
-        /// The config parameter is not used; the lookup goes through the static store.
+        /// The lookup goes through the store for the given configuration.
         /// </summary>
         public static PIIDeletionResultSchema CheckResult(ExternalConfiguration config, string jobId) {
             string objKey = ScormObjectKeyMapper.PIIDeletionJobKey(jobId);
-            string serialized = (string)objStore.get(objKey);
+            string serialized = (string)ExpirableObjectStoreFactory.GetScormObjectStore(config).get(objKey);
 
             // A missing record means no job with this id was started through this store.
             if (serialized == null) {
