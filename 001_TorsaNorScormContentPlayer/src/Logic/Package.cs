@@ -208,7 +208,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			}
 			// Replace removes every occurrence, not just a leading prefix; with root "/content",
 			// "/content/pkg1" becomes "/pkg1".
-			string strippedWebPath = this.WebPath.Replace ( WebPathRoot, "" );
+			string strippedWebPath = WebPathRoot.Length == 0 ? this.WebPath : this.WebPath.Replace ( WebPathRoot, "" );
 
 			XmlElement outputPackageXml = doc.CreateElement ( "package" );
 
