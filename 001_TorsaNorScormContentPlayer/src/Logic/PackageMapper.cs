@@ -760,7 +760,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 						metadata.Keywords = new LangString[keywords.Length];
 						for (int i = 0; i < keywords.Length; i++)
 						{
-							metadata.Keywords[i].Text = keywords[i];
+							metadata.Keywords[i] = new LangString(keywords[i]);
 						}
 					}
 
