@@ -589,6 +589,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             {
                                 AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Desired Width", elExtraBit.InnerText, "smallInt", "The value should be in the range 0-32767" ) );
                             }
+                            catch( FormatException e )
+                            {
+                                AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Desired Width", elExtraBit.InnerText, "integer", e.Message ) );
+                            }
 
                         elExtraBit = XmlFunctions.GetImmediateChildByName( elDesiredWindow, "height" );
                         if( elExtraBit != null )
@@ -603,6 +607,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             catch( OverflowException )
                             {
                                 AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Desired Height", elExtraBit.InnerText, "smallInt", "The value should be in the range 0-32767" ) );
+                            }
+                            catch( FormatException e )
+                            {
+                                AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Desired Height", elExtraBit.InnerText, "integer", e.Message ) );
                             }
 
                         elExtraBit = XmlFunctions.GetImmediateChildByName( elDesiredWindow, "fullscreen" );
@@ -632,6 +640,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             {
                                 AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Required Width", elExtraBit.InnerText, "smallInt", "The value should be in the range 0-32767" ) );
                             }
+                            catch( FormatException e )
+                            {
+                                AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Required Width", elExtraBit.InnerText, "integer", e.Message ) );
+                            }
 
                         elExtraBit = XmlFunctions.GetImmediateChildByName( elRequiredWindow, "height" );
                         if( elExtraBit != null )
@@ -646,6 +658,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             catch( OverflowException )
                             {
                                 AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Required Height", elExtraBit.InnerText, "smallInt", "The value should be in the range 0-32767" ) );
+                            }
+                            catch( FormatException e )
+                            {
+                                AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Required Height", elExtraBit.InnerText, "integer", e.Message ) );
                             }
 
                         elExtraBit = XmlFunctions.GetImmediateChildByName( elRequiredWindow, "fullscreen" );
@@ -856,6 +872,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
                         catch( OverflowException )
                         {
                             AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Commit Frequency", elExtraElement.InnerText, "smallInt", "The value should be in the range 0-32767" ) );
+                        }
+                        catch( FormatException e )
+                        {
+                            AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "Commit Frequency", elExtraElement.InnerText, "integer", e.Message ) );
                         }
                 }
 
@@ -1551,6 +1571,14 @@ namespace TorsaNor.ScormContentPlayer.Logic
                     {
                         AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "suspendDataMaxLength", elExtraElement.InnerText, "integer", e.Message ) );
                     }
+                    catch( FormatException e )
+                    {
+                        AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "suspendDataMaxLength", elExtraElement.InnerText, "integer", e.Message ) );
+                    }
+                    catch( OverflowException e )
+                    {
+                        AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "suspendDataMaxLength", elExtraElement.InnerText, "integer", e.Message ) );
+                    }
 
                 elExtraElement = XmlFunctions.GetImmediateChildByName( elBehavior, "timeLimit" );
                 if( elExtraElement != null )
@@ -1559,6 +1587,14 @@ namespace TorsaNor.ScormContentPlayer.Logic
                         TimeLimit = new PositiveInteger( int.Parse( elExtraElement.InnerText.Trim() ) );
                     }
                     catch( ManifestFormatException e )
+                    {
+                        AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "timeLimit", elExtraElement.InnerText, "integer", e.Message ) );
+                    }
+                    catch( FormatException e )
+                    {
+                        AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "timeLimit", elExtraElement.InnerText, "integer", e.Message ) );
+                    }
+                    catch( OverflowException e )
                     {
                         AddParserWarning( Integration.Implementation.GetString( ImportHelper.GetError( ErrorCodes.PackagePropertiesInvalidError ), "timeLimit", elExtraElement.InnerText, "integer", e.Message ) );
                     }
