@@ -302,7 +302,14 @@ namespace TorsaNor.ScormContentPlayer.Logic
         private void DoReceipt()
         {
             //doesn't matter if the call succeeds or not, move on.
-            SendMessage(PensMessageType.RECEIPT, new PensStepInfo(Command));
+            try
+            {
+                SendMessage(PensMessageType.RECEIPT, new PensStepInfo(Command));
+            }
+            catch (Exception e)
+            {
+                Logger.Info(logPrefix + "Failed to send receipt.", e);
+            }
             StepFinished(new PensStepInfo(Command), false);
         }
 
