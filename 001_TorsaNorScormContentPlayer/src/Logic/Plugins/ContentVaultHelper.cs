@@ -17,11 +17,17 @@ namespace TorsaNor.ScormContentPlayer.Logic.Plugins
             if (regSettings.ContentVaultEnabled)
             {
                 returnValue = CreateContentVaultPathIfNecessary(regSettings, contentRootPath, request, config);
-                if (returnValue != contentRootPath && !String.IsNullOrEmpty(contentFullPath))
+                if (returnValue == contentRootPath)
                 {
-                    // Replace swaps every occurrence of the root. For example, root "/c", full
+                    returnValue = contentFullPath;
+                }
+                else if (!String.IsNullOrEmpty(contentFullPath))
+                {
+                    // Only the leading root is swapped. For example, root "/c", full
                     // path "/c/a/index.html" and vault path "/v1" give "/v1/a/index.html".
-                    returnValue = contentFullPath.Replace(contentRootPath, returnValue);
+                    returnValue = contentFullPath.StartsWith(contentRootPath, StringComparison.Ordinal)
+                        ? returnValue + contentFullPath.Substring(contentRootPath.Length)
+                        : contentFullPath.Replace(contentRootPath, returnValue);
                 }
             }
             return returnValue;
