@@ -299,7 +299,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.RecordingMetrics
             // The array passed in is modified in place.
             for(int i = start; i < urlSegments.Length - 1; i++)
             {
-                if(Array.IndexOf(urlIdentifiers, urlSegments[i]) > -1 && Array.IndexOf(urlIdentifiers, urlSegments[i + 1]) == -1)
+                if(Array.Exists(urlIdentifiers, id => id.Equals(urlSegments[i], StringComparison.OrdinalIgnoreCase)) && !Array.Exists(urlIdentifiers, id => id.Equals(urlSegments[i + 1], StringComparison.OrdinalIgnoreCase)))
                 {
                     urlSegments[++i] = "[id]";
                 }
