@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using Metrics;
@@ -33,7 +34,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.RecordingMetrics
         {
             try
             {
-                WriteStringMetric("gauge", NormalizeName(name), gauge.Value.ToString(), NormalizeLabel(labels));
+                WriteStringMetric("gauge", NormalizeName(name), Convert.ToString(gauge.Value, CultureInfo.InvariantCulture), NormalizeLabel(labels));
             }
             catch(Exception e)
             {
@@ -157,9 +158,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.RecordingMetrics
             {
                 return "-Inf";
             }
-            // Uses the current culture, so a culture with a comma decimal separator would write a
-            // comma.
-            return value.ToString();
+            // Uses the invariant culture, so the decimal separator is always a dot.
+            return value.ToString(CultureInfo.InvariantCulture);
         }
     }
 }
