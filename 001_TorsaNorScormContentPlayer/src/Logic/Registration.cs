@@ -358,10 +358,11 @@ namespace TorsaNor.ScormContentPlayer.Logic
         {
             bool localToActivity = bucketDefinition.Persistence.Value == SSPPersistenceValue.SESSION;
 
-            // Duplicates are checked against SSPBuckets, while new buckets are appended to
-            // sspBucketBuilder. During construction SSPBuckets is still the empty initial array,
-            // so this check finds no duplicates there.
-            foreach (SSPBucket bucket in SSPBuckets)
+            // Duplicates are checked against both SSPBuckets and sspBucketBuilder, since new
+            // buckets are appended to sspBucketBuilder while SSPBuckets may still be empty.
+            ArrayList knownBuckets = new ArrayList(SSPBuckets);
+            knownBuckets.AddRange(sspBucketBuilder);
+            foreach (SSPBucket bucket in knownBuckets)
             {
                 if (localToActivity)
                 {
@@ -574,6 +575,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
                 bool atLeastOneActivityMarkedCompleted = false;
                 int activityWithMeasureCount = 0;
+                int activityWithNonZeroMeasureCount = 0;
                 // double.MinValue marks "no child reported a measure". It is reset to 0 on the
                 // first measured child, so a parent whose children have no measures keeps its old
                 // score instead of getting 0.
@@ -612,6 +614,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
                         // value.
                         activityNormalizedMeasure = objective.NormalizedMeasure;
                         activityWithMeasureCount++;
+                        if (objective.NormalizedMeasure != 0)
+                        {
+                            activityWithNonZeroMeasureCount++;
+                        }
                         
                         if (rawScore == System.Double.MinValue)
                         {
@@ -667,9 +673,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             childScore = rawScore / activityWithMeasureCount;
                             break;
                         case ScoreRollupMethodValue.AVERAGE_SCORE_OF_ALL_UNITS_WITH_NONZERO_SCORES:
-                            // Uses the same count as the mode above. Children with a measure of
-                            // zero still add to activityWithMeasureCount.
-                            childScore = rawScore / activityWithMeasureCount;
+                            // Divides only by children with a non-zero measure. When there are
+                            // none, the score is 0.
+                            childScore = activityWithNonZeroMeasureCount > 0 ? rawScore / activityWithNonZeroMeasureCount : 0;
                             break;
                         case ScoreRollupMethodValue.FIXED_AVERAGE:
                             // scoreScaledSum is computed only for the root and is not read
@@ -786,15 +792,15 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             else
                             {
                                 // Under this mode, a parent reached through "all complete" or "all
-                                // satisfied" is marked failed when rollup applies to success. The
-                                // threshold mode below marks it satisfied in the same branch.
+                                // satisfied" is marked satisfied when rollup applies to success, as
+                                // the threshold mode below does in the same branch.
                                 parentActivity.AttemptCompletionStatus = true;
 
                                 //only change the attempt success values if specified
                                 if (applyRollupToSuccess)
                                 {
                                     parentActivity.ActivityObjectives[0].ProgressStatus = true;
-                                    parentActivity.ActivityObjectives[0].SatisfiedStatus = false;
+                                    parentActivity.ActivityObjectives[0].SatisfiedStatus = true;
                                 }
                             }
                         }
