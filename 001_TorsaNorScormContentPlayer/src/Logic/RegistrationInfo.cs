@@ -61,7 +61,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             xmlRegStatus.SetAttribute("MeasureStatus", IsScoreKnown ? "1" : "0");
             // The score is written only when known; otherwise "0" is written, and MeasureStatus
             // tells readers which case applies.
-            xmlRegStatus.SetAttribute("NormalizedMeasure", IsScoreKnown ? ScoreUnformatted.ToString() : "0");
+            xmlRegStatus.SetAttribute("NormalizedMeasure", IsScoreKnown ? ScoreUnformatted.ToString(System.Globalization.CultureInfo.InvariantCulture) : "0");
             xmlRegStatus.SetAttribute("ExperiencedDuration", TrackedTime.ToString());
 
             return xmlRegStatus;
@@ -138,9 +138,11 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 
                 bool measureStatus = false;
 
-                // Unlike the other status properties, this one does not check that any activity
-                // exists, so a registration with no activities throws here rather than returning
+                // Like the other status properties, a registration with no activities returns
                 // false. Only the first primary objective of the first activity is read.
+                if (reg.Activities.Length == 0) {
+                    return false;
+                }
                 foreach (ActivityObjective obj in reg.Activities[0].ActivityObjectives) {
                     if (obj.Primary) {
                         // The cast assumes MeasureStatus holds a boolean value on the primary
@@ -211,9 +213,12 @@ namespace TorsaNor.ScormContentPlayer.Logic {
                                 }
                             }
                         }
-                        // If no activity has run-time data, totalUnits is zero and the division
-                        // yields NaN, not 0. Example: 3 activities with run-time data, 2 of them
+                        // If no activity has run-time data, totalUnits is zero and 0 is returned.
+                        // Example: 3 activities with run-time data, 2 of them
                         // completed and satisfied, gives 2 / 3 = 0.667.
+                        if (totalUnits == 0) {
+                            return 0;
+                        }
                         return (completedUnits * 1.0 / totalUnits);
                     }
                 }
