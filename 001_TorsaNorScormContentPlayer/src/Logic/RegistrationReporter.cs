@@ -364,9 +364,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			{
 				return "";
 			}
-			// With the pattern "###.##" zero formats as an empty string and 0.5 as ".5", with at
-			// most two decimal places.
-			return score.ToString("###.##");
+			// The pattern "###.##" formats zero as an empty string, so that case is written as "0";
+			// 0.5 gives ".5", with at most two decimal places.
+			string formatted = score.ToString("###.##");
+			return formatted == "" ? "0" : formatted;
 		}
 
 		private static String getNameValueXmlElement(string name, object value)
