@@ -21,7 +21,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
         /// <summary>
         /// Missing optional elements leave their properties unset and add a parser warning; only a
-        /// wrong element name or a dangling alias target throws.
+        /// wrong element name, a dangling alias target or an alias cycle throws.
         /// </summary>
         public Scorm11LearningObject(XmlElement elLearningObject, string baseLocation)
         {
@@ -38,11 +38,17 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
             //Check to see if this is an alias, and if it is repeatedly get the alias's target.
             var fIsAlias = false;
+            var alVisitedAliases = new ArrayList();
 
             // Aliases can chain, so resolution repeats until the current element has no alias with
-            // a target. An alias cycle would never end this loop.
+            // a target. An element reached a second time means an alias cycle, which throws.
             do
             {
+                if (alVisitedAliases.Contains(elLearningObject))
+                {
+                    throw new ManifestFormatException("Found a cycle of SCO or Block Aliases.");
+                }
+                alVisitedAliases.Add(elLearningObject);
                 // Reset each pass so the loop stops once neither alias check moves to a new
                 // target.
                 fIsAlias = false;
