@@ -373,9 +373,16 @@ namespace TorsaNor.ScormContentPlayer.Logic
 					// nested call.
 					ScormManifest subman = new ScormManifest(elSubmanifest, BaseLocation);
 
-					// SortedList.Add throws when two sub-manifests share an identifier, including
-					// two that both lack one and so keep the empty default.
-					this.subManifests.Add(subman.Identifier, subman);					
+					// When two sub-manifests share an identifier, including two that both lack one
+					// and so keep the empty default, a warning is added and only the first is listed.
+					if (this.subManifests.ContainsKey(subman.Identifier))
+					{
+						AddParserWarning(Integration.Implementation.GetString(ImportHelper.GetError(ErrorCodes.ScormManifestDuplicateIdentifiersError), subman.Identifier));
+					}
+					else
+					{
+						this.subManifests.Add(subman.Identifier, subman);
+					}
 					Rollup(subman, "Submanifest '" + subman.Identifier + "'");
 
 					// Roll up submanifests' resources into this manifest's resources
