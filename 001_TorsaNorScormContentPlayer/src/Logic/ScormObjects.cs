@@ -106,7 +106,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
         // We've found some Metadata Editing Tools will still expand an external URI in an 
         // href to its full location - we'l just continue with a warning
-        if (expHref.ToLowerInvariant().StartsWith("http://" ))
+        if (expHref.ToLowerInvariant().StartsWith("http://" ) || expHref.ToLowerInvariant().StartsWith("https://"))
         {
           this.Href = expHref;
           if (parentXmlBase.Length > 0)
