@@ -164,8 +164,8 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 errors.AddRange( checkFileExistenceAndHrefCase(Path.GetDirectoryName(manifestPath),res) );
             }
 
-			// Save renames the current manifest before writing, so it throws if a backup from an
-			// earlier run already exists.
+			// Save copies the current manifest to a backup before writing, replacing a backup
+			// from an earlier run.
 			if(makeEdits) Save(manifest, manifestPath);
 
 			return errors;
@@ -222,13 +222,13 @@ namespace TorsaNor.ScormContentPlayer.Logic
 				string href = e.GetAttribute("href");
 				// The decoded href is what gets compared with disk paths, so "a%20b.htm" matches
 				// the file "a b.htm".
-				string newHref = HttpUtility.UrlDecode(href);
+				string newHref = Uri.UnescapeDataString(href);
 				if(!ret.Contains(newHref)) ret.Add(newHref);
 				// This rewrites the href in the loaded document as a side effect; it only persists
 				// if the manifest is saved.
 				href = href.Replace(" ", "%20");
-				// A literal plus sign is rewritten to %20 as well, the same as a space.
-				href = href.Replace("+", "%20");
+				// A literal plus sign is rewritten to %2B so it still names a plus sign.
+				href = href.Replace("+", "%2B");
 				e.SetAttribute("href", href);
 			}
 
@@ -275,7 +275,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			foreach(XmlElement e in fileList)
 			{
 
-				string newHref = HttpUtility.UrlDecode(e.InnerText);
+				string newHref = Uri.UnescapeDataString(e.InnerText);
 				if(!ret.Contains(newHref)) ret.Add(newHref);
 			}
 
@@ -359,7 +359,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 				e = manifest.CreateElement("file", "http://www.imsglobal.org/xsd/imscp_v1p1");
 			}
 			href = href.Replace(" ", "%20");
-			href = href.Replace("+", "%20");
+			href = href.Replace("+", "%2B");
 			e.SetAttribute("href", href);
 			miscResource.AppendChild(e);
 		}
@@ -492,7 +492,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			{
 				string href = file.GetAttribute("href");
 
-				if(href == missingFile)
+				if(Uri.UnescapeDataString(href) == missingFile)
 				{
 					fileList.Add(file);
 				}
@@ -511,7 +511,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 		{
 			string path = Path.GetFullPath(manifestPath);
 			string directory = Path.GetDirectoryName(path);
-			File.Move(path,directory+@"\imsmanifest.bak");
+			File.Copy(path,directory+@"\imsmanifest.bak", true);
 			manifest.Save(path);
 		}
 
