@@ -213,7 +213,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
 
         /// <summary>
         /// The minNormalizedMeasure child is created with namespace URI "imsss", and its value uses
-        /// the current culture's ToString.
+        /// the invariant culture's ToString.
         /// </summary>
         public XmlElement ToXmlElement(string elName, string ns, XmlDocument doc) {
             XmlElement elOb = doc.CreateElement(elName, ns);
@@ -222,7 +222,7 @@ namespace TorsaNor.ScormContentPlayer.Logic {
             elOb.SetAttribute("objectiveID", ID);
 
             XmlElement elMinNormalizeMeasure = doc.CreateElement("minNormalizedMeasure", "imsss");
-            XmlText minNormText = doc.CreateTextNode(MinNormalizedMeasure.ToString());
+            XmlText minNormText = doc.CreateTextNode(MinNormalizedMeasure.ToString(CultureInfo.InvariantCulture));
             elMinNormalizeMeasure.AppendChild(minNormText);
             elOb.AppendChild(elMinNormalizeMeasure);
 
