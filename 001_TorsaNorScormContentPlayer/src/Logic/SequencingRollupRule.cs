@@ -144,12 +144,16 @@ namespace TorsaNor.ScormContentPlayer.Logic
 				throw new ManifestFormatException("A Rollup Rule was encountered that does not have any conditions.");
 			}
 
-			// A missing rollupAction gives null here. The null call below then throws
-			// NullReferenceException, which the ManifestFormatException catch does not handle.
+			// A missing rollupAction gives null here. It is reported as a ManifestFormatException,
+			// so the catch below handles it.
 			XmlElement elAction = XmlFunctions.GetImmediateChildByName(elRollupRule, "rollupAction");
 
             try
             {
+                if (elAction == null)
+                {
+                    throw new ManifestFormatException("A Rollup Rule was encountered that does not have a rollup action.");
+                }
                 if (elAction.HasAttribute("action"))
                 {
                     this.action = new RollupAction(this.BestMatchAndWarn(XmlFunctions.GetIdentifierStringAttribute(elAction, "action"),"Rollup action"));
@@ -237,9 +241,9 @@ namespace TorsaNor.ScormContentPlayer.Logic
             XmlElement elRollupRule = doc.CreateElement("rollupRule", "imsss");
             elRollupRule.SetAttribute("childActivitySet", this.ChildActivitySet.ToString());
             elRollupRule.SetAttribute("minimumCount", ((int)this.MinimumCount).ToString());
-            // This uses the current culture's ToString, so the decimal separator can differ from
-            // what the invariant parse above accepts.
-            elRollupRule.SetAttribute("minimumPercent", ((double)this.MinimumPercent).ToString());
+            // This uses invariant formatting, so the decimal separator matches what the invariant
+            // parse above accepts.
+            elRollupRule.SetAttribute("minimumPercent", ((double)this.MinimumPercent).ToString(System.Globalization.CultureInfo.InvariantCulture));
             
             XmlElement elRollupConditions = doc.CreateElement("rollupConditions", "imsss");
             elRollupConditions.SetAttribute("conditionCombination", this.ConditionCombination.ToString());
