@@ -131,8 +131,8 @@ namespace TorsaNor.ScormContentPlayer.Logic
             XmlElement elCondition = doc.CreateElement("ruleCondition", "imsss");
             // An empty objective is still written as an attribute, not left out.
             elCondition.SetAttribute("referencedObjective", referencedObjective);
-            // This uses the current culture, so on a comma-decimal server 0.5 is written as "0,5".
-            elCondition.SetAttribute("measureThreshold", this.MeasureThreshold.ToString());
+            // This uses the invariant culture, so 0.5 is always written as "0.5".
+            elCondition.SetAttribute("measureThreshold", this.MeasureThreshold.ToString(System.Globalization.CultureInfo.InvariantCulture));
             elCondition.SetAttribute("operator", this.RuleOperator.ToString());
             elCondition.SetAttribute("condition", this.Condition.ToString());
 
