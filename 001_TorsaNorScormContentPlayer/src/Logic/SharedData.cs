@@ -46,9 +46,13 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
 		public SharedData(System.Xml.XmlElement elSharedData) 
 		{
-			// The index is read from "Index", but ToXmlElement writes "SharedDataIndex", so a
-			// round trip loses it and it falls back to 0.
-			if (elSharedData.HasAttribute("Index")) 
+			// The index is read from "SharedDataIndex", as written by ToXmlElement, or else from
+			// "Index"; without either it stays 0.
+			if (elSharedData.HasAttribute("SharedDataIndex")) 
+			{
+				this.index = int.Parse(elSharedData.GetAttribute("SharedDataIndex"));
+			}
+			else if (elSharedData.HasAttribute("Index")) 
 			{
 				this.index = int.Parse(elSharedData.GetAttribute("Index"));
 			}
