@@ -831,6 +831,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 			foreach (SSPBucket bucket in newRegistration.SSPBuckets)
 			{
 				AddSSPBucket(externalConfig.EngineTenant.Id, newRegistration.Id, bucketIndex, bucket, updateBy, dataHelper);
+				++bucketIndex;
 			}
 
 		    if (CommonFunctions.ConvertStringToBoolean(Integration.Implementation.GetConfigurationSetting("ConvertTinCanFromScormRealtime", "False")))
@@ -1971,12 +1972,12 @@ namespace TorsaNor.ScormContentPlayer.Logic
             queryArgs.Add(new EngineSPParam("@engine_tenant_id", config.EngineTenant.Id));
             queryArgs.Add(new EngineSPParam("@scorm_registration_id", scormRegistrationId));
 
-            String query = @"SELECT a.scorm_activity_id FROM ScormActivity a
+            String query = @"SELECT a.scorm_activity_id FROM " + ConfigurationManager.GetBaseSettings().SchemaPrefix + @"ScormActivity a
                             WHERE a.engine_tenant_id = @engine_tenant_id AND
                                 a.scorm_registration_id = @scorm_registration_id AND
                                 NOT EXISTS
                                 (
-                                    SELECT oh.child_scorm_object_id FROM ScormObjectHierarchy oh
+                                    SELECT oh.child_scorm_object_id FROM " + ConfigurationManager.GetBaseSettings().SchemaPrefix + @"ScormObjectHierarchy oh
                                     WHERE 
                                         oh.engine_tenant_id = @engine_tenant_id AND
                                         oh.child_scorm_object_id = a.scorm_object_id
