@@ -472,14 +472,14 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 reg.Update(doc);
 
                 // The update timestamp is taken from the UTC column when present. Otherwise the
-                // value the constructor set is kept.
+                // local column is converted to UTC, and if both are null the constructor's value is kept.
                 if (updateDateUTC != null)
                 {
                     reg.Update_dt_utc = updateDateUTC.Value;
                 }
-                if (updateDate != null)
+                else if (updateDate != null)
                 {
-                    reg.Update_dt_utc = updateDateUTC.Value;
+                    reg.Update_dt_utc = updateDate.Value.ToUniversalTime();
                 }
 
                 // The TinCan row is added only after the XML update, so it is layered on top of
@@ -779,8 +779,8 @@ namespace TorsaNor.ScormContentPlayer.Logic
             string sql = @"
                 SELECT tcr.tincan_registration_id, tcr.completion, tcr.success, tcr.score_is_known, tcr.score, tcr.total_seconds_tracked, tcr.comp_of_failed_success, tcr.update_dt,
                     sr.create_dt_utc, sr.firstaccess_dt_utc, sr.completed_dt_utc
-                FROM TinCanRegistration tcr
-                INNER JOIN ScormRegistration sr
+                FROM " + schemaPrefix + @"TinCanRegistration tcr
+                INNER JOIN " + schemaPrefix + @"ScormRegistration sr
                     ON sr.engine_tenant_id = tcr.engine_tenant_id AND sr.scorm_registration_id = tcr.scorm_registration_id
                 WHERE tcr.scorm_registration_id = @scorm_registration_id
                   AND tcr.engine_tenant_id = @engine_tenant_id";
@@ -1121,7 +1121,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             spParams.Add(new EngineSPParam("@engine_tenant_id", externalConfig.EngineTenant.Id));
             string sql = @"
                 SELECT  min(launch_time_utc) as first_access_time_utc, max(exit_time_utc) as last_access_time_utc
-                FROM ScormLaunchHistory
+                FROM " + ConfigurationManager.GetBaseSettings().SchemaPrefix + @"ScormLaunchHistory
                 WHERE scorm_registration_id = @scorm_registration_id AND
                 engine_tenant_id = @engine_tenant_id
             ";
@@ -1136,7 +1136,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
             sql = @"
                 SELECT  min(exit_time_utc) as complete_time_utc
-                FROM ScormLaunchHistory
+                FROM " + ConfigurationManager.GetBaseSettings().SchemaPrefix + @"ScormLaunchHistory
                 WHERE scorm_registration_id = @scorm_registration_id AND
                 completion = @completion AND
                 engine_tenant_id = @engine_tenant_id
@@ -1600,7 +1600,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 spParams.Add(new EngineSPParam("@engine_tenant_id", externalConfig.EngineTenant.Id));
                 spParams.Add(new EngineSPParam("@update_dt", DateTime.Now));
                 spParams.Add(new EngineSPParam("@expiry",
-                    DateTime.Now.AddSeconds(externalConfig.Settings.XapiLaunchTokenUpdateLifeInSeconds)));
+                    DateTime.UtcNow.AddSeconds(externalConfig.Settings.XapiLaunchTokenUpdateLifeInSeconds)));
 
                 string sql = @"
                 UPDATE " + ConfigurationManager.GetBaseSettings().SchemaPrefix + @"TinCanLaunchToken
