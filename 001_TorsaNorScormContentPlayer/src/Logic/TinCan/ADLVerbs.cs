@@ -16,8 +16,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
         public static Verb Answered = CreateADLVerb ("answered");
         public static Verb Interacted = CreateADLVerb ("interacted");
         public static Verb Imported = CreateADLVerb ("imported");
-        public static Verb Created;
-        public static Verb Shared;
+        public static Verb Created = CreateADLVerb ("created");
+        public static Verb Shared = CreateADLVerb ("shared");
         public static Verb Voided = CreateADLVerb ("voided");
         public static Verb Launched = CreateADLVerb ("launched");
         public static Verb Initialized = CreateADLVerb ("initialized");
