@@ -84,13 +84,13 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan {
 		public override int GetHashCode() {
 			// Folds activities in parent, grouping, other order, matching Equals.
 			int code = CommonFunctions.GenerateHashCode();
-			foreach(TinCanActivity act in GetParentActivities()) {
+			foreach(TinCanActivity act in GetParentActivities() ?? new TinCanActivity[0]) {
 				code = CommonFunctions.AddToHashCode(code, act);
 			}
-			foreach (TinCanActivity act in GetGroupingActivities()) {
+			foreach (TinCanActivity act in GetGroupingActivities() ?? new TinCanActivity[0]) {
 				code = CommonFunctions.AddToHashCode(code, act);
 			}
-			foreach (TinCanActivity act in GetOtherActivities()) {
+			foreach (TinCanActivity act in GetOtherActivities() ?? new TinCanActivity[0]) {
 				code = CommonFunctions.AddToHashCode(code, act);
 			}
 			return code;
