@@ -60,10 +60,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.EngineIntegration {
             if (tinCanStatement == null)
                 throw new ArgumentNullException("tinCanStatement");
 
-            // When a statement has no Context, a new one is built, but it is never assigned back
-            // to tinCanStatement, so the activities added below are not attached to that
-            // statement.
+            // When a statement has no Context, a new one is built and assigned back to
+            // tinCanStatement, so the activities added below are attached to that statement.
             Context ctx = tinCanStatement.Context == null ? new Context() : tinCanStatement.Context;
+            tinCanStatement.Context = ctx;
             if (ctx.ContextActivities == null)
                 ctx.ContextActivities = new V10_ContextActivities();
 
