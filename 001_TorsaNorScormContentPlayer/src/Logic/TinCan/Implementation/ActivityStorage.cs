@@ -277,7 +277,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
                     
                     // The JSON is turned back into activities so the integration judges exactly
                     // what would be stored, after merging.
-                    activities[ix] = (TinCanActivity) JsonConverter.DeserializeJSON(actJson, typeof(TinCanActivity));
+                    activities[ix] = (TinCanActivity) internalDefinitionJsonConverter.DeserializeJSON(actJson, typeof(TinCanActivity));
                     ix++;
                 }
 
@@ -298,8 +298,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
         }
 
         /// <summary>
-        /// Only ids found in the store appear in the result. The map is keyed by the id inside the
-        /// stored JSON, not by the requested id.
+        /// Only ids found in the store appear in the result. A stored activity whose id differs
+        /// from the requested id is logged and left out.
         /// </summary>
         private IDictionary<string, TinCanActivity> GetActivities(Set<string> activityIds, JsonConverter jsonConverter)
         {
@@ -320,7 +320,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 
                     TinCanActivity tCActivityFromJson =
                         (TinCanActivity) jsonConverter.DeserializeJSON(actJson, typeof(TinCanActivity));                     
-                    retMap.Add(tCActivityFromJson.Id, tCActivityFromJson);                         
+                    if(ValidateActivityMatch(id, tCActivityFromJson, false))
+                    {
+                        retMap[tCActivityFromJson.Id] = tCActivityFromJson;
+                    }
                 }                
             }
             return retMap;
