@@ -166,6 +166,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
                             }
                         }
                     }
+                    else
+                    {
+                        throw new ConflictException(
+                            string.Format("Statement submitted with Id '{0}' but different contents than the stored statement.",
+                                          newStatement.Id));
+                    }
                 }
                 else
                 {
@@ -723,9 +729,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
                     //
                     // In some cases we update state that requires a special lock wait (total time logged)
                     //
-                    if (tcs.IsCmi5Defined() && lockWait < 60)
+                    if (tcs.IsCmi5Defined())
                     {
-                        lockWait = 60;
+                        if (lockWait < 60)
+                        {
+                            lockWait = 60;
+                        }
                         hasImpactOnRegistration = true;
                     }
 
