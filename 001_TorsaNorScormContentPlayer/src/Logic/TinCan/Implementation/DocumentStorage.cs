@@ -259,7 +259,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 				if (ctx.ExternalConfiguration.Settings.XapiValidations.IsSet(XapiValidation.IdenticalDocumentsCanConflict) ||
                         !existingDocHash.Equals(document.ContentHash)) {
                         AssertConcurrencyRules(document, updateTag, mustNotExist, existingDocHash);
-                } else if (existingDocument.Authority.Equals(ctx.Asserter.Authority)) {
+                } else if (object.Equals(existingDocument.Authority, ctx.Asserter.Authority)) {
                         //Do not send an HTTP request to re-write an identical document (which is a non-signature document)
                         Logger.DebugFormat("Not re-saving identical document. {0}", documentContext);
                         return;
@@ -290,16 +290,9 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
                     )
                 };
 
-                // On any failure writing the contents, the existing row under this hash is removed
-                // from the table and the exception is rethrown. The row is not updated in that
-                // case.
-                try {
-                    WriteDocumentContentsToStore(ctx, document, documentContext, absoluteDocumentIdHash, existingDocRow);
-                } catch (Exception) {
-                    // if something goes wrong with the S3 write, just delete the partially-inserted DB-row
-                    TinCanUtils.DeleteTable(SimpleDataHelper, TinCanConstants.DOCUMENTS_TABLE, docKey);
-                    throw;
-                }
+                // On any failure writing the contents, the exception propagates and the existing
+                // row is left as it is. The row is not updated in that case.
+                WriteDocumentContentsToStore(ctx, document, documentContext, absoluteDocumentIdHash, existingDocRow);
 
                 List<SPParam> spParams = GenerateSpParams(ctx, document, documentContext, absoluteDocumentIdHash);
 				TinCanUtils.UpdateTable(SimpleDataHelper, TinCanConstants.DOCUMENTS_TABLE, spParams, docKey);
@@ -314,6 +307,14 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 			byte[] absoluteDocumentIdHash = GetAbsoluteDocumentIdHash(ctx, documentContext, document.Id).current;
 			WriteDocumentContentsToStore(ctx, document, documentContext, absoluteDocumentIdHash, null);
 			List<SPParam> spParams = GenerateSpParams(ctx, document, documentContext, absoluteDocumentIdHash);
+			TinCanUtils.PutTable(SimpleDataHelper, TinCanConstants.DOCUMENTS_TABLE, spParams);
+		}
+
+		private void InsertDocument(DocumentContext documentContext, Document document, TCAPIContext ctx, DbRow sourceRow) {
+			byte[] absoluteDocumentIdHash = GetAbsoluteDocumentIdHash(ctx, documentContext, document.Id).current;
+			WriteDocumentContentsToStore(ctx, document, documentContext, absoluteDocumentIdHash, null);
+			List<SPParam> spParams = GenerateSpParams(ctx, document, documentContext, absoluteDocumentIdHash);
+			spParams[0] = SPParam.CreateNameConflictSPParam("version", GetTinCanVersionFromTinCanDocumentRow(sourceRow), SPParamType.ENUM);
 			TinCanUtils.PutTable(SimpleDataHelper, TinCanConstants.DOCUMENTS_TABLE, spParams);
 		}
 
@@ -352,8 +353,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
                         GetDocumentContextHash(ctx, documentContext).current, SPParamType.BINARY));
 			// asserter_json is omitted when there is no authority. GetDocumentFromRow then leaves
 			// Authority unset.
-			if (ctx.Asserter != null && ctx.Asserter.Authority != null) {
-				parameters.Add(new EngineSPParam("asserter_json", CommonFunctions.EncodeToLatinCharSet(JsonConverter.SerializeToJSON(ctx.Asserter.Authority))));
+			if (document.Authority != null) {
+				parameters.Add(new EngineSPParam("asserter_json", CommonFunctions.EncodeToLatinCharSet(JsonConverter.SerializeToJSON(document.Authority))));
 			}
 			return parameters;
 		}
@@ -546,7 +547,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 		    try {
                 Document doc = GetDocumentFromRow(docContext, row);
                 doc = GetFullDocumentFromRow(tcCtx, docContext, doc, row);
-                InsertDocument(docContext, doc, tcCtx);
+                InsertDocument(docContext, doc, tcCtx, row);
 
                 DeleteDocumentByRow(row, docContext.GetType());
 		    } catch (Exception ex) {
