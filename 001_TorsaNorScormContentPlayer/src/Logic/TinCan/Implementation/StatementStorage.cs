@@ -447,21 +447,21 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation {
                     ? OperatingParamType.GREATER_THAN
                     : OperatingParamType.LESS_THAN;
 
-                // Continuation builds on this page's filters: stored must be strictly past the
-                // last returned time, or stored and statement_id must both be at or past the last
-                // returned values. Together with the (stored, statement_id) ordering, this is
+                // Continuation builds on this page's filters: stored must be at or past the last
+                // returned time, and either stored or statement_id must be strictly past the last
+                // returned value. Together with the (stored, statement_id) ordering, this is
                 // meant to resume right after the last returned row.
                 DateTime lastStoredTime = lastStatementRow.GetDateTime("stored");
                 var storedParam = new OperatingSPParam("stored",
-                    DateUtil.GetMillisecondsSinceEpoch(lastStoredTime), SPParamType.BIGINT, exclusiveOperatingType);
+                    DateUtil.GetMillisecondsSinceEpoch(lastStoredTime), SPParamType.BIGINT, inclusiveOperatingType);
                 statementRowParams.Add(storedParam);
 
                 var continueParams = new List<OperatingSPParam>();
                 continueParams.Add(new OperatingSPParam("stored",
-                    DateUtil.GetMillisecondsSinceEpoch(lastStoredTime), SPParamType.BIGINT, inclusiveOperatingType));
+                    DateUtil.GetMillisecondsSinceEpoch(lastStoredTime), SPParamType.BIGINT, exclusiveOperatingType));
                 continueParams.Add(new OperatingSPParam("statement_id",
                     EncryptUtils.ConvertHexStringToData(lastStatementIdReturned), SPParamType.BINARY,
-                    inclusiveOperatingType));
+                    exclusiveOperatingType));
                 statementRowParams.Add(new OrOperatingSPParam(continueParams));
             }
 
