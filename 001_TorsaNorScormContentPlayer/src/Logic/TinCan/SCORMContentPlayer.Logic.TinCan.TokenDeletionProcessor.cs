@@ -75,7 +75,14 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
                 if(connectionCleanedUp.Contains(df.ConnectionString)) { continue; }
                 Logger.Debug("TokenDeletionProcessor cleaning up for connection string: " + df.ConnectionString);
                 df.UseTenancyWrapper = false;
-                CleanupForConnection(df.CreateDataHelper());
+                try
+                {
+                    CleanupForConnection(df.CreateDataHelper());
+                }
+                catch (Exception ex)
+                {
+                    Logger.Debug("TokenDeletionProcessor failed to clean up for connection string: " + df.ConnectionString + ": " + ex);
+                }
                 connectionCleanedUp.Add(df.ConnectionString);
             }                
         }
