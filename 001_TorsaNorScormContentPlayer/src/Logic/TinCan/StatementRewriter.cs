@@ -253,10 +253,9 @@ if (addReportingOverlay && reg != null)
 
 		private JObject GetOverlay(string xApiRegistration, bool addReportingOverlay, ExternalConfiguration config)
 		{
-			// The cache key does not include the rewrite mode, so the first call for a
-			// registration or tenant decides whether the cached overlay includes the reporting
-			// grouping.
-			string key = GetCacheKey(xApiRegistration, config);
+			// The cache key includes the rewrite mode, so overlays with and without the reporting
+			// grouping are cached separately for each registration or tenant.
+			string key = GetCacheKey(xApiRegistration, config) + (addReportingOverlay ? "|reporting|" : "|normal|");
 			if (!overlayCache.ContainsKey(key))
 			{
 				overlayCache[key] = DoGetOverlay(xApiRegistration, addReportingOverlay, config);
