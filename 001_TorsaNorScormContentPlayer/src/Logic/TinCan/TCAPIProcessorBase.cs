@@ -487,7 +487,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
                 normalizedRequestUrl.Substring (METHOD_CONTENT.Length + 1);
             if (restOfUrl != null) {
                 requestedFile = restOfUrl.Substring (0,
-                    Math.Max (restOfUrl.IndexOf ("?"), 0));
+                    restOfUrl.IndexOf ("?") >= 0 ? restOfUrl.IndexOf ("?") : restOfUrl.Length);
             }
 
             return requestedFile;
