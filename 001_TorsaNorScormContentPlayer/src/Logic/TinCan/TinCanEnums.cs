@@ -25,6 +25,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
         /// </summary>
         UNKNOWN = -1,
         V0_9 = 0,
+        [TinCanVersionFamily(TinCanVersionFamily.V0_95)]
         V0_95,
 
         /// <summary>
