@@ -329,6 +329,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation
                 var group = new AuthorityGroup(asserter);
                 string[] appIdAliases = GetInternalIdAliases(group.Application);
                 string[] userIdAliases = GetInternalIdAliases(group.User);
+                if (appIdAliases == null || userIdAliases == null)
+                    return null;
                 foreach (var appIdAlias in appIdAliases)
                     foreach (var userIdAlias in userIdAliases)
                         identifiers.Add(appIdAlias + ":" + userIdAlias);
@@ -525,11 +527,12 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation
             {
                 // Update the cache
                 List<String> columns = new List<String>();
-                columns.Add("key_val_hash");
+                columns.Add("key");
+                columns.Add("value");
                 DbRow[] rows = TinCanUtils.QueryTable(SimpleDataHelper, TinCanConstants.ACTOR_PROPERTIES_TABLE, columns, reassignedActors);
                 foreach (var row in rows)
                 {
-                    Cache.set(row.GetString("key_val_hash"), newActorId);
+                    Cache.set(GetKeyValHash(row.GetString("key"), row.GetString("value")), newActorId);
                 }
             }
         }
