@@ -149,7 +149,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation {
             spParams.Add(new EngineSPParam("content_length", document.ContentLength));
             // The raw SHA-1 bytes are stored here while document.ContentHash holds their hex form;
             // GetDocumentFromRow reads this column back as a string.
-            spParams.Add(new EngineSPParam("content_hash", EncryptUtils.GetSha1Hash(document.Contents)));
+            spParams.Add(new SPParam("content_hash", EncryptUtils.GetSha1Hash(document.Contents), SPParamType.BINARY));
             spParams.Add(new EngineSPParam("document_id", document.Id));
 
             // The context hash is the id hash computed with a null document id, which lets
@@ -204,7 +204,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation {
                     // Same content and same authority means nothing would change, so both the row
                     // write and the object store write are skipped. Same content from a different
                     // authority still re-saves so the asserter is updated.
-                    if (existingDoc.Authority.Equals(ctx.Asserter.Authority)) {
+                    if (object.Equals(existingDoc.Authority, ctx.Asserter.Authority)) {
                         Logger.DebugFormat("Not re-saving identical document. {0}", documtrentContext);
                         return;
                     }
@@ -217,10 +217,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09.Implementation {
             // Now either update or put a new one
             if (existingRow != null) {
                 List<SPParam> whereParams = new List<SPParam>();
-                whereParams.Add(new EngineSPParam("document_id_hash", documentIdHash));
+                whereParams.Add(new EngineSPParam("document_id_hash", existingRow.GetBytes("document_id_hash")));
 
-                // The row is updated by the new id hash. If the existing row was found under a
-                // different actor alias, its hash differs and that row is not matched.
+                // The row is matched by its stored id hash, so a row found under a different
+                // actor alias is updated and takes the new id hash.
                 TinCanUtils.UpdateTable(SimpleDataHelper, TinCanConstants.DOCUMENTS_TABLE, spParams, whereParams);
             }
             else {
