@@ -54,6 +54,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09
             externalRegistrationId = context.ExternalRegistrationId;
             ExternalConfiguration = context.ExternalConfiguration;
             launchLink = context.LaunchLink;
+            contentRequest = context.ContentRequest;
         }
 
 
