@@ -19,8 +19,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
 		private static readonly ILogger Logger = LoggingFacade.GetLogger(typeof(XapiPluginHelper));
 
 	    /// <summary>
-	    /// There is a single cache entry, so the filter list is shared by every configuration until
-	    /// the cache resets or ClearCache is called.
+	    /// There is one cache entry per engine tenant, kept until the cache resets or ClearCache
+	    /// is called.
 	    /// </summary>
 	    private static SizeTriggeredResetCache<string, IList<IStatementFilter>> statementFilterCache;
         
@@ -213,7 +213,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
 
         private static IList<IStatementFilter> GetFilters(ExternalConfiguration cfg)
 		{
-		    const string onlyOneEntry = "onlyOneEntry";
+		    string onlyOneEntry = cfg.EngineTenant.Id.ToString();
             // Double-checked lock, so only one thread loads the plugins. Reading outside the lock
             // relies on the cache being safe to read concurrently.
             var filters = statementFilterCache[onlyOneEntry];
