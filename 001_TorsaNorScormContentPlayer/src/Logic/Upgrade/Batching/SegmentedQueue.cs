@@ -141,7 +141,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Batching
         }
 
         /// <summary>
-        /// Count is not reset here, so it keeps its previous value after clearing.
+        /// Count is reset here, so it is zero after clearing.
         /// </summary>
         public void Clear()
         {
@@ -149,6 +149,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Batching
             _backSegment = null;
             _frontSegment = null;
             _queuedSegments.Clear();
+            Count = 0;
         }
     }
 }
