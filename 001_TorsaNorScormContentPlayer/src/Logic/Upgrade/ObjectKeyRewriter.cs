@@ -135,7 +135,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade
             {
                 string id = objectKey.Substring(scormPkgPrefixLegacy.Length);
                 // it's sometimes current tenant (e.g., 2014.3.0 multi-tenant) and sometimes not (single tenant)
-                int tenantId = currentTenantId != 0 ? currentTenantId : _tenancyHelper.GetTenantIdFromScormPackageId(id);
+                int tenantId = currentTenantId != 0 && currentTenantId != -2 ? currentTenantId : _tenancyHelper.GetTenantIdFromScormPackageId(id);
 
                 return new ObjectKeyInfo(tenantId, objectKey);
             }
