@@ -105,7 +105,15 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases
         }
         else
         {
-          // Runs for an explicit IncludeApiIntegration of either value. Custom columns are
+          // An install may switch the API tables off (-noapi) without key columns; an upgrade may not.
+          if (errorOnAutoDetect && !upgradeSettings.IncludeApiIntegration)
+          {
+            UpgradeFacilities.Instance.StopForError("You must specify both {0} and {1} or set {2} to true.", "ExternalPackageKeyColumns",
+                                                    "ExternalRegistrationKeyColumns", "IncludeApiIntegration");
+            return;
+          }
+
+          // Runs for an explicit IncludeApiIntegration of true, or of false on an install. Custom columns are
           // tolerated only when all three API query settings are provided or
           // ValidateIntegrationColumns is off.
           if (SourceSchemaHasIntegrationColumns() && !IsMigratingToApiIntegration() && upgradeSettings.ValidateIntegrationColumns)
