@@ -31,8 +31,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.DeduplicateExternalKe
         }
 
         /// <summary>
-        /// Each added parameter becomes a "column &lt;&gt; value" condition on the first, unkeyed
-        /// query, so rows holding that value never form duplicate groups.
+        /// Each added parameter becomes a "column &lt;&gt; value" condition on every query with a
+        /// non-null key list, so rows holding that value never form duplicate groups.
         /// </summary>
         public void AddIgnoreParam(SPParam spParam)
         {
@@ -74,16 +74,17 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.DeduplicateExternalKe
                     " + env.Config.SchemaPrefix + TableName
             );
 
-            // Ignore conditions are only added when an empty, non-null key list is passed, which
-            // is the first fetch of a run.
-            if ((keyParameters != null) && (keyParameters.Count == 0))
+            // Ignore conditions are added whenever a non-null key list is passed, leaving out any
+            // whose names clash with a key parameter.
+            IList<SPParam> whereIgnoreParams = (keyParameters == null) ? ignoreParams : EnsureUniqueIgnoreParameters(ignoreParams, keyParameters);
+            if ((keyParameters != null) && ((keyParameters.Count == 0) || (whereIgnoreParams.Count > 0)))
             {
                 builder.Append(@"
                 WHERE");
 
                 // Each condition is appended with no AND between them, so only one ignore
                 // parameter gives a valid WHERE clause.
-                foreach (SPParam param in ignoreParams)
+                foreach (SPParam param in whereIgnoreParams)
                 {
                     builder.Append(@"
                     " + param.ParamBaseName + " <> " + param.ParamPrefixedName);
@@ -156,13 +157,18 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.DeduplicateExternalKe
 
         protected override ArrayList GetQueryParameters(IList<SPParam> keyParameters)
         {
-            // The key parameters are passed when present; otherwise the ignore parameters,
-            // matching the placeholders the query adds.
+            // The key parameters, plus the non-clashing ignore parameters, are passed when keys
+            // are present; otherwise the ignore parameters, matching the placeholders the query adds.
             bool hasKeyParameters = keyParameters != null && keyParameters.Count > 0;
 
             var qParams = hasKeyParameters
                 ? new ArrayList((ICollection)keyParameters)
                 : new ArrayList((ICollection)ignoreParams);
+
+            if (hasKeyParameters)
+            {
+                qParams.AddRange((ICollection)EnsureUniqueIgnoreParameters(ignoreParams, keyParameters));
+            }
 
             return (qParams);
         }
