@@ -47,7 +47,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases
         }
 
         /// <summary>
-        /// Returns true when the table was skipped, was empty, had no foreign keys, or had its
+        /// Returns true when the table was skipped, was empty, was a system table with no foreign keys, or had its
         /// deletions committed. Returns false only when the deletions were rolled back.
         /// </summary>
         private static bool DeleteOrphanRowsFromTable(string table)
@@ -68,11 +68,11 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases
                 ICollection<ForeignKeyInfo> foreignKeys = SchemaInfo.Current.GetForeignKeysForTable(table);
                 int rowCount = CountRows(dataHelperTransaction.DataHelper, schemaPrefix, table);
 
-                // If the table is empty or it doesn't have any keys, there's no work to do
+                // If the table is empty, or it is a system table without any keys, there's no work to do
                 if (rowCount == 0) return true;
                 // These early returns leave the using block without Commit or Rollback, and no
                 // deletes have run by that point.
-                if (foreignKeys.Count == 0) return true;
+                if (foreignKeys.Count == 0 && SchemaInfo.Current.GetTable(table).IsSystemTable) return true;
                 
                 foreach (ForeignKeyInfo key in foreignKeys)
                 {
