@@ -45,11 +45,11 @@ SET property_name = LOWER(property_name)
 
             if (SingleSchemaUpgradeHelper.ShouldUpgradeTenantSchema)
             {
-                // This uses the system helper's schema prefix but runs on the tenant data helper.
+                // This uses the tenant helper's schema prefix and runs on the tenant data helper.
                 string tenantSQL = string.Format(@"
 UPDATE {0}TenantProperties
 SET property_name = LOWER(property_name)
-", env.System.DataHelperFactory.SchemaPrefix);
+", env.Tenant.DataHelperFactory.SchemaPrefix);
 
                 env.Tenant.CreateDataHelper().ExecuteSQLNonQuery(tenantSQL, new ArrayList());
             }
