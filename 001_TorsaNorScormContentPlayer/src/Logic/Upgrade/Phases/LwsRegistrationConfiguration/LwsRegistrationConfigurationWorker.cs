@@ -100,7 +100,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.LwsRegistrationConfig
 
                 // The "form" type is not stored per registration. The operator is warned once so
                 // it can be set in the configuration file instead.
-                if (postBackAuthType.Equals("form"))
+                if ("form".Equals(postBackAuthType))
                 {
                     IsUsingFormAuth();
                 }
@@ -108,7 +108,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases.LwsRegistrationConfig
 
             // Every type other than "form" is stored per registration, so each later value
             // overrides the global default for that registration.
-            if (!postBackAuthType.Equals("form"))
+            if (postBackAuthType != null && !postBackAuthType.Equals("form"))
             {
                 batch.Payload.Add(SqlConfigurationRepository.GetSettingUpsert("SystemProperties", engineTenantId,
                     ConfigurationLevel.Registration, scormRegistrationId, "ApiRollupRegistrationAuthType", postBackAuthType));
