@@ -28,13 +28,15 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases
             }
             else
             {
-                // The unrecognized-setting check runs only inside this debug-enabled branch, so
-                // with debug logging off unknown keys are neither reported nor fatal.
-                if (Logger.IsDebugEnabled)
+                // Each setting is logged only at debug level; the unrecognized-setting check runs
+                // whatever the log level.
                 {
                     foreach (string key in enumerableStore.Keys)
                     {
-                        Logger.DebugFormat("Found setting '{0}': {1}", key, enumerableStore[key].Value);
+                        if (Logger.IsDebugEnabled)
+                        {
+                            Logger.DebugFormat("Found setting '{0}': {1}", key, enumerableStore[key].Value);
+                        }
                         if (!settings.IsKnownSetting(key))
                         {
                             string message = string.Format("Found unrecognized configuration setting {0} with " +
