@@ -254,9 +254,9 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade {
             // dispatch those steps which should be done BEFORE upgrading the renamed copies, but AFTER
             // filling the old tables
             foreach (IUpgradePhase dispatchPhase in dispatch.Implementation.DispatchOnlineUpgradeSteps) {
-                // Dispatch steps register their indexes with prepareIndexes only when
-                // alterTableFlag is set, unlike the other row-copy phases, which use indexingFlag.
-                AddPhase(upgradeTool, dispatchPhase, countRows, prepareIndexes, rowCopyFlag, alterTableFlag);
+                // Dispatch steps register their indexes with prepareIndexes whenever
+                // indexingFlag is set, like the other row-copy phases.
+                AddPhase(upgradeTool, dispatchPhase, countRows, prepareIndexes, rowCopyFlag, indexingFlag);
             }
 
             //this needs to be as close as possible to the rowcopy phase since successive upgrades may add column values that we don't want to
