@@ -81,7 +81,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             HttpUtilities.AddCookie(response, "webkit_workaround", "placeholder_cookie", "/");
 
             var redirectUrl = HttpUtil.GetParamValue(request, redirectParamName);
-            if (!string.IsNullOrEmpty(redirectUrl))
+            if (!string.IsNullOrEmpty(redirectUrl) && IsLocalRedirect(request, redirectUrl))
             {
                 HttpUtil.ResponseRedirect(response, redirectUrl, /* endResponse */ true);
             }
@@ -92,6 +92,22 @@ namespace TorsaNor.ScormContentPlayer.Logic
                     redirectParamName);
                 HttpUtilities.RespondWithStatus(response, (int)HttpStatusCode.BadRequest, missingParamMessage);
             }
+        }
+
+        private static bool IsLocalRedirect(HttpRequest request, string url)
+        {
+            if (url.Length > 1 && url[0] == '/' && url[1] != '/' && url[1] != '\\')
+            {
+                return true;
+            }
+            if (url == "/")
+            {
+                return true;
+            }
+            Uri target;
+            return Uri.TryCreate(url, UriKind.Absolute, out target)
+                && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps)
+                && string.Equals(target.Authority, HttpUtil.GetOriginalUrl(request).Authority, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
