@@ -285,7 +285,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                         // The identifier joins the base location and the standard name with a
                         // space.
                         nl.SetAttribute("identifier", BaseLocation + " " + this.LearningStandard.ToString());
-                        nl.SetAttribute("version", this.MetaData.Version.IsNull ? this.MetaData.Version.ToString() : "1");
+                        nl.SetAttribute("version", !this.MetaData.Version.IsNull ? this.MetaData.Version.ToString() : "1");
 
                         XmlAttribute xsi = xmldoc.CreateAttribute("xsi", "schemaLocation", "http://www.w3.org/2001/XMLSchema-instance");
                         switch (version)
@@ -338,6 +338,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                             // and schemaversion elements are rewritten to match the target
                             // version.
                             nl.InnerXml = MetaData.MetadataXml;
+                            xmldoc.GetElementsByTagName("manifest")[0].AppendChild(nl);
                             // The search covers the whole document, but at this point the metadata
                             // markup holds the only such elements.
                             if (xmldoc.GetElementsByTagName("schema").Count > 0)
