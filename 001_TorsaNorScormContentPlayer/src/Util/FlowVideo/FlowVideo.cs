@@ -18,6 +18,7 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
         public static string SCORM_XML = "imsmanifest.xml";
 
         private string videoFileName;
+        private bool escapeForXml;
 
         private IStreamingFileStore courseContentFileStore;
         private ExternalConfiguration externalConfig;
@@ -105,6 +106,7 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
             using (InputStream stream = flowVideoResourceStore.GetInputStream(CONFIG_JSON)) {
                 ConfigStr = StreamUtil.ReadAsString(stream);
             }
+            escapeForXml = false;
             ConfigStr = injectStringReplacements(ConfigStr);
             using (InputStream stream = StreamUtil.GetStringAsStream(ConfigStr)) {
                 courseContentFileStore.CopyStream(CONFIG_JSON, stream);
@@ -114,6 +116,7 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
             using (InputStream stream = flowVideoResourceStore.GetInputStream(SCORM_XML)) {
                 ManifestStr = StreamUtil.ReadAsString(stream);
             }
+            escapeForXml = true;
             ManifestStr = injectStringReplacements(ManifestStr);
             using (InputStream stream = StreamUtil.GetStringAsStream(ManifestStr)) {
                 courseContentFileStore.CopyStream(SCORM_XML, stream);
@@ -122,11 +125,11 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
         }
 
         private string injectStringReplacements(string updateString) {
-            updateString = updateString.Replace("[VIDEO_URL]", WebPath +"/"+ videoFileName);
-            updateString = updateString.Replace("[ACTIVITY_ID]", ActivityId);
-            updateString = updateString.Replace("[ACTIVITY_NAME]", VideoName);
-            updateString = updateString.Replace("[ACTIVITY_DESCRIPTION]", VideoDesc);
-            updateString = updateString.Replace("[VIDEO_AUTHOR]", VideoAuth);
+            updateString = updateString.Replace("[VIDEO_URL]", EscapeValue(WebPath +"/"+ videoFileName));
+            updateString = updateString.Replace("[ACTIVITY_ID]", EscapeValue(ActivityId));
+            updateString = updateString.Replace("[ACTIVITY_NAME]", EscapeValue(VideoName));
+            updateString = updateString.Replace("[ACTIVITY_DESCRIPTION]", EscapeValue(VideoDesc));
+            updateString = updateString.Replace("[VIDEO_AUTHOR]", EscapeValue(VideoAuth));
 
             // Needs a current HTTP request to build the absolute launch URL, so this fails outside
             // a request.
@@ -135,7 +138,10 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
             launchURL += "video.html?path=" + System.Web.HttpUtility.UrlEncode(WebPath);
             updateString = updateString.Replace("[ACTIVITY_LAUNCH_URL]", launchURL);
             return updateString;
+        }
 
-    }
+        private string EscapeValue(string value) {
+            return escapeForXml ? System.Security.SecurityElement.Escape(value) : System.Web.HttpUtility.JavaScriptStringEncode(value);
+        }
     }
 }
