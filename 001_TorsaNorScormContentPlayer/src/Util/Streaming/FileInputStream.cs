@@ -11,9 +11,9 @@ namespace TorsaNor.ScormContentPlayer.Util.Streaming
     public class FileInputStream : InputStream
     {
         /// <summary>
-        /// FileMode.Open throws if the file is missing; this overload also requests write access,
-        /// so read-only files fail.
+        /// FileMode.Open throws if the file is missing; the file is opened for reading only,
+        /// and other readers are allowed.
         /// </summary>
-        public FileInputStream(string filePath): base(new FileStream(filePath, FileMode.Open)){}
+        public FileInputStream(string filePath): base(new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read)){}
     }
 }
