@@ -4,11 +4,11 @@ namespace TorsaNor.ScormContentPlayer.Util.Streaming{
     public class FileOutputStream : OutputStream {
 
         /// <summary>
-        /// OpenOrCreate does not truncate, so old bytes past the new end remain in an existing
+        /// Create truncates an existing file, so no old bytes remain past the new end of the
         /// file.
         /// </summary>
         public FileOutputStream(string filePath)
-            : base(new FileStream(filePath, FileMode.OpenOrCreate))
+            : base(new FileStream(filePath, FileMode.Create))
         { 
 
         }
