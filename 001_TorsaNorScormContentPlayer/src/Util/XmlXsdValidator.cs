@@ -8,8 +8,8 @@ using System.Xml.Schema;
 namespace TorsaNor.ScormContentPlayer.Util
 {
     /// <summary>
-    /// Errors collect across calls and are never cleared. A failure stays in XmlErrors and makes
-    /// later IsDocumentValid calls return false.
+    /// XmlErrors is cleared at the start of each IsDocumentValid call; SchemaErrors collect across
+    /// calls and are never cleared.
     /// </summary>
     public class XmlXsdValidator
     {
@@ -30,6 +30,7 @@ namespace TorsaNor.ScormContentPlayer.Util
         public bool IsDocumentValid(string xmlDoc)
         {
             bool valid = true;
+            xmlErrors.Clear();
             // Each call adds the handler again, so after n calls one validation error is recorded
             // n times.
             readerSettings.ValidationType = ValidationType.Schema;
