@@ -43,7 +43,7 @@ namespace TorsaNor.ScormContentPlayer.Util
   
         public static Stream GetZipEntryStream(string zipPath, string entryPath)
         {
-            using (ZipArchive archive = new ZipArchive(new FileStream(Path.GetFullPath(zipPath), FileMode.Open)))
+            using (ZipArchive archive = new ZipArchive(new FileStream(Path.GetFullPath(zipPath), FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 foreach (ZipArchiveEntry entry in archive.Entries)
                 {
@@ -65,7 +65,7 @@ namespace TorsaNor.ScormContentPlayer.Util
 
         public static IList<string> ListFilesInZip(string zipPath)
         {   
-            using (ZipArchive archive = new ZipArchive(new FileStream(Path.GetFullPath(zipPath), FileMode.Open)))
+            using (ZipArchive archive = new ZipArchive(new FileStream(Path.GetFullPath(zipPath), FileMode.Open, FileAccess.Read, FileShare.Read)))
             {      
                 return archive.Entries.Select(s => s.FullName).ToList();
             }
