@@ -373,6 +373,7 @@ namespace TorsaNor.ScormContentPlayer.WebControls
                 }
                 catch
                 {
+                    lblStartingFilePath.Text = String.Empty;
                     errors.Add(String.Format(displayText.GetString("FileSystemImportControl.ErrorInvalidVirtualWebPath"), txtStartingWebPath.Text));
                 }
 				
