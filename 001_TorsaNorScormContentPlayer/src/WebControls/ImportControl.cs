@@ -186,8 +186,9 @@ namespace TorsaNor.ScormContentPlayer.WebControls {
 		#endregion
 
 		public void SetExternalConfig(string serializedExternalConfiguration) {
-			ExternalConfig = Integration.Implementation.GetExternalConfigurationObject();
-			ExternalConfig.ParseFromString(serializedExternalConfiguration);
+			ExternalConfiguration config = Integration.Implementation.GetExternalConfigurationObject();
+			config.ParseFromString(serializedExternalConfiguration);
+			ExternalConfig = config;
 		}
 
 		#region Appearance Properties
