@@ -441,18 +441,20 @@ namespace TorsaNor.ScormContentPlayer.WebControls
 		{
 			if( IsAICC( manifestFilePath ) )
 			{
+				bool manifestPathIsFile = true;
 				foreach( LearningObject sco in manifest.Scos )
 				{
 					AiccLearningObject aiccSco = (AiccLearningObject)sco;
 					if( aiccSco.Href != null && ! aiccSco.Href.ToLowerInvariant().StartsWith("http") )
 					{
 						// When the path looks like a file (it has a dot after the first
-						// character), reduce it to its directory. After the first SCO it is
-						// already a directory, so a dotted folder name would be cut again.
-						if( manifestFilePath.IndexOf(".") > 0 )
+						// character), reduce it to its directory. This is done only once, so a
+						// dotted folder name is not cut again for later SCOs.
+						if( manifestPathIsFile && manifestFilePath.IndexOf(".") > 0 )
 						{
 							manifestFilePath = System.IO.Path.GetDirectoryName(manifestFilePath);
 						}
+						manifestPathIsFile = false;
 
 						string webpath = Integration.Implementation.GetWebPathToContent(manifestFilePath, externalConfig);
 						if( webpath.EndsWith( "/" ) )
