@@ -702,6 +702,8 @@ namespace TorsaNor.ScormContentPlayer.WebControls
                         string extractDir =
                             Implementation.GetFilePathToContent(childZipName, externalConfig);
 
+                        bool extractDirExisted = Directory.Exists(extractDir);
+
                         ExtractZipFile(childZip, extractDir);
 
                         extractedFileDirs.Add(extractDir);
@@ -709,7 +711,8 @@ namespace TorsaNor.ScormContentPlayer.WebControls
                         // Records every folder made so far so a failure part-way can remove them
                         // all. The catch also deletes folders created by earlier children, not
                         // just the one that failed.
-                        createdDirs.Add(extractDir);
+                        if (!extractDirExisted)
+                            createdDirs.Add(extractDir);
                     }
 
                     //done! Clear out the temp directory one last time
