@@ -241,7 +241,7 @@ namespace com.torsanor.scormengine.dispatch
             {
                 string dispatchErrorResourceText = ResourceUtil.GetResourceFileText("TorsaNor.Engine.Dispatch", "com.torsanor.scormengine.dispatch.views.DispatchError.html");
                 string dispatchErrorPage = dispatchErrorResourceText.Replace("@Model.Title", HttpUtility.HtmlEncode(launchPage.Title))
-                    .Replace("@Model.PipeUrl", HttpUtility.HtmlEncode(launchPage.PipeUrl.ToString()))
+                    .Replace("@Model.PipeUrl", HttpUtility.HtmlEncode(launchPage.PipeUrl?.ToString()))
                     .Replace("@Model.Header", HttpUtility.HtmlEncode(launchPage.Header))
                     .Replace("@Model.Message", HttpUtility.HtmlEncode(launchPage.Message));
                 HttpUtilities.RespondWithStatus(Response, launchPage.StatusCode, dispatchErrorPage, "text/html");
@@ -270,7 +270,7 @@ namespace com.torsanor.scormengine.dispatch
             NullableDateTime lastUpdateReceived = null;
             if (!regUpdateTime.ToLower().Equals("null"))
             {
-                DateTime clientUpdateDate = DateTime.Parse(regUpdateTime, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal);
+                DateTime clientUpdateDate = DateTime.Parse(regUpdateTime, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
                 lastUpdateReceived = new NullableDateTime(clientUpdateDate);
             }
 
