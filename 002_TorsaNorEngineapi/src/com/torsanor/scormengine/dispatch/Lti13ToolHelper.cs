@@ -230,18 +230,28 @@ namespace com.torsanor.scormengine.dispatch
             HttpUtil.ResponseRedirect(HttpUtil.GetCurrentResponse(), openIdConnectAuthorizationUri, true);
         }
 
+        private static string DecodeDottedBase64Url(string value)
+        {
+            string[] parts = value.Split('.');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                parts[i] = Encoding.UTF8.GetString(HttpUtilities.Base64UrlDecodeToBytes(parts[i]));
+            }
+            return string.Join(".", parts);
+        }
+
         public void ProcessAuthorizationResponse(string jwt, string state)
         {
             ValidateLti13DestinationPersistedConfiguration();
 
             // The OIDC state is compared with the tool_session cookie set during login initiation.
-            // Both are Base64Url-decoded before the ordinal comparison, so each must be valid
-            // Base64Url text or decoding fails first.
+            // Each dot-separated part of both is Base64Url-decoded before the ordinal comparison,
+            // so each part must be valid Base64Url text or decoding fails first.
             string cookie = HttpUtil.GetCookieValue(HttpUtil.GetCurrentRequest(), "tool_session");
-            cookie = Encoding.UTF8.GetString(HttpUtilities.Base64UrlDecodeToBytes(cookie));
+            cookie = DecodeDottedBase64Url(cookie);
             
 
-            string decodedState = Encoding.UTF8.GetString(HttpUtilities.Base64UrlDecodeToBytes(state));
+            string decodedState = DecodeDottedBase64Url(state);
 
             // A mismatch means this browser did not start the login that produced this response,
             // so the request is rejected before any token work is done.
