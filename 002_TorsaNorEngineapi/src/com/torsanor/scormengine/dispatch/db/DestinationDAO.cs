@@ -182,7 +182,7 @@ namespace com.torsanor.scormengine.dispatch.db {
             INNER JOIN {schemaPrefix}Dispatch disp
                 ON dest.dispatch_destination_id = disp.dispatch_destination_id
                 AND dest.engine_tenant_id = disp.engine_tenant_id
-            INNER JOIN ScormPackage pkg
+            INNER JOIN {schemaPrefix}ScormPackage pkg
                 ON disp.scorm_package_id = pkg.scorm_package_id
                 AND disp.engine_tenant_id = pkg.engine_tenant_id
             WHERE pkg.engine_tenant_id = @engine_tenant_id
