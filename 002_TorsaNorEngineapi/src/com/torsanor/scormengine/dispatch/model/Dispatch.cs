@@ -69,8 +69,8 @@ namespace com.torsanor.scormengine.dispatch.model {
             {
                 ResetCountDt = GetDateTimeFromIsoTimeString(resetCountDt);
             }
-            // Enabled is never set by this constructor, so it stays null and DispatchSchema would
-            // throw on Enabled.Value.
+            // Enabled is taken from the schema as given.
+            Enabled = entity.Enabled;
             ExternalConfig = ParseExternalConfiguration(entity.ExternalConfig, configuration.EngineTenant.Name);
             ApiId = apiId;
         }
