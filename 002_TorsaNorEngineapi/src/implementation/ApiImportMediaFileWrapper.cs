@@ -119,7 +119,7 @@ namespace TorsaNor.Engine.api.implementation
             {
                 fullUploadPath = ImportHelper.GetFullPathToUploadedFile(fileKey, externalConfig);
 
-                string fileDest = this.contentDirectory + this.contentStore.DirectorySeparator + fileKey;
+                string fileDest = this.contentDirectory + this.contentStore.DirectorySeparator + fileName;
                 this.contentStore.CopyFile(fileDest, fullUploadPath);
 
                 return fileName;
