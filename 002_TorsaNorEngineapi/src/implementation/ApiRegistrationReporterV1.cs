@@ -637,7 +637,7 @@ namespace TorsaNor.Engine.api.implementation
             {
                 return "";
             }
-            return value.ToString();
+            return value.ToString(CultureInfo.InvariantCulture);
         }
 
     }
