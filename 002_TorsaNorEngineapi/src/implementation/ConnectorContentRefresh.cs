@@ -158,6 +158,7 @@ namespace TorsaNor.Engine.api.implementation {
                 connectorResult.UpdatedItems = 0;
                 // When no last-update time has been stored yet, the value read here is null.
                 FindContentRequest newSearch = new FindContentRequest(SwaggerDateHelper.GetApiDateTime((string) store.get(lastUpdated)));
+                string refreshStartTime = SwaggerDateHelper.GetIsoDateTime(SwaggerDateHelper.GetApiDateTimeFromUtc(DateTime.UtcNow));
                 // Pages through the connector until it returns an empty MoreToken; the status is
                 // saved before each page so pollers see UpdatedItems grow.
                 do {
@@ -171,7 +172,7 @@ namespace TorsaNor.Engine.api.implementation {
                 } while (!String.IsNullOrEmpty(result.MoreToken));
                 // The last-update time is written only after every page succeeds, so a failed run
                 // repeats from the same starting point next time.
-                store.set(lastUpdated, SwaggerDateHelper.GetIsoDateTime(SwaggerDateHelper.GetApiDateTimeFromUtc(DateTime.UtcNow)));
+                store.set(lastUpdated, refreshStartTime);
                 EnumUtilities.SetEnum(connectorResult, "RefreshStatus", "COMPLETE");
             }
         }
