@@ -61,8 +61,8 @@ namespace TorsaNor.Engine.api.implementation {
                     connectorSearchRequest = overallSearchRequest;
                 } else {
                     // Criteria must come only from the token when continuing; a context whose
-                    // Language is empty, or a Search or Since value, makes this throw.
-                    if ((overallSearchRequest.Context != null && string.IsNullOrEmpty(overallSearchRequest.Context.Language)) ||
+                    // Language is set, or a Search or Since value, makes this throw.
+                    if ((overallSearchRequest.Context != null && !string.IsNullOrEmpty(overallSearchRequest.Context.Language)) ||
                         (!string.IsNullOrEmpty(overallSearchRequest.Search) || overallSearchRequest.Since.HasValue))
                         // search fields are duplicate of context fields for this API
                         throw new ArgumentException("A more token and other search parameters were both provided, if continuing a search just include the more token with no other criteria.");
