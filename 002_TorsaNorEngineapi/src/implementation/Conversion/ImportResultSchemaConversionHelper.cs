@@ -23,14 +23,16 @@ namespace TorsaNor.Engine.api.implementation.Conversion
 			dest.SetEnum("Status", src.Status);
 			dest.Message = src.Message;
 
-			// ImportResult is dereferenced without a check, so a job result without one throws
-			// here.
-			dest.CourseTitle = (src.ImportResult.Course == null) ? null : src.ImportResult.Course.Title;
-			dest.WebPathToCourse = src.ImportResult.WebPathToCourse;
-			dest.ParserWarnings = src.ImportResult.ParserWarnings;
-			dest.CourseLanguages = src.ImportResult.CourseLanguages;
+			// ImportResult is only present once the import has finished.
+			if (src.ImportResult != null)
+			{
+				dest.CourseTitle = (src.ImportResult.Course == null) ? null : src.ImportResult.Course.Title;
+				dest.WebPathToCourse = src.ImportResult.WebPathToCourse;
+				dest.ParserWarnings = src.ImportResult.ParserWarnings;
+				dest.CourseLanguages = src.ImportResult.CourseLanguages;
 
-			dest.Course = CourseSummarySchemaConversionHelper.ToV1(src.ImportResult.Course);
+				dest.Course = CourseSummarySchemaConversionHelper.ToV1(src.ImportResult.Course);
+			}
 
 			return dest;
 		}
