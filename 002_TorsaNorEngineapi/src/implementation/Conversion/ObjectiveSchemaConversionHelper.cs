@@ -7,7 +7,7 @@ using TorsaNor.Engine.api.model;
 namespace TorsaNor.Engine.api.implementation.Conversion
 {
 	/// <summary>
-	/// Converts learning objectives; v1 carries more score and history fields than v2 reads back.
+	/// Converts learning objectives, carrying the score and history fields in both directions.
 	/// </summary>
 	public class ObjectiveSchemaConversionHelper
 	{
@@ -22,13 +22,21 @@ namespace TorsaNor.Engine.api.implementation.Conversion
 			dest.Id = src.Id;
 			dest.Primary = src.Primary;
 
-			// Only the nested score and success status go to v2; the flat score fields of v1 are
-			// not carried.
+			// The nested score, the flat score fields and the status fields of v1 all go to v2.
 			dest.Score = ScoreSchemaConversionHelper.ToV2(src.Score);
+			dest.ScoreMax = src.ScoreMax;
+			dest.ScoreMin = src.ScoreMin;
+			dest.ScoreRaw = src.ScoreRaw;
+			dest.PreviousScoreScaled = src.PreviousScoreScaled;
+			dest.FirstScoreScaled = src.FirstScoreScaled;
+			dest.ProgressMeasure = src.ProgressMeasure;
+			dest.FirstSuccessTimeStamp = src.FirstSuccessTimeStamp;
 
 			// SetEnum works by field name, so a renamed enum property must be renamed here as
 			// well.
+			dest.SetEnum("ObjectiveCompletion", src.ObjectiveCompletion);
 			dest.SetEnum("ObjectiveSuccess", src.ObjectiveSuccess);
+			dest.SetEnum("PreviousObjectiveSuccess", src.PreviousObjectiveSuccess);
 
 			return dest;
 		}
@@ -53,8 +61,7 @@ namespace TorsaNor.Engine.api.implementation.Conversion
 			dest.ProgressMeasure = src.ProgressMeasure;
 			dest.FirstSuccessTimeStamp = src.FirstSuccessTimeStamp;
 
-			// Completion and previous success exist only in this direction; ToV2 does not set
-			// them.
+			// Completion and previous success are set here and in ToV2 alike.
 			dest.SetEnum("ObjectiveCompletion", src.ObjectiveCompletion);
 			dest.SetEnum("ObjectiveSuccess", src.ObjectiveSuccess);
 			dest.SetEnum("PreviousObjectiveSuccess", src.PreviousObjectiveSuccess);
