@@ -18,8 +18,8 @@ namespace TorsaNor.Engine.api.implementation.Conversion
 			var dest = new v2Models.PIIDeletionRequestSchema();
 
 			dest.Agents = new System.Collections.Generic.List<object>();
-			// Agents is read without a null check, so a request without agents throws.
-			for (var i=0; i<src.Agents.Count; ++i) 
+			// Agents may be absent; elements are copied only when present.
+			for (var i=0; src.Agents != null && i<src.Agents.Count; ++i) 
 			{
 				dest.Agents.Add(src.Agents[i]);
 			}
