@@ -79,7 +79,7 @@ namespace TorsaNor.Engine.api.implementation.Conversion
             {
                 var version = src.Course != null && src.Course.Version != null ?
                     src.Course.Version.Value : -1;
-                package = ExternalIdHelper.ParseExternalPackageId(src.Course.Id, configuration,
+                package = ExternalIdHelper.ParseExternalPackageId(src.Course != null ? src.Course.Id : null, configuration,
                     ExternalIdHelper.Mode.Other, version);
             }
 
