@@ -37,9 +37,9 @@ namespace TorsaNor.Engine.api.implementation.Conversion
             if (src == null) { return null; }
             V1.ConfigListSchema v1 = new V1.ConfigListSchema();
 
-            // Assumes SettingItems is not null. Items go through SettingItemConversionHelper,
+            // With null or zero SettingItems, ConfigurationItems stays null. Items go through SettingItemConversionHelper,
             // which keeps only Id, so values are dropped in this direction.
-            if (src.SettingItems.Count > 0)
+            if (src.SettingItems != null && src.SettingItems.Count > 0)
             {
                 v1.ConfigurationItems = new List<V1.ConfigurationItem>(); 
                 for (int i = 0; i < src.SettingItems.Count; ++i)
