@@ -246,8 +246,8 @@ namespace TorsaNor.Engine.api.implementation
         }
 
         /// <summary>
-        /// Builds the error page. The exception message is inserted without HTML encoding, and
-        /// pipeUrl must be an absolute URI or the response constructor throws.
+        /// Builds the error page. The exception message is inserted without HTML encoding, and a
+        /// pipeUrl that is missing or not an absolute URI is left out of the response.
         /// </summary>
         public LaunchPageResponse GetExceptionResponse(Exception ex, string pipeUrl)
         {
@@ -321,7 +321,8 @@ namespace TorsaNor.Engine.api.implementation
             this.Title = title;
             this.Header = header;
             this.Message = message;
-            this.PipeUrl = new Uri(pipeUrl);
+            Uri parsedPipeUrl;
+            this.PipeUrl = Uri.TryCreate(pipeUrl, UriKind.Absolute, out parsedPipeUrl) ? parsedPipeUrl : null;
             this.statusCode = statusCode;
         }
     }
