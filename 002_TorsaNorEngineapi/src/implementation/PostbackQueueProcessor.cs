@@ -27,6 +27,8 @@ namespace TorsaNor.Engine.api.implementation
 
         private MessageQueueEntry singleEntryToProcess;
 
+        private readonly object singleEntryLock = new object();
+
         protected static readonly ILogger Logger = LoggingFacade.GetLogger(typeof(PostbackQueueProcessor));
 
         protected static ISystemSettings systemSettings = ConfigurationManager.GetSystemSettings();
@@ -110,9 +112,16 @@ namespace TorsaNor.Engine.api.implementation
                 {
                     // Must be set before the thread starts, because DoRun decides between
                     // single-entry and batch mode by checking this field.
-                    singleEntryToProcess = entry;
-                    ThreadUtil.Create(this)
-                              .Start();
+                    lock (singleEntryLock)
+                    {
+                        while (singleEntryToProcess != null)
+                        {
+                            Monitor.Wait(singleEntryLock);
+                        }
+                        singleEntryToProcess = entry;
+                        ThreadUtil.Create(this)
+                                  .Start();
+                    }
                 }
             }
         }
@@ -125,23 +134,31 @@ namespace TorsaNor.Engine.api.implementation
         /// </summary>
         public override void DoRun()
         {
+            MessageQueueEntry singleEntry;
+            lock (singleEntryLock)
+            {
+                singleEntry = singleEntryToProcess;
+                singleEntryToProcess = null;
+                Monitor.PulseAll(singleEntryLock);
+            }
+
             // if called as a Task to process a single item, do that and return
-            if (singleEntryToProcess != null)
+            if (singleEntry != null)
             {
                 try
                 {
-                    ProcessEntry(singleEntryToProcess);
-                    Logger.Debug(string.Format("{0} immediate async postback succeeded for {1}", Name, singleEntryToProcess));
+                    ProcessEntry(singleEntry);
+                    Logger.Debug(string.Format("{0} immediate async postback succeeded for {1}", Name, singleEntry));
                 }
                 catch (Exception ex)
                 {
                     Logger.Warning(string.Format("{0} immediate async postback failed, will be queued to retry later: {1}",
                                                  Name,
-                                                 singleEntryToProcess),
+                                                 singleEntry),
                                    ex);
                     // A failed immediate attempt is not lost; it goes to the tenant's queue and
                     // the batch loop retries it.
-                    AddEntryToQueue(singleEntryToProcess);
+                    AddEntryToQueue(singleEntry);
                 }
 
                 return;
@@ -192,6 +209,7 @@ namespace TorsaNor.Engine.api.implementation
             {
                 try
                 {
+                    entries = null;
                     entries = queue.ConsumeEntries(systemSettings.ApiPostbackProcessorMaxBatchSize);
 
                     Logger.DebugFormat("{0} Found {1} items to process.", Name, entries.Count);
@@ -219,8 +237,8 @@ namespace TorsaNor.Engine.api.implementation
                 catch (Exception ex)
                 {
                     Logger.Error(Name + ": Error processing queue", ex);
-                    // Null only when ConsumeEntries throws on the first pass; on later passes this
-                    // still holds the previous batch.
+                    // Null whenever ConsumeEntries throws, so only the batch that was consumed is
+                    // reported as failed.
                     if (entries != null)
                     {
                         foreach (var key in entries.Keys)
