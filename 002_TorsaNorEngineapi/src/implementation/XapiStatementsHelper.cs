@@ -99,7 +99,7 @@ namespace TorsaNor.Engine.api.implementation
 			result.Id = src.Id;
 			result.Actor = ConvertActor(src.Actor);
 			result.Verb = ConvertVerb(src.Verb);
-			result.Authority = ConvertActor(src.Actor);
+			result.Authority = ConvertActor(src.Authority);
 			// Only one of the four object properties is set, chosen by the target's ObjectType.
 			SetObject(result, src.Object);
 			result.Result = ConvertResult(src.Result);
