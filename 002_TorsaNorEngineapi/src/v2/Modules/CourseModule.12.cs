@@ -8,7 +8,7 @@ namespace TorsaNor.Engine.api.v2.Modules
 {
     public sealed partial class CourseModule : NancyModule
     {
-        public CourseModule(CourseService service)
+        public CourseModule(CourseService service) : this()
         {
             Get["/courses/{courseId}"] = parameters =>
             {
