@@ -7,7 +7,7 @@ using ParameterType = TorsaNor.Engine.api.v2.Utils.ParameterType;
 
 namespace TorsaNor.Engine.api.v2.Modules
 {
-    public sealed class CourseModule : NancyModule
+    public sealed partial class CourseModule : NancyModule
     {
         #region Constructors
 
