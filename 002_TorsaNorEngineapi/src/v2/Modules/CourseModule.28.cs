@@ -17,7 +17,7 @@ namespace TorsaNor.Engine.api.v2.Modules {
             // match the path recorded in the operation metadata below so hooks see the same
             // operation.
             Put["/courses/{courseId}/versions/{versionId}/configuration"] = parameters => {
-                var operation = new OperationMetaData("SetCourseVersionConfiguration", "/courses/{courseId}/versions/{versionId}/configuration", "Post");
+                var operation = new OperationMetaData("SetCourseVersionConfiguration", "/courses/{courseId}/versions/{versionId}/configuration", "Put");
                 // Both anonymous access and OAuth with "write:course" or "write" scope are
                 // registered; the hooks decide which applies to the call.
                 operation.AuthMethods.Add(AuthType.anonymous, new OperationAuthMetadata(new string[] { }));
