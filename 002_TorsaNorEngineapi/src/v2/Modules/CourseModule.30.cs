@@ -13,7 +13,7 @@ using TorsaNor.Engine.apiModel.v2;
 
 namespace TorsaNor.Engine.api.v2.Modules
 {
-    public sealed class CourseModule : NancyModule
+    public sealed partial class CourseModule : NancyModule
     {
         public CourseModule()
         {
