@@ -10,7 +10,7 @@ using Preconditions = TorsaNor.Engine.api.implementation.Preconditions;
 
 namespace TorsaNor.Engine.api.v2.Modules
 {
-    public sealed class CourseModule : NancyModule
+    public sealed partial class CourseModule : NancyModule
     {
         public CourseModule(CourseService service) : base("/courses")
         {
