@@ -21,7 +21,7 @@ namespace TorsaNor.Engine.api.v2.Modules
     /// Routes for course versions; the service instance is created once per module construction and
     /// shared by its handlers.
     /// </summary>
-    public sealed class CourseModule : NancyModule
+    public sealed partial class CourseModule : NancyModule
     {
         public CourseModule()
         {
