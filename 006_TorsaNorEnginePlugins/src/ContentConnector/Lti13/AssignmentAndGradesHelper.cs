@@ -111,7 +111,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13
         {
             GradingClaim gradingClaim = new GradingClaim();
             gradingClaim.scope = AllowedAssignmentAndGradesScopes;
-            string externalQueryParams = (externalConfig != null ? "?externalConfig=" + externalConfig.PersistToString() : "");
+            string externalQueryParams = (externalConfig != null ? "?externalConfig=" + HttpUtility.UrlEncode(externalConfig.PersistToString()) : "");
             gradingClaim.lineitems = GetApiEndpoint("/" + contextId + "/lineItems" + externalQueryParams, connectorId, ltiBaseUrl);
             gradingClaim.lineitem = GetApiEndpoint("/" + contextId + "/lineItems/" + HttpUtility.UrlEncode(lineItemId) + externalQueryParams, connectorId, ltiBaseUrl);
 
