@@ -316,9 +316,9 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.OnDemandRegistrationsXapi
 				return generatedId;
             }
 
-			// The ID type is part of the key so the same generated text for course and learner is
-			// looked up separately.
-			string cacheKey = idType.ToString() + "|" + generatedId;
+			// The callback address and ID type are part of the key so the same generated text for
+			// different callbacks, or for course and learner, is looked up separately.
+			string cacheKey = definition.CallbackUrl + "|" + idType.ToString() + "|" + generatedId;
 
 			// Try to fetch the cache
 			IdCacheEntry entry = idCache[cacheKey];
