@@ -134,9 +134,11 @@ namespace BrasaRa.Learner.API
 					   where c.CommentStatus == 2 && c.TrainingCourseCommentatorCommentID == id
 					   select c);
 			DataObjects.Entities.DataImportUserCourseCommentatorComment base_comment_to_load_after = qry.FirstOrDefault();
+			if (base_comment_to_load_after == null)
+				return new CourseCommentModel(id, new List<DataObjects.Entities.DataImportUserCourseCommentatorComment>(), CourseCommentModel.ViewType.CourseComments);
 			var qry2 = (from c in dataManager.DataImportUserCourseCommentatorComments
 					   orderby c.CreateTime descending
-					   where c.CommentStatus == 2 && c.CreateTime < base_comment_to_load_after.CreateTime
+					   where c.CommentStatus == 2 && c.TrainingCourseCommentatorCommentID == id && c.CreateTime < base_comment_to_load_after.CreateTime
 					   select c).Take(5);
 			List<DataObjects.Entities.DataImportUserCourseCommentatorComment> comments = qry2.ToList();
 			List<CourseCommentModel> cmts = new List<CourseCommentModel>();
@@ -166,9 +168,11 @@ namespace BrasaRa.Learner.API
 					   where c.CommentStatus == 1 && c.TrainingCourseCommentatorCommentID == id
 					   select c);
 			DataObjects.Entities.DataImportUserCourseCommentatorComment base_comment_to_load_after = qry.FirstOrDefault();
+			if (base_comment_to_load_after == null)
+				return new CourseCommentModel(id, new List<DataObjects.Entities.DataImportUserCourseCommentatorComment>(), CourseCommentModel.ViewType.CourseCommentApprovals);
 			var qry2 = (from c in dataManager.DataImportUserCourseCommentatorComments
 						orderby c.CreateTime descending
-						where c.CommentStatus == 1 && c.CreateTime < base_comment_to_load_after.CreateTime
+						where c.CommentStatus == 1 && c.TrainingCourseCommentatorCommentID == id && c.CreateTime < base_comment_to_load_after.CreateTime
 						select c).Take(5);
 			List<DataObjects.Entities.DataImportUserCourseCommentatorComment> comments = qry2.ToList();
 			List<CourseCommentModel> cmts = new List<CourseCommentModel>();
