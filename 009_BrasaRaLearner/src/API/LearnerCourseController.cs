@@ -192,6 +192,8 @@ namespace BrasaRa.Learner.API
 		[HttpGet]
 		public HttpResponseMessage RemoveFromCompletionNotifications(int courseID, int userID)
 			{	
+			if (userID != User.CurrentUserID)
+				throw new Exception("Permission denied");
 			
 			DataObjects.Entities.DataContext dc = DataObjects.Database.DataContext();
 			StringContent retContent =  new StringContent("No subscription found.", System.Text.Encoding.UTF8, "text/html");  
