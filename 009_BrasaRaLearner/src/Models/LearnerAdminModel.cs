@@ -192,9 +192,9 @@ namespace BrasaRa.Learner.Models
                 System.IO.Directory.CreateDirectory(Paths.DataDefaultLogosFolder());
             }
 
-            if (filename.Contains("\\"))
+            if (filename.Contains("\\") || filename.Contains("/"))
             {
-                filename = filename.Substring(filename.LastIndexOf("\\", System.StringComparison.Ordinal) + 1);
+                filename = filename.Substring(filename.LastIndexOfAny(new[] {'\\', '/'}) + 1);
             }
 
             string pictureFullPath = System.IO.Path.Combine(Paths.DataDefaultLogosFolder(), filename);
