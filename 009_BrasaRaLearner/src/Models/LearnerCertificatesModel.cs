@@ -168,7 +168,7 @@ namespace BrasaRa.Learner.Models
             }
             if (c.ResourceID != null || c.AdhocCompletionID != null)
             {
-                return "plans/" + c.AdhocCompletion.LearningPlanID;
+                return "plans/" + c.AdhocCompletion?.LearningPlanID;
             }
             if (c.CalendarEventID != null)
             {
