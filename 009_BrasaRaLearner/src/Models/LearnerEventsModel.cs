@@ -144,10 +144,9 @@ namespace BrasaRa.Learner.Models
 			// The days are copied through a JSON round trip so the filtering below works on
 			// copies; the Days list and its events are left as they are.
 			var daysClone = JsonConvert.DeserializeObject<List<CalendarDay>>(JsonConvert.SerializeObject(days));
-			// Only days strictly after the first of the target month are kept. startPoint is built
-			// from UtcNow at midnight, so the 1st itself drops out unless DateUTC carries a time
-			// of day.
-			var scrubDays = daysClone.Where(day => day.DateUTC > startPoint).ToList();
+			// Only days on or after the first of the target month are kept. startPoint is built
+			// from UtcNow at midnight.
+			var scrubDays = daysClone.Where(day => day.DateUTC >= startPoint).ToList();
 			if(scrubDays.Count == 0)
 				return new List<Month>();
 			var lastDate = scrubDays[scrubDays.Count - 1];
@@ -155,13 +154,13 @@ namespace BrasaRa.Learner.Models
 			// ending on 2 March gives 31 March.
 			var endPoint = new DateTime(lastDate.Year, lastDate.MonthNumber, 1).AddMonths(1);
 			endPoint = endPoint.Subtract(TimeSpan.FromDays(1));
-			// When the grid stops before the month ends, days from the last day of the previous
-			// month onward are removed, so a partly shown trailing month is left out. With a grid
-			// ending 2 March, only days before 28 February are kept.
+			// When the grid stops before the month ends, days after the last day of the previous
+			// month are removed, so a partly shown trailing month is left out. With a grid
+			// ending 2 March, only days up to 28 February are kept.
 			if(lastDate.DayOfMonth != endPoint.Day){
 				var dontUse = new DateTime(lastDate.Year, lastDate.MonthNumber, 1);
 				dontUse = dontUse.Subtract(TimeSpan.FromDays(1));
-				scrubDays = scrubDays.Where(day => day.DateUTC.Ticks < dontUse.Ticks).ToList();
+				scrubDays = scrubDays.Where(day => day.DateUTC.Ticks <= dontUse.Ticks).ToList();
 			}
 			// Days are grouped under a "MonthName Year" key, and months without any events are
 			// dropped, so the result can be empty even when days exist.
@@ -234,7 +233,7 @@ namespace BrasaRa.Learner.Models
 				ShowCompletionBanner = data.Event.TrainingCourse.ShowCompletionBanner,
 				RegistrationIsClosed = (data.Event.DateRegistrationCloses.HasValue && data.Event.DateRegistrationCloses < DateTime.UtcNow) || (!data.Event.DateRegistrationCloses.HasValue && data.Event.StartTime < DateTime.UtcNow),
 				SessionNumber = data.Event.SessionNumber,
-				LocationAllowedOnline = data.Event.OnlineNotAllowedLocationIDsCSV == null || data.Event.OnlineNotAllowedLocationIDsCSV == "" || ("," + data.Event.OnlineNotAllowedLocationIDsCSV + ",").Contains("," + u.LocationID + ","),
+				LocationAllowedOnline = data.Event.OnlineNotAllowedLocationIDsCSV == null || data.Event.OnlineNotAllowedLocationIDsCSV == "" || !("," + data.Event.OnlineNotAllowedLocationIDsCSV + ",").Contains("," + u.LocationID + ","),
 				Description = data.Event.Description.Length > 200 ? data.Event.Description.Substring(0, 200) + "..." : data.Event.Description,
 				CoordinatorName = string.Format("{0} {1}", data.Event.User.FirstName, data.Event.User.LastName),
 				CoordinatorType = config.GetSystemConfigurationValue(data.Event.CalendarEventContactType.ResourceKey, CultureInfo.InvariantCulture),
