@@ -352,6 +352,9 @@ namespace BrasaRa.Learner.Models
         {
             // Query default page settings
             LearnerHomePageSettings defaultPageSettings = GetPageSettings(true);
+            LearnerHomePageSettings currentPageSettings = GetPageSettings(pageId: pageId);
+            defaultPageSettings.Title = currentPageSettings.Title;
+            defaultPageSettings.Description = currentPageSettings.Description;
 
             // Restore default values into the database
             SavePageSettings(defaultPageSettings, pageId);
@@ -774,7 +777,7 @@ namespace BrasaRa.Learner.Models
             }
             else
             {
-                data = new TrainingCourses().RetrieveRecentlyCreated(user.ID, "E", 0, 0, 0, sc);
+                data = new TrainingCourses().RetrieveRecentlyCreated(user.ID, "E", page, ps, 0, sc);
             }
 
             return new
@@ -1169,8 +1172,8 @@ namespace BrasaRa.Learner.Models
                     Type = existing.Type,
                     Content = existing.Content,
                     Position = pos,
-                    Sponsors = String.Join(",", existing.Sponsors),
-                    Audiences = String.Join(",", existing.Audiences)
+                    Sponsors = String.Join(",", existing.Sponsors.Select(w => w.Id)),
+                    Audiences = String.Join(",", existing.Audiences.Select(w => w.Id))
                 });
 
                 pos++;
