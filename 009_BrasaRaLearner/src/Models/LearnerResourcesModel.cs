@@ -387,7 +387,7 @@ namespace BrasaRa.Learner.Models
 
             var guids = dataSetList.Where(i => !i.ResourceType.Equals("c")).Select(i => i.GUID).ToList();
 
-            var userLikes = dc.Likes.Where(l => guids.Contains(l.ParentID)).ToList();
+            var userLikes = dc.Likes.Where(l => l.UserID == currentUserId && guids.Contains(l.ParentID)).ToList();
 
             var pendingSubmissions = dc.EvaluationSubmissions.Where(s => s.UserID == currentUser.UserID && courseIds.Contains(s.CourseID)).ToList();
 
