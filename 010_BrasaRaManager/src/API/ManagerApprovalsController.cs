@@ -105,7 +105,7 @@ namespace BrasaRa.Manager.API
                 throw new SecurityException("You do not have access to the manager functions");
             }
             int impersonateManagerId = user.ID;
-            return ManagerApprovalsModel.Download(user, impersonateManagerId, depth, status, searchText.Replace("'", "''"));
+            return ManagerApprovalsModel.Download(user, impersonateManagerId, depth, status, (searchText ?? "").Replace("'", "''"));
         }
     }
 }
