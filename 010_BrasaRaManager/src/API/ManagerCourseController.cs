@@ -25,7 +25,7 @@ namespace BrasaRa.Manager.API
             }
 
             // Return an instance of the class.
-            return new ManagerCourseModel(user, id, manager, depth, location, department, searchtext.Replace("'", "''"));
+            return new ManagerCourseModel(user, id, manager, depth, location, department, (searchtext ?? "").Replace("'", "''"));
         }
 
         [HttpGet]
@@ -47,7 +47,7 @@ namespace BrasaRa.Manager.API
             }
 
             // Return an HTTP response representing the download.
-            return ManagerCourseModel.Download(user, manager, depth, id, location, department, searchtext.Replace("'", "''"));
+            return ManagerCourseModel.Download(user, manager, depth, id, location, department, (searchtext ?? "").Replace("'", "''"));
         }
     }
 }
