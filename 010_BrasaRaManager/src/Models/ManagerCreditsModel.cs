@@ -133,7 +133,7 @@ namespace BrasaRa.Manager.Models
             // Only the month and day of the configured start are kept; the year comes from the UTC
             // clock.
             currentYear = new DateTime(DateTime.UtcNow.Year, currentYear.Month, currentYear.Day);
-            DateTime yearStart = config.FirstDayOfYear > rightNowInUserTZ ? // compare using user tz because they'll be seeing UserRightNow in their browser.
+            DateTime yearStart = currentYear > rightNowInUserTZ ? // compare using user tz because they'll be seeing UserRightNow in their browser.
                                      currentYear.AddYears(-1) : currentYear;
             // Ends one second before the next year starts, so the inclusive bounds below never
             // count a credit in two years.
@@ -141,9 +141,9 @@ namespace BrasaRa.Manager.Models
             int learnersWithCredits = 0;
             int learnerCreditsAdded = 0;
             // Credits that fall into no year (for example, ones dated after yearEnd) keep this
-            // count below the total. When no credits match at all, the loop can only stop through
-            // the learner limit.
-            while (learnerCreditsAdded < rawCredits.Count)
+            // count below the total. The loop also stops once no credit is dated on or before the
+            // end of the year being built.
+            while (learnerCreditsAdded < rawCredits.Count && rawCredits.Any(o => o.DateAwarded <= TimeZoneUtils.ToUniversalTime(user.ssTimeZone, yearEnd)))
             {
                 // The year bounds are local to the user, so they are converted to UTC before they
                 // are compared with the award dates.
