@@ -101,8 +101,8 @@ namespace BrasaRa.Manager.Models
             EmployeeName = learners.Tables[0].Rows[0]["LearnerName"].ToString();
             DateTime? deadline = learners.Tables[0].Rows[0]["InitialDeadlineDate"].ToNullableDateTime();
             DateTime? startDate = learners.Tables[0].Rows[0]["InitialStartDate"].ToNullableDateTime();
-            DeadlineDateStringLocalizedToPlan = deadline.HasValue ? deadline.Value.ToString("MMM d, yyyy") : "";
-            StartDateStringLocalizedToPlan = startDate.HasValue ? startDate.Value.ToString("MMM d, yyyy") : "";
+            DeadlineDateStringLocalizedToPlan = deadline.HasValue ? deadline.Value.ToString("MMM d, yyyy", CultureInfo.InvariantCulture) : "";
+            StartDateStringLocalizedToPlan = startDate.HasValue ? startDate.Value.ToString("MMM d, yyyy", CultureInfo.InvariantCulture) : "";
 
 
             SelectedCourses = plan.RetrieveTrainingCourses().Tables[0].AsEnumerable()
@@ -181,7 +181,7 @@ namespace BrasaRa.Manager.Models
                 if (planName != plan.Name)
                 {
                     review.NameChanged = true;
-                    notificationBuilder.Append("<li>" + string.Format(DataObjects.DataUtils.GetGlobalResource("YouChangedTheNameFromXtoY"), plan.Name, planName) + "</li>");
+                    notificationBuilder.Append("<li>" + string.Format(DataObjects.DataUtils.GetGlobalResource("YouChangedTheNameFromXtoY"), HttpUtility.HtmlEncode(plan.Name), HttpUtility.HtmlEncode(planName)) + "</li>");
 
                     plan.Name = planName;
                     review.ChangeSummary.PreviousName = previousName;
@@ -353,7 +353,7 @@ namespace BrasaRa.Manager.Models
                 }
                 if (notificationBuilder.Length > 0)
                 {
-                    notificationBuilder.Insert(0, "<strong>" + string.Format(DataObjects.DataUtils.GetGlobalResource("CongratulationsYouHaveUpdatedTheLearningPlanXForY"), plan.Name, teammate.FullName) + "</strong><ul>");
+                    notificationBuilder.Insert(0, "<strong>" + string.Format(DataObjects.DataUtils.GetGlobalResource("CongratulationsYouHaveUpdatedTheLearningPlanXForY"), HttpUtility.HtmlEncode(plan.Name), teammate.FullName) + "</strong><ul>");
                     notificationBuilder.Append("</ul>");
                     review.ChangeSummaryHTML = notificationBuilder.ToString();
                 }
