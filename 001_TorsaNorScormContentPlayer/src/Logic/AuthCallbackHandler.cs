@@ -119,7 +119,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                 String[] split = callbackUri.UserInfo.Split(new char[]{':'});
       
                 authenticationUsername = split[0];
-                authenticationPassword = split[1];
+                authenticationPassword = split.Length > 1 ? split[1] : string.Empty;
             }
 
             AuthCallbackBody body = new AuthCallbackBody(usernameToAuthenticate, passwordToAuthenticate);

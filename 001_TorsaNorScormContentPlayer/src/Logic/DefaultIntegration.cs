@@ -3394,15 +3394,14 @@ namespace TorsaNor.ScormContentPlayer.Logic
                     string[] userAndPass;
                     try
                     {
-                        userAndPass = HttpUtil.Base64Decode(authHeader).Split(':');
+                        userAndPass = HttpUtil.Base64Decode(authHeader).Split(new[] { ':' }, 2);
                     }
                     catch (Exception e)
                     {
                         throw new InvalidArgumentException("Malformed authorization header", e);
                     }
-                    // Exactly one colon is required; a password that itself contains a colon
-                    // splits into three parts and is rejected as malformed rather than being
-                    // rejoined.
+                    // Only the first colon separates user from password; a header with no colon
+                    // is rejected as malformed.
                     if (userAndPass.Length != 2)
                     {
                         throw new InvalidArgumentException("Malformed authorization header");

@@ -272,13 +272,12 @@ namespace TorsaNor.ScormContentPlayer.Logic
             {
                 var topParamsString = "";
 
-                // Split on '&' then '='. An entry with no '=' has no [1] element and will throw
-                // unless it is one of the special names below. A value that itself contains '='
-                // keeps only the part before its second '='.
+                // Split on '&' then on the first '='. An entry with no '=' has no [1] element and
+                // will throw unless it is one of the special names below.
                 var paramArray = generalParameters.Split(new char[] {'&'});
                 foreach (var entry in paramArray)
                 {
-                    var parameterNameValue = entry.Split(new char[] {'='});
+                    var parameterNameValue = entry.Split(new char[] {'='}, 2);
                     var name = parameterNameValue[0];
                     string value;
 
