@@ -107,11 +107,15 @@ namespace TorsaNor.ScormContentPlayer.Logic
                         {
                             DesLine dl = new DesLine(currentLine, columns);
                             // A duplicate system id makes Add throw ArgumentException, which is
-                            // not caught here. Lookups through ContainsLineKey must pass the id
-                            // already lower-cased.
+                            // reported as a parser warning. Lookups through ContainsLineKey must
+                            // pass the id already lower-cased.
                             desLines.Add(dl.SystemId.ToLowerInvariant(), dl);
                         }
                         catch (ManifestFormatException e)
+                        {
+                            AddParserWarning(Integration.Implementation.GetString(Helpers.ImportHelper.GetError(ErrorCodes.Cmi5BadLineError), "DES", e.Message));
+                        }
+                        catch (ArgumentException e)
                         {
                             AddParserWarning(Integration.Implementation.GetString(Helpers.ImportHelper.GetError(ErrorCodes.Cmi5BadLineError), "DES", e.Message));
                         }
