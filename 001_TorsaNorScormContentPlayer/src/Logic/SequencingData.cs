@@ -1442,7 +1442,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
             XmlElement rollupRuleElem = doc.CreateElement("rollupRules", "imsss");
             rollupRuleElem.SetAttribute("rollupObjectiveSatisfied", (RollupObjectiveSatisfied ? "1" : "0"));
             rollupRuleElem.SetAttribute("rollupProgressCompletion", (RollupProgressCompletion ? "1" : "0"));
-            rollupRuleElem.SetAttribute("objectiveMeasureWeight", (RollupObjectiveMeasureWeight).ToString());
+            rollupRuleElem.SetAttribute("objectiveMeasureWeight", (RollupObjectiveMeasureWeight).ToString(CultureInfo.InvariantCulture));
             foreach (SequencingRollupRule r in RollupRules)
             {
                 rollupRuleElem.AppendChild(r.ToXmlElement(doc));
