@@ -113,8 +113,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Interactions.Cmi
 
             if (!interactionTypeMatches)
             {
-                // The lists are cleared in place, not replaced. Lists taken from another
-                // definition below are shared by reference, so clearing one also empties it there.
+                // The lists are replaced with new empty lists, not cleared in place, so lists
+                // shared by reference with another definition keep their contents there.
                 ClearProperties();
                 dirty = true;
             }
@@ -204,27 +204,27 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Interactions.Cmi
         {
             if (this.ListNotNullOrEmpty(CorrectResponsesPattern))
             {
-                CorrectResponsesPattern.Clear();
+                CorrectResponsesPattern = new List<string>();
             }
             if (this.ListNotNullOrEmpty(Choices))
             {
-                Choices.Clear();
+                Choices = new List<InteractionComponent>();
             }
             if (this.ListNotNullOrEmpty(Scale))
             {
-                Scale.Clear();
+                Scale = new List<InteractionComponent>();
             }
             if (this.ListNotNullOrEmpty(Source))
             {
-                Source.Clear();
+                Source = new List<InteractionComponent>();
             }
             if (this.ListNotNullOrEmpty(Target))
             {
-                Target.Clear();
+                Target = new List<InteractionComponent>();
             }
             if (this.ListNotNullOrEmpty(Steps))
             {
-                Steps.Clear();
+                Steps = new List<InteractionComponent>();
             }
         }
 
