@@ -673,7 +673,7 @@ namespace TorsaNor.Engine.api.implementation
             {
                 return "";
             }
-            return "" + value;
+            return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
