@@ -37,7 +37,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13
                     return "";
                 }
 
-                return "?externalConfig=" + ExternalConfiguration.PersistToString();
+                return "?externalConfig=" + HttpUtility.UrlEncode(ExternalConfiguration.PersistToString());
             }
         }
         
