@@ -93,6 +93,23 @@ namespace BrasaRa.Tests
             Assert.Equal(nine.AddHours(-3).ToShortTimeString().Replace(":00 ", "").Replace(" ", "").ToLower(), coast.TimeLocalizedShort);
         }
 
+        [Fact]
+        public void AnEventOnTheFirstOfTheMonthIsInThatMonthsGroup()
+        {
+            User learner = Signed.NewUser("Fenna");
+            var course = LearnerJobsTests.NewCourse("First of the month");
+            DateTime month = TimeZoneUtils.ToLocalTime(learner.ssTimeZone, DateTime.UtcNow).AddMonths(1);
+            DateTime noon = new DateTime(month.Year, month.Month, 1, 12, 0, 0);
+            var import = new CalendarEventImport(learner.ID);
+            import.LoadData(new MemoryStream(Encoding.UTF8.GetBytes("CourseID,Title,StartTime,EndTime\r\n"
+                + course.ID + ",First day," + noon.ToString("yyyy-MM-dd HH:mm") + "," + noon.AddHours(1).ToString("yyyy-MM-dd HH:mm") + "\r\n")));
+            import.ValidateData();
+            import.ImportData();
+            Signed.In(learner);
+            var months = new LearnerEventsController().Get(monthsFromToday: 1).DaysGroupedByMonth;
+            Assert.Contains(months.SelectMany(m => m.Days).SelectMany(d => d.Events), e => e.Title == "First day");
+        }
+
         /// <summary>An event of the data-import wizard: no room, contact type, description or coordinator.</summary>
         private static int ImportedEvent(int courseId, string title)
         {

@@ -193,5 +193,13 @@ namespace BrasaRa.Tests
             controller.PostReply(new DataObjects.SharedModels.Model.ParamModel { ID = pending.ID, CourseCommentatorId = commentator, Comment = "Agreed" });
             Assert.Empty(controller.GetCommentReplies(pending.ID));
         }
+
+        [Fact]
+        public void ACourseWithNoPendingCommentsHasNoNextPendingComments()
+        {
+            var course = NewCourse("Quiet course", -9999);
+            Signed.In(Signed.NewUser("Quinn"));
+            Assert.Empty(new LearnerCourseCommentatorController().GetNextFiveUnapprovedComments(course.TrainingCourseCommentatorID.Value).Comments);
+        }
     }
 }

@@ -134,5 +134,36 @@ namespace BrasaRa.Tests
             Assert.NotEqual("", learners.Single(l => l.ID == direct.ID).DateCompletedLocalized);
             Assert.Equal("", learners.Single(l => l.ID == indirect.ID).DateCompletedLocalized);
         }
+
+        [Fact]
+        public void TodaysCreditIsInTheCurrentYearWhenTheYearStartsLaterInTheCalendar()
+        {
+            var config = new SystemConfiguration();
+            DateTime firstDay = config.FirstDayOfYear;
+            // the stored start keeps no year of its own; 31 December is still to come this year (except on that day)
+            config.FirstDayOfYear = new DateTime(2000, 12, 31);
+            try
+            {
+                User manager, direct, indirect;
+                var course = TwoLevelsOfReports(out manager, out direct, out indirect);
+                using (var dc = Database.DataContext())
+                {
+                    var agency = new RegulatoryAgencyRow { Name = "Yearly board" };
+                    dc.RegulatoryAgencies.InsertOnSubmit(agency);
+                    dc.SubmitChanges();
+                    var credit = new RegulatoryAgencyCreditRow { AgencyID = agency.ID, Name = "Yearly", IsEligibleToAward = true };
+                    dc.RegulatoryAgencyCredits.InsertOnSubmit(credit);
+                    dc.SubmitChanges();
+                    dc.TrainingCourseCredits.InsertOnSubmit(new TrainingCourseCredit { TrainingCourseID = course.ID, CreditID = credit.ID, CreditsAwarded = 1 });
+                    dc.SubmitChanges();
+                }
+                var years = new ManagerCreditsController().Get().CreditsByYear;
+                Assert.Contains(years[0].CreditsForYear, c => c.LearnerID == direct.ID);
+            }
+            finally
+            {
+                config.FirstDayOfYear = firstDay;
+            }
+        }
     }
 }
