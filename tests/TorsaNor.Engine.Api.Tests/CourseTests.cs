@@ -228,6 +228,23 @@ namespace TorsaNor.Engine.Api.Tests
         }
 
         [ApiFact]
+        public void StatementIsListedWithTheAuthorityThatStoredItNotItsActor()
+        {
+            Assert.Equal("COMPLETE", (string)ImportUploaded("h7auth", "Authority Course")["status"]);
+            string activity = (string)JObject.Parse(ApiHost.Send("GET", "/api/v2/courses/h7auth", authorization: Auth).Body)["xapiActivityId"];
+            string credential = (string)JObject.Parse(ApiHost.Send("POST", "/api/v2/xapi/credentials", "{\"name\":\"h7lrs\",\"secret\":\"h7secret\",\"isEnabled\":true," +
+                "\"auth\":{\"xapiCredentialAuthType\":\"BASICAUTH\"},\"permissionsLevel\":{\"xapiCredentialPermissionsLevel\":\"ROOT\"}}", "application/json", Auth).Body)["result"];
+            Assert.Equal(200, PostStatement(ApiHost.Basic(credential, "h7secret"), "{\"actor\":{\"mbox\":\"mailto:h7ann@example.com\"}," +
+                "\"verb\":{\"id\":\"http://adlnet.gov/expapi/verbs/experienced\"},\"object\":{\"id\":\"" + activity + "\"}}"));
+
+            var listed = ApiHost.Send("GET", "/api/v2/courses/h7auth/xAPIStatements", authorization: Auth);
+            var statement = JObject.Parse(listed.Body)["statements"].Single();
+            // The store names the credential that sent the statement as its authority, not the learner.
+            Assert.True(statement["authority"] != null && statement["authority"].Type == JTokenType.Object, listed.Body);
+            Assert.NotEqual("mailto:h7ann@example.com", (string)statement["authority"]["mbox"]);
+        }
+
+        [ApiFact]
         public void AssetPostedOrUploadedWithoutAPolicyIsWritten()
         {
             Assert.Equal("COMPLETE", (string)ImportUploaded("h27asset", "Asset Course")["status"]);

@@ -105,10 +105,10 @@ namespace TorsaNor.Engine.Api.Tests
         }
 
         /// <summary>The dispatch zip's launch of a new registration for the learner, as the other LMS fills it in.</summary>
-        private static string LaunchDispatch(string contentUrl, string learner)
+        private static string LaunchDispatch(string contentUrl, string learner, string pipeUrl = "http%3A%2F%2F127.0.0.1%2Fpipe")
         {
             return Page(contentUrl.Replace("LEARNER_ID", learner).Replace("LEARNER_FNAME", "Ada").Replace("LEARNER_LNAME", "Byron")
-                .Replace("PIPE_URL", "http%3A%2F%2F127.0.0.1%2Fpipe").Replace("REDIRECT_URL_REGISTRATION_ARGUMENT", "http%3A%2F%2F127.0.0.1%2Fdone") + "&regid=_new_&dispatchtype=scorm12",
+                .Replace("PIPE_URL", pipeUrl).Replace("REDIRECT_URL_REGISTRATION_ARGUMENT", "http%3A%2F%2F127.0.0.1%2Fdone") + "&regid=_new_&dispatchtype=scorm12",
                 DispatchRequestProcessor.Process);
         }
 
@@ -133,6 +133,37 @@ namespace TorsaNor.Engine.Api.Tests
             // The cap is reached: a third learner is refused and not registered.
             Assert.Null(LaunchDispatch(contentUrl, "c3"));
             Assert.Equal(2, Registrations("h21capcourse").Length);
+        }
+
+        [ApiFact]
+        public void DisabledDispatchLaunchedWithARelativePipeUrlGivesTheErrorPage()
+        {
+            string contentUrl = DispatchedContentUrl("h7pipe", 0);
+            Assert.Equal(204, ApiHost.Send("PUT", "/api/v1/default/dispatches/h7pipedisp/enabled", "false", "application/json", Auth).Status);
+            // The other LMS passes a relative pipe address: the learner still gets the error page, and is not registered.
+            Assert.Null(LaunchDispatch(contentUrl, "p1", "lms%2Fpipe"));
+            Assert.Equal(200, HttpContext.Current.Response.StatusCode);
+            Assert.Empty(Registrations("h7pipecourse"));
+        }
+
+        [ApiFact]
+        public void Lti13AuthorizationResponseCarryingTheStateOfItsLoginPassesTheStateCheck()
+        {
+            var platform = new Lti13DestinationPersistedConfiguration
+            {
+                ClientId = "h7client", PlatformIssuer = "http://127.0.0.1/platform", DeploymentId = "h7deploy",
+                PlatformOpenIdConnectAuthorizationUrl = "http://127.0.0.1/platform/auth", PlatformJsonWebKeySetUrl = "http://127.0.0.1/platform/jwks"
+            };
+            var tool = new Lti13ToolHelper(new ApiExternalConfiguration { EngineTenantName = "default" }, platform, "h7lti13dest");
+            // The login sends the state to the platform and keeps it in the browser's tool_session cookie.
+            string redirect = Page("http://127.0.0.1/login", (request, response) =>
+                tool.PerformOidcLoginInitiation("h7hint", platform.PlatformIssuer, "http://127.0.0.1/target", null, null, platform.ClientId));
+            string state = HttpUtility.ParseQueryString(new Uri(redirect).Query)["state"];
+            HttpContext.Current = new HttpContext(new WorkerRequest("POST", new Uri("http://127.0.0.1/launches"),
+                new Dictionary<string, IEnumerable<string>> { { "Cookie", new[] { "tool_session=" + state } } }));
+            // The platform answers with that state: the token is checked next, and this one is refused.
+            var refused = Assert.Throws<ArgumentException>(() => tool.ProcessAuthorizationResponse("h7-not-a-token", state));
+            Assert.StartsWith("Token must contain 3 sections", refused.Message);
         }
     }
 }
