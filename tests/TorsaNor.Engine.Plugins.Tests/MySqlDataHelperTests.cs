@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using TorsaNor.ScormContentPlayer.DataHelp;
+using TorsaNor.ScormContentPlayer.DataHelp.Upserts;
 using Xunit;
 
 namespace TorsaNor.Engine.Plugins.Tests
@@ -95,6 +97,20 @@ namespace TorsaNor.Engine.Plugins.Tests
             helper.ExecuteSQLNonQuery("INSERT INTO Odd (" + column + ") VALUES (@v)", new ArrayList { new SPParam("v", 7, SPParamType.INT) });
 
             Assert.Equal(7, helper.ExecuteSQLReturnInt("SELECT " + column + " FROM Odd", new ArrayList()));
+        }
+
+        [Fact]
+        public void UpsertFillsAnEmptyKeyOfTheRowItMeets()
+        {
+            helper.ExecuteSQLNonQuery("CREATE TABLE EngineTenant (engine_tenant_id BIGINT PRIMARY KEY, tenant_name VARCHAR(255) NULL UNIQUE, deactivated TINYINT NULL, update_by VARCHAR(255) NULL, update_dt DATETIME NULL)", new ArrayList());
+            helper.ExecuteSQLNonQuery("INSERT INTO EngineTenant (engine_tenant_id) VALUES (7)", new ArrayList());
+
+            // Keyed on the name, the row meets tenant 7 by its primary key: the empty name takes the given one.
+            UpsertExecutor.Execute(helper, new UpsertOperation("EngineTenant",
+                new List<SPParam> { new EngineSPParam("engine_tenant_id", 7), new EngineSPParam("tenant_name", "seventh") },
+                new[] { "tenant_name" }));
+
+            Assert.Equal("seventh", helper.ExecuteSQLReturnString("SELECT tenant_name FROM EngineTenant WHERE engine_tenant_id = 7", new ArrayList()));
         }
 
         [Theory]
