@@ -83,8 +83,8 @@ namespace TorsaNor.Engine.Tests.Core
             return RegistrationTests.Register(package, config);
         }
 
-        [Fact]
-        public void PutParamOnTrackedSessionIsSaved()
+        // Registers the AICC course and launches it; gives the AICC session id of its launched activity.
+        private static string LaunchedSessionId()
         {
             ExternalConfiguration config = EngineDatabase.Use();
             ApiExternalRegistrationId registration = RegisterAiccCourse(config);
@@ -99,6 +99,13 @@ namespace TorsaNor.Engine.Tests.Core
                 }
             }
             Assert.NotNull(sessionId);
+            return sessionId;
+        }
+
+        [Fact]
+        public void PutParamOnTrackedSessionIsSaved()
+        {
+            string sessionId = LaunchedSessionId();
 
             string answer = Post("command=PutParam&version=4.0&session_id=" + HttpUtility.UrlEncode(sessionId) + "&AICC_Data=" +
                 HttpUtility.UrlEncode("[core]\r\nlesson_location=page2\r\nlesson_status=passed\r\nscore=85\r\ntime=00:05:00\r\n"), "tracking=True");
@@ -109,6 +116,18 @@ namespace TorsaNor.Engine.Tests.Core
             Assert.StartsWith("error=0\r\n", data);
             Assert.Contains("lesson_location=page2\r\n", data);
             Assert.Contains("score=85", data);
+        }
+
+        [Fact]
+        public void PutInteractionsRowEndingInAnEmptyFieldIsSaved()
+        {
+            string sessionId = LaunchedSessionId();
+
+            // The last column (latency) is left empty, so the row ends with a comma.
+            string answer = Post("command=PutInteractions&version=4.0&session_id=" + HttpUtility.UrlEncode(sessionId) + "&AICC_Data=" +
+                HttpUtility.UrlEncode("course_id,student_id,lesson_id,date,time,interaction_id,objective_id,type_interaction,correct_response,student_response,result,weighting,latency\r\n" +
+                "C1,s1,A1,2026/12/14,10:00:00,q1,o1,choice,a,a,correct,1,\r\n"), "tracking=True");
+            Assert.StartsWith("error=0\r\n", answer);
         }
     }
 }

@@ -68,6 +68,46 @@ namespace TorsaNor.Engine.Tests.Core
                 objective.SetAttribute("MeasureStatus", "1");
                 objective.SetAttribute("NormalizedMeasure", "0.85");
             }
+            Post(runtime, registration, config);
+
+            RegistrationSummary summary = ScormEngineManager.Implementation.GetRegistrationSummary(registration, config);
+            Assert.Equal(Completion.COMPLETE, summary.CompletionStatus);
+            Assert.True(summary.ScoreIsKnown);
+            Assert.Equal(85, summary.Score, 3);
+        }
+
+        [Fact]
+        public void RuntimeDataKeepsFractionsOnACommaDecimalServer()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            ApiExternalRegistrationId registration = Register(ImportPackage(ImportTests.Scorm12, config), config);
+            XmlDocument runtime = Delivery.Implementation.GetRegistration(registration, config).GetRuntimeXml();
+            foreach (XmlElement activity in runtime.SelectNodes("//Activity[ActivityRunTime]"))
+            {
+                activity.SetAttribute("AttemptCompletionAmount", "0.75");
+                ((XmlElement)activity.SelectSingleNode("ActivityRunTime")).SetAttribute("ScoreRaw", "85.5");
+            }
+            Post(runtime, registration, config);
+
+            // The player gets the runtime document from a server whose culture writes "0,75", and posts it back unchanged.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Post(Delivery.Implementation.GetRegistration(registration, config).GetRuntimeXml(), registration, config);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Activity sco = Array.Find(Delivery.Implementation.GetRegistration(registration, config).Activities, a => a.RunTime != null);
+            Assert.Equal(0.75, sco.AttemptCompletionAmount, 3);
+            Assert.Equal(85.5, sco.RunTime.ScoreRaw, 3);
+        }
+
+        private static void Post(XmlDocument runtime, ApiExternalRegistrationId registration, ExternalConfiguration config)
+        {
             var answer = new StringWriter();
             var request = new HttpRequest("RecordResults.aspx", "http://127.0.0.1/Engine/RecordResults.aspx", "");
             using (var body = new MemoryStream(Encoding.UTF8.GetBytes(runtime.OuterXml)))
@@ -75,11 +115,6 @@ namespace TorsaNor.Engine.Tests.Core
                 new ScormRuntimeUpdateRequest().Process(body, true, registration, config, 1, request, new HttpResponse(answer), false);
             }
             Assert.Contains("<error present=\"false\">", answer.ToString());
-
-            RegistrationSummary summary = ScormEngineManager.Implementation.GetRegistrationSummary(registration, config);
-            Assert.Equal(Completion.COMPLETE, summary.CompletionStatus);
-            Assert.True(summary.ScoreIsKnown);
-            Assert.Equal(85, summary.Score, 3);
         }
     }
 }

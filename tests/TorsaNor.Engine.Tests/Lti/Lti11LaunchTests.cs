@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Web;
 using TorsaNor.Engine.Tests.Core;
 using TorsaNor.Engine.Tests.TinCan;
@@ -193,6 +195,27 @@ namespace TorsaNor.Engine.Tests.Lti
             Assert.Contains("<imsx_codeMajor>failure</imsx_codeMajor>", refused);
             Assert.Contains("Could not verify oauth signed message", refused);
             Assert.Contains("<textString>0.75</textString>", Outcomes(Pox("readResultRequest", sourcedId, null), Secret));
+        }
+
+        [Fact]
+        public void OutcomesReadAndWriteADotDecimalScoreUnderACommaCulture()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            string resourceLinkId;
+            ApiExternalRegistrationId registration = RegisterLtiLink(config, out resourceLinkId);
+            // The sourced id the launch hands the tool: registration, then configuration.
+            string sourcedId = registration.PersistToString() + "||" + config.PersistToString();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Contains("is now 0.5", Outcomes(Pox("replaceResultRequest", sourcedId, "0.5"), Secret));
+                Assert.Contains("<textString>0.5</textString>", Outcomes(Pox("readResultRequest", sourcedId, null), Secret));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

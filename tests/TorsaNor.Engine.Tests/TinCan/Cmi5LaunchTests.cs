@@ -32,9 +32,14 @@ namespace TorsaNor.Engine.Tests.TinCan
 
         private static ApiExternalRegistrationId RegisterCmi5Course(ExternalConfiguration config, out Package package)
         {
+            return RegisterCmi5Course(config, Cmi5Xml, out package);
+        }
+
+        private static ApiExternalRegistrationId RegisterCmi5Course(ExternalConfiguration config, string cmi5Xml, out Package package)
+        {
             string dir = Path.Combine(Path.GetTempPath(), "h6cmi5-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "cmi5.xml"), Cmi5Xml);
+            File.WriteAllText(Path.Combine(dir, "cmi5.xml"), cmi5Xml);
             File.WriteAllText(Path.Combine(dir, "index.html"), "<html><body>AU</body></html>");
             Manifest manifest = Import.Implementation.ParseManifest(Path.Combine(dir, "cmi5.xml"), config);
             var packageId = new ApiExternalPackageId { ApiCourseId = "h6-cmi5-" + Guid.NewGuid().ToString("N") };
@@ -153,20 +158,7 @@ namespace TorsaNor.Engine.Tests.TinCan
             statementContext["registration"] = parameters["registration"];
             foreach (string verb in new[] { "initialized", "completed" })
             {
-                var categories = new Newtonsoft.Json.Linq.JArray(new Newtonsoft.Json.Linq.JObject { { "id", "https://w3id.org/xapi/cmi5/context/categories/cmi5" } });
-                if (verb == "completed")
-                {
-                    categories.Add(new Newtonsoft.Json.Linq.JObject { { "id", "https://w3id.org/xapi/cmi5/context/categories/moveon" } });
-                }
-                statementContext["contextActivities"]["category"] = categories;
-                var statement = new Newtonsoft.Json.Linq.JObject
-                {
-                    { "actor", Newtonsoft.Json.Linq.JObject.Parse(parameters["actor"]) },
-                    { "verb", new Newtonsoft.Json.Linq.JObject { { "id", "http://adlnet.gov/expapi/verbs/" + verb } } },
-                    { "object", new Newtonsoft.Json.Linq.JObject { { "id", parameters["activityId"] }, { "objectType", "Activity" } } },
-                    { "context", statementContext },
-                    { "timestamp", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") },
-                };
+                var statement = AuStatement(parameters, statementContext, verb, verb == "completed");
                 if (verb == "completed")
                 {
                     statement["result"] = new Newtonsoft.Json.Linq.JObject { { "completion", true }, { "duration", "PT1M" } };
@@ -182,6 +174,72 @@ namespace TorsaNor.Engine.Tests.TinCan
             var again = Fetch(parameters["fetch"]);
             Assert.True(400 == again.Status, again.Status + ": " + again.Body);
             Assert.Contains("\"error-code\":\"1\"", again.Body.Replace(" ", ""));
+        }
+
+        [Fact]
+        public void APassWithARawScoreOnlyIsStoredForAnAuWithAMasteryScore()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            Package package;
+            ApiExternalRegistrationId registration = RegisterCmi5Course(config,
+                Cmi5Xml.Replace("moveOn='Completed'", "moveOn='Passed' masteryScore='0.5'"), out package);
+            string query = "configuration=" + HttpUtility.UrlEncode(config.PersistToString()) +
+                           "&registration=" + HttpUtility.UrlEncode(registration.PersistToString()) +
+                           "&auId=" + HttpUtility.UrlEncode(FindAu(package.LearningObjects.Cast<LearningObject>()));
+            var context = new HttpContext(new HttpRequest("cmi5AuLaunch.aspx", "http://127.0.0.1/Engine/cmi5AuLaunch.aspx", query), new HttpResponse(new StringWriter()));
+            try
+            {
+                new AuLaunchRequest(context.Request, context.Response).Process();
+            }
+            catch (ThreadAbortException)
+            {
+                Thread.ResetAbort();
+            }
+            var parameters = HttpUtility.ParseQueryString(new Uri(context.Response.RedirectLocation).Query);
+            string token = new ScormContentPlayer.Logic.Json.JsonConverter().DeserializeJSONToMap(Fetch(parameters["fetch"]).Body)["auth-token"].ToString();
+            var headers = new Dictionary<string, string> { { "X-Experience-API-Version", "1.0.3" }, { "Authorization", "Basic " + token } };
+            string state = "activityId=" + Uri.EscapeDataString(parameters["activityId"]) + "&agent=" + Uri.EscapeDataString(parameters["actor"]) +
+                           "&registration=" + parameters["registration"] + "&stateId=LMS.LaunchData";
+            var statementContext = Newtonsoft.Json.Linq.JObject.Parse(HttpHarness.Send("GET", "/lrs/activities/state", state, headers, null).Body)["contextTemplate"];
+            statementContext["registration"] = parameters["registration"];
+            headers.Add("Content-Type", "application/json");
+
+            // The score has raw, min and max but no scaled value, which cmi5 allows.
+            foreach (string verb in new[] { "initialized", "passed" })
+            {
+                if (verb == "passed")
+                {
+                    statementContext["extensions"]["https://w3id.org/xapi/cmi5/context/extensions/masteryscore"] = 0.5;
+                }
+                var statement = AuStatement(parameters, statementContext, verb, verb == "passed");
+                if (verb == "passed")
+                {
+                    statement["result"] = new Newtonsoft.Json.Linq.JObject { { "success", true }, { "duration", "PT1M" },
+                        { "score", new Newtonsoft.Json.Linq.JObject { { "raw", 8 }, { "min", 0 }, { "max", 10 } } } };
+                }
+                var stored = HttpHarness.Send("POST", "/lrs/statements", null, headers, statement.ToString());
+                Assert.True(200 == stored.Status, verb + " " + stored.Status + ": " + stored.Body);
+            }
+        }
+
+        // A statement of the launched AU in its launch's context; the statement that meets the AU's moveOn carries the moveOn category.
+        private static Newtonsoft.Json.Linq.JObject AuStatement(System.Collections.Specialized.NameValueCollection parameters,
+            Newtonsoft.Json.Linq.JToken statementContext, string verb, bool moveOn)
+        {
+            var categories = new Newtonsoft.Json.Linq.JArray(new Newtonsoft.Json.Linq.JObject { { "id", "https://w3id.org/xapi/cmi5/context/categories/cmi5" } });
+            if (moveOn)
+            {
+                categories.Add(new Newtonsoft.Json.Linq.JObject { { "id", "https://w3id.org/xapi/cmi5/context/categories/moveon" } });
+            }
+            statementContext["contextActivities"]["category"] = categories;
+            return new Newtonsoft.Json.Linq.JObject
+            {
+                { "actor", Newtonsoft.Json.Linq.JObject.Parse(parameters["actor"]) },
+                { "verb", new Newtonsoft.Json.Linq.JObject { { "id", "http://adlnet.gov/expapi/verbs/" + verb } } },
+                { "object", new Newtonsoft.Json.Linq.JObject { { "id", parameters["activityId"] }, { "objectType", "Activity" } } },
+                { "context", statementContext },
+                { "timestamp", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") },
+            };
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using TorsaNor.ScormContentPlayer.DataHelp;
 using TorsaNor.ScormContentPlayer.Logic;
 using TorsaNor.ScormContentPlayer.Logic.TinCan;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Permissions;
+using TorsaNor.ScormContentPlayer.Util;
 using Xunit;
 
 namespace TorsaNor.Engine.Tests.TinCan
@@ -89,6 +91,54 @@ namespace TorsaNor.Engine.Tests.TinCan
         }
 
         [Fact]
+        public void PagesReturnEveryStatementOfOneBatch()
+        {
+            string activity = "http://example.com/activities/" + Guid.NewGuid().ToString("N");
+            var batch = new List<string>();
+            for (int i = 0; i < 5; i++) batch.Add(Statement("experienced", activity));
+            var posted = Send("POST", "/lrs/statements", null, "[" + string.Join(",", batch) + "]");
+            Assert.True(200 == posted.Status, posted.Status + ": " + posted.Body);
+            // Statements stored within the same millisecond share their stored time.
+            var factory = EngineDatabase.Use().DataHelperFactory;
+            factory.UseTenancyWrapper = false;
+            var dataHelper = factory.CreateDataHelper();
+            foreach (var id in Newtonsoft.Json.Linq.JArray.Parse(posted.Body))
+            {
+                dataHelper.ExecuteSQLNonQuery("UPDATE TinCanStatementIndex SET stored = @stored WHERE statement_id = @id", new System.Collections.ArrayList
+                {
+                    new SPParam("@stored", 1700000000000L, SPParamType.BIGINT),
+                    new SPParam("@id", EncryptUtils.ConvertHexStringToData(((string)id).Replace("-", "")), SPParamType.BINARY),
+                });
+            }
+
+            var seen = new HashSet<string>();
+            string query = "activity=" + Uri.EscapeDataString(activity) + "&limit=1";
+            for (int pageNo = 0; query != null && pageNo < 10; pageNo++)
+            {
+                var page = Send("GET", "/lrs/statements", query, null);
+                Assert.True(200 == page.Status, page.Status + ": " + page.Body);
+                var json = Newtonsoft.Json.Linq.JObject.Parse(page.Body);
+                foreach (var s in json["statements"]) seen.Add((string)s["id"]);
+                string more = (string)json["more"];
+                query = string.IsNullOrEmpty(more) || more.IndexOf('?') < 0 ? null : more.Substring(more.IndexOf('?') + 1);
+            }
+            Assert.Equal(5, seen.Count);
+        }
+
+        [Fact]
+        public void StoredIdWithOtherContentIsAConflict()
+        {
+            string activity = "http://example.com/activities/" + Guid.NewGuid().ToString("N");
+            string id = Guid.NewGuid().ToString();
+            var put = Send("PUT", "/lrs/statements", "statementId=" + id, Statement("passed", activity));
+            Assert.True(204 == put.Status, put.Status + ": " + put.Body);
+            var same = Send("PUT", "/lrs/statements", "statementId=" + id, Statement("passed", activity));
+            Assert.True(204 == same.Status, same.Status + ": " + same.Body);
+            var other = Send("PUT", "/lrs/statements", "statementId=" + id, Statement("failed", activity));
+            Assert.True(409 == other.Status, other.Status + ": " + other.Body);
+        }
+
+        [Fact]
         public void MalformedStatementsAndWrongSecretsAreRefused()
         {
             var noActor = Send("POST", "/lrs/statements", null, "{\"verb\":{\"id\":\"http://adlnet.gov/expapi/verbs/attempted\"},\"object\":{\"id\":\"http://example.com/a\"}}");
@@ -147,6 +197,20 @@ namespace TorsaNor.Engine.Tests.TinCan
             var read09 = Send("GET", "/lrs/statements", "statementId=" + id, null, version: "0.9");
             Assert.True(200 == read09.Status, read09.Status + ": " + read09.Body);
             Assert.Contains("\"verb\":\"completed\"", read09.Body.Replace(" ", ""));
+        }
+
+        [Fact]
+        public void V09StateDocumentsAreSavedAndReplaced()
+        {
+            string query = "activityId=" + Uri.EscapeDataString("http://example.com/activities/state09") +
+                           "&actor=" + Uri.EscapeDataString("{\"mbox\":[\"mailto:learner@example.com\"]}") + "&stateId=" + Guid.NewGuid().ToString("N");
+            var put = Send("PUT", "/lrs/activities/state", query, "{\"a\":1}", version: "0.9");
+            Assert.True(204 == put.Status, put.Status + ": " + put.Body);
+            var replaced = Send("PUT", "/lrs/activities/state", query, "{\"b\":2}", version: "0.9");
+            Assert.True(204 == replaced.Status, replaced.Status + ": " + replaced.Body);
+            var read = Send("GET", "/lrs/activities/state", query, null, version: "0.9");
+            Assert.True(200 == read.Status, read.Status + ": " + read.Body);
+            Assert.Contains("\"b\"", read.Body);
         }
     }
 }
