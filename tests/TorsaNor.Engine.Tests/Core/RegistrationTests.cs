@@ -49,6 +49,24 @@ namespace TorsaNor.Engine.Tests.Core
         }
 
         [Fact]
+        public void EachSspBucketOfThePackageIsStoredOnce()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            // The first lesson declares buckets b1 and b2, the second declares b1 again.
+            string bucket = "<ssp:bucket bucketID='{0}'><ssp:size requested='100'/></ssp:bucket>";
+            string manifest = "<?xml version='1.0'?><manifest identifier='courseSsp' version='1' xmlns='http://www.imsglobal.org/xsd/imscp_v1p1' xmlns:adlcp='http://www.adlnet.org/xsd/adlcp_v1p3' xmlns:ssp='http://www.imsglobal.org/xsd/imsssp'>" +
+                "<metadata><schema>ADL SCORM</schema><schemaversion>2004 4th Edition</schemaversion></metadata>" +
+                "<organizations default='o1'><organization identifier='o1'><title>Course SSP</title>" +
+                "<item identifier='i1' identifierref='r1'><title>One</title></item><item identifier='i2' identifierref='r2'><title>Two</title></item></organization></organizations>" +
+                "<resources><resource identifier='r1' type='webcontent' adlcp:scormType='sco' href='index.html'><file href='index.html'/>" + string.Format(bucket, "b1") + string.Format(bucket, "b2") + "</resource>" +
+                "<resource identifier='r2' type='webcontent' adlcp:scormType='sco' href='index.html'><file href='index.html'/>" + string.Format(bucket, "b1") + "</resource></resources></manifest>";
+            ApiExternalRegistrationId registration = Register(ImportPackage(manifest, config), config);
+
+            Registration stored = Delivery.Implementation.GetRegistration(registration, config);
+            Assert.Equal(new[] { "b1", "b2" }, Array.ConvertAll(stored.SSPBuckets, b => b.Identifier));
+        }
+
+        [Fact]
         public void RuntimeDataPostedLikeThePlayerIsSavedAndReadBack()
         {
             ExternalConfiguration config = EngineDatabase.Use();
