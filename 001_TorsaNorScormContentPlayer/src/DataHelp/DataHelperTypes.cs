@@ -27,18 +27,10 @@ namespace TorsaNor.ScormContentPlayer.DataHelp
 			// share one entry.
 			persistenceEngine = persistenceEngine.ToLowerInvariant();
 
-			// This lookup takes the same lock as the Add made by another thread, so the two never
-			// overlap.
+			// The lookup takes the same lock as the Add, so the two never overlap, and two threads
+			// missing the cache together do not both load the type and both call Add, which would
+			// throw on the duplicate key.
 			lock (CachedTypes) {
-				if (CachedTypes.TryGetValue(persistenceEngine, out type)) {
-					return type;
-				}
-			}
-
-			lock (CachedTypes) {
-				// Checked again under the lock so that two threads missing the cache together do
-				// not both load the type and both call Add, which would throw on the duplicate
-				// key.
 				if (CachedTypes.TryGetValue(persistenceEngine, out type)) {
 					return type;
 				}

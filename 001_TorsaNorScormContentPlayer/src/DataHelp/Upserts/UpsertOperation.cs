@@ -100,10 +100,11 @@ namespace TorsaNor.ScormContentPlayer.DataHelp.Upserts
         private IList<SPParam> GetFilteredParameters(bool keys)
         {
             IList<SPParam> keyParams = new List<SPParam>();
+            ICollection<string> keyColumnSet = new HashSet<string>(keyColumns, StringComparer.OrdinalIgnoreCase);
 
             foreach (SPParam param in spParams)
             {
-                if (new HashSet<string>(keyColumns, StringComparer.OrdinalIgnoreCase).Contains(param.ParamBaseName) == keys)
+                if (keyColumnSet.Contains(param.ParamBaseName) == keys)
                 {
                     keyParams.Add(param);
                 }

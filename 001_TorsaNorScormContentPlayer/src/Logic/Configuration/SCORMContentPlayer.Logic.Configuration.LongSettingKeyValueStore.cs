@@ -35,14 +35,6 @@ namespace TorsaNor.ScormContentPlayer.Logic.Configuration
                         {
                             return longSettings[key];
                         }
-                    }
-
-                    lock(longSettings)
-                    {
-                        if (longSettings.ContainsKey(key))
-                        {
-                            return longSettings[key];
-                        }
 
                         var objStoreKey = SqlConfigurationRepository.GetLongSettingObjStoreKey(scope, key);
                         var longSetting = (string)objStore.get(objStoreKey);

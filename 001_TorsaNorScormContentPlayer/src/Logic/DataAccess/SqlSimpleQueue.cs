@@ -103,7 +103,6 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
                 }
                 catch (Exception e)
                 {
-                    entry = null;
                     Logger.WarningFormat("{0} queue item {1} could not be read: {2}", _queueType.QueueId, entryId, e.Message);
                 }
 

@@ -213,15 +213,15 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
 
         private static IList<IStatementFilter> GetFilters(ExternalConfiguration cfg)
 		{
-		    string onlyOneEntry = cfg.EngineTenant.Id.ToString();
+		    string tenantEntry = cfg.EngineTenant.Id.ToString();
             // Double-checked lock, so only one thread loads the plugins. Reading outside the lock
             // relies on the cache being safe to read concurrently.
-            var filters = statementFilterCache[onlyOneEntry];
+            var filters = statementFilterCache[tenantEntry];
             if(filters == null)
             {
                 lock (statementFilterCache)
                 {
-                    filters = statementFilterCache[onlyOneEntry];
+                    filters = statementFilterCache[tenantEntry];
                     if (filters == null)
                     {
                         filters = new List<IStatementFilter>();
@@ -235,7 +235,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
                             filters.Add(filter);
                         }
 
-                        statementFilterCache[onlyOneEntry] = filters;
+                        statementFilterCache[tenantEntry] = filters;
                     }
                 }
             }

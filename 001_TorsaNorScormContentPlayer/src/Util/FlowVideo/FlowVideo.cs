@@ -18,7 +18,6 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
         public static string SCORM_XML = "imsmanifest.xml";
 
         private string videoFileName;
-        private bool escapeForXml;
 
         private IStreamingFileStore courseContentFileStore;
         private ExternalConfiguration externalConfig;
@@ -106,8 +105,7 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
             using (InputStream stream = flowVideoResourceStore.GetInputStream(CONFIG_JSON)) {
                 ConfigStr = StreamUtil.ReadAsString(stream);
             }
-            escapeForXml = false;
-            ConfigStr = injectStringReplacements(ConfigStr);
+            ConfigStr = injectStringReplacements(ConfigStr, false);
             using (InputStream stream = StreamUtil.GetStringAsStream(ConfigStr)) {
                 courseContentFileStore.CopyStream(CONFIG_JSON, stream);
             }
@@ -116,20 +114,19 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
             using (InputStream stream = flowVideoResourceStore.GetInputStream(SCORM_XML)) {
                 ManifestStr = StreamUtil.ReadAsString(stream);
             }
-            escapeForXml = true;
-            ManifestStr = injectStringReplacements(ManifestStr);
+            ManifestStr = injectStringReplacements(ManifestStr, true);
             using (InputStream stream = StreamUtil.GetStringAsStream(ManifestStr)) {
                 courseContentFileStore.CopyStream(SCORM_XML, stream);
             }
 
         }
 
-        private string injectStringReplacements(string updateString) {
-            updateString = updateString.Replace("[VIDEO_URL]", EscapeValue(WebPath +"/"+ videoFileName));
-            updateString = updateString.Replace("[ACTIVITY_ID]", EscapeValue(ActivityId));
-            updateString = updateString.Replace("[ACTIVITY_NAME]", EscapeValue(VideoName));
-            updateString = updateString.Replace("[ACTIVITY_DESCRIPTION]", EscapeValue(VideoDesc));
-            updateString = updateString.Replace("[VIDEO_AUTHOR]", EscapeValue(VideoAuth));
+        private string injectStringReplacements(string updateString, bool escapeForXml) {
+            updateString = updateString.Replace("[VIDEO_URL]", EscapeValue(WebPath +"/"+ videoFileName, escapeForXml));
+            updateString = updateString.Replace("[ACTIVITY_ID]", EscapeValue(ActivityId, escapeForXml));
+            updateString = updateString.Replace("[ACTIVITY_NAME]", EscapeValue(VideoName, escapeForXml));
+            updateString = updateString.Replace("[ACTIVITY_DESCRIPTION]", EscapeValue(VideoDesc, escapeForXml));
+            updateString = updateString.Replace("[VIDEO_AUTHOR]", EscapeValue(VideoAuth, escapeForXml));
 
             // Needs a current HTTP request to build the absolute launch URL, so this fails outside
             // a request.
@@ -140,7 +137,7 @@ namespace TorsaNor.ScormContentPlayer.Util.FlowVideo {
             return updateString;
         }
 
-        private string EscapeValue(string value) {
+        private static string EscapeValue(string value, bool escapeForXml) {
             return escapeForXml ? System.Security.SecurityElement.Escape(value) : System.Web.HttpUtility.JavaScriptStringEncode(value);
         }
     }

@@ -302,19 +302,15 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Implementation
 			}
 		}
 
-		private void InsertDocument(DocumentContext documentContext, Document document, TCAPIContext ctx) {
+		private void InsertDocument(DocumentContext documentContext, Document document, TCAPIContext ctx, DbRow sourceRow = null) {
 			// New rows are always keyed by the current hash, never the alternate.
 			byte[] absoluteDocumentIdHash = GetAbsoluteDocumentIdHash(ctx, documentContext, document.Id).current;
 			WriteDocumentContentsToStore(ctx, document, documentContext, absoluteDocumentIdHash, null);
 			List<SPParam> spParams = GenerateSpParams(ctx, document, documentContext, absoluteDocumentIdHash);
-			TinCanUtils.PutTable(SimpleDataHelper, TinCanConstants.DOCUMENTS_TABLE, spParams);
-		}
-
-		private void InsertDocument(DocumentContext documentContext, Document document, TCAPIContext ctx, DbRow sourceRow) {
-			byte[] absoluteDocumentIdHash = GetAbsoluteDocumentIdHash(ctx, documentContext, document.Id).current;
-			WriteDocumentContentsToStore(ctx, document, documentContext, absoluteDocumentIdHash, null);
-			List<SPParam> spParams = GenerateSpParams(ctx, document, documentContext, absoluteDocumentIdHash);
-			spParams[0] = SPParam.CreateNameConflictSPParam("version", GetTinCanVersionFromTinCanDocumentRow(sourceRow), SPParamType.ENUM);
+			// A row rewritten from an existing one keeps that row's version.
+			if (sourceRow != null) {
+				spParams[0] = SPParam.CreateNameConflictSPParam("version", GetTinCanVersionFromTinCanDocumentRow(sourceRow), SPParamType.ENUM);
+			}
 			TinCanUtils.PutTable(SimpleDataHelper, TinCanConstants.DOCUMENTS_TABLE, spParams);
 		}
 

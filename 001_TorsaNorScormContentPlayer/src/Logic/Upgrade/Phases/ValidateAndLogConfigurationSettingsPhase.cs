@@ -30,26 +30,24 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Phases
             {
                 // Each setting is logged only at debug level; the unrecognized-setting check runs
                 // whatever the log level.
+                foreach (string key in enumerableStore.Keys)
                 {
-                    foreach (string key in enumerableStore.Keys)
+                    if (Logger.IsDebugEnabled)
                     {
-                        if (Logger.IsDebugEnabled)
+                        Logger.DebugFormat("Found setting '{0}': {1}", key, enumerableStore[key].Value);
+                    }
+                    if (!settings.IsKnownSetting(key))
+                    {
+                        string message = string.Format("Found unrecognized configuration setting {0} with " +
+                                                       "value {1}", key, enumerableStore[key].Value);
+                        if (settings.AllowUnrecognizedSettings)
                         {
-                            Logger.DebugFormat("Found setting '{0}': {1}", key, enumerableStore[key].Value);
+                            Logger.Warning(message);
                         }
-                        if (!settings.IsKnownSetting(key))
+                        else
                         {
-                            string message = string.Format("Found unrecognized configuration setting {0} with " +
-                                                           "value {1}", key, enumerableStore[key].Value);
-                            if (settings.AllowUnrecognizedSettings)
-                            {
-                                Logger.Warning(message);
-                            }
-                            else
-                            {
-                                Logger.Error(message);
-                                UpgradeFacilities.Instance.StopForError(message);
-                            }
+                            Logger.Error(message);
+                            UpgradeFacilities.Instance.StopForError(message);
                         }
                     }
                 }
