@@ -145,7 +145,7 @@ namespace BrasaRa.Manager.Models
             var firstDayOfYear = configuration.FirstDayOfYear;
             firstDayOfYear = new DateTime(DateTime.UtcNow.Year, firstDayOfYear.Month, firstDayOfYear.Day);
             //If we are past the first day of the year, start with the current year. Otherwise, start with the previous year.
-            DateTime yearStart = configuration.FirstDayOfYear > TimeZoneUtils.ToLocalTime(user.ssTimeZone, DateTime.UtcNow) ? firstDayOfYear.AddYears(-1) : firstDayOfYear;
+            DateTime yearStart = firstDayOfYear > TimeZoneUtils.ToLocalTime(user.ssTimeZone, DateTime.UtcNow) ? firstDayOfYear.AddYears(-1) : firstDayOfYear;
             DateTime yearEnd = yearStart.AddYears(1).AddSeconds(-1);
             int currentPosition = 0;
             while(i < planStatuses.Count)
