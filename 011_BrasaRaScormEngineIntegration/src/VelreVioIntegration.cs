@@ -852,7 +852,7 @@ namespace BrasaRa.ScormEngineIntegration
 		/// </summary>
 		private static bool IsDevServer()
 		{
-			return HttpContext.Current != null && HttpContext.Current.Request.Headers.Get("X-Dev-Server") == "yes";
+			return HttpContext.Current != null && HttpContext.Current.Request.IsLocal && HttpContext.Current.Request.Headers.Get("X-Dev-Server") == "yes";
 		}
 
 
