@@ -112,6 +112,8 @@ namespace BrasaRa.ChangeLog
                 return localMarkdown;
             }
 
+            markdown = markdown.Replace("<", "&lt;");
+
             var remoteBuildDates = getBuildDatesFromMarkdown(markdown);
 
 
