@@ -102,7 +102,7 @@ namespace BrasaRa
                 var path = Path.GetDirectoryName(Request.Url.AbsolutePath)?.ToLower();
                 if (path != null
                     && !path.Contains("\\webservices")
-                    && !path.Contains("\\RusticiEngine")
+                    && !path.Contains("\\rusticiengine")
                     && !path.Contains("\\data")
                     && !path.Contains("\\shared")
                     && !path.Contains("\\anonymous")
@@ -223,7 +223,8 @@ namespace BrasaRa
                 new User().TrackSession(userId);
             }
 
-            var roles = ((FormsIdentity)User.Identity).Ticket.UserData.Split(',');
+            var formsIdentity = User.Identity as FormsIdentity;
+            var roles = formsIdentity != null ? formsIdentity.Ticket.UserData.Split(',') : new string[0];
             if (!roles.Contains("User", StringComparer.OrdinalIgnoreCase))
             {
                 var user = DataObjects.User.Get(User.Identity.Name.ToInt(), true);
