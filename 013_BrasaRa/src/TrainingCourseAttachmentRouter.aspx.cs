@@ -94,6 +94,7 @@ namespace BrasaRa
 
           if (Convert.ToBoolean(dvAttachments[0]["IsExternalContent"]))
           {
+            isExternalContent = true;
             sFilePath = dvAttachments[0]["ExternalContentURL"].ToString();
           } 
           else 
