@@ -172,8 +172,8 @@ namespace BrasaRa.US.USD.Reports
                                                     <td class='td-centered'>" + cybersGeneral + @"</td>
                                                     <td class='td-centered'>N</td>
                                                     <td class='td-centered'>" + cyberGeneralNo + @"</td>
-                                                    <td colspan='4' class='td-pad-left'></td>
-                                                    <td rowspan='2' colspan='4 class='td-pad-left'></td>
+                                                    <td colspan='2' class='td-pad-left'></td>
+                                                    <td rowspan='2' colspan='4' class='td-pad-left'></td>
                                                 </tr>";
                     }
 
