@@ -274,6 +274,7 @@ namespace BrasaRa.US.USD
                 // The last group is never closed inside the loop, so its Details are written here.
                 // An empty string means table 1 had no rows.
                 dtMainTable.Rows[iCreateDetailsField]["Details"] = sHTMLCodeForSession;
+                dtMainTable.Rows[iCreateDetailsField]["EventCount"] = (dtMainTable.Rows[iCreateDetailsField]["EventCount"].ToInt(0)) + iCurrentRow;
             }
 
             // This marks the edited values as unchanged before the DataView is built over the
