@@ -50,11 +50,13 @@ namespace BrasaRa.VelnoLia.custom
 
         protected override string GetXml(VelreVioWS.SharePointV2 velreVioWs)
         {
+            int numFutureDays;
+            int.TryParse(TxtNumFutureDays.Text, out numFutureDays);
             string xmlData = velreVioWs.GetMyFutureTrainingEvents(NumItemsDesired,
                                             GetSelectedIDsFromCheckBoxList(cblTags),
                                             "AND".Equals(TagOperator.SelectedValue),
                                             TxtSearch.Text,
-                                            Convert.ToInt32(TxtNumFutureDays.Text),
+                                            numFutureDays,
                                             IncludeEventDescriptions.Checked,
                                             IncludeOnlineClasses.Checked,
                                             GetSelectedIDsFromCheckBoxList(cblOfficeLocations),
