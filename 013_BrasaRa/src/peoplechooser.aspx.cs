@@ -362,12 +362,15 @@ namespace BrasaRa
 
                 this.tblFilters.Rows[numRowsDisplayed].Style["display"] = "";
                 ((HtmlInputHidden)this.Page.FindControl(string.Format("hdnFilterDisplay{0}", numRowsDisplayed))).Value = "";
-                ((HtmlAnchor)this.tblFilters.Rows[numRowsDisplayed].Cells[2].FindControl(string.Format("lnkAdd{0}", numRowsDisplayed + 1))).Style["display"] = "none";
+                if (numRowsDisplayed < 9)
+                {
+                    ((HtmlAnchor)this.tblFilters.Rows[numRowsDisplayed].Cells[2].FindControl(string.Format("lnkAdd{0}", numRowsDisplayed + 1))).Style["display"] = "none";
+                }
 
                 numRowsDisplayed++;
             }
 
-            if (numRowsDisplayed > 0)
+            if (numRowsDisplayed > 0 && numRowsDisplayed < 10)
             {
                 ((HtmlAnchor)this.tblFilters.Rows[numRowsDisplayed].Cells[2].FindControl(string.Format("lnkAdd{0}", numRowsDisplayed))).Style["display"] = "";
             }
@@ -481,6 +484,11 @@ namespace BrasaRa
                                 var searchIDs = dataContext.RegulatoryAgencyCredits.Where(c => textValue.Split(';').ToList().Contains(c.Jurisdiction)).Select(c => c.ID.ToString()).ToList();
 
                                 searchIDList = string.Join(",", searchIDs);
+                                if (searchIDList.Length == 0)
+                                {
+                                    searchIDList = "-1";
+                                }
+
                                 filters[i] = control.IsChecked ? string.Format("UserBarAssociations.RegulatoryAgencyID IN ({0})", searchIDList) : string.Format("NOT UserBarAssociations.RegulatoryAgencyID IN ({0})", searchIDList);
                                 break;
                             default:
@@ -644,6 +652,11 @@ namespace BrasaRa
                         var searchIDs = dataContext.RegulatoryAgencyCredits.Where(c => textValue.Split(';').ToList().Contains(c.Jurisdiction)).Select(c => c.ID.ToString()).ToList();
 
                         searchIDList = string.Join(",", searchIDs);
+                        if (searchIDList.Length == 0)
+                        {
+                            searchIDList = "-1";
+                        }
+
                         filters[i] = isChecked ? string.Format("UserBarAssociations.RegulatoryAgencyID IN ({0})", searchIDList) : string.Format("NOT UserBarAssociations.RegulatoryAgencyID IN ({0})", searchIDList);
                         break;
                     case "Users.DateHired":
@@ -931,7 +944,7 @@ namespace BrasaRa
         /// <returns></returns>
         public string GetFormattedSearch(object name, object userName, object id)
         {
-            string userLabel = string.Format(DataUtils.GetGlobalResource("SearchCreatedByUser"), name, userName);
+            string userLabel = string.Format(DataUtils.GetGlobalResource("SearchCreatedByUser"), HttpUtility.HtmlEncode(Convert.ToString(name)), HttpUtility.HtmlEncode(Convert.ToString(userName)));
             string search = id.ToString() == this.hdnSelectedSearchID.Value ? "checked" : string.Empty;
 
             return string.Format("<input type=\"radio\" id=\"rbSearch{0}\" {2} onclick=\"setSelectedSearch({0});\" value=\"{0}\" name=\"rbSearch\" />&nbsp;<label for=\"rbSearch{0}\">{1}</label>", id, userLabel, search);
