@@ -253,8 +253,8 @@ namespace BrasaRa.spoc
             catch (Exception ex)
             {
                 var sb = new StringBuilder();
-                sb.AppendLine("Error reading XSLT file: " + stylesheetUrl);
-                sb.AppendLine(ex.Message);
+                sb.AppendLine("Error reading XSLT file: " + HttpUtility.HtmlEncode(stylesheetUrl));
+                sb.AppendLine(HttpUtility.HtmlEncode(ex.Message));
                 stringWriter = new StringWriter(sb);
             }   // catch
             string transformedXml = stringWriter.ToString();
