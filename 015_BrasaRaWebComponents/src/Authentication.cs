@@ -31,7 +31,7 @@ namespace BrasaRa.WebComponents
             var cookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket))
             {
                 Path = "/",
-                HttpOnly = false
+                HttpOnly = true
             };
             if (isPersistent)
             {
