@@ -433,9 +433,9 @@ namespace BrasaRa.WebComponents
                 {
                     cryptoStream.Close();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    throw new System.Exception("Check for KEY mismatch. Error: " + ex.Message);
+                    throw new System.Exception("The SSO token is invalid. Check for KEY mismatch.");
                 }
 
                 // Get the plain text from the memory stream
@@ -445,11 +445,16 @@ namespace BrasaRa.WebComponents
 
                 // Get Timestamp, NetworkAlias
                 var tmp = decrypted.Split(':');
+                Int64 timestampValue;
+                if (tmp.Length < 2 || !Int64.TryParse(tmp[0], out timestampValue))
+                {
+                    throw new System.Exception("The SSO token is invalid. Check for KEY mismatch.");
+                }
                 var timestamp = tmp[0];
                 var networkalias = tmp[1];
 
                 // Verify that the token is still valid
-                if (!isValidTimeStamp(Convert.ToInt64(timestamp)))
+                if (!isValidTimeStamp(timestampValue))
                 {
                     throw new System.Exception("Credentials have expired.  Correct the time on your SSO server.");
                 }
