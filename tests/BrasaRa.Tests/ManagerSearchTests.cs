@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Security;
 using BrasaRa.DataObjects;
@@ -65,6 +66,30 @@ namespace BrasaRa.Tests
 
             Signed.In(stranger);
             Assert.Throws<SecurityException>(() => new ManagerPlansModel());
+        }
+
+        [Fact]
+        public void PlanStartedTodayIsInTheCurrentYearWhenTheYearStartsLaterInTheCalendar()
+        {
+            var config = new SystemConfiguration();
+            DateTime firstDay = config.FirstDayOfYear;
+            // the stored start keeps no year of its own; 31 December is still to come this year (except on that day)
+            config.FirstDayOfYear = new DateTime(2000, 12, 31);
+            try
+            {
+                User manager = Signed.NewUser("Tove");
+                User report = Signed.NewUser("Ulf", manager.ID);
+                var course = LearnerJobsTests.NewCourse("Negotiation");
+                new TrainingLearningPlans().SaveNewPersonalLearningPlan("Ulf's plan", null, null, new[] { course.ID }, report.ID, 1, false, true, manager.ID);
+                Signed.In(manager);
+
+                var years = new ManagerPlansModel().StatusesForYear;
+                Assert.Contains(years[0].PlanStatuses, s => s.LearningPlanName == "Ulf's plan");
+            }
+            finally
+            {
+                config.FirstDayOfYear = firstDay;
+            }
         }
     }
 }
