@@ -450,7 +450,6 @@ namespace BrasaRa.WebComponents
                 {
                     throw new System.Exception("The SSO token is invalid. Check for KEY mismatch.");
                 }
-                var timestamp = tmp[0];
                 var networkalias = tmp[1];
 
                 // Verify that the token is still valid
