@@ -49,8 +49,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti11
         {
             // Always builds an Lti11Connector whatever T is; the constructor throws
             // ArgumentException when the configuration lacks credentials.
-            T impl = (T)(IEnginePluginImpl)new Lti11Connector(config);
-            return impl;
+            return (T)(IEnginePluginImpl)new Lti11Connector(config);
         }
 
         public IDictionary<string, string> GetPluginDataForAbout(ExternalConfiguration externalConfig)

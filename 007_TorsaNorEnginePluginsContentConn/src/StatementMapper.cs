@@ -503,9 +503,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.OnDemandRegistrationsXapi
 		protected virtual string HashId(string longId)
         {
 			byte[] hash = EncryptUtils.GetSha1Hash(longId);
-			string id = HttpUtilities.Base64UrlEncode(hash);
-
-			return id;
+			return HttpUtilities.Base64UrlEncode(hash);
 		}
     }
 }

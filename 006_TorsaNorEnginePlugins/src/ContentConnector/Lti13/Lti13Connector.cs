@@ -691,9 +691,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 
 		public ICollection<ItemValuePairSchema> GetAdditionalLaunchParameters(string connectorIdForContent) {
 			//As with OAuth, no connector-level information is required to be included into the launch request parameters
-			var itemValuePairSchemaList = new List<ItemValuePairSchema>();
-
-			return itemValuePairSchemaList;
+			return new List<ItemValuePairSchema>();
 		}
 
 		public void OnImported(ImportJobResultSchema importResult, string connectorIdForContent) {

@@ -45,8 +45,7 @@ namespace TorsaNor.Engine.api.implementation
             var parsedConfig = ExternalConfiguration.Create(externalConfig);
             var configRepo = new PluginConfigurationRepository(parsedConfig);
             var lti13Plugin = EnginePluginManager.GetPluginInstance<Lti13Connector>(typeof(Lti13Connector), configRepo, connectorId, parsedConfig);
-            var jwks = lti13Plugin.GetJsonWebKeySet();
-            return jwks;
+            return lti13Plugin.GetJsonWebKeySet();
         }
 
         public void PostRotateConnectorKeys(ExternalConfiguration configuration, string connectorId, RotateKeysSchema rotateKeys)
