@@ -317,7 +317,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 
 		public string GetLtiBaseUrl() {
 			if(PluginConfig.ExternalConfig == null) {
-				ITenantSettings systemSettings = (ITenantSettings)(object)ConfigurationManager.GetSystemSettings();
+				ITenantSettings systemSettings = (ITenantSettings)ConfigurationManager.GetSystemSettings();
 
 				return systemSettings.LtiBaseUrl;
 			}
@@ -340,7 +340,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 				
 				remoteAuthorizationUrl = systemSettings.RemoteDeliverPageUrl;
 			} else {
-				IRegistrationSettings regSettings = (IRegistrationSettings)PluginConfig.ExternalConfig.Settings;
+				IRegistrationSettings regSettings = PluginConfig.ExternalConfig.Settings;
 				
 				remoteAuthorizationUrl = regSettings.RemoteDeliverPageUrl;
 			}
