@@ -648,7 +648,7 @@ namespace TorsaNor.Engine.Plugins.ContentConnector.Lti13 {
 
 			var importedJsonParams = importedParameters["importedParams"].ToString();
 
-			return (Lti13ResourceLinkImportInfo) jsonConverterStrict.DeserializeJSON(importedJsonParams, typeof(Lti13ResourceLinkImportInfo));;
+			return (Lti13ResourceLinkImportInfo) jsonConverterStrict.DeserializeJSON(importedJsonParams, typeof(Lti13ResourceLinkImportInfo));
 		}
 
 		/// <summary>
