@@ -120,7 +120,7 @@ namespace BrasaRa.SDK
             public string Status;
         }
 
-        // ImportModel, ImportResult and ImportResultDetail are built once, in SdkDefaultController.8.cs.
+        // ImportModel, ImportResult and ImportResultDetail are built once, in SdkDefaultController.UserImportExport.cs.
 
         /// <summary>
         /// A minimal endpoint for checking that a token issued for the SDK API is accepted.
