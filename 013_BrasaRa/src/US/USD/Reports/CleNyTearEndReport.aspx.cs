@@ -62,10 +62,10 @@ namespace BrasaRa.US.USD.Reports
       Year = ddlYear.SelectedValue;
       NextYear = (Year.ToInt() + 1).ToString();
 
-      var lbub = TimeZoneUtils.ToUniversalTime(eastern, new DateTime(ddlYear.SelectedValue.ToInt(), 1, 1));
-      var ubub = TimeZoneUtils.ToUniversalTime(eastern, new DateTime(ddlYear.SelectedValue.ToInt() + 1, 1, 1).AddMilliseconds(-10));
+      var startUtc = TimeZoneUtils.ToUniversalTime(eastern, new DateTime(ddlYear.SelectedValue.ToInt(), 1, 1));
+      var endUtc = TimeZoneUtils.ToUniversalTime(eastern, new DateTime(ddlYear.SelectedValue.ToInt() + 1, 1, 1).AddMilliseconds(-10));
 
-      var reportFields = YearEndReportNewYork.GetReportFieldValues(lbub, ubub);
+      var reportFields = YearEndReportNewYork.GetReportFieldValues(startUtc, endUtc);
 
       Label1.Text = reportFields.ProgramsWithFormatOneInNewYork.ToString();
       Label2.Text = reportFields.ProgramsWithFormatOneOutsideNewYork.ToString();
