@@ -78,8 +78,7 @@ namespace BrasaRa.UserControls
 
         protected override DataSet getData(int startingRowNumber, int endingRowNumber, string searchText)
         {
-            DataSet ds = new SSTimeZones().GetPage(startingRowNumber, endingRowNumber, searchText, ShowCurrentServerTimeZone);
-            return ds;
+            return new SSTimeZones().GetPage(startingRowNumber, endingRowNumber, searchText, ShowCurrentServerTimeZone);
         } // function getData
 
         protected override RadComboBoxItem getComboBoxItem(DataRow dataRow)

@@ -170,8 +170,7 @@ namespace BrasaRa.VelnoLia.custom
 
         protected string CurrentUserNetworkAlias()
         {
-            string retVal = BrasaRa.DataObjects.User.GetCurrentUser(true).NetworkAlias;
-            return retVal;
+            return BrasaRa.DataObjects.User.GetCurrentUser(true).NetworkAlias;
         }
 
         protected string CurrentUserEncryptedNetworkAlias()
@@ -182,8 +181,7 @@ namespace BrasaRa.VelnoLia.custom
             var fw = new Framework();
             string authKey = fw.configuration.SharePointAccessID;
 
-            string retVal = Encryption.Encrypt(BrasaRa.DataObjects.User.GetCurrentUser(true).NetworkAlias, authKey);
-            return retVal;
+            return Encryption.Encrypt(BrasaRa.DataObjects.User.GetCurrentUser(true).NetworkAlias, authKey);
         }
 
         protected void UpdateLnkMoreState(string xmlData, string numItemsTag)

@@ -30,8 +30,7 @@ namespace BrasaRa.VelnoLia.custom
         protected override string GetXml(SharePointV2 velreVioWs)
         {
             // Get the XML data from the remote web service
-            string xmlData = velreVioWs.GetMyToDoList(CurrentUserEncryptedNetworkAlias());
-            return xmlData;
+            return velreVioWs.GetMyToDoList(CurrentUserEncryptedNetworkAlias());
         }
 
         protected override string GetXsltUrl()
