@@ -122,8 +122,8 @@ namespace BrasaRa.US.USD {
 
       var asyncUploadConfiguration = radUploadTemplate.CreateDefaultUploadConfiguration<TemplateAsyncUploadConfiguration>();
       var guid = asyncUploadConfiguration.Guid;
-      var t = Paths.GetSignInSheetsTempTemplateFolder() + @"\" + guid;
-      radUploadTemplate.TargetFolder = t;
+      var targetFolder = Paths.GetSignInSheetsTempTemplateFolder() + @"\" + guid;
+      radUploadTemplate.TargetFolder = targetFolder;
     } //Page_Load
 
 
