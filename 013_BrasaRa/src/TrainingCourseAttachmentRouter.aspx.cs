@@ -40,8 +40,8 @@ namespace BrasaRa
 
       // A migrated resource takes precedence. A positive ID redirects to ResourceViewer, and no
       // access is tracked on this page.
-      var n = new TrainingCourseFileAttachments(_trainingCourseID);
-      var nResourceID = n.GetMigratedResourceID(_attachmentID, _trainingCourseContentVersionID);
+      var attachments = new TrainingCourseFileAttachments(_trainingCourseID);
+      var nResourceID = attachments.GetMigratedResourceID(_attachmentID, _trainingCourseContentVersionID);
 
       if (nResourceID > 0)
       {
@@ -61,7 +61,7 @@ namespace BrasaRa
 
       if (_trainingCourseContentVersionID > 0) // If we have some specific Version ID, we need to route to it. This version would have been selected by the date-specific prompt
       {   
-        var dsContent = n.RetrieveContentVersion(_trainingCourseContentVersionID);
+        var dsContent = attachments.RetrieveContentVersion(_trainingCourseContentVersionID);
         // Only the first row of the version lookup is read.
         sDisplayName = dsContent.Tables[0].Rows[0]["DisplayName"].ToString();
         nDisplayedVersionNumber = Convert.ToInt32(dsContent.Tables[0].Rows[0]["VersionNumber"]);
@@ -73,7 +73,7 @@ namespace BrasaRa
         } 
         else
         {
-          sFilePath = n.GetFileURL(dsContent.Tables[0].Rows[0]["FileName"].ToString(), dsContent.Tables[0].Rows[0]["PackageNumber"].ToString()); 
+          sFilePath = attachments.GetFileURL(dsContent.Tables[0].Rows[0]["FileName"].ToString(), dsContent.Tables[0].Rows[0]["PackageNumber"].ToString()); 
         }
       }
       else
@@ -81,7 +81,7 @@ namespace BrasaRa
         // Picks the newest version of the attachment. Filtering on ID and sorting VersionNumber
         // descending puts, say, version 3 ahead of 1 and 2. That row's version ID is what gets
         // tracked.
-        var prDataSet = n.Retrieve(true, true);
+        var prDataSet = attachments.Retrieve(true, true);
         var dvAttachments = prDataSet.Tables[0].DefaultView;
         dvAttachments.RowFilter = string.Format("ID = {0}", _attachmentID);
         dvAttachments.Sort = "VersionNumber DESC";
@@ -99,7 +99,7 @@ namespace BrasaRa
           } 
           else 
           {
-            sFilePath = n.GetFileURL(dvAttachments[0]["FileName"].ToString(), dvAttachments[0]["PackageNumber"].ToString());
+            sFilePath = attachments.GetFileURL(dvAttachments[0]["FileName"].ToString(), dvAttachments[0]["PackageNumber"].ToString());
           }
         };
       }
