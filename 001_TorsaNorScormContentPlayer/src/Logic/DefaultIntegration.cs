@@ -1550,8 +1550,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
         /// <returns></returns>
         public virtual string GetScormEngineUtilsUrl(ExternalConfiguration config)
         {
-            var val = GetScormEngineUrl("EngineUtilsHelperUrl", "EngineUtilsHelper");
-            return val;
+            return GetScormEngineUrl("EngineUtilsHelperUrl", "EngineUtilsHelper");
         }
 
         /// <summary>
@@ -1597,15 +1596,13 @@ namespace TorsaNor.ScormContentPlayer.Logic
         public virtual string GetUrlToScormResultsProcessor(ExternalRegistrationId externalReg,
             HttpRequest requestContext, ExternalConfiguration externalConfig)
         {
-            var val = GetScormEngineUrl("ScormResultProcessorUrl", "RecordResults");
-            return val;
+            return GetScormEngineUrl("ScormResultProcessorUrl", "RecordResults");
         }
 
         public virtual string GetUrlToServerLoggerPage(ExternalRegistrationId externalReg,
             HttpRequest requestContext, ExternalConfiguration externalConfig)
         {
-            var val = GetScormEngineUrl("ServerLoggerUrl", "Logger");
-            return val;
+            return GetScormEngineUrl("ServerLoggerUrl", "Logger");
         }
 
         /// <summary>
@@ -2246,8 +2243,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
             string partialFilePath = filePathToContent.Substring(contentRoot.Length);
             partialFilePath = partialFilePath.Replace(Path.DirectorySeparatorChar, '/');
-            var retVal = webPath + partialFilePath;
-            return retVal;
+            return webPath + partialFilePath;
         }
 
         /// <summary>

@@ -180,8 +180,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                     if (returnEmptyElements ||
                         !XmlUtils.IsEmptyElement(imChild))
                     {
-                        XmlElement maybe = (XmlElement) imChild;
-                        return maybe;
+                        return (XmlElement) imChild;
                     }
                 }
             }
@@ -199,8 +198,7 @@ namespace TorsaNor.ScormContentPlayer.Logic
                     if(returnEmptyElements ||
                         !XmlUtils.IsEmptyElement(imChild))
                     {
-                        XmlElement maybe = (XmlElement)imChild;
-                        return maybe;
+                        return (XmlElement)imChild;
                     }
                 }
             }

@@ -236,8 +236,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
             }
 
             // Only the first row is used if several match.
-            LaunchInfo retVal = CreateLaunchInfoFromRow(rows[0]);
-            return retVal;
+            return CreateLaunchInfoFromRow(rows[0]);
         }
 
         /// <summary>

@@ -490,8 +490,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan {
             else {
                 expected = CollectionUtils.AsCollection<String>(StatementQueryExpectedParameterKeysQuery);
             }
-            StatementQueryObject obj = StatementQueryObject.Create(version, converter, GetExpectedParameters(expected, parameters));
-            return obj;
+            return StatementQueryObject.Create(version, converter, GetExpectedParameters(expected, parameters));
         }
 
         private StatementQueryObject BuildStatementQueryObjectFromRequest() {

@@ -152,8 +152,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
                     from1.Add(key, from2[key]);
                 }
             }
-            string result = Converter.SerializeToJSON(from1);
-            return result;
+            return Converter.SerializeToJSON(from1);
         }
         #endregion
 

@@ -456,9 +456,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.V09
 			{
 				throw new HttpException(405, "Method " + method + " not valid for given URL");
 			}
-			string retStr = Converter.SerializeToJSON(
+			return Converter.SerializeToJSON(
 				context.TinCanImplementation.GetActivity(GetParamValue("activityId")), prettyPrintJson);
-			return retStr;
 		}
 
 		private string ProcessActorProfileRequest()
