@@ -60,8 +60,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Batching.Observers
             string progressMessage = "";
             // Progress is kept in tenths of a percent, so 0.4567 becomes 456 and is shown as
             // "45.6%".
-            int tmp = (int)(1000d * overallProgress);
-            progressMessage = tmp.ToString();
+            int tenthsOfPercent = (int)(1000d * overallProgress);
+            progressMessage = tenthsOfPercent.ToString();
             // This assumes at least two digits; a value below 10 (under 1%) such as 7 becomes
             // ".7%", and 0 would make the substring length negative.
             progressMessage = progressMessage.Substring(0, progressMessage.Length - 1) + "." +
