@@ -10,7 +10,7 @@ namespace TorsaNor.Engine.api.module
     {
         // (declared once, in CoursesModule.cs) private ICourses _implementation;
 
-        private object cb(dynamic parameters)
+        private object GetCourseVersions(dynamic parameters)
         {
             string courseId = NancyHelper.GetStringValueOrFirstValue(parameters.courseId, "courseId");
             string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");

@@ -14,7 +14,7 @@ namespace TorsaNor.Engine.api.module
             Post["/{tenant}/courses/importJobs"] = parameters => PostCoursesImportJobs(parameters);
             Get["/{tenant}/courses/importLink"] = parameters => GetCoursesImportLink(parameters);
             Delete["/{tenant}/courses/{courseId}"] = parameters => DeleteCourse(parameters);
-            Get["/{tenant}/courses/{courseId}/versions"] = parameters => cb(parameters);
+            Get["/{tenant}/courses/{courseId}/versions"] = parameters => GetCourseVersions(parameters);
             Get["/{tenant}/courses/{courseId}/detail"] = parameters => GetCourseDetail(parameters);
             Get["/{tenant}/courses/{courseId}/title"] = parameters => GetCourseTitle(parameters);
             Put["/{tenant}/courses/{courseId}/title"] = parameters => PutCustomCourseTitle(parameters);

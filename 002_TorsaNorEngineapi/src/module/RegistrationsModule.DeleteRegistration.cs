@@ -9,7 +9,7 @@ namespace TorsaNor.Engine.api.module {
         //implementation setup
         // (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
-        private dynamic cs(dynamic parameters) {
+        private dynamic DeleteRegistration(dynamic parameters) {
             string registrationId = NancyHelper.GetStringValueOrFirstValue(parameters.registrationId, "registrationId");
             string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");
             string configuration = "";

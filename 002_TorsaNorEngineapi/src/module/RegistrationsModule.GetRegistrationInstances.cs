@@ -12,7 +12,7 @@ namespace TorsaNor.Engine.api.module
         /// Returns the JSON list of instances for one registration in one tenant, with status 200
         /// whenever the call below returns.
         /// </summary>
-        private object df(object parameters)
+        private object GetRegistrationInstances(object parameters)
         {
             string parsedRegistrationId =
                 (string)NancyHelper.GetStringValueOrFirstValue(((dynamic)parameters).registrationId,

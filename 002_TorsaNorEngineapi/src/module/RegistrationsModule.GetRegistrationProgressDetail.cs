@@ -17,7 +17,7 @@ namespace TorsaNor.Engine.api.module
 		/// tenant, the query may add an instance number and a configuration string, and the
 		/// response is the progress detail as JSON with status 200.
 		/// </summary>
-		private dynamic getRegistrationProgress_1_parameters(dynamic parameters)
+		private dynamic GetRegistrationProgressDetail(dynamic parameters)
 		{
 			string registrationIdStringVal = NancyHelper.GetStringValueOrFirstValue(parameters.registrationId, "registrationId");
 			string tenantValue = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");

@@ -11,7 +11,7 @@ namespace TorsaNor.Engine.api.module
 	{
 		// (declared once, in RegistrationsModule.cs) private IRegistrations _implementation;
 
-		private object cu(dynamic parameters)
+		private object PostRegistrationConfiguration(dynamic parameters)
 		{
 			// Settings are bound from the request body before the route and query values are read.
 			SettingsPostSchema settings = this.Bind<SettingsPostSchema>();

@@ -17,7 +17,7 @@ namespace TorsaNor.Engine.api.module
         /// Enrolls a learner, answering 204 on success; form posts carry registration, packageId
         /// and forCredit, other bodies are bound as a full registration record.
         /// </summary>
-        private dynamic dl(dynamic parameters)
+        private dynamic PostRegistrations(dynamic parameters)
         {
             // Only an exact match takes the form path, so a content type carrying a charset
             // parameter falls through to JSON binding.
