@@ -437,8 +437,7 @@ namespace TorsaNor.Engine.api.implementation
                 ThreadUtil.ThreadPoolRun(this);
             }
 
-            ImportJobResultSchema result = CheckResult(cfg, Id);
-            return result;
+            return CheckResult(cfg, Id);
         }
 
         public override void DoRun()

@@ -480,8 +480,7 @@ namespace TorsaNor.Engine.api.implementation
             var launchThreadId = Guid.NewGuid().ToString();
             var learner = new Learner(learnerId, firstName, lastName);
             var type = new DispatchType(dispatchType);
-            var response = GetDispatchLaunchPage(configuration, dispatchId, learner, pipeUrl, redirectUrl, regId, type, launchThreadId);
-            return response;
+            return GetDispatchLaunchPage(configuration, dispatchId, learner, pipeUrl, redirectUrl, regId, type, launchThreadId);
         }
 
         public LaunchPageResponseSchema GetDispatchLaunchPage(ExternalConfiguration configuration, string dispatchId, Learner learner, string pipeUrl, string redirectUrl, String regId, DispatchType type, string launchThreadId)

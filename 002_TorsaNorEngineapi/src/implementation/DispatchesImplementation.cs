@@ -259,8 +259,7 @@ namespace TorsaNor.Engine.api.implementation
             message.Append("<span style=\"font-size:0.8em\">Error Details: ");
             message.Append(ex.Message);
             message.Append("</span>");
-            LaunchPageResponse resp = new LaunchPageResponse("Launch Error", "Oops!", message.ToString(), pipeUrl, errorCode);
-            return resp;
+            return new LaunchPageResponse("Launch Error", "Oops!", message.ToString(), pipeUrl, errorCode);
         }
     }
 

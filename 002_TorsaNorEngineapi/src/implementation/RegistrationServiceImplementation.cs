@@ -1013,8 +1013,7 @@ namespace TorsaNor.Engine.api.implementation
                 rowJoins = "INNER JOIN ScormApiRegToLearner rl ON rl.engine_tenant_id = sr.engine_tenant_id AND rl.api_registration_id = sr.api_registration_id";
             }
 
-            DbRow[] rows = dh.ExecuteSQLReturnDbRows(string.Format(rowSql, rowJoins, regIdParams), rowsParams);
-            return rows;
+            return dh.ExecuteSQLReturnDbRows(string.Format(rowSql, rowJoins, regIdParams), rowsParams);
         }
 
         private RegistrationSchema buildRegistrationObject(IDataHelper dh, string schemaPrefix, DbRow row, ExternalConfiguration externalConfig, bool includeChild, bool includeInteractions, bool includeRuntime)

@@ -99,8 +99,7 @@ namespace com.torsanor.scormengine.dispatch.db
 
             var rows = dataHelper.ExecuteSQLReturnDbRows(sqlQuery, parameters);
             DispatchValidationHelper.ValidateExactlyOneRow(rows, ValidationMessageType, apiId, true);
-            var value = GetDispatchFromDbRow(rows[0], rows[0].GetString("tenant_name"), apiId);
-            return value;
+            return GetDispatchFromDbRow(rows[0], rows[0].GetString("tenant_name"), apiId);
         }
 
         /// <summary>
