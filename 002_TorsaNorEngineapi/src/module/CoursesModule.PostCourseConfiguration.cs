@@ -25,16 +25,16 @@ namespace TorsaNor.Engine.api.module
         /// </summary>
         private dynamic PostCourseConfiguration(dynamic parameters)
         {
-            var p = this.Bind<SettingsPostSchema>();
+            var settings = this.Bind<SettingsPostSchema>();
             string courseId = NancyHelper.GetStringValueOrFirstValue(parameters.courseId, "courseId");
             string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");
 
             // Stays -1 when the query has no version, and that value is passed on to
             // postCourseConfiguration.
-            long appId = -1;
+            long version = -1;
             if (Request.Query.version.HasValue)
             {
-                appId = Request.Query.version;
+                version = Request.Query.version;
             }
 
             // With no configuration in the query, an empty string is parsed together with the
@@ -51,7 +51,7 @@ namespace TorsaNor.Engine.api.module
             // above, so it depends on that configuration.
             var packageId = ExternalIdHelper.ParseExternalPackageId(courseId, config, ExternalIdHelper.Mode.Resource);
 
-            _implementation.postCourseConfiguration(config, packageId, p, appId);
+            _implementation.postCourseConfiguration(config, packageId, settings, version);
 
             return HttpStatusCode.NoContent;
         }

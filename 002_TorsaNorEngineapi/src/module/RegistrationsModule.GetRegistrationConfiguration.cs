@@ -24,10 +24,10 @@ namespace TorsaNor.Engine.api.module
 			string tenant = NancyHelper.GetStringValueOrFirstValue(parameters.tenant, "tenant");
 			// -1 stands for no attempt instance; it is passed on unchanged when the query omits
 			// "instance".
-			long timeout = -1;
+			long instance = -1;
 			if(Request.Query.instance.HasValue)
 			{
-				timeout = Request.Query.instance;
+				instance = Request.Query.instance;
 			}
 
 			string configData = "";
@@ -41,7 +41,7 @@ namespace TorsaNor.Engine.api.module
 			// parser as an empty string.
 			var configuration = ExternalIdHelper.ParseExternalConfiguration(configData, tenant);
 			var identification = ExternalIdHelper.ParseExternalRegistrationId(registrationId, configuration, ExternalIdHelper.Mode.Resource);
-			return Response.AsJson(_implementation.getRegistrationConfiguration(configuration, timeout, identification));
+			return Response.AsJson(_implementation.getRegistrationConfiguration(configuration, instance, identification));
 		}
 	}
 }

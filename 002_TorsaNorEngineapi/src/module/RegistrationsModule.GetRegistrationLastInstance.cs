@@ -25,9 +25,9 @@ namespace TorsaNor.Engine.api.module {
             // The configuration is parsed before the registration id because the id is interpreted
             // relative to it, in resource mode.
             var externalConfiguration = ExternalIdHelper.ParseExternalConfiguration(configuration, tenant);
-            var vals = ExternalIdHelper.ParseExternalRegistrationId(registrationId, externalConfiguration, ExternalIdHelper.Mode.Resource);
+            var externalRegistrationId = ExternalIdHelper.ParseExternalRegistrationId(registrationId, externalConfiguration, ExternalIdHelper.Mode.Resource);
 
-            return Response.AsJson(_implementation.getRegistrationLastInstance(externalConfiguration, vals), HttpStatusCode.OK);
+            return Response.AsJson(_implementation.getRegistrationLastInstance(externalConfiguration, externalRegistrationId), HttpStatusCode.OK);
         }
     }
 }

@@ -33,16 +33,16 @@ namespace TorsaNor.Engine.api.module
 			}
 			// Stays -1 when no instance is given in the query, so the implementation receives -1
 			// for an unlimited request.
-			long limit = -1;
+			long instance = -1;
 			if ((Request.Query.instance).HasValue)
 			{
-				limit = (long)Request.Query.instance;
+				instance = (long)Request.Query.instance;
 			}
 			// The configuration must be parsed before the registration id, because the id is
 			// resolved against it.
 			ExternalConfiguration configuration = ExternalIdHelper.ParseExternalConfiguration(configurationText, tenant);
 			ExternalRegistrationId id = ExternalIdHelper.ParseExternalRegistrationId(registrationId, configuration, ExternalIdHelper.Mode.Resource);
-			return Response.AsJson<LaunchHistoryListSchema>(_implementation.getRegistrationLaunchHistory(configuration, includeLog, limit, id), HttpStatusCode.OK);
+			return Response.AsJson<LaunchHistoryListSchema>(_implementation.getRegistrationLaunchHistory(configuration, includeLog, instance, id), HttpStatusCode.OK);
 		}
 	}
 }

@@ -43,12 +43,12 @@ namespace TorsaNor.Engine.api.module
 
             // -1 is passed on when no instance query parameter is given, so the implementation
             // receives a sentinel instead of a nullable value.
-            long timestamp = -1;
+            long instance = -1;
             if (Request.Query.instance.HasValue)
             {
                 // The instance query value is assigned straight to a long through Nancy's dynamic
                 // conversion; a non-numeric value fails here rather than being ignored.
-                timestamp = Request.Query.instance;
+                instance = Request.Query.instance;
             }
 
             // An absent configuration query parameter becomes an empty string, not null, before it
@@ -67,7 +67,7 @@ namespace TorsaNor.Engine.api.module
 
             
             return Response.AsJson(
-                _implementation.getRegistrationXapiRegistrationId(externalConfig, timestamp, id)
+                _implementation.getRegistrationXapiRegistrationId(externalConfig, instance, id)
                 
             );
         }
