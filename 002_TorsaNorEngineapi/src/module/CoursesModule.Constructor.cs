@@ -29,7 +29,7 @@ namespace TorsaNor.Engine.api.module {
 
                 TorsaNor.ScormContentPlayer.Logic.ExternalConfiguration externalConfiguration = TorsaNor.Engine.api.implementation.ExternalIdHelper.ParseExternalConfiguration(externalConfigurationString, tenant);
 
-                return Response.AsJson(_implementation.getCoursesImportJobs(externalConfiguration, importJobId)).WithStatusCode(200);
+                return Response.AsJson(_implementation.getCoursesImportJobs(externalConfiguration, importJobId)).WithStatusCode(HttpStatusCode.OK);
             };
 
             Get["/{tenant}/courses/{courseId}"] = parameters => {
@@ -46,7 +46,7 @@ namespace TorsaNor.Engine.api.module {
                 // configuration must be parsed first.
                 TorsaNor.ScormContentPlayer.Logic.ExternalPackageId externalId = TorsaNor.Engine.api.implementation.ExternalIdHelper.ParseExternalPackageId(courseId, externalConfiguration, TorsaNor.Engine.api.implementation.ExternalIdHelper.Mode.Resource);
 
-                return Response.AsJson(_implementation.getCourseLastVersion(externalConfiguration, externalId)).WithStatusCode(200);
+                return Response.AsJson(_implementation.getCourseLastVersion(externalConfiguration, externalId)).WithStatusCode(HttpStatusCode.OK);
             };
 
             RegisterHandlerRoutes();
