@@ -303,8 +303,8 @@ namespace TorsaNor.Engine.api.implementation
                 // repeated.
                 var dbRow = rows[apiResultLimit - 1];
                 var ts = dbRow.GetDateTime("update_dt");
-                var gp = dbRow.GetString("scorm_package_id");
-                var token = new MoreToken(ts, gp);
+                var scormPackageId = dbRow.GetString("scorm_package_id");
+                var token = new MoreToken(ts, scormPackageId);
                 var serialized = token.Serialize();
                 retVal.More = serialized;
             }
@@ -696,7 +696,7 @@ namespace TorsaNor.Engine.api.implementation
             ZonedDateTime? since, ZonedDateTime? until, string more, bool? getCount, bool justLatestVersion,
             int? limit = null)
         {
-            var ep = extCfg.CreateDataHelper();
+            var dataHelper = extCfg.CreateDataHelper();
 
             var parameters = new ArrayList();
 
@@ -754,7 +754,7 @@ namespace TorsaNor.Engine.api.implementation
 
             // The row cap passed down is limit + 1 so callers can detect a further page. When no
             // limit is given the cap is 0, which the paged caller never passes.
-            return ep.ExecuteSQLReturnDbRows(
+            return dataHelper.ExecuteSQLReturnDbRows(
                 query, parameters, (limit == null ? 0 : limit + 1).Value, 1);
         }
 
@@ -909,7 +909,7 @@ namespace TorsaNor.Engine.api.implementation
         private IDictionary<string, DbRow> getCoursesData(
             ExternalConfiguration extCfg, IList<string> ids, bool getCount)
         {
-            var ep = extCfg.CreateDataHelper();
+            var dataHelper = extCfg.CreateDataHelper();
 
             // create this to describe additional parameters
             var extPackageIdObj = Implementation.GetExternalPackageIdObject();
@@ -967,7 +967,7 @@ namespace TorsaNor.Engine.api.implementation
                 {4}",
                 columnNames, useRegistrationCountJoin, idList, versionIdSubSelect, groupBy);
 
-            var rows = ep.ExecuteSQLReturnDbRows(
+            var rows = dataHelper.ExecuteSQLReturnDbRows(
                 query, parameters);
 
             // Only list packages that exist (fail fast)
