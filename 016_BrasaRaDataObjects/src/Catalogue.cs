@@ -151,7 +151,7 @@ namespace BrasaRa.DataObjects
                 {
                     var latest = dc.TrainingCourseCompletions.Where(c => c.TrainingCourseID == trainingCourseId && c.UserID == userId)
                         .OrderByDescending(c => c.DateCompleted).FirstOrDefault();
-                    return latest != null && (latest.TrainingCourseCompletionStatusID == 101 || latest.TrainingCourseCompletionStatusID == 102);
+                    return latest != null && (latest.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || latest.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed);
                 }
             }
         }

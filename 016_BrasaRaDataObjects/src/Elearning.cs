@@ -130,7 +130,7 @@ namespace BrasaRa.DataObjects
             {
                 return (from a in dc.Scorm_SS_Completions
                         join tc in dc.TrainingCourses on a.training_course_id equals tc.ID
-                        where a.user_id == userId && !a.Dropped && (a.CompletionStatusID == 100 || a.CompletionStatusID == 104)
+                        where a.user_id == userId && !a.Dropped && (a.CompletionStatusID == (int)TrainingCourseCompletionStatuses.Started || a.CompletionStatusID == (int)TrainingCourseCompletionStatuses.Suspended)
                         select new IncompleteElearning { TrainingCourseID = tc.ID, SSID = a.ID, TCCOID = -1, CourseName = tc.Title }).ToList();
             }
         }

@@ -317,7 +317,7 @@ namespace BrasaRa.DataObjects.Entities
         {
             var done = dc.CourseDatas.Where(d => d.UserID == userId && d.DateCompleted != null && courseIds.Contains(d.CreditCourseID)).Select(d => d.CreditCourseID).ToList();
             done.AddRange(dc.TrainingCourseCompletions.Where(c => c.UserID == userId && courseIds.Contains(c.TrainingCourseID)
-                && (c.TrainingCourseCompletionStatusID == 101 || c.TrainingCourseCompletionStatusID == 102)).Select(c => c.TrainingCourseID).ToList());
+                && (c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed)).Select(c => c.TrainingCourseID).ToList());
             return done.Distinct().ToList();
         }
 

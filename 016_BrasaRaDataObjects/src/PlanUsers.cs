@@ -73,7 +73,7 @@ namespace BrasaRa.DataObjects
                 var planCourses = dc.LearningPlanCourses.Where(c => planIds.Contains(c.LearningPlanID)).ToList();
                 var userIds = rows.Select(r => r.u.ID).Distinct().ToList();
                 var courseIds = planCourses.Select(c => c.TrainingCourseID).Distinct().ToList();
-                var completed = dc.TrainingCourseCompletions.Where(c => userIds.Contains(c.UserID) && courseIds.Contains(c.TrainingCourseID) && (c.TrainingCourseCompletionStatusID == 101 || c.TrainingCourseCompletionStatusID == 102))
+                var completed = dc.TrainingCourseCompletions.Where(c => userIds.Contains(c.UserID) && courseIds.Contains(c.TrainingCourseID) && (c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed))
                     .Select(c => new { c.UserID, c.TrainingCourseID }).ToList();
 
                 IEnumerable<PlanUser> users = rows.Select(r =>

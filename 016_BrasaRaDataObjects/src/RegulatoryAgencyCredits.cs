@@ -33,7 +33,7 @@ namespace BrasaRa.DataObjects
                                    join tc in dc.TrainingCourses on c.TrainingCourseID equals tc.ID
                                    join cc in dc.TrainingCourseCredits on tc.ID equals cc.TrainingCourseID
                                    join cr in dc.RegulatoryAgencyCredits on cc.CreditID equals cr.ID
-                                   where c.UserID == userId && (c.TrainingCourseCompletionStatusID == 101 || c.TrainingCourseCompletionStatusID == 102)
+                                   where c.UserID == userId && (c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed)
                                          && c.DateCompleted >= fromDate && c.DateCompleted <= toDate
                                    select new Award
                                    {

@@ -83,7 +83,7 @@ namespace BrasaRa.DataObjects
                         {
                             return "0";
                         }
-                        bool done = latest.TrainingCourseCompletionStatusID == 101 || latest.TrainingCourseCompletionStatusID == 102;
+                        bool done = latest.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || latest.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed;
                         return (done ? "1" : "0") + latest.TrainingCourseCompletionStatusID;
                     })));
                 return ds;

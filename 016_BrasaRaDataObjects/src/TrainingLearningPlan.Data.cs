@@ -120,7 +120,7 @@ namespace BrasaRa.DataObjects
                     return 0;
                 }
                 int done = dc.TrainingCourseCompletions.Where(c => c.UserID == _userId && courses.Contains(c.TrainingCourseID) && c.DateCompleted <= asOfUtc
-                    && (c.TrainingCourseCompletionStatusID == 101 || c.TrainingCourseCompletionStatusID == 102)).Select(c => c.TrainingCourseID).Distinct().Count();
+                    && (c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed)).Select(c => c.TrainingCourseID).Distinct().Count();
                 return done * 100 / courses.Count;
             }
         }

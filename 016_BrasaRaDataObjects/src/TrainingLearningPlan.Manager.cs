@@ -232,7 +232,7 @@ namespace BrasaRa.DataObjects.Entities
             {
                 int userId = enrolment.UserID;
                 int enrolmentId = enrolment.ID;
-                var done = dc.TrainingCourseCompletions.Where(c => c.UserID == userId && courses.Contains(c.TrainingCourseID) && (c.TrainingCourseCompletionStatusID == 101 || c.TrainingCourseCompletionStatusID == 102))
+                var done = dc.TrainingCourseCompletions.Where(c => c.UserID == userId && courses.Contains(c.TrainingCourseID) && (c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed))
                     .Select(c => new { c.TrainingCourseID, c.DateCompleted }).ToList();
                 bool complete = courses.Count > 0 && courses.All(c => done.Any(d => d.TrainingCourseID == c));
                 var period = dc.LearningPlanEnrolledUserPeriods.Where(p => p.LearningPlanEnrolledUserID == enrolmentId).OrderByDescending(p => p.StartDate).FirstOrDefault();

@@ -65,11 +65,11 @@ namespace BrasaRa.DataObjects
                                   select new { c, tc, s };
                 if (status == 2)
                 {
-                    completions = completions.Where(x => x.c.TrainingCourseCompletionStatusID == 101 || x.c.TrainingCourseCompletionStatusID == 102);
+                    completions = completions.Where(x => x.c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || x.c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed);
                 }
                 else if (status == 1)
                 {
-                    completions = completions.Where(x => x.c.TrainingCourseCompletionStatusID != 101 && x.c.TrainingCourseCompletionStatusID != 102);
+                    completions = completions.Where(x => x.c.TrainingCourseCompletionStatusID != (int)TrainingCourseCompletion.CompletionStatus.Complete && x.c.TrainingCourseCompletionStatusID != (int)TrainingCourseCompletion.CompletionStatus.Passed);
                 }
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {

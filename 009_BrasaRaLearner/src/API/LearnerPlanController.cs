@@ -57,7 +57,7 @@ namespace BrasaRa.Learner.API
 					ID = courseId,
 					Title = row["Title"].ToString(),
 					Status = transcript == null ? DataUtils.GetGlobalResource("NotStarted") : transcript.Status,
-					Completed = transcript != null && (transcript.StatusId == 101 || transcript.StatusId == 102)
+					Completed = transcript != null && (transcript.StatusId == (int)TrainingCourseCompletionStatuses.Completed || transcript.StatusId == (int)TrainingCourseCompletionStatuses.Passed)
 					};
 				}).ToList();
 			return new PlanDetails

@@ -212,7 +212,7 @@ namespace BrasaRa.Learner.Models
 			// Only standby rows or rows with completion status 2 are read. Status 2 counts as
 			// registered.
 			var registeredEvents = dc.TrainingCourseScheduleRegistrants.Where(r => r.UserID == query.Learner.ID && (r.OnStandBy || r.CourseCompletionStatusID == 2)).Select(r => new { CalendarEventID = r.CalendarEventID, OnStandBy = r.OnStandBy, IsRegistered = r.CourseCompletionStatusID == 2 }).ToArray();
-			var courseCompletions = dc.TrainingCourseCompletions.Where(r => r.UserID == query.Learner.ID && r.TrainingCourseCompletionStatusID == 101).Select(r => new { TrainingCourseID = r.TrainingCourseID }).ToArray();
+			var courseCompletions = dc.TrainingCourseCompletions.Where(r => r.UserID == query.Learner.ID && r.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete).Select(r => new { TrainingCourseID = r.TrainingCourseID }).ToArray();
 
 			// Seats are counted per event from registrants who are neither on standby nor event
 			// contacts; an event with no registrants gets an empty group, so a zero capacity still

@@ -37,7 +37,7 @@ namespace BrasaRa.Manager.Models
 
         internal static bool IsCompleted(int statusId)
         {
-            return statusId == 101 || statusId == 102;
+            return statusId == (int)TrainingCourseCompletionStatuses.Completed || statusId == (int)TrainingCourseCompletionStatuses.Passed;
         }
 
         private static List<Course> GetCourses(int managerId, int depth, int location, string department, string searchText)
