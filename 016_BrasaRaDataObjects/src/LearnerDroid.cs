@@ -370,7 +370,7 @@ namespace BrasaRa.DataObjects.Entities
             Match call = Regex.Match(query, @"^\s*\[?(\w+)\]?\s*(.*)$");
             var arguments = new List<string>();
             var result = new List<T>();
-            DbConnection connection = (DbConnection)table.Context.Connection;
+            DbConnection connection = table.Context.Connection;
             bool opened = connection.State != ConnectionState.Open;
             if (opened)
             {
