@@ -476,9 +476,7 @@ namespace BrasaRa.WebComponents
             var keyBytes = new byte[new System.Security.Cryptography.RijndaelManaged().KeySize / 8];
             provider.GetBytes(keyBytes);
 
-            var keyString = Convert.ToBase64String(keyBytes);
-
-            return keyString;
+            return Convert.ToBase64String(keyBytes);
         }
     }
 }

@@ -103,8 +103,7 @@ namespace BrasaRa.DataObjects
                     table.Rows.Add(row["CreditID"], row["CreditName"], row["CreditsAwarded"], row["Date"], learner.FullName, learner.UserID);
                 }
             }
-            var view = new DataView(table) { Sort = "DateAwarded DESC" };
-            return view;
+            return new DataView(table) { Sort = "DateAwarded DESC" };
         }
     }
 }

@@ -25,11 +25,10 @@ namespace BrasaRa.Learner.API
 			)
 			{
 			int userId = User.CurrentUserID;
-			LearnerCompletionsModel retval = new LearnerCompletionsModel()
+			return new LearnerCompletionsModel()
 				{
 				Completions = DataObjects.Completions.RetrieveAll("", searchText, sort, order, page, false, false, userId, approvals).ToList()
 				};
-			return retval;
 			}
 		}
 	}

@@ -151,9 +151,7 @@ namespace BrasaRa.Learner.Models
 
       var plans = PlanUsers.Get(o);
 
-      var plansList = plans.Users.ToList();
-
-      return plansList;
+      return plans.Users.ToList();
     }
 
     /// <summary>

@@ -770,14 +770,13 @@ namespace BrasaRa.Learner.Models
 
         public static object GetGenericContentCompletions(int courseID, User u)
         {
-            var results = Database.DataContext().TrainingCourseCompletionOverrides.Where(completion => completion.UserID == u.ID && completion.TrainingCourseID == courseID).OrderBy(completion => completion.Date)
+            return Database.DataContext().TrainingCourseCompletionOverrides.Where(completion => completion.UserID == u.ID && completion.TrainingCourseID == courseID).OrderBy(completion => completion.Date)
                 .Select(completion => new
                 {
                     id = completion.ID,
                     completion_date = DataUtils.GetShortMonthDateTimeString(TimeZoneUtils.ToLocalTime(u.ssTimeZone, completion.Date)),
                     status = completion.TrainingCourseCompletionStatusID
                 }).ToList();
-            return results;
         }
 
         public static void SaveToExistingLearningPlan(int learningPlanID, int trainingCourseID)
@@ -895,8 +894,7 @@ namespace BrasaRa.Learner.Models
             }
 
             var parenthetical = lastBiggestInteger < 2 ? "" : string.Format(" {0}", lastBiggestInteger);
-            var finalName = defaultLearningPlanNameStart + parenthetical + defaultLearningPlanNameEnd;
-            return finalName;
+            return defaultLearningPlanNameStart + parenthetical + defaultLearningPlanNameEnd;
         }
 
     } // end class

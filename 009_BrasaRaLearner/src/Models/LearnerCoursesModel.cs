@@ -188,10 +188,8 @@ namespace BrasaRa.Learner.Models
             List<int> userAudienceIds = dc.UserAudiences.Where(ua => ua.UserID == userId).Select(ua => ua.AudienceID).ToList();
 
             //Filter LINQ to SQL query to show courses for current user
-            IQueryable<TrainingCourse> courses = dc.TrainingCourses.Where(tc => tc.IsActive && !tc.Deleted && !tc.Disabled)
+            return dc.TrainingCourses.Where(tc => tc.IsActive && !tc.Deleted && !tc.Disabled)
                 .Where(tc => tc.TrainingCourseAudiences.Any(tca => userAudienceIds.Contains(tca.AudienceID) || tca.AudienceID == -9999));
-
-            return courses;
         }
 
         public static List<Course> GetCourses(List<int> courseTypes, List<int> sponsors, List<int> audiences, List<int> tags, List<int> credits, string searchText, int page, int pageSize, string sort, string order, DataContext dc = null)

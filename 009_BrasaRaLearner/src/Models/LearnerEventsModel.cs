@@ -164,9 +164,7 @@ namespace BrasaRa.Learner.Models
 			}
 			// Days are grouped under a "MonthName Year" key, and months without any events are
 			// dropped, so the result can be empty even when days exist.
-			var monthsList = scrubDays.GroupBy(d => $"{d.NameOfMonth} {d.Year}").Select(g => new Month { Name = g.Key, Days = g.ToList() }).Where(m => m.Days.SelectMany(d => d.Events).Any()).ToList();
-
-			return monthsList;
+			return scrubDays.GroupBy(d => $"{d.NameOfMonth} {d.Year}").Select(g => new Month { Name = g.Key, Days = g.ToList() }).Where(m => m.Days.SelectMany(d => d.Events).Any()).ToList();
 		}
 
 		static List<CalendarEvent> GetEventsForUser(User u, DateTime startDate, DateTime endDate, int locationID, string sponsors, string tags, string audiences, string credits, string searchText, BrasaRa.DataObjects.Entities.CalendarEvent.Type type)

@@ -23,10 +23,9 @@ namespace BrasaRa.Learner.Models
         /// </summary>
         public static IEnumerable GetLearningPlans(string search, int recordLimit)
         {
-            var plans = Database.DataContext().LearningPlans
+            return Database.DataContext().LearningPlans
                 .Where(plan => plan.Name.Contains(search) && plan.Public && !plan.IsPersonal).OrderBy(plan => plan.Name)
                 .Select(plan => new {id = plan.ID, text = plan.Name}).Take(recordLimit);
-            return plans;
         }
 
         public static IEnumerable GetCalendarEvents(string search, int recordLimit)
@@ -40,7 +39,7 @@ namespace BrasaRa.Learner.Models
                 .Where(a => a.StartTime != null);
             // The start time is shown in the current user's time zone, giving labels like "<date>
             // -- Title: Location".
-            var calendarEvents = calendarEventsFoo.Select(a =>
+            return calendarEventsFoo.Select(a =>
                 new
                 {
                     id = a.calendarEvent.CalendarEventID,
@@ -49,15 +48,13 @@ namespace BrasaRa.Learner.Models
                         a.calendarEvent.Title, a.calendarEvent.OfficeLocation)
                 })   
                 .Take(recordLimit);
-
-            return calendarEvents;
         }
 
         public static IEnumerable GetTrainingCourses(string search, int recordLimit)
         {
             // The search runs on the same "Prefix-Number: Title" label that is shown, so typing
             // part of "HR-101: Intro" finds the course.
-            var courses = Database.DataContext().TrainingCourses
+            return Database.DataContext().TrainingCourses
                 .Where(course =>
                     (course.Prefix + "-" + course.Number + ": " + course.Title).Contains(search) &&
                     course.IsActive && !course.Deleted)
@@ -66,7 +63,6 @@ namespace BrasaRa.Learner.Models
                 .ThenBy(course => course.Title)
                 .Select(course => new {id = course.ID, text = course.Prefix + "-" + course.Number + ": " + course.Title})
                 .Take(recordLimit);
-            return courses;
         }
 
         /// <summary>

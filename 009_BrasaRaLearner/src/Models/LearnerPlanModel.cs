@@ -19,9 +19,7 @@ namespace BrasaRa.Learner.Models
             // unreadable IDs match each other and that course is left out.
             var existingCourses = coursesInPlan.RetrieveTrainingCourses().Tables[0].Rows.Cast<DataRow>().Select(row => row["TrainingCourseID"].ToInt(-1)).ToList();
             var tc = new TrainingCourses();
-            var courses = tc.RetrieveListForLearner().Tables[0].Rows.Cast<DataRow>().Where(row => !existingCourses.Contains(row["ID"].ToInt(-1))).Select(row => new Courses { Text = row["fullname"].ToString(), Value = row["ID"].ToInt(-1) }).ToList();
-
-            return courses;
+            return tc.RetrieveListForLearner().Tables[0].Rows.Cast<DataRow>().Where(row => !existingCourses.Contains(row["ID"].ToInt(-1))).Select(row => new Courses { Text = row["fullname"].ToString(), Value = row["ID"].ToInt(-1) }).ToList();
         }
 
         public class Courses

@@ -19,9 +19,7 @@ namespace BrasaRa.Manager.API
                 throw new SecurityException("You do not have access to the manager functions ");
             }
 
-            var model = new ManagerApprovalsModel(depth, location, status, searchText, sort, page);
-
-            return model;
+            return new ManagerApprovalsModel(depth, location, status, searchText, sort, page);
         }
 
         [HttpGet]

@@ -113,9 +113,7 @@ namespace BrasaRa.Manager.API
                 var tagsList = tags.Split(',').ToList();
                 courses = courses.Where((c) =>
                 {
-                    var tag = Tags.RetrieveAllForTrainingCourse(((string)c.id).ToInt(), false, false).Any((t) => (tagsList.Contains(t.ID.ToString())));
-
-                    return tag;
+                    return Tags.RetrieveAllForTrainingCourse(((string)c.id).ToInt(), false, false).Any((t) => (tagsList.Contains(t.ID.ToString())));
                 }).ToList();
             }
 
@@ -125,9 +123,8 @@ namespace BrasaRa.Manager.API
 
                 courses = courses.Where((c) =>
                 {
-                    var sponsor = (from DataRow d in new Departments().RetrieveAllForTrainingCourse(((string)c.id).ToInt(), true).Tables[0].AsEnumerable().ToList()
-                                   select d).Any((d) => (sponsorsList.Contains(d["DepartmentID"].ToString())));
-                    return sponsor;
+                    return (from DataRow d in new Departments().RetrieveAllForTrainingCourse(((string)c.id).ToInt(), true).Tables[0].AsEnumerable().ToList()
+                            select d).Any((d) => (sponsorsList.Contains(d["DepartmentID"].ToString())));
                 }).ToList();
             }
 

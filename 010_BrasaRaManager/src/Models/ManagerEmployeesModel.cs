@@ -26,7 +26,7 @@ namespace BrasaRa.Manager.Models
         {
             var managerId = User.CurrentUserID;
             // Pages are a fixed 40 learners long.
-            var employees = UserManagers.RetrieveLearners(managerId, includeDirectReportsOnly, searchText, locationID, audienceID, page, 40)
+            return UserManagers.RetrieveLearners(managerId, includeDirectReportsOnly, searchText, locationID, audienceID, page, 40)
                     .Select(u => new Employee
                     {
                         ID = u.UserID.ToInt(-1),
@@ -34,7 +34,6 @@ namespace BrasaRa.Manager.Models
                         PictureURL = User.Get(u.UserID.ToInt(-1), true).GetCurrentPictureURL()
                     })
                     .ToList();
-            return employees;
         }
 
         public class Employee

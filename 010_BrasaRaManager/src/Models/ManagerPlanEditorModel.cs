@@ -199,11 +199,9 @@ namespace BrasaRa.Manager.Models
             // A deadline of 31 December names the plan for that single year, e.g. "2024"; any
             // other deadline names a span ending in its year, e.g. 30 June 2025 gives 2024 and
             // 2025 as the two format arguments.
-            var defaultName = defaultDeadlineDate.Month != 12 || defaultDeadlineDate.Day != 31
+            return defaultDeadlineDate.Month != 12 || defaultDeadlineDate.Day != 31
                     ? string.Format(newPlanBaseName + " " + DataUtils.GetGlobalResource("ForXMinusY"), defaultDeadlineDate.Year - 1, defaultDeadlineDate.Year)
                     : string.Format(newPlanBaseName + " " + DataUtils.GetGlobalResource("ForX"), defaultDeadlineDate.Year);
-
-            return defaultName;
         }
 
         public static List<Employee> GetEmployeesForReview(string employeeIDsString, string startDateStringLocalizedToPlan, string deadlineType, string deadlineDateStringLocalizedToPlan, int plusDays, string customFieldID)

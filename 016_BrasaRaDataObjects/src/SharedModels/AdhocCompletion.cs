@@ -48,7 +48,7 @@ namespace BrasaRa.DataObjects.SharedModels
             User user = User.Get(userId, true);
             using (DataContext dc = Database.DataContext())
             {
-                var model = new Model
+                return new Model
                 {
                     Id = completionId,
                     UserId = null,
@@ -61,7 +61,6 @@ namespace BrasaRa.DataObjects.SharedModels
                     ApprovalRequest = approvalRequest,
                     RegulatoryAgenciesForEditing = Agencies(dc, agencyIds ?? new List<int>(), new List<AdhocCompletionCredit>())
                 };
-                return model;
             }
         }
 
