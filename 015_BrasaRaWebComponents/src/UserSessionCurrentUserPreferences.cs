@@ -23,9 +23,9 @@ namespace BrasaRa.WebComponents
                 {
                     try
                     {
-                        var user1 = new User();
+                        var user = new User();
 
-                        this["CurrentUser_Preferences_TrainingCourseFiltersMRU"] = user1.Preferences(UserId(), "TrainingCourseFiltersMRU");
+                        this["CurrentUser_Preferences_TrainingCourseFiltersMRU"] = user.Preferences(UserId(), "TrainingCourseFiltersMRU");
 
                     }
                     catch
@@ -37,9 +37,9 @@ namespace BrasaRa.WebComponents
             }
             set
             {
-                var user1 = new User();
+                var user = new User();
 
-                user1.Preferences(UserId(), "TrainingCourseFiltersMRU", value.ToString());
+                user.Preferences(UserId(), "TrainingCourseFiltersMRU", value.ToString());
 
                 this["CurrentUser_Preferences_TrainingCourseFiltersMRU"] = value;
             }

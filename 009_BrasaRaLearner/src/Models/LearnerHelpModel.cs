@@ -33,13 +33,13 @@ namespace BrasaRa.Learner.Models
             var user = User.GetCurrentUser(true);
             // Events without a start time are dropped here, which keeps the DateTime cast below
             // from failing.
-            var calendarEventsFoo = Database.DataContext().CalendarEvents_RetrieveFuture(false)
+            var eventsWithStartTime = Database.DataContext().CalendarEvents_RetrieveFuture(false)
                 .Where(calendarEvent => calendarEvent.Title.Contains(search))
                 .Select(calendarEvent => new {calendarEvent, calendarEvent.StartTime })
                 .Where(a => a.StartTime != null);
             // The start time is shown in the current user's time zone, giving labels like "<date>
             // -- Title: Location".
-            return calendarEventsFoo.Select(a =>
+            return eventsWithStartTime.Select(a =>
                 new
                 {
                     id = a.calendarEvent.CalendarEventID,

@@ -320,7 +320,7 @@ namespace VelreVio.Learner.API
 
 
 
-			var userInformationtemp = dc.DataImportUsers.Where(u => u.ID == BrasaRa.DataObjects.User.CurrentUserID)
+			var userInformation = dc.DataImportUsers.Where(u => u.ID == BrasaRa.DataObjects.User.CurrentUserID)
 							.Select(u1 => new { u1.FirstName, u1.LastName, EmailAddress = u1.EMail })
 									.FirstOrDefault();
 
@@ -356,7 +356,7 @@ namespace VelreVio.Learner.API
 
 			var externalUnpaidAssignmentPolicy = DataObjects.Users.HasExternalUnpaidAssignmentPolicy(userID);
 
-			r.Initialize(userInformationtemp.FirstName, userInformationtemp.LastName, userInformationtemp.EmailAddress);
+			r.Initialize(userInformation.FirstName, userInformation.LastName, userInformation.EmailAddress);
 
 			r.Latest_Course = ((mostRecentCourse == null) ? "" : string.Format("{0}{1}: {2}", mostRecentCourse.Prefix, mostRecentCourseNum, mostRecentCourse.Title));
 
