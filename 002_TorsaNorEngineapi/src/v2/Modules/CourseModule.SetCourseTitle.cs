@@ -9,7 +9,7 @@ namespace TorsaNor.Engine.api.v2.Modules
 {
     public sealed partial class CourseModule : NancyModule 
     {
-        private sealed partial class q
+        private sealed partial class RouteHandlers
         {
             /// <summary>
             /// Handles PUT /courses/{courseId}/title. Every value read from the request is checked
@@ -21,9 +21,9 @@ namespace TorsaNor.Engine.api.v2.Modules
                 metadata.AuthMethods.Add(AuthType.BASIC, new OperationAuthMetadata(new string[0]));
                 // OAuth callers need a scope from this list, while basic auth lists none.
                 metadata.AuthMethods.Add(AuthType.OAUTHV2, new OperationAuthMetadata(new string[] {"write:course", "write"}));
-                var engineTenantName = ExternalIdHelper.GetConfigForTenantName(Parameters.ValueOf<string>(parameters, caa.Context.Request, "engineTenantName", ParameterType.Header));
-                var courseId = Parameters.ValueOf<string>(parameters, caa.Context.Request, "courseId", ParameterType.Path);
-                var title = caa.Bind<TitleSchema>();
+                var engineTenantName = ExternalIdHelper.GetConfigForTenantName(Parameters.ValueOf<string>(parameters, module.Context.Request, "engineTenantName", ParameterType.Header));
+                var courseId = Parameters.ValueOf<string>(parameters, module.Context.Request, "courseId", ParameterType.Path);
+                var title = module.Bind<TitleSchema>();
                 Preconditions.IsNotNull(engineTenantName, "Required parameter: 'engineTenantName' is missing at 'SetCourseTitle'");
                 metadata.AddParameter("engineTenantName", engineTenantName);
                 Preconditions.IsNotNull(courseId, "Required parameter: 'courseId' is missing at 'SetCourseTitle'");
@@ -32,7 +32,7 @@ namespace TorsaNor.Engine.api.v2.Modules
                 metadata.AddParameter("title", title);
                 // The Before hook gets the full metadata, including every parameter added above,
                 // so it must run after all the checks.
-                ApiCallHooks.Before(metadata, Parameters.ValueOf<string>(parameters, caa.Context.Request, "authorization", ParameterType.Header));
+                ApiCallHooks.Before(metadata, Parameters.ValueOf<string>(parameters, module.Context.Request, "authorization", ParameterType.Header));
                 service.SetCourseTitle(engineTenantName, courseId, title);
                 var preResponseProcessed = new Response(){ StatusCode = HttpStatusCode.NoContent, ContentType = "application/json" };
                 // The After hook runs only when the rename returns without throwing, and before

@@ -10,13 +10,13 @@ namespace TorsaNor.Engine.api.v2.Modules
     
     public sealed partial class CourseModule: NancyModule
     {
-        private sealed partial class q
+        private sealed partial class RouteHandlers
         {
             /// <summary>
             /// Handles the asset upload route; every required input is checked before the service
             /// call, so a missing one stops the request before any hook or upload runs.
             /// </summary>
-            public object cbe(dynamic parameters)
+            public object UploadCourseVersionAssetFile(dynamic parameters)
             {
                 var op = new OperationMetaData("UploadCourseVersionAssetFile", "/courses/{courseId}/versions/{versionId}/asset/upload", "Post");
                 // Basic auth is listed with no scopes, while Bearer tokens need "write:course" or
@@ -26,16 +26,16 @@ namespace TorsaNor.Engine.api.v2.Modules
                     "write:course", 
                     "write"}));
 
-                var engineTenantName = ExternalIdHelper.GetConfigForTenantName(Parameters.ValueOf<string>(parameters, caa.Context.Request, "engineTenantName", ParameterType.Header));
-                var courseId = Parameters.ValueOf<string>(parameters, caa.Context.Request, "courseId", ParameterType.Path);
-                var versionId = Parameters.ValueOf<int?>(parameters, caa.Context.Request, "versionId", ParameterType.Path);
-                var destination = Parameters.ValueOf<string>(parameters, caa.Context.Request, "destination", ParameterType.FormData);
+                var engineTenantName = ExternalIdHelper.GetConfigForTenantName(Parameters.ValueOf<string>(parameters, module.Context.Request, "engineTenantName", ParameterType.Header));
+                var courseId = Parameters.ValueOf<string>(parameters, module.Context.Request, "courseId", ParameterType.Path);
+                var versionId = Parameters.ValueOf<int?>(parameters, module.Context.Request, "versionId", ParameterType.Path);
+                var destination = Parameters.ValueOf<string>(parameters, module.Context.Request, "destination", ParameterType.FormData);
                 // Only the first uploaded file is used; any further files in the request are
                 // ignored, and with none both the stream and its name stay null.
-                var upload = caa.Request.Files.FirstOrDefault();
+                var upload = module.Request.Files.FirstOrDefault();
                 var destinationFile = upload == null ? null : upload.Value;
                 var destinationFileName = upload == null ? null : upload.Name;
-                var updateAssetPolicy = Parameters.ValueOf<string>(parameters, caa.Context.Request, "updateAssetPolicy", ParameterType.Query);
+                var updateAssetPolicy = Parameters.ValueOf<string>(parameters, module.Context.Request, "updateAssetPolicy", ParameterType.Query);
                 // A query without updateAssetPolicy is treated as "lax".
                 updateAssetPolicy = TorsaNor.Engine.api.util.RequestHelper.ApplyDefault(updateAssetPolicy, "lax");
                 
@@ -55,8 +55,8 @@ namespace TorsaNor.Engine.api.v2.Modules
 
                 // Before runs only after all checks pass, and After runs only if the upload call
                 // returns without throwing.
-                ApiCallHooks.Before(op, Parameters.ValueOf<string>(parameters, caa.Context.Request, "authorization", ParameterType.Header));
-                Response resp = FormatterExtensions.AsJson(caa.Response, service.UploadCourseVersionAssetFile(engineTenantName, courseId, versionId, destination, destinationFile, FormDataContentDisposition.FromDerivedFileName(destinationFileName), updateAssetPolicy));
+                ApiCallHooks.Before(op, Parameters.ValueOf<string>(parameters, module.Context.Request, "authorization", ParameterType.Header));
+                Response resp = FormatterExtensions.AsJson(module.Response, service.UploadCourseVersionAssetFile(engineTenantName, courseId, versionId, destination, destinationFile, FormDataContentDisposition.FromDerivedFileName(destinationFileName), updateAssetPolicy));
                 ApiCallHooks.After(op);
                 return resp;
             }
