@@ -413,7 +413,7 @@ namespace BrasaRa.Instructor.Models
         {
             var users = UserNames(dc);
             var courses = CourseNames(dc);
-            var completed = new HashSet<Tuple<int, int>>(dc.TrainingCourseCompletions.Where(c => c.TrainingCourseCompletionStatusID == 101 || c.TrainingCourseCompletionStatusID == 102)
+            var completed = new HashSet<Tuple<int, int>>(dc.TrainingCourseCompletions.Where(c => c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Complete || c.TrainingCourseCompletionStatusID == (int)TrainingCourseCompletion.CompletionStatus.Passed)
                 .Select(c => new { c.UserID, c.TrainingCourseID }).ToList().Select(c => Tuple.Create(c.UserID, c.TrainingCourseID)));
             var userAudiences = dc.UserAudiences.ToList();
             return dc.TrainingCourseAudiences.Where(a => f.CourseID == null || a.TrainingCourseID == f.CourseID).ToList()
