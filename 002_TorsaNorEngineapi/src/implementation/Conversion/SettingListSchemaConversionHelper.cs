@@ -37,14 +37,14 @@ namespace TorsaNor.Engine.api.implementation.Conversion
             if (src == null) { return null; }
             V1.ConfigListSchema v1 = new V1.ConfigListSchema();
 
-            // With null or zero SettingItems, ConfigurationItems stays null. Items go through SettingItemConversionHelper,
-            // which keeps only Id, so values are dropped in this direction.
+            // With null or zero SettingItems, ConfigurationItems stays null.
             if (src.SettingItems != null && src.SettingItems.Count > 0)
             {
                 v1.ConfigurationItems = new List<V1.ConfigurationItem>(); 
                 for (int i = 0; i < src.SettingItems.Count; ++i)
                 {
-                    v1.ConfigurationItems.Add(SettingItemConversionHelper.ToV1(src.SettingItems[i]));
+                    // The V2 EffectiveValue becomes Value in V1.
+                    v1.ConfigurationItems.Add(new V1.ConfigurationItem() { Id = src.SettingItems[i].Id, Value = src.SettingItems[i].EffectiveValue });
                 }
             }
 
