@@ -12,15 +12,15 @@
         <div id="errorFreeContent" runat="server">
             <h1>SCORM Debugger</h1>
             <table>
-                <tr><th>Course</th><td><%: BrasaRa.Instructor.SCORM.Debugger.CourseName %></td></tr>
-                <tr><th>Learner</th><td><%: BrasaRa.Instructor.SCORM.Debugger.LearnerName %></td></tr>
-                <tr><th>Package</th><td><%: BrasaRa.Instructor.SCORM.Debugger.PackageName %></td></tr>
+                <tr><th>Course</th><td><%: CourseName %></td></tr>
+                <tr><th>Learner</th><td><%: LearnerName %></td></tr>
+                <tr><th>Package</th><td><%: PackageName %></td></tr>
                 <tr><th>Completion</th><td><%: RegistrationSummary == null ? "" : RegistrationSummary.CompletionStatus.ToString() %></td></tr>
                 <tr><th>Success</th><td><%: RegistrationSummary == null ? "" : RegistrationSummary.SuccessStatus.ToString() %></td></tr>
                 <tr><th>Score</th><td><%: RegistrationSummary == null || !RegistrationSummary.ScoreIsKnown ? "" : RegistrationSummary.Score.ToString() %></td></tr>
                 <tr><th>Time tracked by the engine (s)</th><td><%: RegistrationSummary == null ? "" : RegistrationSummary.TotalSecondsTracked.ToString() %></td></tr>
-                <tr><th>Time rolled up to the LMS (s)</th><td><%: BrasaRa.Instructor.SCORM.Debugger.TotalSecondsTracked %></td></tr>
-                <tr><th>Suspend data</th><td><%: BrasaRa.Instructor.SCORM.Debugger.SuspendData %></td></tr>
+                <tr><th>Time rolled up to the LMS (s)</th><td><%: TotalSecondsTracked %></td></tr>
+                <tr><th>Suspend data</th><td><%: SuspendData %></td></tr>
             </table>
             <p id="deletedRecordsWarning" runat="server" visible="false">Note: no launch of this registration is recorded around its first access; its course or launch records may have been deleted.</p>
             <h2>Launch History</h2>

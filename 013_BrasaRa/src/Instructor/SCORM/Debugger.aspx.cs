@@ -13,11 +13,11 @@ namespace BrasaRa.Instructor.SCORM
     public partial class Debugger : Page
     {
         public RegistrationSummary RegistrationSummary;
-        public static string CourseName = "";
-        public static string LearnerName = "";
-        public static string PackageName = "";
-        public static string SuspendData = "";
-        public static long TotalSecondsTracked;
+        public string CourseName = "";
+        public string LearnerName = "";
+        public string PackageName = "";
+        public string SuspendData = "";
+        public long TotalSecondsTracked;
 
         protected void Page_Load(object sender, EventArgs e)
         {
