@@ -20,7 +20,14 @@ namespace BrasaRa
             {
                 Server.Transfer("AccessDenied.aspx");
             }
-            var sr = File.OpenText(Server.MapPath(target));
+            // Only stored messages in the site's Data folder are served.
+            var dataFolder = Path.GetFullPath(Server.MapPath("~/Data")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var path = Path.GetFullPath(Server.MapPath(target));
+            if (!path.StartsWith(dataFolder, StringComparison.OrdinalIgnoreCase))
+            {
+                Server.Transfer("AccessDenied.aspx");
+            }
+            var sr = File.OpenText(path);
             var data = sr.ReadToEnd();
             sr.Close();
             Response.Clear();
