@@ -303,6 +303,11 @@ namespace BrasaRa.spoc
         protected static XmlReader GetXslt(string xsltUrl)
         {
             XmlReader result = null;
+            // only the site's own stylesheets, in its Anonymous folder, where the web parts keep them
+            if (!new Uri(xsltUrl).AbsoluteUri.StartsWith(Paths.VelreVioUrl() + "/Anonymous/", StringComparison.OrdinalIgnoreCase))
+            {
+                throw new ArgumentException("The stylesheet is not one of the site's: " + xsltUrl);
+            }
             var webRequest = WebRequest.Create(xsltUrl);
             webRequest.Credentials = CredentialCache.DefaultCredentials;
 
