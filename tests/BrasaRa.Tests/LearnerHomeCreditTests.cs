@@ -203,5 +203,29 @@ namespace BrasaRa.Tests
             Assert.Equal(1, screen.Learning_Plans_Count);
             Assert.Equal(1, screen.Events_Count);
         }
+
+        [Fact]
+        public void MobileStartScreenMarksAComingAnnouncementSeenAndOpensAgainAfterwards()
+        {
+            User learner = Signed.NewUser("Nils");
+            DateTime announced = DateTime.UtcNow.Date.AddDays(2);
+            using (var dc = Database.DataContext())
+            {
+                dc.DataImportUserAnnouncedUpdates.InsertOnSubmit(new DataImportUserAnnouncedUpdate { ID = learner.ID, CurrentAnnouncedTime = announced });
+                dc.SubmitChanges();
+            }
+            Signed.In(learner);
+            System.Web.HttpContext.Current.Application["ObjectDataSource"] = new SchoolCenterPortalPrototypeObjectDataSource();
+            System.Web.HttpContext.Current.Application["EventsKickstarterData"] = Database.LinqDataContext();
+
+            new VelreVio.Learner.API.LearnerDroidController().Get();
+            Assert.Equal("Nils", new VelreVio.Learner.API.LearnerDroidController().Get().First_Name);
+            using (var dc = Database.DataContext())
+            {
+                var seen = dc.DataImportUserAnnouncedUpdates.Single(a => a.ID == learner.ID);
+                Assert.Null(seen.CurrentAnnouncedTime);
+                Assert.Equal(announced, seen.LastSeenTime);
+            }
+        }
     }
 }

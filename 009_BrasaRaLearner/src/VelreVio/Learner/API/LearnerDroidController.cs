@@ -302,14 +302,13 @@ namespace VelreVio.Learner.API
 			Model r = new Model();
 			
 			DataObjects.Entities.DataContext dc =  new DataObjects.Entities.DataContext(DataObjects.Database.DataContext());
-			dc.ObjectTrackingEnabled = false;
 
 
 
 			DataObjects.Entities.DataImportUserAnnouncedUpdate userannouncedupdate = dc.DataImportUserAnnouncedUpdates.SingleOrDefault(m => m.ID == BrasaRa.DataObjects.User.CurrentUserID);
 			if (userannouncedupdate != null)
 				{
-				DateTime announce = DateTime.Parse(userannouncedupdate.CurrentAnnouncedTime.ToString());
+				DateTime announce = Convert.ToDateTime(userannouncedupdate.CurrentAnnouncedTime);
 				if (new BaseMethods().GetRemainingDuration(DateTime.UtcNow, announce) > 0)
 					{
 					userannouncedupdate.LastSeenTime = Convert.ToDateTime(userannouncedupdate.CurrentAnnouncedTime);
@@ -317,6 +316,7 @@ namespace VelreVio.Learner.API
 					dc.SubmitChanges();
 					}
 				}
+			dc.ObjectTrackingEnabled = false;
 
 
 
