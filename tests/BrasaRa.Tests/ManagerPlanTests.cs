@@ -93,6 +93,27 @@ namespace BrasaRa.Tests
         }
 
         [Fact]
+        public void ManagersChangeToTheCopiesOfAPlanLeavesAnotherManagersPlanAsItWas()
+        {
+            User manager = Signed.NewUser("Fred");
+            User report = Signed.NewUser("Gina", manager.ID);
+            User otherManager = Signed.NewUser("Hugo");
+            User otherReport = Signed.NewUser("Ines", otherManager.ID);
+            var first = LearnerJobsTests.NewCourse("Copies 1");
+            var second = LearnerJobsTests.NewCourse("Copies 2");
+            var plans = new TrainingLearningPlans();
+            int mine = plans.SaveNewPersonalLearningPlan("Q1 plan", DateTime.UtcNow.Date, null, new[] { first.ID }, report.ID, 0, false, true, manager.ID);
+            int theirs = plans.SaveNewPersonalLearningPlan("Q1 plan", DateTime.UtcNow.Date, null, new[] { first.ID }, otherReport.ID, 0, false, true, otherManager.ID);
+            Signed.In(manager);
+
+            Assert.ThrowsAny<Exception>(() => new ManagerPlanEditController().DuplicateChanges(new Manager.Models.ManagerPlanEditModel.DuplicateUpdates { ID = mine, Name = "Q1 onboarding", Courses = new System.Collections.Generic.List<int> { second.ID }, DuplicatePlans = new System.Collections.Generic.List<int> { theirs } }));
+            var plan = new TrainingLearningPlan();
+            plan.Retrieve(theirs);
+            Assert.Equal("Q1 plan", plan.Name);
+            Assert.Equal(new[] { first.ID }, plan.RetrieveTrainingCourses().Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => r["TrainingCourseID"].ToInt()).ToArray());
+        }
+
+        [Fact]
         public void ManagerPlansListThePlansStartedWhenAReportHasAPlanStartingNextYear()
         {
             User manager = Signed.NewUser("Vera");

@@ -377,6 +377,14 @@ namespace BrasaRa.Manager.Models
                 var pln = new TrainingLearningPlan();
                 if (pln.Retrieve(planID))
                 {
+                    if (!pln.IsPersonal)
+                    {
+                        throw new Exception("Only personal learning plans may be edited by a manager.");
+                    }
+                    if (pln.UserIDCreatedBy != impersonatingUserID)
+                    {
+                        throw new Exception("The specified manager does not have access to this personal plan.");
+                    }
                     if (name.Length > 0)
                     {
                         pln.Name = name;
