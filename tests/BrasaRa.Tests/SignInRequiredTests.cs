@@ -23,7 +23,7 @@ namespace BrasaRa.Tests
             {
                 HttpResponseMessage learner = client.GetAsync("http://127.0.0.1/api/LearnerCourses/Get").Result;
                 Assert.Equal(HttpStatusCode.Unauthorized, learner.StatusCode);
-                HttpResponseMessage manager = client.GetAsync("http://127.0.0.1/api/ManagerApprovals/ApproveAll").Result;
+                HttpResponseMessage manager = client.PostAsync("http://127.0.0.1/api/ManagerApprovals/ApproveAll", null).Result;
                 Assert.Equal(HttpStatusCode.Unauthorized, manager.StatusCode);
             }
         }

@@ -35,7 +35,7 @@ namespace BrasaRa.Manager.API
             TrainingApprovals.DenyAllPending(user.ID, reason, null);
         }
 
-        [HttpGet]
+        [HttpPost]
         public void ApproveAll()
         {
             var user = User.GetCurrentUser(true);
