@@ -52,8 +52,8 @@ namespace BrasaRa.DataObjects
         }
 
         /// <summary>
-        /// Queues one e-mail per recipient, addressed to them; the background job sends them. A recipient without a message (the
-        /// preview gives one per plan) gets their plan's. Pending enrolment notices are cleared once queued.
+        /// Queues one e-mail per recipient, addressed to them; the background job sends them. A recipient without a message gets
+        /// their plan's. Pending enrolment notices are cleared once queued.
         /// </summary>
         public static void QueueNotificationsToBeSent(DataContext dc, string senderName, int senderUserId, List<Recipient> recipients, LearningPlanChangeSummary changeSummary)
         {

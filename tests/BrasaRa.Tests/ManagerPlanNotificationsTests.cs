@@ -44,5 +44,29 @@ namespace BrasaRa.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ThePreviewOfANewPlanShowsEachEmployeeTheMessageForTheirPlan()
+        {
+            User manager = Signed.NewUser("Gus");
+            User first = Signed.NewUser("Hana", manager.ID);
+            User second = Signed.NewUser("Ivan", manager.ID);
+            var course = LearnerJobsTests.NewCourse("Ropes");
+            Signed.In(manager);
+
+            var preview = new ManagerPlanCreateController().CreateNewPlan(new ManagerPlanEditorModel.PlanToSave
+            {
+                Name = "Rope access",
+                SelectedCourses = new List<ManagerPlanEditorModel.Course> { new ManagerPlanEditorModel.Course { ID = course.ID } },
+                SelectedEmployees = new List<ManagerPlanEditorModel.Employee> { new ManagerPlanEditorModel.Employee { ID = first.ID }, new ManagerPlanEditorModel.Employee { ID = second.ID } }
+            });
+
+            Assert.Equal(2, preview.Recipients.Count);
+            foreach (var recipient in preview.Recipients)
+            {
+                Assert.Contains("Rope access", recipient.Subject);
+                Assert.Contains("learner/plans/" + recipient.PlanID + "\"", recipient.MessageBody);
+            }
+        }
     }
 }

@@ -17,7 +17,9 @@ namespace BrasaRa.Manager.Models
     {
       var recipients = new List<DataObjects.TrainingLearningPlans.Recipient>();
 
-      var prevPlanName = string.Empty;
+      var prevPlanID = -1;
+      var subject = string.Empty;
+      var body = string.Empty;
 
       foreach (int planID in planIDs)
       {
@@ -46,15 +48,12 @@ namespace BrasaRa.Manager.Models
           if (learnerIDs != null && !learnerIDs.Contains(dr["UserID"].ToInt(-1)))
             continue;
 
-          var subject = string.Empty;
-          var body = string.Empty;
-
-          if (plan.Name != prevPlanName)
+          if (plan.ID != prevPlanID)
           {
             DataObjects.LearningPlanUtils.GetNotificationMessageTemplates(notificationType, userID, plan, changeSummary, 
               managerID, true, out subject, out body);
 
-            prevPlanName = plan.Name;
+            prevPlanID = plan.ID;
           }
 
           recipients.Add(new DataObjects.TrainingLearningPlans.Recipient
