@@ -22,7 +22,7 @@ namespace BrasaRa.Manager.API
             return new ManagerApprovalsModel(depth, location, status, searchText, sort, page);
         }
 
-        [HttpGet]
+        [HttpPost]
         public void DenyAll(string reason)
         {
             var user = User.GetCurrentUser(true);
@@ -48,7 +48,7 @@ namespace BrasaRa.Manager.API
             TrainingApprovals.ApproveAllPending(user.ID, null);
         }
 
-        [HttpGet]
+        [HttpPost]
         public void Deny([FromUri]int[] ids, string reason)
         {
             foreach (var id in ids)
@@ -61,7 +61,7 @@ namespace BrasaRa.Manager.API
             }
         }
 
-        [HttpGet]
+        [HttpPost]
         public void Approve([FromUri]int[] ids)
         {
             foreach (var id in ids)
