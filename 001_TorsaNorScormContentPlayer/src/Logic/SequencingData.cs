@@ -621,14 +621,15 @@ namespace TorsaNor.ScormContentPlayer.Logic
 
                             if (!problemFound)
                             {
+                                SequencingRulesElementInfo ruleInfo = elementInfo;
                                 // This rule has a type set on it.  Make sure that it matches the one referenced by the current element
                                 if (seqRule.RuleType.Value != (SequencingRuleContextValue)de.Key && seqRule.RuleType.Value != SequencingRuleContextValue.UNKNOWN)
                                 {
                                     this.AddParserWarning(Integration.Implementation.GetString(ImportHelper.GetError(ErrorCodes.SequencingActionDoesNotMatchRuleTypeError), seqRule.Action.ToString(), elementInfo.elementName));
-                                    // use the rule's own type instead
-                                    elementInfo = (SequencingRulesElementInfo)sequencingRuleElementTypes[seqRule.RuleType.Value];
+                                    // use the rule's own type instead, for this rule only
+                                    ruleInfo = (SequencingRulesElementInfo)sequencingRuleElementTypes[seqRule.RuleType.Value];
                                 }
-                                elementInfo.tempSequencingRulesArrayList.Add(seqRule);
+                                ruleInfo.tempSequencingRulesArrayList.Add(seqRule);
                             }
                             // Rollup runs even for rules rejected above.
                             Rollup(seqRule);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using TorsaNor.ScormContentPlayer.Logic;
 using Xunit;
 
@@ -43,6 +44,24 @@ namespace TorsaNor.Engine.Tests.Core
             Assert.Equal(LearningStandardValue.SCORM_12, ManifestFactory.DetermineManifestType(WritePackage(Scorm12)).Value);
             Assert.Equal(LearningStandardValue.SCORM_2004_3RD_EDITION, ManifestFactory.DetermineManifestType(WritePackage(Scorm2004("2004 3rd Edition"))).Value);
             Assert.Equal(LearningStandardValue.SCORM_2004_4TH_EDITION, ManifestFactory.DetermineManifestType(WritePackage(Scorm2004("2004 4th Edition"))).Value);
+        }
+
+        [Fact]
+        public void RulesAfterAMisplacedRuleStayInTheirOwnList()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            // The first precondition rule carries a postcondition action and is filed as one; the next is a plain precondition rule.
+            string path = WritePackage(Scorm2004("2004 4th Edition").Replace("<title>Lesson</title></item>",
+                "<title>Lesson</title><imsss:sequencing><imsss:sequencingRules>" +
+                "<imsss:preConditionRule><imsss:ruleConditions><imsss:ruleCondition condition='satisfied'/></imsss:ruleConditions><imsss:ruleAction action='exitParent'/></imsss:preConditionRule>" +
+                "<imsss:preConditionRule><imsss:ruleConditions><imsss:ruleCondition condition='attempted'/></imsss:ruleConditions><imsss:ruleAction action='skip'/></imsss:preConditionRule>" +
+                "</imsss:sequencingRules></imsss:sequencing></item>"));
+
+            var manifest = (ScormManifest)Import.Implementation.ParseManifest(path, config);
+            SequencingData sequencing = manifest.Organizations[0].Children[0].SequencingData;
+
+            Assert.Equal(new[] { SequencingActionValue.SKIP }, sequencing.PreConditionSequencingRules.Select(r => r.Action.Value).ToArray());
+            Assert.Equal(new[] { SequencingActionValue.EXIT_PARENT }, sequencing.PostConditionSequencingRules.Select(r => r.Action.Value).ToArray());
         }
 
         [Fact]
