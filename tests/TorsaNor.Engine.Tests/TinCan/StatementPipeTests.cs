@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using LocalServices;
@@ -84,6 +85,69 @@ namespace TorsaNor.Engine.Tests.TinCan
                 Assert.All(forwarded, s => Assert.Null(s["authority"]));
 
                 new XapiServiceImplementation().DeleteStatementPipe(config, pipe.Result);
+            }
+        }
+
+        [Fact]
+        public void APipeForwardsAStoredAttachmentByteForByte()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            TCAPIContext context = Integration.Implementation.TinCanBuildContext(config, true);
+            var storage = context.TinCanImplementation.GetStorageFacilities();
+            var provider = new ActivityProvider { Id = Key, Secret = Secret, AuthType = ActivityProviderAuthType.BASICAUTH, Enabled = true };
+            provider.Name = new LangDictionary("en", "Pipe client");
+            storage.SaveActivityProviders(new[] { provider });
+            storage.SaveActivityProviderPermissions(new Dictionary<string, TinCanPermissions> { { Key, TinCanPermissions.GetRootPermissions() } });
+
+            // A text file saved with a byte order mark, as many editors save one.
+            byte[] content = Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes("hello")).ToArray();
+            string sha2;
+            using (var sha = SHA256.Create())
+            {
+                sha2 = string.Concat(sha.ComputeHash(content).Select(b => b.ToString("x2")));
+            }
+            string activity = "http://example.com/activities/piped-" + Guid.NewGuid().ToString("N");
+            string statement = "{\"actor\":{\"mbox\":\"mailto:learner@example.com\"},\"verb\":{\"id\":\"http://adlnet.gov/expapi/verbs/attempted\"},\"object\":{\"id\":\"" + activity + "\"}," +
+                "\"attachments\":[{\"usageType\":\"http://example.com/usage\",\"display\":{\"en\":\"notes\"},\"contentType\":\"text/plain\",\"length\":" + content.Length + ",\"sha2\":\"" + sha2 + "\"}]}";
+            var posted = HttpHarness.Send("POST", "/lrs/statements", null, new Dictionary<string, string>
+            {
+                { "X-Experience-API-Version", "1.0.3" }, { "Authorization", Basic(Key, Secret) }, { "Content-Type", "multipart/mixed; boundary=part" },
+            }, "--part\r\nContent-Type: application/json\r\n\r\n" + statement + "\r\n--part\r\nContent-Type: text/plain\r\nContent-Transfer-Encoding: binary\r\n" +
+               "X-Experience-API-Hash: " + sha2 + "\r\n\r\n\uFEFFhello\r\n--part--\r\n");
+            Assert.True(200 == posted.Status, posted.Status + ": " + posted.Body);
+
+            int port = FreePort();
+            var remote = new HttpListener();
+            remote.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            remote.Start();
+            try
+            {
+                var received = System.Threading.Tasks.Task.Run(() =>
+                {
+                    HttpListenerContext exchange = remote.GetContext();
+                    var body = new System.IO.MemoryStream();
+                    exchange.Request.InputStream.CopyTo(body);
+                    byte[] answer = Encoding.UTF8.GetBytes("[]");
+                    exchange.Response.ContentType = "application/json";
+                    exchange.Response.OutputStream.Write(answer, 0, answer.Length);
+                    exchange.Response.Close();
+                    return body.ToArray();
+                });
+                var pipe = new XapiServiceImplementation().CreateStatementPipe(config, new XapiStatementPipePostSchema
+                {
+                    LocalSource = new XapiSelfSourcedPipeSchema { Params = new List<ItemValuePairSchema> { new ItemValuePairSchema { Item = "activity", Value = activity } } },
+                    Target = new XapiEndpointSchema { Url = "http://127.0.0.1:" + port + "/xapi/", UserName = "remote-user", Password = "remote-password" },
+                });
+                Assert.True(received.Wait(TimeSpan.FromSeconds(60)));
+                new XapiServiceImplementation().DeleteStatementPipe(config, pipe.Result);
+
+                // Bytes as they are, one character each: the attachment part's body is the stored content unchanged.
+                Encoding bytes = Encoding.GetEncoding("iso-8859-1");
+                Assert.Contains("\r\n\r\n" + bytes.GetString(content) + "\r\n--", bytes.GetString(received.Result));
+            }
+            finally
+            {
+                remote.Close();
             }
         }
     }

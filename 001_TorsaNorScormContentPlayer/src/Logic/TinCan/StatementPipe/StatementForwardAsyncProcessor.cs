@@ -373,9 +373,10 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.StatementPipe
                 headers.Add("Content-Transfer-Encoding", "binary");
                 headers.Add("X-Experience-API-Hash", attachment.Sha2);
 
-                // The attachment body is read as text and re-encoded as UTF-8, so only text
-                // content survives unchanged.
-                byte[] data = Encoding.UTF8.GetBytes(StreamUtil.ReadAsString(attachment.DataInputStream));
+                // The attachment body is copied as bytes, so any content type survives unchanged.
+                MemoryOutputStream attachmentContent = new MemoryOutputStream();
+                Copier.Copy(attachment.DataInputStream, attachmentContent);
+                byte[] data = attachmentContent.GetAsArray();
 
                 for (int j = 0; j < helpers.Count; j++)
                 {
