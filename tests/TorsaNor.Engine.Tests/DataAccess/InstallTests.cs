@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Npgsql;
 using TorsaNor.ScormContentPlayer.Logic.Configuration;
 using TorsaNor.ScormContentPlayer.Logic.Upgrade;
@@ -61,13 +62,17 @@ namespace TorsaNor.Engine.Tests.DataAccess
             }
         }
 
-        private UpgradeStatus Run(UpgradeFactory.UpgradeType type)
+        private UpgradeStatus Run(UpgradeFactory.UpgradeType type, string upgradeDefinitionFile = null)
         {
             var store = new SimpleKeyValueStore("Base");
             using (var manager = new EngineUpgradeManager(store))
             {
                 manager.SafeConfigurationSet("DataPersistenceEngine", "postgresql");
                 manager.SafeConfigurationSet("SystemDatabaseConnectionString", engineConnectionString);
+                if (upgradeDefinitionFile != null)
+                {
+                    manager.SafeConfigurationSet("UpgradeDefinitionFile", upgradeDefinitionFile);
+                }
                 if (type != UpgradeFactory.UpgradeType.Install)
                 {
                     // An upgrade is told which external keys the database uses; the install found that out itself.
@@ -92,6 +97,20 @@ namespace TorsaNor.Engine.Tests.DataAccess
             Assert.False(upgrade.HasErrors, string.Join("\n", upgrade.Errors));
             Assert.Equal(columns, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema = 'public'")));
             Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM enginetenant")));
+        }
+
+        [Fact]
+        public void UpgradeErasesATableWhoseRuleAsksForAMissingTable()
+        {
+            Assert.False(Run(UpgradeFactory.UpgradeType.Install).HasErrors);
+            Execute(engineConnectionString, "INSERT INTO tenantproperties (property_level, engine_tenant_id, property_name, property_scope, property_value) VALUES (1, 0, 'erased', 'test', 'x')");
+            string definition = Path.Combine(Path.GetTempPath(), databaseName + "_migration.xml");
+            File.WriteAllText(definition, "<migrations><table name=\"TenantProperties\"><erase tableIsMissing=\"NoSuchTable\" /></table></migrations>");
+
+            UpgradeStatus upgrade = Run(UpgradeFactory.UpgradeType.FullUpgrade, definition);
+
+            Assert.False(upgrade.HasErrors, string.Join("\n", upgrade.Errors));
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM tenantproperties")));
         }
 
         [Fact]

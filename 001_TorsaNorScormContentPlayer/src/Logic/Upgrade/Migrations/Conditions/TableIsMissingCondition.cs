@@ -17,13 +17,13 @@ namespace TorsaNor.ScormContentPlayer.Logic.Upgrade.Migrations.Conditions
         }
 
         /// <summary>
-        /// The result is true when the table exists, which is the opposite of what ConditionName
-        /// suggests.
+        /// The result is true when the table is absent from the source schema, as ConditionName
+        /// says.
         /// </summary>
         public bool Match(MigrationContext migrationContext)
         {
 
-            return UpgradeFacilities.Instance.Source.ForTable(tableName).ActualSchema.HasTable(tableName);
+            return !UpgradeFacilities.Instance.Source.ForTable(tableName).ActualSchema.HasTable(tableName);
         }
     }
 }
