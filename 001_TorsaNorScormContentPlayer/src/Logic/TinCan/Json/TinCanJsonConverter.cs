@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using TorsaNor.ScormContentPlayer.Logic.Json;
 using TorsaNor.ScormContentPlayer.Logic.TinCan.Interactions.Cmi;
@@ -11,7 +12,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Json {
         /// share one instance.
         /// </summary>
         private static readonly IDictionary<string, JsonConverter> configuredInstances =
-            new Dictionary<string, JsonConverter>();
+            new ConcurrentDictionary<string, JsonConverter>();
 
         /// <summary>
         /// Empty subclass used as a deserialization target, so the plain-definition fallback is a
@@ -43,8 +44,7 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan.Json {
         public static JsonConverter GetInstanceForVersion(JsonConverterXapiOptions options) {
             var optionsKey = options.ToString();
             // Checked again under the lock so two threads cannot both build an instance for one
-            // key. Reads stay unlocked, which relies on the plain Dictionary tolerating a read
-            // during a concurrent write.
+            // key. Reads stay unlocked, which the concurrent dictionary allows during a write.
             if (!configuredInstances.ContainsKey(optionsKey)) {
                 lock (configuredInstances) {
                     if (!configuredInstances.ContainsKey(optionsKey)) {
