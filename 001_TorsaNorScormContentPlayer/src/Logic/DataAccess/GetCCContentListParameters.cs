@@ -37,7 +37,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.DataAccess
 
         private IDictionary<string, object> parameters = new Dictionary<string, object>();
 
-        private byte[] secret = Encoding.UTF8.GetBytes("MORE_TOKEN_SIGNING_SECRET");
+        // Drawn at random once per process, so only this process can build a token that validates.
+        private static readonly byte[] secret = Encoding.UTF8.GetBytes(CommonFunctions.GetCryptoRandomString(32));
 
 
         public GetCCContentListParameters()
