@@ -322,7 +322,8 @@ namespace TorsaNor.ScormContentPlayer.Logic.TinCan
             string requestOrigin = HttpUtil.GetRequestHeader (request, "Origin");
             string[] origins = extCfg.Settings.CORSOriginDomainWhitelist;
             requestOrigin = requestOrigin == null ? "" : requestOrigin;
-            bool allowCreds = extCfg.Settings.CORSAllowCredentials;
+            // Credentials go only with an origin the whitelist accepts, never with any origin.
+            bool allowCreds = extCfg.Settings.CORSAllowCredentials && origins != null && origins.Length > 0;
 
             if (allowCreds) {
                 response.AddHeader ("Access-Control-Allow-Credentials",
