@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Web;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess;
 using TorsaNor.ScormContentPlayer.Logic.DataAccess.ObjectStorage;
@@ -224,6 +225,10 @@ namespace TorsaNor.ScormContentPlayer.Logic
         {
             while (Command.InternalStep != PensInternalStep.DONE && Command.ShouldProcess)
             {
+                // A step set to retry later waits for ProcessAfter, as the stored commands do.
+                var wait = Command.ProcessAfter - DateTime.Now;
+                if (wait > TimeSpan.Zero)
+                    Thread.Sleep(wait);
                 ProcessCurrentStep();
             }
         }

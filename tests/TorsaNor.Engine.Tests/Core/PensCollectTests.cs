@@ -81,6 +81,32 @@ namespace TorsaNor.Engine.Tests.Core
             }
         }
 
+        /// <summary>
+        /// A host that runs PENS commands in the background, not within the collect request, and after a failed step
+        /// retries it once, two seconds later.
+        /// </summary>
+        private sealed class BackgroundPensIntegration : ApiIntegration
+        {
+            public readonly List<DateTime> Failures = new List<DateTime>();
+            public DateTime RetryAfter;
+
+            public override string GetConfigurationSetting(string settingName)
+            {
+                return settingName == "Pens_Process_Sync" ? "false" : base.GetConfigurationSetting(settingName);
+            }
+
+            public override PensShouldRetry PensShouldRetryAfter(Exception ex, PensStepInfo info, PensInternalStep step, bool isPostProcessError, ExternalConfiguration config)
+            {
+                Failures.Add(DateTime.Now);
+                if (Failures.Count > 1)
+                {
+                    return new PensShouldRetry(PensShouldRetryAction.fail);
+                }
+                RetryAfter = DateTime.Now.AddSeconds(2);
+                return new PensShouldRetry(PensShouldRetryAction.retry, RetryAfter);
+            }
+        }
+
         /// <summary>Creates a credential through the engine's API, as an unrestricted API user would.</summary>
         private static CredentialCreatedSchema CreateCredential(ExternalConfiguration config, string scope)
         {
@@ -156,6 +182,39 @@ namespace TorsaNor.Engine.Tests.Core
             Assert.Equal(PensInternalStep.DONE, commands[0].InternalStep);
             string scormPackageId = SystemDataAccess.PensCommands.GetAssociation(commands[0].Id).ScormPackageId;
             Assert.NotNull(Integration.Implementation.GetExternalPackageIdFromScormPackageId(scormPackageId, config));
+        }
+
+        [Fact]
+        public void InTheBackgroundAFailedDownloadIsRetriedAtItsRetryTime()
+        {
+            ExternalConfiguration config = EngineDatabase.Use();
+            CredentialCreatedSchema credential = CreateCredential(config, "pens:collect");
+            var integration = new BackgroundPensIntegration();
+            Integration.SetImplementation(integration, true);
+            try
+            {
+                using (var client = new PensClient(Scorm12Zip()))
+                {
+                    Hashtable vars = Collect(client, "urn:h5:pens:" + Guid.NewGuid().ToString("N"), credential.Id, credential.Secret);
+                    // Nothing listens where the package is said to be, so its download fails.
+                    var probe = new TcpListener(IPAddress.Loopback, 0);
+                    probe.Start();
+                    vars["package-url"] = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/course.zip";
+                    probe.Stop();
+
+                    // What the thread the collect request hands the command to runs.
+                    var worker = (PensManagerImplementation)PensManagerFactory.Create(PensCommand.Create(vars), null, "PensManager");
+                    worker.DoRun();
+
+                    Assert.Equal(2, integration.Failures.Count);
+                    Assert.True(integration.Failures[1] >= integration.RetryAfter,
+                        "retried at " + integration.Failures[1].ToString("HH:mm:ss.fff") + ", before " + integration.RetryAfter.ToString("HH:mm:ss.fff"));
+                }
+            }
+            finally
+            {
+                EngineDatabase.Use();
+            }
         }
 
         [Fact]
