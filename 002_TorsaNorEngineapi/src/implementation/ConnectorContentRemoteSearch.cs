@@ -28,7 +28,8 @@ namespace TorsaNor.Engine.api.implementation {
         private const string SearchKey = "s";
         private const string LanguageKey = "l";
         private const string SinceKey = "dt";
-        private static byte[] secret = System.Text.Encoding.UTF8.GetBytes("<token-signing-secret>");
+        // Drawn at random once per process, so only this process can build a token that validates.
+        private static byte[] secret = System.Text.Encoding.UTF8.GetBytes(CommonFunctions.GetCryptoRandomString(32));
 
         public static ConnectorContentListSchema Search(ConnectorContentSearchSchema searchInfo, ExternalConfiguration configuration) {
             IList<ConnectorContentRemoteSearchTask> searchTasks = PrepareSearchTasks(searchInfo, configuration);
