@@ -1151,14 +1151,14 @@ namespace BrasaRa
                         {
                         if (ss.users.user.Social_IncludeEveryone == false)
                             {
-                            sDisplay += "<li>"+DataUtils.GetGlobalResource("EveryonesActivitiesHidden");
+                            sDisplay += "<li>"+DataUtils.GetGlobalResource("EveryonesActivitiesShown");
                             }
                         }
                     else if (rbIncludeEveryonesActivitiesNo.Checked == true)
                         {
                         if (ss.users.user.Social_IncludeEveryone == true)
                             {
-                            sDisplay += "<li>"+DataUtils.GetGlobalResource("EveryonesActivitiesShown");
+                            sDisplay += "<li>"+DataUtils.GetGlobalResource("EveryonesActivitiesHidden");
                             }
                         }
 
@@ -1249,7 +1249,7 @@ namespace BrasaRa
                         {
                         if (ss.users.user.Teaching_HideEventUpdates == true)
                             {
-                            sDisplay += "<li>"+DataUtils.GetGlobalResource("EventUpdatesHidden");
+                            sDisplay += "<li>"+DataUtils.GetGlobalResource("EventUpdatesShown");
                             }
                         }
 
@@ -1309,7 +1309,7 @@ namespace BrasaRa
                         {
                         if (ss.users.user.Teaching_HideTagCreations == true)
                             {
-                            sDisplay += "<li>" + DataUtils.GetGlobalResource("TagCreationsHidden");
+                            sDisplay += "<li>" + DataUtils.GetGlobalResource("TagCreationsShown");
                             }
                         }
 
