@@ -81,7 +81,7 @@ namespace BrasaRa.Instructor.SCORM
             var db = Database.DataContext();
 
             // Check to see is this course was deleted, so we can show additional note
-            if (!db.ScormLaunchHistories
+            if (registration.FirstAccessUtc != null && !db.ScormLaunchHistories
             .Any(h => h.Scorm_registration_id.ToString() == registration.Id &&
             h.Launch_time.AddDays(1) >= registration.FirstAccessUtc.Value &&
             h.Launch_time.AddDays(-1) <= registration.FirstAccessUtc.Value))
@@ -90,7 +90,7 @@ namespace BrasaRa.Instructor.SCORM
             }
 
             TotalSecondsTracked = db.Scorm_SS_Completions
-                .First(r => r.Scorm_registration_id.ToString() == registration.Id).total_seconds_tracked.ToInt(0);
+                .FirstOrDefault(r => r.Scorm_registration_id.ToString() == registration.Id)?.total_seconds_tracked.ToInt(0) ?? 0;
         }
 
         private void ShowError(string message)
