@@ -49,6 +49,8 @@ namespace BrasaRa.Tests
                 dc.CourseDatas.InsertOnSubmit(new CourseData { UserID = colleague.ID, CreditCourseID = course.ID, LastEntered = DateTime.UtcNow });
                 dc.CalendarEvents.InsertOnSubmit(new CalendarEvent { TrainingCourseID = classroom.ID, Title = "Classroom day live", StartTimeUTC = DateTime.UtcNow.AddDays(2), EndTimeUTC = DateTime.UtcNow.AddDays(2).AddHours(1), StartTime = DateTime.UtcNow.AddDays(2), EndTime = DateTime.UtcNow.AddDays(2).AddHours(1), IsFeatured = true, PhysicalMeetingEnabled = true });
                 dc.CalendarEvents.InsertOnSubmit(new CalendarEvent { TrainingCourseID = classroom.ID, Title = "Classroom day past", StartTimeUTC = DateTime.UtcNow.AddDays(-2), EndTimeUTC = DateTime.UtcNow.AddDays(-2).AddHours(1), StartTime = DateTime.UtcNow.AddDays(-2), EndTime = DateTime.UtcNow.AddDays(-2).AddHours(1), IsFeatured = true, PhysicalMeetingEnabled = true });
+                // in person only, so a learner whose office may not join online still sees it
+                dc.CalendarEvents.InsertOnSubmit(new CalendarEvent { TrainingCourseID = classroom.ID, Title = "Classroom hour soon", StartTimeUTC = DateTime.UtcNow.AddMinutes(10), EndTimeUTC = DateTime.UtcNow.AddMinutes(70), StartTime = DateTime.UtcNow.AddMinutes(10), EndTime = DateTime.UtcNow.AddMinutes(70), PhysicalMeetingEnabled = true, OnlineNotAllowedLocationIDsCSV = learner.LocationID.ToString() });
                 dc.SubmitChanges();
             }
             Signed.In(learner);
@@ -63,6 +65,7 @@ namespace BrasaRa.Tests
             Assert.Contains(Rows(home.TrendingOnDemand()), r => (int)r["id"] == course.ID && (int)r["viewCount"] == 2);
             var coming = Rows(home.FeaturedEvents()).Where(r => (int)r["courseId"] == classroom.ID).Select(r => (string)r["title"]).ToList();
             Assert.Equal(new[] { "Classroom day live" }, coming);
+            Assert.Contains(Rows(home.CurrentEvents()), r => (string)r["title"] == "Classroom hour soon");
         }
 
         [Fact]

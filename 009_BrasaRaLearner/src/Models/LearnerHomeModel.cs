@@ -607,7 +607,7 @@ namespace BrasaRa.Learner.Models
                 .Select((a) => new { a, both = a.row["VirtualMeetingEnabled"].ToBool(false) && a.row["PhysicalMeetingEnabled"].ToBool(false) })
                 .Select(a => new { a, onlineOnly = a.a.row["VirtualMeetingEnabled"].ToBool(false) && !a.a.row["PhysicalMeetingEnabled"].ToBool(false) })
                 .Where(a => !a.onlineOnly || a.a.a.onlineLocationAllowed)
-                .Where(a => a.a.both || a.a.a.onlineLocationAllowed)
+                .Where(a => a.a.both || a.a.a.row["PhysicalMeetingEnabled"].ToBool(false) || a.a.a.onlineLocationAllowed)
                 .Select(a => new
                 {
                     id = a.a.a.row["ID"].ToInt(-1),
