@@ -41,9 +41,9 @@ namespace VelreVio.Learner.API
 										  orderby (tr.LastEntered)
 										  descending select new { tr.CreditCourseID }).FirstOrDefault();
 
-			var nextcontinuecourse = dc.TrainingCourses.Where(m => m.ID == ((nextcontinuecourseCreditCourse != null) ? nextcontinuecourseCreditCourse.CreditCourseID : nextcontinuecourseCreditCourse)).FirstOrDefault();
+			var nextcontinuecourse = dc.TrainingCourses.Where(m => m.ID == ((nextcontinuecourseCreditCourse != null) ? nextcontinuecourseCreditCourse.CreditCourseID : 0)).FirstOrDefault();
 
-			var mostRecentCourse = dc.TrainingCourses.Where(m => m.ID == ((mostRecentCreditCourse != null) ? mostRecentCreditCourse.CreditCourseID : mostRecentCreditCourse)).FirstOrDefault();
+			var mostRecentCourse = dc.TrainingCourses.Where(m => m.ID == ((mostRecentCreditCourse != null) ? mostRecentCreditCourse.CreditCourseID : 0)).FirstOrDefault();
 
 			TrainingCourses tc = new TrainingCourses();
 
