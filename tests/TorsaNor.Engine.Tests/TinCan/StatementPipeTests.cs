@@ -41,8 +41,8 @@ namespace TorsaNor.Engine.Tests.TinCan
             return "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
         }
 
-        [Fact]
-        public void APipeForwardsStoredStatementsToTheRemoteStore()
+        /// <summary>The engine's database, with the pipe client saved as an activity provider that may do everything.</summary>
+        private static ExternalConfiguration UseEngineWithPipeClient()
         {
             ExternalConfiguration config = EngineDatabase.Use();
             TCAPIContext context = Integration.Implementation.TinCanBuildContext(config, true);
@@ -51,6 +51,13 @@ namespace TorsaNor.Engine.Tests.TinCan
             provider.Name = new LangDictionary("en", "Pipe client");
             storage.SaveActivityProviders(new[] { provider });
             storage.SaveActivityProviderPermissions(new Dictionary<string, TinCanPermissions> { { Key, TinCanPermissions.GetRootPermissions() } });
+            return config;
+        }
+
+        [Fact]
+        public void APipeForwardsStoredStatementsToTheRemoteStore()
+        {
+            ExternalConfiguration config = UseEngineWithPipeClient();
 
             string activity = "http://example.com/activities/piped-" + Guid.NewGuid().ToString("N");
             string statements = "[" + string.Join(",", new[] { "attempted", "completed" }.Select(verb =>
@@ -91,13 +98,7 @@ namespace TorsaNor.Engine.Tests.TinCan
         [Fact]
         public void APipeForwardsAStoredAttachmentByteForByte()
         {
-            ExternalConfiguration config = EngineDatabase.Use();
-            TCAPIContext context = Integration.Implementation.TinCanBuildContext(config, true);
-            var storage = context.TinCanImplementation.GetStorageFacilities();
-            var provider = new ActivityProvider { Id = Key, Secret = Secret, AuthType = ActivityProviderAuthType.BASICAUTH, Enabled = true };
-            provider.Name = new LangDictionary("en", "Pipe client");
-            storage.SaveActivityProviders(new[] { provider });
-            storage.SaveActivityProviderPermissions(new Dictionary<string, TinCanPermissions> { { Key, TinCanPermissions.GetRootPermissions() } });
+            ExternalConfiguration config = UseEngineWithPipeClient();
 
             // A text file saved with a byte order mark, as many editors save one.
             byte[] content = Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes("hello")).ToArray();
